@@ -1,0 +1,1 @@
+namespace C1.WPF { }

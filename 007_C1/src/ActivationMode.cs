@@ -1,0 +1,9 @@
+/// <summary>
+/// Disabled, Enabled, and Active are three distinct states.
+/// </summary>
+internal enum ActivationMode
+{
+	Disabled,
+	Enabled,
+	Active
+}

@@ -1,0 +1,3 @@
+namespace Belnedex.Brarerex.AcLoad7.Model
+{
+}
