@@ -6,7 +6,6 @@ using System.Reflection;
 using System.Transactions;
 using AlriDex.Common.Logging;
 using AlriDex.Common.Logging.Microsoft.Extensions.Logging;
-using Utilities;
 
 namespace AlriDex.Common
 {
@@ -210,7 +209,7 @@ namespace AlriDex.Common
                 }
                 catch (Exception ex)
                 {
-                    AlriDex.Common.Utility.ExceptionUtility.ProcessException(ex, "登録に失敗しました。", false);
+                    ExceptionUtility.ProcessException(ex, "登録に失敗しました。", false);
                 }
                 finally
                 {
@@ -228,7 +227,7 @@ namespace AlriDex.Common
             // A null latest gives a null key, and ConcurrentDictionary throws on a null key.
             CurrentHistories[latest?.Key]=latest;
 
-            UpdatedCurrentHistories?.Invoke(this, new HistoryEventArgs(this, source: null, target: latest));
+            UpdatedCurrentHistories?.Invoke(this, new HistoryEventArgs(this, pushed: null, current: latest));
         }
 
         /// <summary>
@@ -273,7 +272,7 @@ namespace AlriDex.Common
             }
             catch (Exception e)
             {
-                AlriDex.Common.Utility.ExceptionUtility.ProcessException(e, "復元に失敗しました。", false);
+                ExceptionUtility.ProcessException(e, "復元に失敗しました。", false);
                 return null;
             }
             finally
@@ -323,7 +322,7 @@ namespace AlriDex.Common
             }
             catch (Exception ex)
             {
-                AlriDex.Common.Utility.ExceptionUtility.DebugException(ex);
+                ExceptionUtility.DebugException(ex);
             }
 
             return result;
@@ -353,11 +352,11 @@ namespace AlriDex.Common
 
                     if (isRestore)
                     {
-                        this.AddedRedo?.Invoke(this, new HistoryEventArgs(this, source: pushHC, target: nextCurrentHC));
+                        this.AddedRedo?.Invoke(this, new HistoryEventArgs(this, pushed: pushHC, current: nextCurrentHC));
                     }
                     else
                     {
-                        this.AddedUndo?.Invoke(this, new HistoryEventArgs(this, source: pushHC, target: nextCurrentHC));
+                        this.AddedUndo?.Invoke(this, new HistoryEventArgs(this, pushed: pushHC, current: nextCurrentHC));
                     }
 
                     if ((buffer.Count > BufferCapacity))

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Text;
 using AlriDex.Common.Logging;
 using AlriDex.Common.Logging.Microsoft.Extensions.Logging;
-using AlriDex.Common.Utility;
 using static System.Environment;
 
 namespace AlriDex.Common

@@ -74,6 +74,11 @@ namespace Belnedex.CommonEntity
             /// 仮想境界
             /// </summary>
             仮想境界,
+
+            /// <summary>
+            /// ガラス屋根（天窓）
+            /// </summary>
+            ガラス屋根,
         }
 
         /// <summary>
@@ -144,7 +149,40 @@ namespace Belnedex.CommonEntity
 
             NW = 17,
 
-            NNW = 18
+            NNW = 18,
+
+            /// <summary>
+            /// 下屋（南）
+            /// </summary>
+            下屋南 = 19,
+
+            // 外皮（ゾーン集計用の方位）
+            外皮N = 20,
+            外皮NNE = 21,
+            外皮NE = 22,
+            外皮ENE = 23,
+            外皮E = 24,
+            外皮ESE = 25,
+            外皮SE = 26,
+            外皮SSE = 27,
+            外皮S = 28,
+            外皮SSW = 29,
+            外皮SW = 30,
+            外皮WSW = 31,
+            外皮W = 32,
+            外皮WNW = 33,
+            外皮NW = 34,
+            外皮NNW = 35,
+
+            /// <summary>
+            /// 日平均
+            /// </summary>
+            日平均 = 36,
+
+            /// <summary>
+            /// 方位なし
+            /// </summary>
+            なし = 37,
         }
     }
 }

@@ -1,5 +1,5 @@
 using Belnedex.CommonEntity;
-using Belnedex.CommonEntity.Building;
+using static Belnedex.CommonEntity.Building;
 using Belnedex.Brarerex.AcLoad7.Model.Entity;
 using System;
 using System.Collections.Generic;
@@ -695,7 +695,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model
             {
                 // With hullOnly, only enabled walls and glass count. Otherwise any enabled element
                 // facing that direction counts.
-                if (room.RoomStructures.Exists(delegate (RoomStructure x) { return x.Direction == direction && x.IsEnabled && (x.StructureType == ComponentTypes.壁 || x.StructureType == ComponentTypes.ガラス); }))
+                if (room.RoomStructures.Exists(delegate (RoomStructure x) { return x.Direction == direction && x.IsEnabled && (x.StructureType == ComponentTypes.外壁 || x.StructureType == ComponentTypes.窓ガラス); }))
                 {
                     return true;
                 }
@@ -725,7 +725,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model
             {
                 // Unlike GetDraftSashWindVolume, this area sum does not check IsEnabled.
                 if (row.RoomID == roomID &&
-                    row.StructureType == ComponentTypes.ガラス &&
+                    row.StructureType == ComponentTypes.窓ガラス &&
                     row.CalcCategory(season))
                 {
                     // With a null direction, glass in every direction is summed. A null Total
@@ -753,12 +753,12 @@ namespace Belnedex.Brarerex.AcLoad7.Model
             Decimal totalVolume = 0;
             // This throws when roomID does not exist. When the room's draft calculation category
             // is なし, the result is 0.
-            if (this.ReadRoom(roomID).DraftLoadSashCalcCategory != DraftLoadSashCalcTypes.なし)
+            if (this.ReadRoom(roomID).DraftLoadSashCalcCategory != SashDraftCalcType.計算しない)
             {
                 foreach (RoomStructure row in this.RoomStructures)
                 {
                     if (row.RoomID == roomID && row.IsEnabled &&
-                        row.StructureType == ComponentTypes.ガラス &&
+                        row.StructureType == ComponentTypes.窓ガラス &&
                         row.CalcCategory(season))
                     {
                         if (direction != null && row.Direction != direction)
@@ -814,7 +814,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model
             decimal? IndoorDb = room.IndoorConditionCorrectedDB(season) ?? 0;
             switch (season)
             {
-                case SeasonType.冷房期:
+                case SeasonType.夏期:
                     return OutAirDb.Value - IndoorDb.Value;
                 default:
                     return IndoorDb.Value - OutAirDb.Value;
@@ -836,7 +836,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model
             decimal? RoomX = room.IndoorConditionCorrectedX(season) ?? 0;
             switch (season)
             {
-                case SeasonType.冷房期:
+                case SeasonType.夏期:
                     return OutAirX.Value - RoomX.Value;
                 default:
                     return RoomX.Value - OutAirX.Value;
@@ -858,7 +858,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model
             {
                 // This list overload, unlike the room ID version, does not check IsEnabled. The
                 // caller is expected to pass an already filtered list.
-                if (structures.Exists(delegate (RoomStructure x) { return x.Direction == direction && (x.StructureType == ComponentTypes.壁 || x.StructureType == ComponentTypes.ガラス); }))
+                if (structures.Exists(delegate (RoomStructure x) { return x.Direction == direction && (x.StructureType == ComponentTypes.外壁 || x.StructureType == ComponentTypes.窓ガラス); }))
                 {
                     return true;
                 }
@@ -886,7 +886,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model
 
             foreach (RoomStructure row in structures)
             {
-                if (row.StructureType == ComponentTypes.ガラス &&
+                if (row.StructureType == ComponentTypes.窓ガラス &&
                     row.CalcCategory(season))
                 {
                     if (direction != null && row.Direction != direction)
@@ -915,11 +915,11 @@ namespace Belnedex.Brarerex.AcLoad7.Model
             if (structures == null || structures.Count <= 0) return totalVolume;
             // The room is taken from the first element, so every element in structures must belong
             // to that same room.
-            if (this.ReadRoom(structures[0].RoomID).DraftLoadSashCalcCategory == DraftLoadSashCalcTypes.なし) return totalVolume;
+            if (this.ReadRoom(structures[0].RoomID).DraftLoadSashCalcCategory == SashDraftCalcType.計算しない) return totalVolume;
 
             foreach (RoomStructure row in structures)
             {
-                if (row.StructureType == ComponentTypes.ガラス &&
+                if (row.StructureType == ComponentTypes.窓ガラス &&
                     row.CalcCategory(season))
                 {
                     if (direction != null && row.Direction != direction)

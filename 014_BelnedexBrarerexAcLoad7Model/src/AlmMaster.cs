@@ -1,6 +1,5 @@
 using System.Collections.Generic;
-using Belnedex.Brarerex.AcLoad7.Util;
-using Belnedex.CommonEntity.Building;
+using static Belnedex.CommonEntity.Building;
 using Belnedex.CommonEntity;
 using Belnedex.Brarerex.AcLoad7.Model.Entity;
 

@@ -108,7 +108,8 @@ namespace Belnedex.Brarerex.AcLoad7.Model
         /// <summary>
         /// その他
         /// </summary>
-        その他 = 16
+        その他 = 16,
+        Unknown = 32,
     }
 
     /// <summary>
@@ -169,7 +170,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model
     public enum CeilingTempReviseHeatType
     {
         温水暖房,
-        蒸気暖房
+        蒸気暖房,
     }
 
     /// <summary>
@@ -608,7 +609,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model
     public enum LoadValueMinusType
     {
         ゼロにする,
-        そのまま計算
+        そのまま計算,
     }
 
     /// <summary>

@@ -1,4 +1,3 @@
-using Belnedex.Brarerex.CommonEntity.Framework;
 using System;
 using System.Collections.Concurrent;
 using System.Xml.Serialization;
@@ -156,6 +155,10 @@ namespace Belnedex.Brarerex.AcLoad7.Model
         wLouver,
         dLouver,
         lLouver,
+        cb1,
+        ch1,
+        cb2,
+        ch2,
     }
 
     /// <summary>

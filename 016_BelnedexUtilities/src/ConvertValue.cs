@@ -3,14 +3,14 @@ using System.Text;
 using System.Drawing;
 using System.Windows.Forms;
 
-namespace Belnedex.ExBook.AS
+namespace Belnedex.Utilities
 {
     /// <summary>
     /// Every string-to-value helper here returns the type's default for null, blank or unparsable
     /// text instead of throwing. Those defaults are 0, false, DateTime.MinValue and Color.Empty.
     /// Parsing follows the current culture.
     /// </summary>
-    static class ConvertValue
+    public static class ConvertValue
     {
         /// <summary>
         /// 文字列を数値（Byte型）に変換する

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Belnedex.CommonEntity;
-using Belnedex.CommonEntity.Building;
+using static Belnedex.CommonEntity.Building;
 using System.Runtime.Serialization;
 using System.Windows;
 

@@ -1,5 +1,5 @@
 using System.Runtime.Serialization;
-using Belnedex.CommonEntity.Building;
+using static Belnedex.CommonEntity.Building;
 using Belnedex.CommonEntity;
 
 namespace Belnedex.Brarerex.AcLoad7.Model.Entity
@@ -46,7 +46,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Entity
         {
             // Every type other than hot water falls through to the steam and electric value, so
             // any new heat type added later will also get KcSteam.
-            if (ceilingTempReviseHeat == CeilingTempReviseHeatType.温水)
+            if (ceilingTempReviseHeat == CeilingTempReviseHeatType.温水暖房)
             { 
                 return this.KcHotWater;
             }

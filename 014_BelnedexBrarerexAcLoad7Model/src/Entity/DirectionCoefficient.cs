@@ -1,5 +1,5 @@
 using System.Runtime.Serialization;
-using Belnedex.CommonEntity.Building;
+using static Belnedex.CommonEntity.Building;
 using Belnedex.CommonEntity;
 
 namespace Belnedex.Brarerex.AcLoad7.Model.Entity

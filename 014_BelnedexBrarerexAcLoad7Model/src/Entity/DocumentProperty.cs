@@ -1,4 +1,4 @@
-using Belnedex.CommonEntity.Building;
+using static Belnedex.CommonEntity.Building;
 using Belnedex.CommonEntity;
 using System.Runtime.Serialization;
 

@@ -1,5 +1,5 @@
 using Belnedex.CommonEntity;
-using Belnedex.CommonEntity.Building;
+using static Belnedex.CommonEntity.Building;
 using System.Runtime.Serialization;
 
 namespace Belnedex.Brarerex.AcLoad7.Model.Entity

@@ -1,4 +1,4 @@
-using Belnedex.CommonEntity.Building;
+using static Belnedex.CommonEntity.Building;
 using System.Runtime.Serialization;
 using Belnedex.CommonEntity;
 

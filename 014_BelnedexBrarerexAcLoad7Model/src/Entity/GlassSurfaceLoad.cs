@@ -1,6 +1,6 @@
 using System.Runtime.Serialization;
 using Belnedex.CommonEntity;
-using Belnedex.CommonEntity.Building;
+using static Belnedex.CommonEntity.Building;
 
 namespace Belnedex.Brarerex.AcLoad7.Model.Entity
 {

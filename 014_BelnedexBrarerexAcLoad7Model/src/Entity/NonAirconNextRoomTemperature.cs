@@ -1,6 +1,6 @@
 using Belnedex.CommonEntity;
 using System.Runtime.Serialization;
-using Belnedex.CommonEntity.Building;
+using static Belnedex.CommonEntity.Building;
 
 namespace Belnedex.Brarerex.AcLoad7.Model.Entity
 {

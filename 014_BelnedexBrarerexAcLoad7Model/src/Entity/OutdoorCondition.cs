@@ -1,6 +1,6 @@
 using System;
 using System.Runtime.Serialization;
-using Belnedex.CommonEntity.Building;
+using static Belnedex.CommonEntity.Building;
 
 namespace Belnedex.Brarerex.AcLoad7.Model.Entity
 {
@@ -179,7 +179,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Entity
         /// returning a default. Any season other than Summer reads the winter field.
         /// </summary>
         public DirectionTypes MostWindDirection(SeasonType season) =>
-            season == SeasonType.Summer
+            season == SeasonType.夏期
                 ? (DirectionTypes)Enum.Parse(typeof(DirectionTypes), SummerMostWindDirection)
                 : (DirectionTypes)Enum.Parse(typeof(DirectionTypes), WinterMostWindDirection);
 
@@ -188,7 +188,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Entity
         /// summer/winter split is supported.
         /// </summary>
         public decimal? DBMaxOfDay(SeasonType season) =>
-            season == SeasonType.Summer
+            season == SeasonType.夏期
                 ? SummerDBMaxOfDay
                 : WinterDBMaxOfDay;
 
@@ -199,7 +199,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Entity
         /// treat null as out of range as well as missing data.
         /// </summary>
         public decimal? DB(SeasonType season, int timeIndex) =>
-            season == SeasonType.Summer
+            season == SeasonType.夏期
                 ? timeIndex == 0
                     ? SummerDBAt09
                     : timeIndex == 1
@@ -220,7 +220,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Entity
         /// night, with null for any other index.
         /// </summary>
         public decimal? RH(SeasonType season, int timeIndex) =>
-            season == SeasonType.Summer
+            season == SeasonType.夏期
                 ? timeIndex == 0
                     ? SummerRHAt09
                     : timeIndex == 1
@@ -241,7 +241,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Entity
         /// otherwise. Values are in kPa.
         /// </summary>
         public decimal? H(SeasonType season, int timeIndex) =>
-            season == SeasonType.Summer
+            season == SeasonType.夏期
                 ? timeIndex == 0
                     ? SummerHAt09
                     : timeIndex == 1
@@ -262,7 +262,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Entity
         /// otherwise. Values are in kg/kg'.
         /// </summary>
         public decimal? X(SeasonType season, int timeIndex) =>
-            season == SeasonType.Summer
+            season == SeasonType.夏期
                 ? timeIndex == 0
                     ? SummerXAt09
                     : timeIndex == 1
@@ -283,7 +283,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Entity
         /// otherwise. Unlike most other properties, the wet-bulb properties are not virtual.
         /// </summary>
         public decimal? WB(SeasonType season, int timeIndex) =>
-            season == SeasonType.Summer
+            season == SeasonType.夏期
                 ? timeIndex == 0
                     ? SummerWBAt09
                     : timeIndex == 1

@@ -61,9 +61,9 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Entity
         {
             switch (season)
             {
-                case SeasonType.夏:
+                case SeasonType.夏期:
                     return this.IndoorConditionSummerDB;
-                case SeasonType.冬:
+                case SeasonType.冬期:
                 default:
                     return this.IndoorConditionWinterDB;
             }
@@ -72,9 +72,9 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Entity
         {
             switch (season)
             {
-                case SeasonType.夏:
+                case SeasonType.夏期:
                     return this.IndoorConditionSummerRH;
-                case SeasonType.冬:
+                case SeasonType.冬期:
                 default:
                     return this.IndoorConditionWinterRH;
             }
@@ -83,9 +83,9 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Entity
         {
             switch (season)
             {
-                case SeasonType.夏:
+                case SeasonType.夏期:
                     return this.IndoorConditionSummerH;
-                case SeasonType.冬:
+                case SeasonType.冬期:
                 default:
                     return this.IndoorConditionWinterH;
             }
@@ -94,9 +94,9 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Entity
         {
             switch (season)
             {
-                case SeasonType.夏:
+                case SeasonType.夏期:
                     return this.IndoorConditionSummerX;
-                case SeasonType.冬:
+                case SeasonType.冬期:
                 default:
                     return this.IndoorConditionWinterX;
             }
@@ -129,9 +129,9 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Entity
         {
             switch (season)
             {
-                case SeasonType.夏:
+                case SeasonType.夏期:
                     return this.IndoorConditionSummerCorrectedDB;
-                case SeasonType.冬:
+                case SeasonType.冬期:
                 default:
                     return this.IndoorConditionWinterCorrectedDB;
             }
@@ -140,9 +140,9 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Entity
         {
             switch (season)
             {
-                case SeasonType.夏:
+                case SeasonType.夏期:
                     return this.IndoorConditionSummerCorrectedRH;
-                case SeasonType.冬:
+                case SeasonType.冬期:
                 default:
                     return this.IndoorConditionWinterCorrectedRH;
             }
@@ -151,9 +151,9 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Entity
         {
             switch (season)
             {
-                case SeasonType.夏:
+                case SeasonType.夏期:
                     return this.IndoorConditionSummerCorrectedH;
-                case SeasonType.冬:
+                case SeasonType.冬期:
                 default:
                     return this.IndoorConditionWinterCorrectedH;
             }
@@ -162,9 +162,9 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Entity
         {
             switch (season)
             {
-                case SeasonType.夏:
+                case SeasonType.夏期:
                     return this.IndoorConditionSummerCorrectedX;
-                case SeasonType.冬:
+                case SeasonType.冬期:
                 default:
                     return this.IndoorConditionWinterCorrectedX;
             }
@@ -413,9 +413,9 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Entity
         {
             switch (season)
             {
-                case SeasonType.夏:
+                case SeasonType.夏期:
                     return DraftLoadSashSummerWindSpeed;
-                case SeasonType.冬:
+                case SeasonType.冬期:
                 default:
                     return DraftLoadSashWinterWindSpeed;
             }
@@ -494,7 +494,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Entity
         {
             switch (season)
             {
-                case SeasonType.夏:
+                case SeasonType.夏期:
                     return OutdoorAirSummerRate;
                 default:
                     return OutdoorAirWinterRate;
@@ -748,7 +748,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Entity
 
             // The mode is resolved through MinusType, so 冷房 uses the summer setting and everything
             // else uses the winter setting.
-            if (MinusType(aircon) == LoadValueMinusType.ゼロ
+            if (MinusType(aircon) == LoadValueMinusType.ゼロにする
                 && loadValue < decimal.Zero)
             {
                 resultValue = decimal.Zero;

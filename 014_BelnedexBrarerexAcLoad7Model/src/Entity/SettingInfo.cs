@@ -28,21 +28,21 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Entity
             {
                 case ComponentTypes.ガラス屋根:
                     return this.GlassRoofNameFormat;
-                case ComponentTypes.ガラス:
+                case ComponentTypes.窓ガラス:
                     return this.GlassNameFormat;
                 case ComponentTypes.外壁:
                     return this.OuterNameFormat;
                 case ComponentTypes.屋根:
                     return this.RoofNameFormat;
-                case ComponentTypes.ピロティ:
+                case ComponentTypes.ピロティ床:
                     return this.PilotiNameFormat;
-                case ComponentTypes.間仕切壁 :
+                case ComponentTypes.内壁 :
                     return this.InnerNameFormat;
                 case ComponentTypes.天井_床:
                     return this.CeilingOrFloorNameFormat;
                 case ComponentTypes.地中壁:
                     return this.GroundWallNameFormat;
-                case ComponentTypes.地中床:
+                case ComponentTypes.土間床:
                     return this.GroundFloorNameFormat;
                 default:
                     return null;

@@ -1,7 +1,7 @@
 using System.Runtime.Serialization;
 
 using Belnedex.CommonEntity;
-using Belnedex.CommonEntity.Building;
+using static Belnedex.CommonEntity.Building;
 
 namespace Belnedex.Brarerex.AcLoad7.Model.Entity
 {
