@@ -15,7 +15,6 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Forms;
 using System.Windows.Media;
-using Win32Api;
 
 namespace Belnedex.Brarerex.AcLoad7
 {
