@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using C1.App;
-using C1.Framework;
-using C1.Framework.CodeAnalysis;
 
 internal class WeakDelegateList<T>
      where T : class

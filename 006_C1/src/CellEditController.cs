@@ -539,7 +539,7 @@ internal class CellEditController
 	/// Ends the cell edit and then the row edit.
 	/// </summary>
 	/// <returns>Returns false if the cell edit could not be ended.</returns>
-	bool FinishEditing(bool cancel)
+	internal bool FinishEditing(bool cancel)
 	{
 		if (!EndEdit(cancel))
 			return false;

@@ -206,7 +206,7 @@ internal class GridKeyboardHandler
 
 	private void PasteFromClipboard(KeyEventArgs e)
 	{
-		if (grid.ClipboardPasteMode != ClipboardPasteMode.None)
+		if (grid.ClipboardPasteMode != ClipboardCopyMode.None)
 		{
 			grid.Paste();
 			e.Handled = true;

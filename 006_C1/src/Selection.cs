@@ -108,20 +108,20 @@ internal class SelectionManager
 			{
 				for (int i = old.Row; i <= old.Row2; ++i)
 				{
-					RowWithDetails row = _g.Rows[i] as RowWithDetails;
-					if (row != null)
+					RowWithDetails rowDetails = _g.Rows[i] as RowWithDetails;
+					if (rowDetails != null)
 					{
-						row.IsCollapsed = true;
+						rowDetails.IsCollapsed = true;
 					}
 				}
 			}
 
 			for (int i = sel.Row; i <= sel.Row2; ++i)
 			{
-				RowWithDetails row = _g.Rows[i] as RowWithDetails;
-				if (row != null)
+				RowWithDetails rowDetails = _g.Rows[i] as RowWithDetails;
+				if (rowDetails != null)
 				{
-					row.IsCollapsed = false;
+					rowDetails.IsCollapsed = false;
 				}
 			}
 		}
@@ -516,6 +516,47 @@ internal class SelectionManager
 		}
 
 		return cr;
+	}
+	/// <summary>
+	/// Widens a range until it takes in the whole of every merged cell it touches.
+	/// </summary>
+	/// <param name="cr">The range to widen.</param>
+	/// <param name="bScroll">Whether the range is first put into the selection model and clipped to the view (see ClipToView).</param>
+	internal CellRange GetUnifiedMergedRange(CellRange cr, bool bScroll)
+	{
+		CellRange rng = ClipToView(cr, bScroll).Normalize();
+		if (!_g.IsRangeInBounds(rng))
+		{
+			return rng;
+		}
+		bool grown = true;
+		while (grown)
+		{
+			grown = false;
+			CellRange next = rng;
+			// only cells on the edges of the range can reach out of it
+			for (int r = rng.TopRow; r <= rng.BottomRow; r++)
+			{
+				next = UnionValid(next, _g.GetMergedCellRange(_g.Cells, new CellRange(r, rng.LeftColumn)));
+				next = UnionValid(next, _g.GetMergedCellRange(_g.Cells, new CellRange(r, rng.RightColumn)));
+			}
+			for (int c = rng.LeftColumn; c <= rng.RightColumn; c++)
+			{
+				next = UnionValid(next, _g.GetMergedCellRange(_g.Cells, new CellRange(rng.TopRow, c)));
+				next = UnionValid(next, _g.GetMergedCellRange(_g.Cells, new CellRange(rng.BottomRow, c)));
+			}
+			next = next.Normalize();
+			if (next != rng)
+			{
+				rng = next;
+				grown = true;
+			}
+		}
+		return rng;
+	}
+	static CellRange UnionValid(CellRange rng, CellRange other)
+	{
+		return other.IsValid ? rng.Union(other) : rng;
 	}
 	private CellElementMap GetChangedCells(CellRange current, CellRange newsel)
 	{

@@ -1,5 +1,6 @@
 using System;
-using Utilitys;
+using Belnedex.Utilities;
+using Belnedex.LicenseObjects.Utilitys;
 
 /// <summary>
 /// Holds one product's settings read from the configuration section, plus registry accessors for

@@ -49,6 +49,7 @@ namespace Belnedex.Brarerex.AcLoad7
 				Path.Combine(
 					Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
 					Constant.AppUserDataSubFolder);
+			AlriDex.WPF.DocumentManager.SetFilePaths(Path.Combine(Constant.AppPath, Constant.MasterFileName), Path.Combine(Constant.AppUserDataPath, Constant.UserMasterFileName), Path.Combine(Constant.AppUserDataPath, Constant.SettingsFileName));
 
 			// A plug-in veto here returns before logging, plug-in loading and the exception
 			// handler are set up.

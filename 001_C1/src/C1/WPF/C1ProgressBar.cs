@@ -6,7 +6,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Shapes;
-using C1.Util.Data;
 using C1.Util.Licensing;
 
 namespace C1.WPF

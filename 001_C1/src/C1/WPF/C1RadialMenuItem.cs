@@ -2113,7 +2113,7 @@ namespace C1.WPF
 
             // workaround: if oPointerPressed goes lack
             // when user leaves control with opressed button
-            if (C1InputEventArgs.GetPointerType(e) == PointerT.Mouse && e.LeftButton == MouseButtonState.Pressed)
+            if (C1InputEventArgs.GetPointerType(e) == C1PointerDeviceType.Mouse && e.LeftButton == MouseButtonState.Pressed)
             {
                 // Entering with the left button already down counts as a press, so releasing over
                 // this item clicks it. This uses the cached _menu field, so Menu must have been
@@ -2173,7 +2173,7 @@ namespace C1.WPF
         /// <param name="e">Data for the event.</param>
         protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)
         {
-            if (C1InputEventArgs.GetPointerType(e) == PointerT.Mouse && e.LeftButton == MouseButtonState.Pressed)
+            if (C1InputEventArgs.GetPointerType(e) == C1PointerDeviceType.Mouse && e.LeftButton == MouseButtonState.Pressed)
             {
                 _menu.IsPressed = true;
             }
@@ -2191,7 +2191,7 @@ namespace C1.WPF
         {
             // A mouse release without a press recorded by this menu is ignored, e.g. a press that
             // started outside the menu. Keyboard activations pass a null event and skip the check.
-            if (!HasContent || (e != null && C1InputEventArgs.GetPointerType(e) == PointerT.Mouse && !_menu.IsPressed))
+            if (!HasContent || (e != null && C1InputEventArgs.GetPointerType(e) == C1PointerDeviceType.Mouse && !_menu.IsPressed))
             {
                 return;
             }

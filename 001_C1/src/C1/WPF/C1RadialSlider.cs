@@ -233,7 +233,7 @@ namespace C1.WPF
         {
             // Disables the menu's navigation button while the left button is held down and a mouse
             // is dragging.
-            if (C1InputEventArgs.GetPointerType(e) == PointerType.Mouse &&
+            if (C1InputEventArgs.GetPointerType(e) == C1PointerDeviceType.Mouse &&
                 e.LeftButton == MouseButtonState.Pressed)
             {
                 Menu._elementNavigationButton.IsEnabled = false;

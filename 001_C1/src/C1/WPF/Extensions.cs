@@ -418,27 +418,6 @@ namespace C1.WPF
             return v == Visibility.Visible;
         }
 
-        public static void MakeRelative(this Popup popup, FrameworkElement relativeElement, Func<List<AnchorMatching>> getLocations)
-        {
-            // The placer is not stored, so the call relies only on what its constructor sets up.
-            new RelativePopupPlacer(relativeElement, getLocations, popup);
-        }
-
-        public static void MakeRelative(this Popup popup, FrameworkElement relativeElement, Func<List<AnchorMatching>> getLocations, Func<Point> getPosition, Func<Point> getReferencePosition)
-        {
-            new RelativePopupPlacer(relativeElement, getLocations, getPosition, getReferencePosition, popup);
-        }
-
-        internal static void MakeRelative(this Popup popup, FrameworkElement relativeElement, Func<List<AnchorMatching>> getLocations, bool ignoreFlowDirection)
-        {
-            new RelativePopupPlacer(relativeElement, getLocations, popup, ignoreFlowDirection);
-        }
-
-        internal static void MakeRelative(this Popup popup, FrameworkElement relativeElement, Func<List<AnchorMatching>> getLocations, Func<Point> getPosition, Func<Point> getReferencePosition, bool ignoreFlowDirection)
-        {
-            new RelativePopupPlacer(relativeElement, getLocations, getPosition, getReferencePosition, popup, ignoreFlowDirection);
-        }
-
         /// <summary>
         /// Returns an absolute URI for a URI string that might be relative.
         /// </summary>

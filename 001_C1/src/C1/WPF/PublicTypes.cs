@@ -206,13 +206,6 @@ namespace C1.WPF
 		HighLightLast = 2,
 	}
 
-	internal interface IAggregator<T>
-	{
-		T Zero();
-		T Sum(T left, T right);
-		int Compare(T x, T y);
-	}
-
 	public interface IC1ContextMenu
 	{
 		void Show(FrameworkElement placementTarget, Point offset);

@@ -3,7 +3,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using C1.Framework;
 
 namespace C1.WPF
 {
@@ -89,13 +88,13 @@ namespace C1.WPF
                     var size = ScrollContentPresenter.ActualWidth + ScrollContentPresenter.Margin.Left + ScrollContentPresenter.Margin.Right;
                     var height = ScrollContentPresenter.ActualHeight + ScrollContentPresenter.Margin.Top + ScrollContentPresenter.Margin.Bottom;
 
-                    // A corner is rounded only next to a scrollbar that can show. Bottom-right
-                    // needs both scrollbars enabled, and top-left is always kept.
+                    // A corner is rounded only where no scrollbar is shown beside it (the
+                    // presenter then reaches the border's corner); top-left is always kept.
                     var radius = new CornerRadius(
                         CornerRadius.TopLeft,
-                        VerticalScrollBarVisibility != ScrollBarVisibility.Disabled ? CornerRadius.TopRight : 0,
-                        VerticalScrollBarVisibility != ScrollBarVisibility.Disabled && HorizontalScrollBarVisibility != ScrollBarVisibility.Disabled ? CornerRadius.BottomRight : 0,
-                        HorizontalScrollBarVisibility != ScrollBarVisibility.Disabled ? CornerRadius.BottomLeft : 0);
+                        VerticalScrollBarVisibility != Visibility.Visible ? CornerRadius.TopRight : 0,
+                        VerticalScrollBarVisibility != Visibility.Visible && HorizontalScrollBarVisibility != Visibility.Visible ? CornerRadius.BottomRight : 0,
+                        HorizontalScrollBarVisibility != Visibility.Visible ? CornerRadius.BottomLeft : 0);
 
                     // The figure is traced clockwise from the end of the top-left arc. Each
                     // straight edge stops short by that corner's radius so the arc that follows

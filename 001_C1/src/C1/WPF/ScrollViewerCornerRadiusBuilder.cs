@@ -2,12 +2,7 @@
 
 using System.Windows;
 using System.Windows.Controls;
-using C1.App;
-using C1.Framework;
-using C1.Framework.CodeAnalysis;
 using C1.WPF;
-using C1.WPF.Input;
-using C1.WPF.Touch;
 
 namespace C1.WPF
 {
@@ -61,15 +56,15 @@ namespace C1.WPF
                     if (Orientation == Orientation.Vertical)
                     {
                         // Vertical scrollbars keep only the right-hand corners; the bottom-right
-                        // corner is kept only while a horizontal scrollbar can appear, because
-                        // otherwise nothing sits in that corner. Left corners are always zero.
-                        _outputCache = new CornerRadius(0, CornerRadius.TopRight, HorizontalScrollBarVisibility == ScrollBarVisibility.Disabled ? 0 : CornerRadius.BottomRight, 0);
+                        // corner is kept only while no horizontal scrollbar is shown, because
+                        // otherwise that scrollbar sits in the corner. Left corners are always zero.
+                        _outputCache = new CornerRadius(0, CornerRadius.TopRight, HorizontalScrollBarVisibility == Visibility.Visible ? 0 : CornerRadius.BottomRight, 0);
                     }
                     else
                     {
                         // Horizontal scrollbars keep only the bottom corners; the bottom-right
-                        // corner is dropped when the vertical scrollbar is disabled.
-                        _outputCache = new CornerRadius(0, 0, VerticalScrollBarVisibility == ScrollBarVisibility.Disabled ? 0 : CornerRadius.BottomRight, CornerRadius.BottomLeft);
+                        // corner is dropped when the vertical scrollbar is shown.
+                        _outputCache = new CornerRadius(0, 0, VerticalScrollBarVisibility == Visibility.Visible ? 0 : CornerRadius.BottomRight, CornerRadius.BottomLeft);
                     }
                 }
 

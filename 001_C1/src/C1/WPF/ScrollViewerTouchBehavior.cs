@@ -6,12 +6,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
-using C1.App;
-using C1.Framework;
-using C1.Framework.CodeAnalysis;
 using C1.WPF;
-using C1.WPF.Input;
-using C1.WPF.Touch;
 
 namespace C1.WPF
 {
@@ -198,15 +193,15 @@ namespace C1.WPF
                 _fireDrag = isScrollable;
                 if (isScrollable)
                 {
-                    var helperMode = C1DragHelperMode.TranslateX | C1DragHelperMode.TranslateY | C1DragHelperMode.TranslateRailsX | C1DragHelperMode.TranslateRailsY;
+                    var helperMode = C1DragHelperMode.TranslateX | C1DragHelperMode.TranslateY | C1DragHelperMode.TranslateRailX | C1DragHelperMode.TranslateRailY;
                     // When swipes in the other direction are ignored, rails and translation are
                     // limited to the panning axis.
                     if (IgnoreSwipe)
                     {
                         if (PanningDirection == Orientation.Vertical)
-                            helperMode = C1DragHelperMode.TranslateY | C1DragHelperMode.TranslateRailsY;
+                            helperMode = C1DragHelperMode.TranslateY | C1DragHelperMode.TranslateRailY;
                         else
-                            helperMode = C1DragHelperMode.TranslateX | C1DragHelperMode.TranslateRailsX;
+                            helperMode = C1DragHelperMode.TranslateX | C1DragHelperMode.TranslateRailX;
                     }
                     if (HasInertia)
                         helperMode |= C1DragHelperMode.Inertia;

@@ -3,9 +3,6 @@
 using System.Windows.Controls;
 using System.Windows.Markup;
 using System.Windows;
-using C1.App;
-using C1.Framework;
-using C1.Framework.CodeAnalysis;
 
 namespace C1.WPF
 {

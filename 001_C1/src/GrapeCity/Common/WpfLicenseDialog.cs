@@ -54,6 +54,7 @@ namespace GrapeCity.Common
 			var betaDaysLeft = _license.GetRemainingDays();
 
 			var panel = new LicenseInfoPanel();
+			panel.Close += (sender, e) => Close();
 
 			// header
 			switch (LicenseResource.GetNotificationLevel(errorCode))

@@ -611,7 +611,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content
             Dictionary<int , StructureInfo> structInfoClones = new Dictionary<int , StructureInfo>();
             DocData.WindowRoofs
                     = PageData.GlassStructure.WindowRoof.NameListItemSource
-                        .FindAll(x => x.ID != 0).CopyInstance<List<WindowRoof>>(false);
+                        .FindAll(x => x.ID != 0).CopyInstance<List<Belnedex.Brarerex.AcLoad7.Model.Entity.WindowRoof>>(false);
             // Glass structures added here are replaced by the assignment that follows, but their
             // clones stay in structInfoClones, which later room lookups use.
             foreach (GlassSymbolNameDc glassDc in PageData.GlassStructure.Glass.NameListItemSource)

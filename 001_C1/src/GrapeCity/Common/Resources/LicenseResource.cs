@@ -88,24 +88,24 @@ namespace GrapeCity.Common.Resources
 			set { culture = value; }
 		}
 
-		internal static MemoryStream ErrorIcon
+		internal static Stream ErrorIcon
 		{
-			get { return (MemoryStream)ResourceManager.GetObject("error", culture); }
+			get { return (Stream)ResourceManager.GetObject("error", culture); }
 		}
 
-		internal static MemoryStream InfoIcon
+		internal static Stream InfoIcon
 		{
-			get { return (MemoryStream)ResourceManager.GetObject("info", culture); }
+			get { return (Stream)ResourceManager.GetObject("info", culture); }
 		}
 
-		internal static MemoryStream WarningIcon
+		internal static Stream WarningIcon
 		{
-			get { return (MemoryStream)ResourceManager.GetObject("warning", culture); }
+			get { return (Stream)ResourceManager.GetObject("warning", culture); }
 		}
 
-		internal static MemoryStream LogomarkIcon
+		internal static Stream LogomarkIcon
 		{
-			get { return (MemoryStream)ResourceManager.GetObject("C1_Logomark", culture); }
+			get { return (Stream)ResourceManager.GetObject("C1_Logomark", culture); }
 		}
 
 		private static string GetString(string key)

@@ -866,7 +866,7 @@ namespace C1.WPF.FlexGrid
 			{
 				return false;
 			}
-			return editController.StartEditing(fullEdit, cell.Row, cell.Column);
+			return editController.BeginEdit(fullEdit, cell.Row, cell.Column);
 		}
 
 		/// <summary>
@@ -876,7 +876,7 @@ namespace C1.WPF.FlexGrid
 		/// <returns>A value indicating whether editing was started.</returns>
 		public bool StartEditing(bool fullEdit, int row, int col)
 		{
-			return editController.StartEditing(fullEdit, row, col);
+			return editController.BeginEdit(fullEdit, row, col);
 		}
 
 		/// <summary>
@@ -913,7 +913,7 @@ namespace C1.WPF.FlexGrid
 		/// </summary>
 		public FrameworkElement ActiveEditor
 		{
-			get { return editController._edt; }
+			get { return editController.ActiveEditor; }
 		}
 
 		/// <summary>
@@ -923,7 +923,7 @@ namespace C1.WPF.FlexGrid
 		{
 			get
 			{
-				return editController.EditorRange;
+				return editController.EditRange;
 			}
 		}
 		

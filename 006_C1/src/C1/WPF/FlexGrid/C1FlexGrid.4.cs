@@ -896,7 +896,7 @@ namespace C1.WPF.FlexGrid
                     Columns.Add(col);
                 }
             }
-            GridFinalizer.EnsureLayout(this);
+            GridFinalizer.ApplyAttributes(this);
         }
 
         //Validate the GridLength which entered by user

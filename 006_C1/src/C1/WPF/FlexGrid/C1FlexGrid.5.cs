@@ -420,7 +420,7 @@ namespace C1.WPF.FlexGrid
         private static void OnSelectionModeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var g = d as C1FlexGrid;
-            g.rowStore.abj = (SelectionMode)e.NewValue;
+            g.rowStore.SelectionMode = (SelectionMode)e.NewValue;
             g.Invalidate();
         }
         #endregion

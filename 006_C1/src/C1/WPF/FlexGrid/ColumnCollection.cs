@@ -176,7 +176,7 @@ namespace C1.WPF.FlexGrid
 		/// <param name="e">Argument of event '<see cref="INotifyCollectionChanged.CollectionChanged"/>'.</param>
 		protected override void OnCollectionChanged(System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
 		{
-			C1FlexGrid c1FlexGrid = GridPanel;
+			C1FlexGrid c1FlexGrid = Grid;
 			if (c1FlexGrid != null)
 			{
 				if (e.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Add)
@@ -209,15 +209,15 @@ namespace C1.WPF.FlexGrid
 				{
 					// After a removal, FrozenColumns is kept at or below the column count. An
 					// empty collection also clears the selection.
-					int count = GridPanel.Columns.Count;
+					int count = c1FlexGrid.Columns.Count;
 					if (count == 0)
 					{
-						GridPanel.Selection = CellRange.Empty;
-						GridPanel.FrozenColumns = 0;
+						c1FlexGrid.Selection = CellRange.Empty;
+						c1FlexGrid.FrozenColumns = 0;
 					}
-					else if(GridPanel.FrozenColumns != 0 && GridPanel.FrozenColumns > count)
+					else if(c1FlexGrid.FrozenColumns != 0 && c1FlexGrid.FrozenColumns > count)
 					{
-						GridPanel.FrozenColumns = count;
+						c1FlexGrid.FrozenColumns = count;
 					}
 				}
 			}

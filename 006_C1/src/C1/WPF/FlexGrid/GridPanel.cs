@@ -763,6 +763,14 @@ namespace C1.WPF.FlexGrid
             return rc;
         }
 
+        /// <summary>
+        /// Puts the editor in place of the cell element of the range being edited.
+        /// </summary>
+        internal void ShowCellEditor(FrameworkElement editor, CellRange rng)
+        {
+            RefreshCell(editor, rng);
+        }
+
         void F_Loaded(object sender, RoutedEventArgs e)
         {
             var f = sender as FrameworkElement;

@@ -573,6 +573,71 @@ namespace C1.WPF.FlexGrid
         {
             get { return _owner as RowCollection; }
         }
+
+        // index among the data rows, and position of the row's item in the items source; both
+        // set by RowCollection.ValidateGroupRows
+        internal int _dataIndex = -1;
+        internal int _bindingDataIndex = -1;
+
+        /// <summary>
+        /// Gets the index of the row among the data rows, or -1 for group and detail rows.
+        /// </summary>
+        internal int DataIndex
+        {
+            get
+            {
+                var rows = OwnerCollection;
+                if (rows != null)
+                    rows.ValidateGroupRows();
+                return _dataIndex;
+            }
+        }
+
+        /// <summary>
+        /// Gets the position of the row's data item in the items source, or -1 for unbound,
+        /// group and detail rows.
+        /// </summary>
+        internal int BindingDataIndex
+        {
+            get
+            {
+                var rows = OwnerCollection;
+                if (rows != null)
+                    rows.ValidateGroupRows();
+                return _bindingDataIndex;
+            }
+        }
+
+        // position of the row's item in the collection view
+        internal int zg
+        {
+            get { return BindingDataIndex; }
+        }
+
+        internal bool GetFlags(RowColFlags flag)
+        {
+            return HasFlag(flag);
+        }
+
+        /// <summary>
+        /// Sets a flag without raising a change notification; the caller refreshes the cells.
+        /// </summary>
+        internal void SetFlags(RowColFlags flag, bool value)
+        {
+            Flags = value ? Flags | flag : Flags & ~flag;
+        }
+
+        internal void zc(RowColFlags flag, bool value)
+        {
+            SetFlags(flag, value);
+        }
+
+        /// <summary>
+        /// Row heights are read as they are set (-1 for the default), so there is nothing to apply.
+        /// </summary>
+        internal override void ApplyLayout()
+        {
+        }
     }
 
     /// <summary>
@@ -792,7 +857,7 @@ namespace C1.WPF.FlexGrid
             if (value == null)
             {
                 var grid = this.Grid;
-                if (grid != null && col.GroupAggregate != GroupAggregate.None && !IsCellMode)
+                if (grid != null && col.GroupAggregate != Aggregate.None && !IsCellMode)
                 {
                     // Outside the cell panel (for example column footers) the aggregate covers
                     // every row in the grid, not just this group.

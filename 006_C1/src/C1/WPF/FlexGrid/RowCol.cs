@@ -607,6 +607,52 @@ namespace C1.WPF.FlexGrid
             set { _itemList = value; }
         }
 
+        /// <summary>
+        /// Index in the owning collection, kept current by the collection (see VerifyVersion).
+        /// </summary>
+        internal int _index = -1;
+
+        /// <summary>
+        /// The collection that owns this row or column.
+        /// </summary>
+        internal object _owner;
+
+        internal object Owner
+        {
+            get { return _owner; }
+            set { _owner = value; }
+        }
+
+        /// <summary>
+        /// Gets the laid-out start position (top of a row, left of a column).
+        /// </summary>
+        internal double Pos
+        {
+            get
+            {
+                var owner = _owner as IRowColOwner;
+                if (owner == null)
+                    return 0;
+                owner.VerifyVersion();
+                return owner.GetItemPosition(_index);
+            }
+        }
+
+        internal bool GetFlag(RowColFlags flag)
+        {
+            return HasFlag(flag);
+        }
+
+        /// <summary>
+        /// Refreshes the cells that show this row or column; rows override it.
+        /// </summary>
+        internal virtual void InvalidateRowView()
+        {
+            var grid = Grid;
+            if (grid != null)
+                grid.Invalidate();
+        }
+
         #endregion
     }
 }

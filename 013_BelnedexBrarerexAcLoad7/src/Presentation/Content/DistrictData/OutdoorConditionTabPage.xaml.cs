@@ -20,7 +20,7 @@ using Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomCondition;
 using Belnedex.Brarerex.AcLoad7.Presentation.Content.ScheduledOperationPattern;
 using Belnedex.Brarerex.AcLoad7.Presentation.Content.StandardFloorAssignment;
 using Belnedex.Brarerex.AcLoad7.Presentation.Content.SystemSpecification;
-using Belnedex.Brarerex.AcLoad7.PresentationUtility;
+using static Belnedex.Brarerex.AcLoad7.Presentation.PresentationUtility;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -18,7 +18,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
     /// <summary>
     /// ひさし･ルーバー記号データコンテキスト
     /// </summary>
-    public class WindowRoofSymbolNameDc : WindowRoof, INotifyPropertyChanged
+    public class WindowRoofSymbolNameDc : Belnedex.Brarerex.AcLoad7.Model.Entity.WindowRoof, INotifyPropertyChanged
     {
         private ObservableCollection<EnumValueNameDc<WindowRoofType>> sizeImageItemsSource;
         private WindowRoofType sizeImage;

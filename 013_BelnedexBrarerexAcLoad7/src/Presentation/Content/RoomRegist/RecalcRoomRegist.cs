@@ -206,7 +206,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             //計算実行
             calc.Expression = expression;
 
-            if (calc.CalcError == Model.Logic.Calc.ExpressionCalcClass.ErrorStatusType.None)
+            if (calc.CalcError == Model.Logic.Calc.ExpressionCalcClass.ExpressionCalcError.Success)
             {
                 expressionFormated = calc.ExpressionFormated;
                 var val = AlriDex.Common.ConvertUtility.ToDecimal(calc.Value);

@@ -1,0 +1,7 @@
+namespace Belnedex.LicenseObjects {
+    public enum HardwareKeyFirstContainsStatus {
+        NotChecked,
+        Found,
+        NotFound
+    }
+}

@@ -1,0 +1,7 @@
+namespace Belnedex.LicenseObjects {
+    public enum InstallStatus {
+        NonInstallID,
+        Success,
+        NonAccessUser
+    }
+}

@@ -1,0 +1,6 @@
+namespace Belnedex.LicenseObjects {
+    public enum LicenseCodeCharTypes {
+        NumChars,
+        IDChars
+    }
+}

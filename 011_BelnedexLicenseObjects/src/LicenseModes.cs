@@ -1,0 +1,6 @@
+namespace Belnedex.LicenseObjects {
+    public enum LicenseModes {
+        HardOnly,
+        SoftOnly
+    }
+}

@@ -1,0 +1,12 @@
+namespace Belnedex.LicenseObjects {
+    public enum LicenseStatus {
+        Success,
+        NonLicenseID,
+        InvalidInstallID,
+        InvalidLicense,
+        InvalidBefore,
+        InvalidExpires,
+        InvalidSystemDateTime,
+        TermLicense
+    }
+}
