@@ -6,6 +6,7 @@ using System.Drawing;
 using System.Drawing.Printing;
 using System.Drawing.Imaging;
 using Aspose.Cells.Rendering;
+using Belnedex.Utilities;
 
 namespace Belnedex.ExBook.AS
 {
@@ -894,12 +895,12 @@ namespace Belnedex.ExBook.AS
             }
 
             PageSetup pageSetup = this.XlBook.Worksheets[this._text].PageSetup;
-            pageSetup.LeftMargin = m.Left_cm;
-            pageSetup.RightMargin = m.Right_cm;
-            pageSetup.TopMargin = m.Top_cm;
-            pageSetup.BottomMargin = m.Bottom_cm;
-            pageSetup.HeaderMargin = m.Header_cm;
-            pageSetup.FooterMargin = m.Footer_cm;
+            pageSetup.LeftMargin = (double)m.Left_cm;
+            pageSetup.RightMargin = (double)m.Right_cm;
+            pageSetup.TopMargin = (double)m.Top_cm;
+            pageSetup.BottomMargin = (double)m.Bottom_cm;
+            pageSetup.HeaderMargin = (double)m.Header_cm;
+            pageSetup.FooterMargin = (double)m.Footer_cm;
         }
 
         /// <summary>
