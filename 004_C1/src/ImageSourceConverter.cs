@@ -28,6 +28,6 @@ class ImageSourceConverter : IValueConverter
     {
         // Each write-back loads a new BitmapImage from the typed text resolved to an absolute
         // address.
-        return new BitmapImage((controlValue as string).GetAbsoluteUri());
+        return new BitmapImage(Extensions.GetAbsoluteUri(controlValue as string));
     }
 }

@@ -19,6 +19,6 @@ class UriConverter : IValueConverter
     object IValueConverter.ConvertBack(object controlValue, Type targetType, object parameter, System.Globalization.CultureInfo culture)
     {
         // Typed text is turned into an absolute Uri before it is written back.
-        return (controlValue as string).GetAbsoluteUri();
+        return Extensions.GetAbsoluteUri(controlValue as string);
     }
 }

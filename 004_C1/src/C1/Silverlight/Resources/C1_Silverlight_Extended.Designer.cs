@@ -9,7 +9,7 @@ namespace C1.Silverlight.Resources {
     // with the /str option, or rebuild your VS project.
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-    public class C1_Silverlight_Extended : global::C1.Util.Localization.Localization.Common<C1_Silverlight_Extended> {
+    public class C1_Silverlight_Extended : global::C1.Silverlight.Resources.Common<C1_Silverlight_Extended> {
         
         private static global::System.Globalization.CultureInfo resourceCulture;
         
