@@ -26,7 +26,7 @@ namespace AlriDex.Common
         /// </summary>
         /// <param name="value">オブジェクト</param>
         /// <returns>変換した整数値</returns>
-        public static int ToInt(object value)
+        public static int ToInt(this object value)
         {
             int i;
             // Parsing goes through ToString with the current culture, so "1.5" or "1,000" fail

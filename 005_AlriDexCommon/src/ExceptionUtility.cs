@@ -89,7 +89,7 @@ namespace AlriDex.Common
         /// <param name="message">メッセージ</param>  
         /// <param name="isForce">強制的に処理する</param>        
         /// <param name="customAction">例外処理</param>
-        public static void DebugException(Exception ex, string message = "■■■Exception Infomation■■■\r\n", bool isForce = false, Action<Exception, string> customAction = null)
+        public static void DebugException(this Exception ex, string message = "■■■Exception Infomation■■■\r\n", bool isForce = false, Action<Exception, string> customAction = null)
         {
             // This follows the same gate as ProcessException, so one flag silences both.
             if (IsProcessException == false && isForce == false) { return; }

@@ -31,7 +31,7 @@ namespace AlriDex.Common
         /// <typeparam name="T">コピーするオブジェクトの型</typeparam>
         /// <param name="value">コピーするオブジェクト</param>
         /// <param name="useJavaScriptSerializer"></param>
-        public static T CopyInstance<T>(object value, bool useJavaScriptSerializer = true)
+        public static T CopyInstance<T>(this object value, bool useJavaScriptSerializer = true)
         {
             if (value == null)
             {
@@ -72,7 +72,7 @@ namespace AlriDex.Common
         /// </summary>
         /// <param name="source">コピー元</param>
         /// <param name="dest">コピー先</param>
-        public static void OverrideDifferentValueProperty(object source, object dest)
+        public static void OverrideDifferentValueProperty(this object source, object dest)
         {
             OverrideProperty(source, dest, true);
         }
@@ -83,7 +83,7 @@ namespace AlriDex.Common
         /// <param name="source">コピー元</param>
         /// <param name="dest">コピー先</param>
         /// <param name="IsDifferentValueOnly">trueにした場合、異なる値の場合のみ上書き</param>
-        public static void OverrideProperty(object source, object dest, bool IsDifferentValueOnly = false)
+        public static void OverrideProperty(this object source, object dest, bool IsDifferentValueOnly = false)
         {
             // The same instance is never copied onto itself. A null on either side is a silent
             // no-op.
@@ -259,7 +259,7 @@ namespace AlriDex.Common
         /// 指定階層のプロパティを取得
         /// </summary>
         /// <returns></returns>
-        public static object GetHierarchicalPropertyValue(object value, string name)
+        public static object GetHierarchicalPropertyValue(this object value, string name)
         {
             var property = GetHierarchicalProperty(value, name);
             return property?.Item1?.GetValue(property.Item2);
@@ -269,7 +269,7 @@ namespace AlriDex.Common
         /// 指定階層の値を
         /// </summary>
         /// <returns></returns>
-        public static void SetHierarchicalPropertyValue(object propertyValue, string name, object value)
+        public static void SetHierarchicalPropertyValue(this object propertyValue, string name, object value)
         {
             var property = GetHierarchicalProperty(propertyValue, name);
             property?.Item1?.SetValue(property.Item2, value);

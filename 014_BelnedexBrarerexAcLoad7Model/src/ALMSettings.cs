@@ -1,7 +1,7 @@
 using System.Collections.Generic;
-using Belnedex.Brarerex.AcLoad6.Model.Entity;
+using Belnedex.Brarerex.AcLoad7.Model.Entity;
 
-namespace Belnedex.Brarerex.AcLoad.Model
+namespace Belnedex.Brarerex.AcLoad7.Model
 {
     /// <summary>
     /// カラーパターン保管.
@@ -138,5 +138,10 @@ namespace Belnedex.Brarerex.AcLoad.Model
         /// 構造体材質リスト.
         /// </summary>
         public List<StructureMaterial> StructureMaterials = new List<StructureMaterial>();
+
+        /// <summary>
+        /// テキストデータインポートのプリセット.
+        /// </summary>
+        public TextDataImportPresetContainer TextDataImportPresetContainer = new TextDataImportPresetContainer();
     }
 }
