@@ -183,6 +183,11 @@ namespace Belnedex.CommonEntity
             /// 方位なし
             /// </summary>
             なし = 37,
+
+            /// <summary>
+            /// 表面積最大
+            /// </summary>
+            表面積最大 = 38,
         }
     }
 }

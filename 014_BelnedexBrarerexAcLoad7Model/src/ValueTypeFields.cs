@@ -186,6 +186,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model
         右袖壁 = 7,
         [Display(Name = "ルーバー(縦)")]
         ルーバー = 8,
+        None = 0,
     }
 
     /// <summary>

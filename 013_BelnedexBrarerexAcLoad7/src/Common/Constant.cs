@@ -6,7 +6,7 @@ using System.Reflection;
 using System.Windows.Media;
 using System.Text;
 
-using Belnedex.CommonEntity.Building;
+using static Belnedex.CommonEntity.Building;
 using Belnedex.Brarerex.AcLoad7.Model;
 
 namespace Belnedex.Brarerex.AcLoad7.Common
@@ -174,38 +174,38 @@ namespace Belnedex.Brarerex.AcLoad7.Common
 		/// 表示時間
 		/// </summary>
 		public static CalcTimeInfo[] CalcTimes = {
-				new CalcTimeInfo(CalcTimeType.TIME_9, "9", SeasonType.SUMMER, AirconType.NORMAL, 0),
-				new CalcTimeInfo(CalcTimeType.TIME_12, "12", SeasonType.SUMMER, AirconType.NORMAL, 1),
-				new CalcTimeInfo(CalcTimeType.TIME_14, "14", SeasonType.SUMMER, AirconType.NORMAL, 2),
-				new CalcTimeInfo(CalcTimeType.TIME_16, "16", SeasonType.SUMMER, AirconType.NORMAL, 3),
-				new CalcTimeInfo(CalcTimeType.TIME_WINTER, "", SeasonType.WINTER, AirconType.WINTER, 0),
+				new CalcTimeInfo(CalcTimeType.夏期_9, "9", SeasonType.夏期, AirconType.冷房, 0),
+				new CalcTimeInfo(CalcTimeType.夏期_12, "12", SeasonType.夏期, AirconType.冷房, 1),
+				new CalcTimeInfo(CalcTimeType.夏期_14, "14", SeasonType.夏期, AirconType.冷房, 2),
+				new CalcTimeInfo(CalcTimeType.夏期_16, "16", SeasonType.夏期, AirconType.冷房, 3),
+				new CalcTimeInfo(CalcTimeType.冬期, "", SeasonType.冬期, AirconType.暖房, 0),
 			};
 
 		/// <summary>
 		/// 解析対象と000系データの名前
 		/// </summary>
 		public static Dictionary<LoadTotalType, LoadTotalInfo> LoadTotals = new Dictionary<LoadTotalType, LoadTotalInfo>() {
-				{ LoadTotalType.EXTERNAL_INNER_AIR, new LoadTotalInfo(LoadTotalType.EXTERNAL_INNER_AIR, "外皮＋内部＋外気負荷", null,  "外皮＋内部負荷" )},
-				{ LoadTotalType.EXTERNAL_N, new LoadTotalInfo(LoadTotalType.EXTERNAL_N ,$"外皮負荷 ({DirectionTypeName(DirectionTypes.N)})", DirectionTypes.N,$"外皮負荷 ({DirectionTypeName(DirectionTypes.N)})" ) },
-				{ LoadTotalType.EXTERNAL_NNE, new LoadTotalInfo(LoadTotalType.EXTERNAL_NNE ,$"外皮負荷 ({DirectionTypeName(DirectionTypes.NNE)})", DirectionTypes.NNE,$"外皮負荷 ({DirectionTypeName(DirectionTypes.NNE)})" ) },
-				{ LoadTotalType.EXTERNAL_NE, new LoadTotalInfo(LoadTotalType.EXTERNAL_NE ,$"外皮負荷 ({DirectionTypeName(DirectionTypes.NE)})", DirectionTypes.NE,$"外皮負荷 ({DirectionTypeName(DirectionTypes.NE)})" ) },
-				{ LoadTotalType.EXTERNAL_ENE, new LoadTotalInfo(LoadTotalType.EXTERNAL_ENE ,$"外皮負荷 ({DirectionTypeName(DirectionTypes.ENE)})", DirectionTypes.ENE,$"外皮負荷 ({DirectionTypeName(DirectionTypes.ENE)})" ) },
-				{ LoadTotalType.EXTERNAL_E, new LoadTotalInfo(LoadTotalType.EXTERNAL_E ,$"外皮負荷 ({DirectionTypeName(DirectionTypes.E)})", DirectionTypes.E,$"外皮負荷 ({DirectionTypeName(DirectionTypes.E)})" ) },
-				{ LoadTotalType.EXTERNAL_ESE, new LoadTotalInfo(LoadTotalType.EXTERNAL_ESE ,$"外皮負荷 ({DirectionTypeName(DirectionTypes.ESE)})", DirectionTypes.ESE,$"外皮負荷 ({DirectionTypeName(DirectionTypes.ESE)})" ) },
-				{ LoadTotalType.EXTERNAL_SE, new LoadTotalInfo(LoadTotalType.EXTERNAL_SE ,$"外皮負荷 ({DirectionTypeName(DirectionTypes.SE)})", DirectionTypes.SE,$"外皮負荷 ({DirectionTypeName(DirectionTypes.SE)})" ) },
-				{ LoadTotalType.EXTERNAL_SSE, new LoadTotalInfo(LoadTotalType.EXTERNAL_SSE ,$"外皮負荷 ({DirectionTypeName(DirectionTypes.SSE)})", DirectionTypes.SSE,$"外皮負荷 ({DirectionTypeName(DirectionTypes.SSE)})" ) },
-				{ LoadTotalType.EXTERNAL_S, new LoadTotalInfo(LoadTotalType.EXTERNAL_S ,$"外皮負荷 ({DirectionTypeName(DirectionTypes.S)})", DirectionTypes.S,$"外皮負荷 ({DirectionTypeName(DirectionTypes.S)})" ) },
-				{ LoadTotalType.EXTERNAL_SSW, new LoadTotalInfo(LoadTotalType.EXTERNAL_SSW ,$"外皮負荷 ({DirectionTypeName(DirectionTypes.SSW)})", DirectionTypes.SSW,$"外皮負荷 ({DirectionTypeName(DirectionTypes.SSW)})" ) },
-				{ LoadTotalType.EXTERNAL_SW, new LoadTotalInfo(LoadTotalType.EXTERNAL_SW ,$"外皮負荷 ({DirectionTypeName(DirectionTypes.SW)})", DirectionTypes.SW,$"外皮負荷 ({DirectionTypeName(DirectionTypes.SW)})" ) },
-				{ LoadTotalType.EXTERNAL_WSW, new LoadTotalInfo(LoadTotalType.EXTERNAL_WSW ,$"外皮負荷 ({DirectionTypeName(DirectionTypes.WSW)})", DirectionTypes.WSW,$"外皮負荷 ({DirectionTypeName(DirectionTypes.WSW)})" ) },
-				{ LoadTotalType.EXTERNAL_W, new LoadTotalInfo(LoadTotalType.EXTERNAL_W ,$"外皮負荷 ({DirectionTypeName(DirectionTypes.W)})", DirectionTypes.W,$"外皮負荷 ({DirectionTypeName(DirectionTypes.W)})" ) },
-				{ LoadTotalType.EXTERNAL_WNW, new LoadTotalInfo(LoadTotalType.EXTERNAL_WNW ,$"外皮負荷 ({DirectionTypeName(DirectionTypes.WNW)})", DirectionTypes.WNW,$"外皮負荷 ({DirectionTypeName(DirectionTypes.WNW)})" ) },
-				{ LoadTotalType.EXTERNAL_NW, new LoadTotalInfo(LoadTotalType.EXTERNAL_NW ,$"外皮負荷 ({DirectionTypeName(DirectionTypes.NW)})", DirectionTypes.NW,$"外皮負荷 ({DirectionTypeName(DirectionTypes.NW)})" ) },
-				{ LoadTotalType.EXTERNAL_NNW, new LoadTotalInfo(LoadTotalType.EXTERNAL_NNW ,$"外皮負荷 ({DirectionTypeName(DirectionTypes.NNW)})", DirectionTypes.NNW,$"外皮負荷 ({DirectionTypeName(DirectionTypes.NNW)})" ) },
-				{ LoadTotalType.INNER_AIR, new LoadTotalInfo(LoadTotalType.INNER_AIR ,"内部＋外気負荷", null, "内部負荷" ) },
-				{ LoadTotalType.EXTERNAL_INNER, new LoadTotalInfo(LoadTotalType.EXTERNAL_INNER ,"外皮＋内部負荷", null,"外皮＋内部負荷" ) },
-				{ LoadTotalType.INNER, new LoadTotalInfo(LoadTotalType.INNER ,"内部負荷", null,"内部負荷" ) },
-				{ LoadTotalType.AIR, new LoadTotalInfo(LoadTotalType.AIR ,"外気負荷", null,null ) } };
+				{ LoadTotalType.合計, new LoadTotalInfo(LoadTotalType.合計, "外皮＋内部＋外気負荷", null,  "外皮＋内部負荷" )},
+				{ LoadTotalType.外皮N, new LoadTotalInfo(LoadTotalType.外皮N ,$"外皮負荷 ({DirectionTypeName(DirectionTypes.N)})", DirectionTypes.N,$"外皮負荷 ({DirectionTypeName(DirectionTypes.N)})" ) },
+				{ LoadTotalType.外皮NNE, new LoadTotalInfo(LoadTotalType.外皮NNE ,$"外皮負荷 ({DirectionTypeName(DirectionTypes.NNE)})", DirectionTypes.NNE,$"外皮負荷 ({DirectionTypeName(DirectionTypes.NNE)})" ) },
+				{ LoadTotalType.外皮NE, new LoadTotalInfo(LoadTotalType.外皮NE ,$"外皮負荷 ({DirectionTypeName(DirectionTypes.NE)})", DirectionTypes.NE,$"外皮負荷 ({DirectionTypeName(DirectionTypes.NE)})" ) },
+				{ LoadTotalType.外皮ENE, new LoadTotalInfo(LoadTotalType.外皮ENE ,$"外皮負荷 ({DirectionTypeName(DirectionTypes.ENE)})", DirectionTypes.ENE,$"外皮負荷 ({DirectionTypeName(DirectionTypes.ENE)})" ) },
+				{ LoadTotalType.外皮E, new LoadTotalInfo(LoadTotalType.外皮E ,$"外皮負荷 ({DirectionTypeName(DirectionTypes.E)})", DirectionTypes.E,$"外皮負荷 ({DirectionTypeName(DirectionTypes.E)})" ) },
+				{ LoadTotalType.外皮ESE, new LoadTotalInfo(LoadTotalType.外皮ESE ,$"外皮負荷 ({DirectionTypeName(DirectionTypes.ESE)})", DirectionTypes.ESE,$"外皮負荷 ({DirectionTypeName(DirectionTypes.ESE)})" ) },
+				{ LoadTotalType.外皮SE, new LoadTotalInfo(LoadTotalType.外皮SE ,$"外皮負荷 ({DirectionTypeName(DirectionTypes.SE)})", DirectionTypes.SE,$"外皮負荷 ({DirectionTypeName(DirectionTypes.SE)})" ) },
+				{ LoadTotalType.外皮SSE, new LoadTotalInfo(LoadTotalType.外皮SSE ,$"外皮負荷 ({DirectionTypeName(DirectionTypes.SSE)})", DirectionTypes.SSE,$"外皮負荷 ({DirectionTypeName(DirectionTypes.SSE)})" ) },
+				{ LoadTotalType.外皮S, new LoadTotalInfo(LoadTotalType.外皮S ,$"外皮負荷 ({DirectionTypeName(DirectionTypes.S)})", DirectionTypes.S,$"外皮負荷 ({DirectionTypeName(DirectionTypes.S)})" ) },
+				{ LoadTotalType.外皮SSW, new LoadTotalInfo(LoadTotalType.外皮SSW ,$"外皮負荷 ({DirectionTypeName(DirectionTypes.SSW)})", DirectionTypes.SSW,$"外皮負荷 ({DirectionTypeName(DirectionTypes.SSW)})" ) },
+				{ LoadTotalType.外皮SW, new LoadTotalInfo(LoadTotalType.外皮SW ,$"外皮負荷 ({DirectionTypeName(DirectionTypes.SW)})", DirectionTypes.SW,$"外皮負荷 ({DirectionTypeName(DirectionTypes.SW)})" ) },
+				{ LoadTotalType.外皮WSW, new LoadTotalInfo(LoadTotalType.外皮WSW ,$"外皮負荷 ({DirectionTypeName(DirectionTypes.WSW)})", DirectionTypes.WSW,$"外皮負荷 ({DirectionTypeName(DirectionTypes.WSW)})" ) },
+				{ LoadTotalType.外皮W, new LoadTotalInfo(LoadTotalType.外皮W ,$"外皮負荷 ({DirectionTypeName(DirectionTypes.W)})", DirectionTypes.W,$"外皮負荷 ({DirectionTypeName(DirectionTypes.W)})" ) },
+				{ LoadTotalType.外皮WNW, new LoadTotalInfo(LoadTotalType.外皮WNW ,$"外皮負荷 ({DirectionTypeName(DirectionTypes.WNW)})", DirectionTypes.WNW,$"外皮負荷 ({DirectionTypeName(DirectionTypes.WNW)})" ) },
+				{ LoadTotalType.外皮NW, new LoadTotalInfo(LoadTotalType.外皮NW ,$"外皮負荷 ({DirectionTypeName(DirectionTypes.NW)})", DirectionTypes.NW,$"外皮負荷 ({DirectionTypeName(DirectionTypes.NW)})" ) },
+				{ LoadTotalType.外皮NNW, new LoadTotalInfo(LoadTotalType.外皮NNW ,$"外皮負荷 ({DirectionTypeName(DirectionTypes.NNW)})", DirectionTypes.NNW,$"外皮負荷 ({DirectionTypeName(DirectionTypes.NNW)})" ) },
+				{ LoadTotalType.内部_外気, new LoadTotalInfo(LoadTotalType.内部_外気 ,"内部＋外気負荷", null, "内部負荷" ) },
+				{ LoadTotalType.外皮_内部, new LoadTotalInfo(LoadTotalType.外皮_内部 ,"外皮＋内部負荷", null,"外皮＋内部負荷" ) },
+				{ LoadTotalType.内部, new LoadTotalInfo(LoadTotalType.内部 ,"内部負荷", null,"内部負荷" ) },
+				{ LoadTotalType.外気, new LoadTotalInfo(LoadTotalType.外気 ,"外気負荷", null,null ) } };
 
 		/// <summary>
 		/// 64ビットのPC時の室最大数
@@ -370,10 +370,10 @@ namespace Belnedex.Brarerex.AcLoad7.Common
 		{
 			switch (calcTime)
 			{
-				case CalcTimeType.TIME_9: return "9時";
-				case CalcTimeType.TIME_12: return "12時";
-				case CalcTimeType.TIME_14: return "14時";
-				case CalcTimeType.TIME_16: return "16時";
+				case CalcTimeType.夏期_9: return "9時";
+				case CalcTimeType.夏期_12: return "12時";
+				case CalcTimeType.夏期_14: return "14時";
+				case CalcTimeType.夏期_16: return "16時";
 				default: return "";
 			}
 		}
@@ -384,15 +384,15 @@ namespace Belnedex.Brarerex.AcLoad7.Common
 			// shows as a blank label instead of throwing.
 			switch (structure)
 			{
-				case ComponentTypes.Window: return "窓ガラス";
-				case ComponentTypes.ExteriorWall: return "外壁";
-				case ComponentTypes.Roof: return "屋根";
-				case ComponentTypes.PilotisFloor: return "ピロティ床";
-				case ComponentTypes.InteriorWall: return "内壁";
-				case ComponentTypes.CeilingFloor: return "天井・床";
-				case ComponentTypes.UndergroundWall: return "地中壁";
-				case ComponentTypes.EarthFloor: return "土間床";
-				case ComponentTypes.EavesLouver: return "ひさし・ルーバー";
+				case ComponentTypes.窓ガラス: return "窓ガラス";
+				case ComponentTypes.外壁: return "外壁";
+				case ComponentTypes.屋根: return "屋根";
+				case ComponentTypes.ピロティ床: return "ピロティ床";
+				case ComponentTypes.内壁: return "内壁";
+				case ComponentTypes.天井_床: return "天井・床";
+				case ComponentTypes.地中壁: return "地中壁";
+				case ComponentTypes.土間床: return "土間床";
+				case ComponentTypes.遮へい体: return "ひさし・ルーバー";
 				default: return "";
 			}
 		}
@@ -401,14 +401,14 @@ namespace Belnedex.Brarerex.AcLoad7.Common
 		{
 			switch (windowRoof)
 			{
-				case WindowRoofType.EAVES_LEFT_RIGHT: return "ひさし＋左袖壁＋右袖壁";
-				case WindowRoofType.EAVES_LEFT: return "ひさし＋左袖壁";
-				case WindowRoofType.EAVES_RIGHT: return "ひさし＋右袖壁";
-				case WindowRoofType.EAVES_ONLY: return "ひさしのみ";
-				case WindowRoofType.LEFT_RIGHT: return "左袖壁＋右袖壁";
-				case WindowRoofType.LEFT_ONLY: return "左袖壁のみ";
-				case WindowRoofType.RIGHT_ONLY: return "右袖壁のみ";
-				case WindowRoofType.LOUVER_VERTICAL: return "ルーバー(縦)";
+				case WindowRoofType.ひさし_左袖壁_右袖壁: return "ひさし＋左袖壁＋右袖壁";
+				case WindowRoofType.ひさし_左袖壁: return "ひさし＋左袖壁";
+				case WindowRoofType.ひさし_右袖壁: return "ひさし＋右袖壁";
+				case WindowRoofType.ひさし: return "ひさしのみ";
+				case WindowRoofType.左袖壁_右袖壁: return "左袖壁＋右袖壁";
+				case WindowRoofType.左袖壁: return "左袖壁のみ";
+				case WindowRoofType.右袖壁: return "右袖壁のみ";
+				case WindowRoofType.ルーバー: return "ルーバー(縦)";
 				default: return "";
 			}
 		}
@@ -427,33 +427,33 @@ namespace Belnedex.Brarerex.AcLoad7.Common
 			// every non-louver dimension.
 			switch (windowRoofSize)
 			{
-				case WindowRoofSizeType.B_DASH_1:
-				case WindowRoofSizeType.V1:
-					return !(windowRoof == WindowRoofType.EAVES_ONLY
-						|| windowRoof == WindowRoofType.EAVES_LEFT
-						|| windowRoof == WindowRoofType.LEFT_ONLY
-						|| windowRoof == WindowRoofType.LOUVER_VERTICAL);
-				case WindowRoofSizeType.B:
-					return !(windowRoof == WindowRoofType.EAVES_ONLY
-						|| windowRoof == WindowRoofType.LOUVER_VERTICAL);
-				case WindowRoofSizeType.B_DASH_2:
-				case WindowRoofSizeType.V2:
-					return !(windowRoof == WindowRoofType.EAVES_ONLY
-						|| windowRoof == WindowRoofType.EAVES_RIGHT
-						|| windowRoof == WindowRoofType.RIGHT_ONLY
-						|| windowRoof == WindowRoofType.LOUVER_VERTICAL);
-				case WindowRoofSizeType.H_UPPER:
-				case WindowRoofSizeType.H_DASH:
+				case WindowRoofSizeType.bd1:
+				case WindowRoofSizeType.v1:
+					return !(windowRoof == WindowRoofType.ひさし
+						|| windowRoof == WindowRoofType.ひさし_左袖壁
+						|| windowRoof == WindowRoofType.左袖壁
+						|| windowRoof == WindowRoofType.ルーバー);
+				case WindowRoofSizeType.b:
+					return !(windowRoof == WindowRoofType.ひさし
+						|| windowRoof == WindowRoofType.ルーバー);
+				case WindowRoofSizeType.bd2:
+				case WindowRoofSizeType.v2:
+					return !(windowRoof == WindowRoofType.ひさし
+						|| windowRoof == WindowRoofType.ひさし_右袖壁
+						|| windowRoof == WindowRoofType.右袖壁
+						|| windowRoof == WindowRoofType.ルーバー);
 				case WindowRoofSizeType.H:
-				case WindowRoofSizeType.W:
-					return !(windowRoof == WindowRoofType.RIGHT_ONLY
-						|| windowRoof == WindowRoofType.LEFT_ONLY
-						|| windowRoof == WindowRoofType.LEFT_RIGHT
-						|| windowRoof == WindowRoofType.LOUVER_VERTICAL);
-				case WindowRoofSizeType.LOUVER_W:
-				case WindowRoofSizeType.LOUVER_D:
-				case WindowRoofSizeType.LOUVER_L:
-					return windowRoof == WindowRoofType.LOUVER_VERTICAL;
+				case WindowRoofSizeType.hd:
+				case WindowRoofSizeType.h2:
+				case WindowRoofSizeType.w:
+					return !(windowRoof == WindowRoofType.右袖壁
+						|| windowRoof == WindowRoofType.左袖壁
+						|| windowRoof == WindowRoofType.左袖壁_右袖壁
+						|| windowRoof == WindowRoofType.ルーバー);
+				case WindowRoofSizeType.wLouver:
+				case WindowRoofSizeType.dLouver:
+				case WindowRoofSizeType.lLouver:
+					return windowRoof == WindowRoofType.ルーバー;
 				default:
 					return true;
 			}
@@ -463,9 +463,9 @@ namespace Belnedex.Brarerex.AcLoad7.Common
 		{
 			switch (blind)
 			{
-				case BlindType.NONE: return "なし";
-				case BlindType.LIGHT: return "明色";
-				case BlindType.MEDIUM: return "中間色";
+				case BlindType.なし: return "なし";
+				case BlindType.明色: return "明色";
+				case BlindType.中間色: return "中間色";
 				default: return "";
 			}
 		}
@@ -474,11 +474,11 @@ namespace Belnedex.Brarerex.AcLoad7.Common
 		{
 			switch (etdWall)
 			{
-				case ETDWallType.TYPE_II: return "Ⅱ";
-				case ETDWallType.TYPE_III: return "Ⅲ";
-				case ETDWallType.TYPE_IV: return "Ⅳ";
-				case ETDWallType.TYPE_V: return "Ⅴ";
-				case ETDWallType.TYPE_VI: return "Ⅵ";
+				case ETDWallType.Ⅱ: return "Ⅱ";
+				case ETDWallType.Ⅲ: return "Ⅲ";
+				case ETDWallType.Ⅳ: return "Ⅳ";
+				case ETDWallType.Ⅴ: return "Ⅴ";
+				case ETDWallType.Ⅵ: return "Ⅵ";
 				default: return "";
 			}
 		}
@@ -487,14 +487,14 @@ namespace Belnedex.Brarerex.AcLoad7.Common
 		{
 			switch (undergroundDepth)
 			{
-				case UndergroundDepthType.DEPTH_1M: return "1ｍ";
-				case UndergroundDepthType.DEPTH_2M: return "2ｍ";
-				case UndergroundDepthType.DEPTH_3M: return "3ｍ";
-				case UndergroundDepthType.DEPTH_4M: return "4ｍ";
-				case UndergroundDepthType.DEPTH_5M: return "5ｍ";
-				case UndergroundDepthType.DEPTH_6M: return "6ｍ";
-				case UndergroundDepthType.DEPTH_8M: return "8ｍ";
-				case UndergroundDepthType.DEPTH_10M: return "10ｍ";
+				case UndergroundDepthType.深さ1m: return "1ｍ";
+				case UndergroundDepthType.深さ2m: return "2ｍ";
+				case UndergroundDepthType.深さ3m: return "3ｍ";
+				case UndergroundDepthType.深さ4m: return "4ｍ";
+				case UndergroundDepthType.深さ5m: return "5ｍ";
+				case UndergroundDepthType.深さ6m: return "6ｍ";
+				case UndergroundDepthType.深さ8m: return "8ｍ";
+				case UndergroundDepthType.深さ10m: return "10ｍ";
 				// Unlike the other name lookups, an unknown depth returns the bare unit "ｍ"
 				// instead of "".
 				default: return "ｍ";
@@ -505,11 +505,11 @@ namespace Belnedex.Brarerex.AcLoad7.Common
 		{
 			switch (lightingLoad)
 			{
-				case LightingLoadType.FLUORESCENT_OPEN: return "蛍光灯 下面開放形";
-				case LightingLoadType.FLUORESCENT_LOUVER: return "蛍光灯 ルーバー有";
-				case LightingLoadType.FLUORESCENT_ACRYLIC: return "蛍光灯 アクリルカバー有";
-				case LightingLoadType.LED_OPEN: return "LED照明 下面開放形";
-				case LightingLoadType.LED_LOUVER: return "LED照明 ルーバー有";
+				case LightingLoadType.下面開放形: return "蛍光灯 下面開放形";
+				case LightingLoadType.ルーバー有: return "蛍光灯 ルーバー有";
+				case LightingLoadType.アクリルカバー有: return "蛍光灯 アクリルカバー有";
+				case LightingLoadType.LED下面開放形: return "LED照明 下面開放形";
+				case LightingLoadType.LEDルーバー有: return "LED照明 ルーバー有";
 				default: return "";
 			}
 		}
@@ -524,8 +524,8 @@ namespace Belnedex.Brarerex.AcLoad7.Common
 			{
 				// Shade and Horizontal get display names here, but they have no entry in
 				// LoadTotals.
-				case DirectionTypes.Shade: return "日影";
-				case DirectionTypes.Horizontal: return "水平";
+				case DirectionTypes.日影: return "日影";
+				case DirectionTypes.水平: return "水平";
 				case DirectionTypes.N: return "N";
 				case DirectionTypes.NNE: return "NNE";
 				case DirectionTypes.NE: return "NE";
@@ -550,8 +550,8 @@ namespace Belnedex.Brarerex.AcLoad7.Common
 		{
 			switch (angle)
 			{
-				case SunAngleType.ALTITUDE: return "高度";
-				case SunAngleType.AZIMUTH: return "方位";
+				case SunAngleType.高度: return "高度";
+				case SunAngleType.方位: return "方位";
 				default: return "";
 			}
 		}
@@ -560,8 +560,8 @@ namespace Belnedex.Brarerex.AcLoad7.Common
 		{
 			switch (season)
 			{
-				case SeasonType.SUMMER: return "夏期";
-				case SeasonType.WINTER: return "冬期";
+				case SeasonType.夏期: return "夏期";
+				case SeasonType.冬期: return "冬期";
 				default: return "";
 			}
 		}
@@ -570,29 +570,29 @@ namespace Belnedex.Brarerex.AcLoad7.Common
 		{
 			switch (viewItem)
 			{
-				case RoomRegistViewItemType.ALL: return "すべて表示";
-				case RoomRegistViewItemType.SIZE: return "寸法・室数";
-				case RoomRegistViewItemType.INDOOR: return "室内条件";
-				case RoomRegistViewItemType.INDOOR_DESIGN: return "室内条件 (設計用屋内条件)";
-				case RoomRegistViewItemType.INDOOR_LIGHTING: return "室内条件 (照明負荷)";
-				case RoomRegistViewItemType.INDOOR_HUMAN: return "室内条件 (人体負荷)";
-				case RoomRegistViewItemType.INDOOR_OTHER_HEAT: return "室内条件 (その他の内部発熱負荷)";
-				case RoomRegistViewItemType.INDOOR_DRAFT: return "室内条件 (すきま風負荷)";
-				case RoomRegistViewItemType.INDOOR_OUTDOOR_AIR: return "室内条件 (外気負荷)";
-				case RoomRegistViewItemType.CALC: return "計算条件 全般";
-				case RoomRegistViewItemType.CALC_AIRCON: return "計算条件 (空調負荷区分)";
-				case RoomRegistViewItemType.CALC_SENSIBLE_CORRECTION: return "計算条件 (顕熱負荷 補正係数)";
-				case RoomRegistViewItemType.CALC_BLIND: return "計算条件 (ブラインド条件)";
-				case RoomRegistViewItemType.CALC_MINUS: return "計算条件 (熱負荷値 負数条件)";
-				case RoomRegistViewItemType.CALC_WINTER: return "計算条件 冬期";
-				case RoomRegistViewItemType.CALC_CEILING: return "計算条件 (天井高 暖房設計用屋内温度補正)";
-				case RoomRegistViewItemType.CALC_24H: return "計算条件 (24時間空調)";
-				case RoomRegistViewItemType.CALC_DIRECTION: return "計算条件 (方位係数)";
-				case RoomRegistViewItemType.CALC_INNER_HEAT: return "計算条件 (内部発熱)";
-				case RoomRegistViewItemType.CALC_HUMIDIFY: return "計算条件 (加湿量計算)";
-				case RoomRegistViewItemType.ZONE_REMARKS: return "系統・備考";
-				case RoomRegistViewItemType.ZONE: return "系統・備考 (系統)";
-				case RoomRegistViewItemType.REMARKS: return "系統・備考 (備考)";
+				case RoomRegistViewItemType.すべて表示: return "すべて表示";
+				case RoomRegistViewItemType.寸法_室数: return "寸法・室数";
+				case RoomRegistViewItemType.室内条件: return "室内条件";
+				case RoomRegistViewItemType.室内条件_設計用屋内条件: return "室内条件 (設計用屋内条件)";
+				case RoomRegistViewItemType.室内条件_照明負荷: return "室内条件 (照明負荷)";
+				case RoomRegistViewItemType.室内条件_人体負荷: return "室内条件 (人体負荷)";
+				case RoomRegistViewItemType.室内条件_その他の内部発熱負荷: return "室内条件 (その他の内部発熱負荷)";
+				case RoomRegistViewItemType.室内条件_すきま風負荷: return "室内条件 (すきま風負荷)";
+				case RoomRegistViewItemType.室内条件_外気負荷: return "室内条件 (外気負荷)";
+				case RoomRegistViewItemType.計算条件_全般: return "計算条件 全般";
+				case RoomRegistViewItemType.計算条件_空調負荷区分: return "計算条件 (空調負荷区分)";
+				case RoomRegistViewItemType.計算条件_顕熱負荷補正係数: return "計算条件 (顕熱負荷 補正係数)";
+				case RoomRegistViewItemType.計算条件_ブラインド条件: return "計算条件 (ブラインド条件)";
+				case RoomRegistViewItemType.計算条件_熱負荷値負数条件: return "計算条件 (熱負荷値 負数条件)";
+				case RoomRegistViewItemType.計算条件_冬期: return "計算条件 冬期";
+				case RoomRegistViewItemType.計算条件_天井高暖房設計用屋内温度補正: return "計算条件 (天井高 暖房設計用屋内温度補正)";
+				case RoomRegistViewItemType.計算条件_24時間空調: return "計算条件 (24時間空調)";
+				case RoomRegistViewItemType.計算条件_方位係数: return "計算条件 (方位係数)";
+				case RoomRegistViewItemType.計算条件_冬期の内部発熱負荷計算: return "計算条件 (内部発熱)";
+				case RoomRegistViewItemType.計算条件_加湿量計算: return "計算条件 (加湿量計算)";
+				case RoomRegistViewItemType.系統_備考: return "系統・備考";
+				case RoomRegistViewItemType.系統_備考_系統: return "系統・備考 (系統)";
+				case RoomRegistViewItemType.系統_備考_備考: return "系統・備考 (備考)";
 				default: return "";
 			}
 		}
@@ -601,8 +601,8 @@ namespace Belnedex.Brarerex.AcLoad7.Common
 		{
 			switch (calc)
 			{
-				case SashDraftCalcType.NO: return "しない";
-				case SashDraftCalcType.YES: return "する";
+				case SashDraftCalcType.計算しない: return "しない";
+				case SashDraftCalcType.計算する: return "する";
 				default: return "";
 			}
 		}
@@ -611,8 +611,8 @@ namespace Belnedex.Brarerex.AcLoad7.Common
 		{
 			switch (calc)
 			{
-				case CalcType.NO: return "しない";
-				case CalcType.YES: return "する";
+				case CalcType.しない: return "しない";
+				case CalcType.する: return "する";
 				default: return "";
 			}
 		}
@@ -621,9 +621,9 @@ namespace Belnedex.Brarerex.AcLoad7.Common
 		{
 			switch (calc)
 			{
-				case AirconCalcType.COOLING_HEATING: return "冷暖房負荷";
-				case AirconCalcType.COOLING_ONLY: return "冷房負荷のみ";
-				case AirconCalcType.HEATING_ONLY: return "暖房負荷のみ";
+				case AirconCalcType.冷暖房負荷: return "冷暖房負荷";
+				case AirconCalcType.冷房負荷のみ: return "冷房負荷のみ";
+				case AirconCalcType.暖房負荷のみ: return "暖房負荷のみ";
 				default: return "";
 			}
 		}
@@ -632,10 +632,10 @@ namespace Belnedex.Brarerex.AcLoad7.Common
 		{
 			switch (type)
 			{
-				case CeilingTempCorrectionConditionType.NONE: return "補正しない";
-				case CeilingTempCorrectionConditionType.HOT_WATER: return "温水暖房補正";
-				case CeilingTempCorrectionConditionType.STEAM: return "蒸気暖房補正";
-				case CeilingTempCorrectionConditionType.DIRECT_INPUT: return "補正値直接入力";
+				case CeilingTempCorrectionConditionType.補正しない: return "補正しない";
+				case CeilingTempCorrectionConditionType.温水暖房補正: return "温水暖房補正";
+				case CeilingTempCorrectionConditionType.蒸気暖房補正: return "蒸気暖房補正";
+				case CeilingTempCorrectionConditionType.補正値直接入力: return "補正値直接入力";
 				default: return "";
 			}
 		}
@@ -648,9 +648,9 @@ namespace Belnedex.Brarerex.AcLoad7.Common
 		{
 			switch (blind)
 			{
-				case BlindOpenType.ALWAYS_CLOSE: return "常に閉じる";
-				case BlindOpenType.ALWAYS_OPEN: return "常に開く";
-				case BlindOpenType.SOLAR_HEAT: return "日射熱取得量により開閉";
+				case BlindOpenType.常に閉じる: return "常に閉じる";
+				case BlindOpenType.常に開く: return "常に開く";
+				case BlindOpenType.日射熱取得量により開閉: return "日射熱取得量により開閉";
 				default: return "";
 			}
 		}
@@ -659,8 +659,8 @@ namespace Belnedex.Brarerex.AcLoad7.Common
 		{
 			switch (minus)
 			{
-				case LoadValueMinusType.ZERO: return "ゼロ(0)にする";
-				case LoadValueMinusType.AS_IS: return "そのまま計算する";
+				case LoadValueMinusType.ゼロにする: return "ゼロ(0)にする";
+				case LoadValueMinusType.そのまま計算: return "そのまま計算する";
 				default: return "";
 			}
 		}
@@ -669,22 +669,22 @@ namespace Belnedex.Brarerex.AcLoad7.Common
 		{
 			switch (type)
 			{
-				case WindowRoofSizeType.B_DASH_1: return "b'1";
-				case WindowRoofSizeType.B: return "b";
-				case WindowRoofSizeType.B_DASH_2: return "b'2";
+				case WindowRoofSizeType.bd1: return "b'1";
+				case WindowRoofSizeType.b: return "b";
+				case WindowRoofSizeType.bd2: return "b'2";
 				// H_UPPER and H differ only in case, as "H" and "h". Any comparison of these
 				// labels must be case-sensitive.
-				case WindowRoofSizeType.H_UPPER: return "H";
-				case WindowRoofSizeType.H_DASH: return "h'";
-				case WindowRoofSizeType.H: return "h";
-				case WindowRoofSizeType.V1: return "v1";
-				case WindowRoofSizeType.V2: return "v2";
-				case WindowRoofSizeType.W: return "w";
+				case WindowRoofSizeType.H: return "H";
+				case WindowRoofSizeType.hd: return "h'";
+				case WindowRoofSizeType.h2: return "h";
+				case WindowRoofSizeType.v1: return "v1";
+				case WindowRoofSizeType.v2: return "v2";
+				case WindowRoofSizeType.w: return "w";
 				// LOUVER_W shares the label "w" with W, so these labels cannot be mapped back to a
 				// single enum value.
-				case WindowRoofSizeType.LOUVER_W: return "w";
-				case WindowRoofSizeType.LOUVER_D: return "d";
-				case WindowRoofSizeType.LOUVER_L: return "l";
+				case WindowRoofSizeType.wLouver: return "w";
+				case WindowRoofSizeType.dLouver: return "d";
+				case WindowRoofSizeType.lLouver: return "l";
 				default: return "";
 			}
 		}
@@ -693,15 +693,15 @@ namespace Belnedex.Brarerex.AcLoad7.Common
 		{
 			switch (type)
 			{
-				case SashDefaultType.DIRECT_INPUT: return "(直接入力)";
-				case SashDefaultType.SLIDING: return "引違い";
-				case SashDefaultType.SINGLE_SLIDING: return "片引き";
-				case SashDefaultType.HOPPER: return "内倒し";
-				case SashDefaultType.PROJECTED: return "すべり出し";
-				case SashDefaultType.PIVOT: return "回転窓";
-				case SashDefaultType.SLIDING_DOUBLE: return "引違い二重サッシ";
-				case SashDefaultType.HOUSE_SLIDING: return "住宅用引違い";
-				case SashDefaultType.HOUSE_BL_SOUNDPROOF: return "住宅用BL形、防音";
+				case SashDefaultType.直接入力: return "(直接入力)";
+				case SashDefaultType.引違い: return "引違い";
+				case SashDefaultType.片引き: return "片引き";
+				case SashDefaultType.内倒し: return "内倒し";
+				case SashDefaultType.すべり出し: return "すべり出し";
+				case SashDefaultType.回転窓: return "回転窓";
+				case SashDefaultType.引違い二重サッシ: return "引違い二重サッシ";
+				case SashDefaultType.住宅用引違い: return "住宅用引違い";
+				case SashDefaultType.住宅用BL形_防音: return "住宅用BL形、防音";
 				default: return "";
 			}
 		}
@@ -710,8 +710,8 @@ namespace Belnedex.Brarerex.AcLoad7.Common
 		{
 			switch (type)
 			{
-				case AirTightnessType.A: return "A (良好)";
-				case AirTightnessType.B: return "B (中程度)";
+				case AirTightnessType.A_良好: return "A (良好)";
+				case AirTightnessType.B_中程度: return "B (中程度)";
 				default: return "";
 			}
 		}
@@ -720,11 +720,11 @@ namespace Belnedex.Brarerex.AcLoad7.Common
 		{
 			switch (type)
 			{
-				case WindSpeedType.SPEED_2: return "2";
-				case WindSpeedType.SPEED_4: return "4";
-				case WindSpeedType.SPEED_6: return "6";
-				case WindSpeedType.SPEED_8: return "8";
-				case WindSpeedType.SPEED_10: return "10";
+				case WindSpeedType.風速2: return "2";
+				case WindSpeedType.風速4: return "4";
+				case WindSpeedType.風速6: return "6";
+				case WindSpeedType.風速8: return "8";
+				case WindSpeedType.風速10: return "10";
 				default: return "";
 			}
 		}
@@ -733,9 +733,9 @@ namespace Belnedex.Brarerex.AcLoad7.Common
 		{
 			switch (valueItem)
 			{
-				case ValueItemType.TOTAL: return "負荷合計 [W]";
-				case ValueItemType.UNIT_ROOM: return "単位負荷(室内) [W/m²]";
-				case ValueItemType.UNIT_TOTAL: return "単位負荷(合計) [W/m²]";
+				case ValueItemType.負荷合計: return "負荷合計 [W]";
+				case ValueItemType.単位負荷_室内: return "単位負荷(室内) [W/m²]";
+				case ValueItemType.単位負荷_合計: return "単位負荷(合計) [W/m²]";
 				default: return "";
 			}
 		}
@@ -748,31 +748,31 @@ namespace Belnedex.Brarerex.AcLoad7.Common
 		{
 			switch (sheet)
 			{
-				case ExcelSheet.COVER: return "表紙";
-				case ExcelSheet.LOAD_CALC: return "熱負荷計算書";
-				case ExcelSheet.LOAD_CALC_HEATING_RATE: return "熱負荷計算書 (暖房負荷率有り)";
-				case ExcelSheet.LOAD_SUMMARY: return "熱負荷集計";
-				case ExcelSheet.SUN_POSITION: return "建物方位・太陽位置図";
-				case ExcelSheet.TEMP_HUMIDITY: return "温湿度条件・ETD・地中温度";
-				case ExcelSheet.SG_ROOF: return "ガラス面日射面積率(SG)の算定(ひさし)";
-				case ExcelSheet.SG_LOUVER: return "ガラス面日射面積率(SG)の算定(ルーバー)";
-				case ExcelSheet.STRUCTURE_WALL_ROOF: return "構造体負荷_外壁・屋根";
-				case ExcelSheet.STRUCTURE_GLASS_INNER: return "構造体負荷_ガラス・内壁";
-				case ExcelSheet.GLASS_SOLAR: return "ガラス面日射負荷";
-				case ExcelSheet.ROOM_CONDITION: return "各室設計条件";
-				case ExcelSheet.ROOM_CONDITION_DRAFT: return "各室設計条件(すきま風)";
-				case ExcelSheet.STRUCTURE_LIST: return "構造体一覧";
-				case ExcelSheet.ROOM_SIZE: return "室登録一覧 寸法・設計用屋内条件(空調室無し)";
-				case ExcelSheet.ROOM_SIZE_AIRCON: return "室登録一覧 寸法・設計用屋内条件(空調室有り)";
-				case ExcelSheet.ROOM_LIGHT_HUMAN: return "室登録一覧 照明・人体(空調室無し)";
-				case ExcelSheet.ROOM_LIGHT_HUMAN_AIRCON: return "室登録一覧 照明・人体(空調室有り)";
-				case ExcelSheet.ROOM_OTHER: return "室登録一覧 その他内部発熱・すきま風・外気(空調室無し)";
-				case ExcelSheet.ROOM_OTHER_AIRCON: return "室登録一覧 その他内部発熱・すきま風・外気(空調室有り)";
-				case ExcelSheet.ROOM_CALC: return "室登録一覧 計算条件(空調室無し)";
-				case ExcelSheet.ROOM_CALC_AIRCON: return "室登録一覧 計算条件(空調室有り)";
-				case ExcelSheet.ROOM_STRUCTURE: return "室登録一覧 構造体(空調室無し)";
-				case ExcelSheet.ROOM_STRUCTURE_AIRCON: return "室登録一覧 構造体(空調室有り)";
-				case ExcelSheet.MATERIAL_LIST: return "構造体材料一覧";
+				case ExcelSheet.表紙: return "表紙";
+				case ExcelSheet.熱負荷計算書: return "熱負荷計算書";
+				case ExcelSheet.熱負荷計算書_暖房負荷率有り: return "熱負荷計算書 (暖房負荷率有り)";
+				case ExcelSheet.熱負荷集計: return "熱負荷集計";
+				case ExcelSheet.建物方位_太陽位置図: return "建物方位・太陽位置図";
+				case ExcelSheet.温湿度条件_ETD_地中温度: return "温湿度条件・ETD・地中温度";
+				case ExcelSheet.ガラス面日射面積率_SG_の算定_ひさし: return "ガラス面日射面積率(SG)の算定(ひさし)";
+				case ExcelSheet.ガラス面日射面積率_SG_の算定_ルーバー: return "ガラス面日射面積率(SG)の算定(ルーバー)";
+				case ExcelSheet.構造体負荷_外壁_屋根: return "構造体負荷_外壁・屋根";
+				case ExcelSheet.構造体負荷_ガラス_内壁: return "構造体負荷_ガラス・内壁";
+				case ExcelSheet.ガラス面日射負荷: return "ガラス面日射負荷";
+				case ExcelSheet.各室設計条件: return "各室設計条件";
+				case ExcelSheet.各室設計条件_すきま風: return "各室設計条件(すきま風)";
+				case ExcelSheet.構造体一覧: return "構造体一覧";
+				case ExcelSheet.室登録一覧_寸法_設計用屋内条件_空調室無し: return "室登録一覧 寸法・設計用屋内条件(空調室無し)";
+				case ExcelSheet.室登録一覧_寸法_設計用屋内条件_空調室有り: return "室登録一覧 寸法・設計用屋内条件(空調室有り)";
+				case ExcelSheet.室登録一覧_照明_人体_空調室無し: return "室登録一覧 照明・人体(空調室無し)";
+				case ExcelSheet.室登録一覧_照明_人体_空調室有り: return "室登録一覧 照明・人体(空調室有り)";
+				case ExcelSheet.室登録一覧_その他内部発熱_すきま風_外気_空調室無し: return "室登録一覧 その他内部発熱・すきま風・外気(空調室無し)";
+				case ExcelSheet.室登録一覧_その他内部発熱_すきま風_外気_空調室有り: return "室登録一覧 その他内部発熱・すきま風・外気(空調室有り)";
+				case ExcelSheet.室登録一覧_計算条件_空調室無し: return "室登録一覧 計算条件(空調室無し)";
+				case ExcelSheet.室登録一覧_計算条件_空調室有り: return "室登録一覧 計算条件(空調室有り)";
+				case ExcelSheet.室登録一覧_構造体_空調室無し: return "室登録一覧 構造体(空調室無し)";
+				case ExcelSheet.室登録一覧_構造体_空調室有り: return "室登録一覧 構造体(空調室有り)";
+				case ExcelSheet.構造体材料一覧: return "構造体材料一覧";
 				default: return "";
 			}
 		}
@@ -851,9 +851,9 @@ namespace Belnedex.Brarerex.AcLoad7.Common
 			{
 				// The values must equal the x:Name of the grids in XAML, because an unknown or
 				// renamed grid yields "".
-				case InvalidateGrid.ROOM_REGIST: return "grdRoomRegistPage";
-				case InvalidateGrid.ROOM_SHEET: return "c1grdRoomSheet";
-				case InvalidateGrid.STRUCTURE: return "c1grdStructure";
+				case InvalidateGrid.室登録画面: return "grdRoomRegistPage";
+				case InvalidateGrid.室一覧_シート: return "c1grdRoomSheet";
+				case InvalidateGrid.室一覧_構造体: return "c1grdStructure";
 				default: return "";
 			}
 		}
@@ -862,46 +862,46 @@ namespace Belnedex.Brarerex.AcLoad7.Common
 		{
 			switch (type)
 			{
-				case BLoopControl.SUBJECT: return "txtSubject";
-				case BLoopControl.NAME: return "txtName";
-				case BLoopControl.LOCATION: return "txtLocation";
-				case BLoopControl.BUILDING_USE: return "txtBuildingUse";
-				case BLoopControl.REINFORCED_CONCRETE: return "reinforcedConcreteCheckBox";
-				case BLoopControl.STEEL_REINFORCED_CONCRETE: return "steelReinforcedConcreteCheckBox";
-				case BLoopControl.STEEL_FRAME: return "steelFrameCheckBox";
-				case BLoopControl.WOODEN: return "woodenCheckBox";
-				case BLoopControl.OTHER_CHECK: return "otherCheckBox";
-				case BLoopControl.OTHER: return "other";
-				case BLoopControl.AREA: return "txtArea";
-				case BLoopControl.GROUND_FLOOR_COUNT: return "txtGroundFloorCount";
-				case BLoopControl.UNDERGROUND_FLOOR_COUNT: return "txtUndergroundFloorCount";
-				case BLoopControl.SLIDER: return "sldSlider";
+				case BLoopControl.設計条件_件名: return "txtSubject";
+				case BLoopControl.設計条件_建物名称: return "txtName";
+				case BLoopControl.設計条件_所在地: return "txtLocation";
+				case BLoopControl.設計条件_建物用途: return "txtBuildingUse";
+				case BLoopControl.設計条件_鉄筋コンクリート造: return "reinforcedConcreteCheckBox";
+				case BLoopControl.設計条件_鉄骨鉄筋コンクリート造: return "steelReinforcedConcreteCheckBox";
+				case BLoopControl.設計条件_鉄骨造: return "steelFrameCheckBox";
+				case BLoopControl.設計条件_木造: return "woodenCheckBox";
+				case BLoopControl.設計条件_その他: return "otherCheckBox";
+				case BLoopControl.設計条件_建物構造: return "other";
+				case BLoopControl.設計条件_延床面積: return "txtArea";
+				case BLoopControl.設計条件_階数_地上: return "txtGroundFloorCount";
+				case BLoopControl.設計条件_階数_地下: return "txtUndergroundFloorCount";
+				case BLoopControl.設計条件_建物方位_スライダー: return "sldSlider";
 				// This is the same control name as the txtBuildingAngle field.
-				case BLoopControl.BUILDING_ANGLE: return "txtBuildingAngle";
-				case BLoopControl.ADD_GLASS: return "btnAddGlass";
-				case BLoopControl.ADD_MATERIAL: return "btnAddMaterial";
-				case BLoopControl.NAME_LIST: return "c1grdNameList";
-				case BLoopControl.SYMBOL: return "txtSymbol";
-				case BLoopControl.ADD_NEW: return "btnAddNew";
-				case BLoopControl.READ_USER_DATA: return "btnReadUserData";
-				case BLoopControl.SAVE_USER_DATA: return "btnSaveUserData";
-				case BLoopControl.GLASS_TYPE: return "c1grdGlassType";
-				case BLoopControl.DEFAULT_ROOF: return "cmbDefaultRoof";
-				case BLoopControl.DEFAULT_LOUVER: return "cmbDefaultLouver";
-				case BLoopControl.WALL_MATERIAL: return "c1grdWallMaterial";
-				case BLoopControl.WALL_VALUE: return "c1grdWallValue";
-				case BLoopControl.DIRECT_INPUT_K: return "chkDirectInputK";
-				case BLoopControl.STRUCTURE_MESSAGE: return "lblBloopStructureMessage";
+				case BLoopControl.設計条件_建物方位: return "txtBuildingAngle";
+				case BLoopControl.構造体_ガラス種類の登録: return "btnAddGlass";
+				case BLoopControl.構造体_構造体材料の登録: return "btnAddMaterial";
+				case BLoopControl.構造体_記号一覧: return "c1grdNameList";
+				case BLoopControl.構造体_記号名: return "txtSymbol";
+				case BLoopControl.構造体_新規作成: return "btnAddNew";
+				case BLoopControl.構造体_ユーザーデータ読込: return "btnReadUserData";
+				case BLoopControl.構造体_ユーザーデータ登録: return "btnSaveUserData";
+				case BLoopControl.構造体_ガラス種類_遮へい係数: return "c1grdGlassType";
+				case BLoopControl.構造体_既定のひさし: return "cmbDefaultRoof";
+				case BLoopControl.構造体_既定のルーバー: return "cmbDefaultLouver";
+				case BLoopControl.構造体_構成材料: return "c1grdWallMaterial";
+				case BLoopControl.構造体_熱通過率: return "c1grdWallValue";
+				case BLoopControl.構造体_熱通過率Kを直接入力: return "chkDirectInputK";
+				case BLoopControl.構造体_BLoopメッセージ: return "lblBloopStructureMessage";
 				// These strings are the same control names that C1FlexGridName returns for
 				// ROOM_SHEET and STRUCTURE, so renaming a grid means updating both methods.
-				case BLoopControl.ROOM_SHEET: return "c1grdRoomSheet";
-				case BLoopControl.ROOM_INFO: return "c1grdRoomInfo";
-				case BLoopControl.STRUCTURE: return "c1grdStructure";
-				case BLoopControl.UPDATE_PANEL: return "pnlUpdate";
-				case BLoopControl.ZONE_TREE: return "trvZoneTree";
+				case BLoopControl.室一覧_シート: return "c1grdRoomSheet";
+				case BLoopControl.室一覧_室情報: return "c1grdRoomInfo";
+				case BLoopControl.室一覧_室構造体: return "c1grdStructure";
+				case BLoopControl.室一覧_窓面積更新ボタン: return "pnlUpdate";
+				case BLoopControl.系統_ツリー: return "trvZoneTree";
 				// ZONE_NAME and NAME both resolve to "txtName". A name lookup alone cannot tell
 				// the two controls apart and relies on the page being searched.
-				case BLoopControl.ZONE_NAME: return "txtName";
+				case BLoopControl.系統_名称: return "txtName";
 				default: return "";
 			}
 		}

@@ -65,9 +65,9 @@ namespace Belnedex.Brarerex.AcLoad7.Common
         private static void etdCheckExecute()
         {
             // Example: base At09 of 5 expects 3 in the 28℃ data, and base 1 expects 0.
-            var data = dm.MasterData.Etds.FindAll(x => x.RoomTemp == ETDRoomTempType.実効温度差ETD);
+            var data = dm.MasterData.Etds.FindAll(x => x.RoomTemp == ETDRoomTempType.室温26);
 
-            var data28 = dm.MasterData.Etds.FindAll(x => x.RoomTemp == ETDRoomTempType.実効温度差ETD28C);
+            var data28 = dm.MasterData.Etds.FindAll(x => x.RoomTemp == ETDRoomTempType.室温28);
 
             bool is_valid = true;
             foreach (var item in data)

@@ -1,6 +1,6 @@
 using AlriDex.Common;
 using AlriDex.WPF;
-using Belnedex.CommonEntity.Building;
+using static Belnedex.CommonEntity.Building;
 using Belnedex.Brarerex.AcLoad7.Common;
 using Belnedex.Brarerex.AcLoad7.Presentation.Content;
 using Belnedex.Brarerex.AcLoad7.Model;
@@ -42,7 +42,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation
         /// Existing bindings for the same commands are removed first, so calling this repeatedly
         /// does not stack duplicate handlers.
         /// </summary>
-        public static void SetCommand(UIElement target, List<CommandBinding> commands)
+        public static void SetCommand(this UIElement target, List<CommandBinding> commands)
         {
             List<CommandBinding> removeCms = new List<CommandBinding>();
 
@@ -545,7 +545,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation
             // vertical, top and bottom when horizontal.
             int ovHeight = 0;
             int ovWidth = 0;
-            if (orientation == OrientationType.Virtical)
+            if (orientation == OrientationType.縦)
             {
                 ovWidth = 20;
             }
@@ -576,16 +576,16 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation
                 // second as soil.
                 switch (type)
                 {
-                    case ComponentTypes.Wall:
-                    case ComponentTypes.Roof:
+                    case ComponentTypes.外壁:
+                    case ComponentTypes.屋根:
                         topText = "外";
                         break;
-                    case ComponentTypes.PilotiFloor:
+                    case ComponentTypes.ピロティ床:
                         bottomText = "外";
                         break;
-                    case ComponentTypes.ExPlatformFloor:
-                    case ComponentTypes.Underground:
-                        if (orientation == OrientationType.Virtical)
+                    case ComponentTypes.土間床:
+                    case ComponentTypes.地中壁:
+                        if (orientation == OrientationType.縦)
                         {
                             // In the vertical layout the side label is narrow, so the two
                             // characters are stacked on separate lines.
@@ -616,7 +616,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation
                     LineAlignment = StringAlignment.Center
                 };
 
-                if (orientation == OrientationType.Holizonal)
+                if (orientation == OrientationType.横)
                 {
                     sfTop = new StringFormat()
                     {
@@ -740,7 +740,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation
 
             // Layers are always composed side by side. Horizontal orientation rotates the finished
             // strip so the layers stack vertically.
-            if (orientation == OrientationType.Holizonal)
+            if (orientation == OrientationType.横)
             {
                 image.RotateFlip(RotateFlipType.Rotate90FlipX);
             }
@@ -825,35 +825,35 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation
             string fileName = "";
             switch (type)
             {
-                case ComponentTypes.Window:
+                case ComponentTypes.窓ガラス:
                     fileName = "窓ガラス.bmp";
                     break;
 
-                case ComponentTypes.Wall:
+                case ComponentTypes.外壁:
                     fileName = "外壁.bmp";
                     break;
 
-                case ComponentTypes.Roof:
+                case ComponentTypes.屋根:
                     fileName = "屋根.bmp";
                     break;
 
-                case ComponentTypes.PilotiFloor:
+                case ComponentTypes.ピロティ床:
                     fileName = "ピロティ床.bmp";
                     break;
 
-                case ComponentTypes.InWall:
+                case ComponentTypes.内壁:
                     fileName = "内壁.bmp";
                     break;
 
-                case ComponentTypes.InFloor:
+                case ComponentTypes.天井_床:
                     fileName = "天井・床.bmp";
                     break;
 
-                case ComponentTypes.Underground:
+                case ComponentTypes.地中壁:
                     fileName = "地中壁.bmp";
                     break;
 
-                case ComponentTypes.ExPlatformFloor:
+                case ComponentTypes.土間床:
                     fileName = "土間床.bmp";
                     break;
 
@@ -884,31 +884,31 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation
             string fileName = "";
             switch (type)
             {
-                case WindowRoofType.持出し:
+                case WindowRoofType.ひさし_左袖壁_右袖壁:
                     fileName = "庇選択図1.png";
                     break;
 
-                case WindowRoofType.基礎段差:
+                case WindowRoofType.ひさし_左袖壁:
                     fileName = "庇選択図2.png";
                     break;
 
-                case WindowRoofType.壁先行:
+                case WindowRoofType.ひさし_右袖壁:
                     fileName = "庇選択図3.png";
                     break;
 
-                case WindowRoofType.垂下り高さ:
+                case WindowRoofType.ひさし:
                     fileName = "庇選択図4.png";
                     break;
 
-                case WindowRoofType.垂下り納まり:
+                case WindowRoofType.左袖壁_右袖壁:
                     fileName = "庇選択図5.png";
                     break;
 
-                case WindowRoofType.外バルコニー:
+                case WindowRoofType.左袖壁:
                     fileName = "庇選択図6.png";
                     break;
 
-                case WindowRoofType.キャンチ納まり:
+                case WindowRoofType.右袖壁:
                     fileName = "庇選択図7.png";
                     break;
 
@@ -928,31 +928,31 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation
             string fileName = "";
             switch (type)
             {
-                case WindowRoofType.持出し:
+                case WindowRoofType.ひさし_左袖壁_右袖壁:
                     fileName = "庇入力図1.bmp";
                     break;
 
-                case WindowRoofType.基礎段差:
+                case WindowRoofType.ひさし_左袖壁:
                     fileName = "庇入力図2.bmp";
                     break;
 
-                case WindowRoofType.壁先行:
+                case WindowRoofType.ひさし_右袖壁:
                     fileName = "庇入力図3.bmp";
                     break;
 
-                case WindowRoofType.垂下り高さ:
+                case WindowRoofType.ひさし:
                     fileName = "庇入力図4.bmp";
                     break;
 
-                case WindowRoofType.垂下り納まり:
+                case WindowRoofType.左袖壁_右袖壁:
                     fileName = "庇入力図5.bmp";
                     break;
 
-                case WindowRoofType.外バルコニー:
+                case WindowRoofType.左袖壁:
                     fileName = "庇入力図6.bmp";
                     break;
 
-                case WindowRoofType.キャンチ納まり:
+                case WindowRoofType.右袖壁:
                     fileName = "庇入力図7.bmp";
                     break;
 
@@ -972,15 +972,15 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation
             string fileName = "";
             switch (type)
             {
-                case BlindType.ブラインドなし:
+                case BlindType.なし:
                     fileName = "ガラス ブラインドなし.png";
                     break;
 
-                case BlindType.ブラインド明色:
+                case BlindType.明色:
                     fileName = "ガラス ブラインド明色.png";
                     break;
 
-                case BlindType.ブラインド中間色:
+                case BlindType.中間色:
                     fileName = "ガラス ブラインド中間色.png";
                     break;
 

@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Interactivity;
-using AlriDex.WPF.BrarerexAL.Presentation;
 
 namespace Belnedex.Brarerex.AcLoad7.Presentation.Behavior
 {

@@ -6,8 +6,6 @@ using System.Windows.Interop;
 using C1.WPF.FlexGrid;
 using Belnedex.Brarerex.AcLoad7.Common;
 using Belnedex.Brarerex.AcLoad7.Presentation.Content;
-using AlriDex.Brarerex.WPF.LibraryEx;
-using AlriDex.WPF.BrarerexAL.Presentation.C1.Content;
 
 namespace Belnedex.Brarerex.AcLoad7.Presentation.Behavior
 {

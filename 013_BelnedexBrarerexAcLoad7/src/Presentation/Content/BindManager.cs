@@ -16,15 +16,11 @@ using EtdDistrict = Belnedex.Brarerex.AcLoad7.Model.Entity.EtdDistrict;
 using Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue;
 using Belnedex.Brarerex.AcLoad7.Common;
 using System.Linq;
-using Belnedex.Brarerex.AcLoad7.Common.Entity.RoomStructure;
 using System.Collections.ObjectModel;
-using Belnedex.Brarerex.AcLoad7.Presentation.Models;
 using AlriDex.Common.Logging;
 using AlriDex.Common.Logging.Microsoft.Extensions.Logging;
 using System.Reflection;
-using Belnedex.Brarerex.AcLoad7.Model.Entity.EntityRootClass;
-using Belnedex.Brarerex.AcLoad7.Common.SaveAs;
-using Belnedex.CommonEntity.Building;
+using static Belnedex.CommonEntity.Building;
 
 namespace Belnedex.Brarerex.AcLoad7.Presentation.Content
 {
@@ -116,14 +112,14 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content
             PageData.DistrictData = new DistrictData.DistrictData(UserData);
             // 設計地域
             if (DocData.DesignDistrict != null)
-                PageData.DistrictData.DesignDistrict = DocData.DesignDistrict.CopyInstance<DesignDistrict>();
+                PageData.DistrictData.DesignDistrict = DocData.DesignDistrict.CopyInstance<Belnedex.Brarerex.AcLoad7.Model.Entity.DesignDistrict>();
             else
-                PageData.DistrictData.DesignDistrict = new DesignDistrict();
+                PageData.DistrictData.DesignDistrict = new Belnedex.Brarerex.AcLoad7.Model.Entity.DesignDistrict();
 
-            var designDistrictItemSource = MasterData.DesignDistricts.CopyInstance<List<DesignDistrict>>();
+            var designDistrictItemSource = MasterData.DesignDistricts.CopyInstance<List<Belnedex.Brarerex.AcLoad7.Model.Entity.DesignDistrict>>();
             designDistrictItemSource.AddRange(UserData.DesignDistricts);
 
-            PageData.DistrictData.DesignDistrictBindData.DesignDistrictItemsSource = new ObservableCollection<DesignDistrict>(designDistrictItemSource);
+            PageData.DistrictData.DesignDistrictBindData.DesignDistrictItemsSource = new ObservableCollection<Belnedex.Brarerex.AcLoad7.Model.Entity.DesignDistrict>(designDistrictItemSource);
             PageData.DistrictData.DesignDistrictBindData.DesignDistrictSelectedItem = DocData.DesignDistrict;
 
             // 外気条件
@@ -234,7 +230,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content
                         PageData.DistrictData.ETDDc.EtdDcItemsSource[intCount]);
 
                 //Enumへ変換
-                if (PageData.DistrictData.ETDDc.EtdDcItemsSource[intCount].Direction == DirectionTypes.None)
+                if (PageData.DistrictData.ETDDc.EtdDcItemsSource[intCount].Direction == DirectionTypes.なし)
                 {
                     try
                     {
@@ -249,27 +245,27 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content
                 }
                 // Header text is matched against each wall type's display name; text matching none
                 // leaves WallType at None.
-                if (PageData.DistrictData.ETDDc.EtdDcItemsSource[intCount].WallType == ETDWallType.None)
+                if (PageData.DistrictData.ETDDc.EtdDcItemsSource[intCount].WallType == ETDWallType.Null)
                 {
-                    if (PageData.DistrictData.ETDDc.EtdDcItemsSource[intCount].HeddType == Constant.ETDWallTypeName(ETDWallType.外壁))
+                    if (PageData.DistrictData.ETDDc.EtdDcItemsSource[intCount].HeddType == Constant.ETDWallTypeName(ETDWallType.Ⅱ))
                     {
-                        PageData.DistrictData.ETDDc.EtdDcItemsSource[intCount].WallType = ETDWallType.外壁;
+                        PageData.DistrictData.ETDDc.EtdDcItemsSource[intCount].WallType = ETDWallType.Ⅱ;
                     }
-                    else if (PageData.DistrictData.ETDDc.EtdDcItemsSource[intCount].HeddType == Constant.ETDWallTypeName(ETDWallType.日射なし外壁))
+                    else if (PageData.DistrictData.ETDDc.EtdDcItemsSource[intCount].HeddType == Constant.ETDWallTypeName(ETDWallType.Ⅲ))
                     {
-                        PageData.DistrictData.ETDDc.EtdDcItemsSource[intCount].WallType = ETDWallType.日射なし外壁;
+                        PageData.DistrictData.ETDDc.EtdDcItemsSource[intCount].WallType = ETDWallType.Ⅲ;
                     }
-                    else if (PageData.DistrictData.ETDDc.EtdDcItemsSource[intCount].HeddType == Constant.ETDWallTypeName(ETDWallType.日陰の外壁))
+                    else if (PageData.DistrictData.ETDDc.EtdDcItemsSource[intCount].HeddType == Constant.ETDWallTypeName(ETDWallType.Ⅳ))
                     {
-                        PageData.DistrictData.ETDDc.EtdDcItemsSource[intCount].WallType = ETDWallType.日陰の外壁;
+                        PageData.DistrictData.ETDDc.EtdDcItemsSource[intCount].WallType = ETDWallType.Ⅳ;
                     }
-                    else if (PageData.DistrictData.ETDDc.EtdDcItemsSource[intCount].HeddType == Constant.ETDWallTypeName(ETDWallType.内壁))
+                    else if (PageData.DistrictData.ETDDc.EtdDcItemsSource[intCount].HeddType == Constant.ETDWallTypeName(ETDWallType.Ⅴ))
                     {
-                        PageData.DistrictData.ETDDc.EtdDcItemsSource[intCount].WallType = ETDWallType.内壁;
+                        PageData.DistrictData.ETDDc.EtdDcItemsSource[intCount].WallType = ETDWallType.Ⅴ;
                     }
-                    else if (PageData.DistrictData.ETDDc.EtdDcItemsSource[intCount].HeddType == Constant.ETDWallTypeName(ETDWallType.日陰の内壁))
+                    else if (PageData.DistrictData.ETDDc.EtdDcItemsSource[intCount].HeddType == Constant.ETDWallTypeName(ETDWallType.Ⅵ))
                     {
-                        PageData.DistrictData.ETDDc.EtdDcItemsSource[intCount].WallType = ETDWallType.日陰の内壁;
+                        PageData.DistrictData.ETDDc.EtdDcItemsSource[intCount].WallType = ETDWallType.Ⅵ;
                     }
                 }
 
@@ -500,7 +496,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content
         /// <summary>
         /// ViewModelからdocモデルへ設定
         /// </summary>
-        public void SetDocData(ProsessMode mode = ProsessMode.New , string documentDataPath = null)
+        public void SetDocData(ProsessMode mode = ProsessMode.None , string documentDataPath = null)
         {
             logger.LogInformation(LogUtility.GetStartLog("mode:{0}" , mode));
 
@@ -529,7 +525,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content
             DocData.BuildingInfo
                     = PageData.DesignCondition.Property.CopyInstance<Property>(false);
 
-            DocData.DesignDistrict = PageData.DistrictData.DesignDistrict.CopyInstance<DesignDistrict>(false);
+            DocData.DesignDistrict = PageData.DistrictData.DesignDistrict.CopyInstance<Belnedex.Brarerex.AcLoad7.Model.Entity.DesignDistrict>(false);
 
             // Values come from the first row of the outdoor grid, while ID, name and note come
             // from the selected item; the grid must hold at least one row.
@@ -582,19 +578,19 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content
             // 室内条件
             DocData.IndoorConditions
                     = PageData.IndoorData.IndoorConditionItemsSource
-                        .FindAll(x => x.ID != 0).CopyInstance<List<IndoorCondition>>(false);
+                        .FindAll(x => x.ID != 0).CopyInstance<List<Belnedex.Brarerex.AcLoad7.Model.Entity.IndoorCondition>>(false);
 
             DocData.LightingPowerConsumptions
                     = PageData.IndoorData.LightingPowerConsumptionItemsSource
-                        .FindAll(x => x.ID != 0).CopyInstance<List<LightingPowerConsumption>>(false);
+                        .FindAll(x => x.ID != 0).CopyInstance<List<Belnedex.Brarerex.AcLoad7.Model.Entity.LightingPowerConsumption>>(false);
 
             DocData.HumanCalorificValues
                     = PageData.IndoorData.HumanCalorificValueItemsSource
-                        .FindAll(x => x.ID != 0).CopyInstance<List<HumanCalorificValue>>(false);
+                        .FindAll(x => x.ID != 0).CopyInstance<List<Belnedex.Brarerex.AcLoad7.Model.Entity.HumanCalorificValue>>(false);
 
             DocData.OfficeMachinePowerConsumptions
                     = PageData.IndoorData.OfficeMachinePowerConsumptionItemsSource
-                        .FindAll(x => x.ID != 0).CopyInstance<List<OfficeMachinePowerConsumption>>(false);
+                        .FindAll(x => x.ID != 0).CopyInstance<List<Belnedex.Brarerex.AcLoad7.Model.Entity.OfficeMachinePowerConsumption>>(false);
 
             DocData.NonAirconNextRoomTemps
                     = PageData.IndoorData.NonAirconRoomItemsSource
@@ -604,7 +600,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content
             {
                 DocData.IndoorConditionGroup
                         = PageData.IndoorData.IndoorConditionGroupItemsSource
-                            .FindAll(x => x.ID != 0).CopyInstance<List<IndoorConditionGroup>>(false);
+                            .FindAll(x => x.ID != 0).CopyInstance<List<Belnedex.Brarerex.AcLoad7.Model.Entity.IndoorConditionGroup>>(false);
             }
 
             // 構造部位
@@ -638,25 +634,25 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content
                 IEnumerable<SymbolNameDc> GlassStructures;
                 switch (componentType)
                 {
-                    case ComponentTypes.OuterWall:
+                    case ComponentTypes.外壁:
                         GlassStructures = this.PageData.GlassStructure.Outer.NameListItemSource.FindAll(x => x.ID != 0);
                         break;
-                    case ComponentTypes.RoofWall:
+                    case ComponentTypes.屋根:
                         GlassStructures = this.PageData.GlassStructure.Roof.NameListItemSource.FindAll(x => x.ID != 0);
                         break;
-                    case ComponentTypes.Piloti:
+                    case ComponentTypes.ピロティ床:
                         GlassStructures = this.PageData.GlassStructure.Piloti.NameListItemSource.FindAll(x => x.ID != 0);
                         break;
-                    case ComponentTypes.InnerWall:
+                    case ComponentTypes.内壁:
                         GlassStructures = this.PageData.GlassStructure.Inner.NameListItemSource.FindAll(x => x.ID != 0);
                         break;
-                    case ComponentTypes.Ceiling:
+                    case ComponentTypes.天井_床:
                         GlassStructures = this.PageData.GlassStructure.CeilingOrFloor.NameListItemSource.FindAll(x => x.ID != 0);
                         break;
-                    case ComponentTypes.GroundWall:
+                    case ComponentTypes.地中壁:
                         GlassStructures = this.PageData.GlassStructure.GroundWall.NameListItemSource.FindAll(x => x.ID != 0);
                         break;
-                    case ComponentTypes.GroundFloor:
+                    case ComponentTypes.土間床:
                         GlassStructures = this.PageData.GlassStructure.GroundFloor.NameListItemSource.FindAll(x => x.ID != 0);
                         break;
                     default:
@@ -685,7 +681,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content
             DocData.Zones =  ZoneRegist.ZoneRegist.GetDocData(PageData.ZoneRegist.ZoneTree.ZtItemSource ,0);
 
             // 室一覧
-            DocData.Rooms = new List<Room>();
+            DocData.Rooms = new List<Belnedex.Brarerex.AcLoad7.Model.Entity.Room>();
             DocData.RoomStructures = new List<RoomStructure>();
 
             // 対象室
@@ -693,7 +689,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content
 
             // Save and CSV export take every named room; other modes keep only air-conditioned
             // named rooms.
-            if (mode.HasFlag(ProsessMode.CsvExport) || mode.HasFlag(ProsessMode.Save))
+            if (mode.HasFlag(ProsessMode.Export) || mode.HasFlag(ProsessMode.Save))
             {
                 // 空気調和設備（CSV出力）or 再計算用
                 targetRooms = PageData.RoomRegist.Room.RoomItemSource
@@ -710,7 +706,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content
             // 室
             foreach (RoomDc roomDc in targetRooms)
             {
-                Room room = this.GetRoomClone(roomDc);
+                Belnedex.Brarerex.AcLoad7.Model.Entity.Room room = this.GetRoomClone(roomDc);
                 // Rooms are matched to zones after Zones is rebuilt, so the zone must be rebuilt
                 // first.
                 room.ZoneInfo = DocData.ReadZone(roomDc.ZoneID);
@@ -739,7 +735,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content
 
             // Each room gets its structures relinked here from the rebuilt lists, so the
             // calculations below see current structure data.
-            foreach(Room room in DocData.Rooms)
+            foreach(Belnedex.Brarerex.AcLoad7.Model.Entity.Room room in DocData.Rooms)
             {
                 room.RoomStructures = new List<RoomStructure>();
                 foreach (RoomStructure structure in DocData.RoomStructures.Where(structure => structure.RoomID == room.ID))
@@ -800,9 +796,9 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content
             bindData.OverrideDifferentValueProperty(clone);
             return clone;
         }
-        Room GetRoomClone(object bindData)
+        Belnedex.Brarerex.AcLoad7.Model.Entity.Room GetRoomClone(object bindData)
         {
-            var clone = new Room();
+            var clone = new Belnedex.Brarerex.AcLoad7.Model.Entity.Room();
             bindData.OverrideProperty(clone);
             return clone;
         }

@@ -2,7 +2,6 @@ using AlriDex.Common.Logging;
 using AlriDex.Common.Logging.Microsoft.Extensions.Logging;
 using Aspose.Cells;
 using AlriDex.Common;
-using AlriDex.Windows;
 using System;
 using System.Reflection;
 using System.Runtime.CompilerServices;

@@ -1,3 +1,5 @@
+using AlriDex.WPF;
+
 namespace Belnedex.Brarerex.AcLoad7.Presentation.Content
 {
     /// <summary>

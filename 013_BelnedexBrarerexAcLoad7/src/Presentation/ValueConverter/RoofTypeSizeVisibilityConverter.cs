@@ -27,34 +27,34 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.ValueConverter
 			// here, with any roof other than None, stays visible.
 			switch ((WindowRoofSizeType)parameter)
 			{
-				case WindowRoofSizeType.RoofA2:
-				case WindowRoofSizeType.RoofC22:
-					if (a == WindowRoofType.MansardRoofLail) return Visibility.Collapsed;
-					if (a == WindowRoofType.OutsideFlat) return Visibility.Collapsed;
-					if (a == WindowRoofType.ShedRoof) return Visibility.Collapsed;
+				case WindowRoofSizeType.bd1:
+				case WindowRoofSizeType.v1:
+					if (a == WindowRoofType.ひさし) return Visibility.Collapsed;
+					if (a == WindowRoofType.ひさし_左袖壁) return Visibility.Collapsed;
+					if (a == WindowRoofType.左袖壁) return Visibility.Collapsed;
 					break;
-				case WindowRoofSizeType.RoofB21:
-					if (a == WindowRoofType.MansardRoofLail) return Visibility.Collapsed;
+				case WindowRoofSizeType.b:
+					if (a == WindowRoofType.ひさし) return Visibility.Collapsed;
 					break;
-				case WindowRoofSizeType.RoofC21:
-				case WindowRoofSizeType.RoofC23:
-					if (a == WindowRoofType.MansardRoofLail) return Visibility.Collapsed;
-					if (a == WindowRoofType.InsideFlat) return Visibility.Collapsed;
-					if (a == WindowRoofType.ButterFly) return Visibility.Collapsed;
+				case WindowRoofSizeType.bd2:
+				case WindowRoofSizeType.v2:
+					if (a == WindowRoofType.ひさし) return Visibility.Collapsed;
+					if (a == WindowRoofType.ひさし_右袖壁) return Visibility.Collapsed;
+					if (a == WindowRoofType.右袖壁) return Visibility.Collapsed;
 					break;
-				case WindowRoofSizeType.RoofC11:
-				case WindowRoofSizeType.RoofD11:
-				case WindowRoofSizeType.RoofD12:
-				case WindowRoofSizeType.RoofD13:
-					if (a == WindowRoofType.ButterFly) return Visibility.Collapsed;
-					if (a == WindowRoofType.ShedRoof) return Visibility.Collapsed;
-					if (a == WindowRoofType.MansardRoof) return Visibility.Collapsed;
+				case WindowRoofSizeType.H:
+				case WindowRoofSizeType.hd:
+				case WindowRoofSizeType.h2:
+				case WindowRoofSizeType.w:
+					if (a == WindowRoofType.右袖壁) return Visibility.Collapsed;
+					if (a == WindowRoofType.左袖壁) return Visibility.Collapsed;
+					if (a == WindowRoofType.左袖壁_右袖壁) return Visibility.Collapsed;
 					break;
-				case WindowRoofSizeType.RoofF11:
-				case WindowRoofSizeType.RoofF12:
-				case WindowRoofSizeType.RoofF13:
+				case WindowRoofSizeType.wLouver:
+				case WindowRoofSizeType.dLouver:
+				case WindowRoofSizeType.lLouver:
 					// The F sizes are the opposite case: they show only for Louver1.
-					if (a != WindowRoofType.Louver1) return Visibility.Collapsed;
+					if (a != WindowRoofType.ルーバー) return Visibility.Collapsed;
 					break;
 				default: break;
 			}

@@ -26,7 +26,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.ValueConverter
                 return Binding.DoNothing;
 
             // The slat fields show only for Louver1 and collapse for every other roof type.
-            if (param == "Visibility") return type.Value == WindowRoofType.Louver1 ? Visibility.Visible : Visibility.Collapsed;
+            if (param == "Visibility") return type.Value == WindowRoofType.ルーバー ? Visibility.Visible : Visibility.Collapsed;
 
             return Binding.DoNothing;
         }

@@ -24,13 +24,13 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.ValueConverter
             // later, falls to default and is collapsed.
             switch (type.Value)
             {
-                case WindowRoofType.MansardRoof:
-                case WindowRoofType.ShedRoof:
-                case WindowRoofType.InsideFlat:
-                case WindowRoofType.OutsideFlat:
-                case WindowRoofType.ButterFly:
-                case WindowRoofType.MansardRoofLail:
-                case WindowRoofType.MansardRoofFront:
+                case WindowRoofType.左袖壁_右袖壁:
+                case WindowRoofType.左袖壁:
+                case WindowRoofType.ひさし_右袖壁:
+                case WindowRoofType.ひさし_左袖壁:
+                case WindowRoofType.右袖壁:
+                case WindowRoofType.ひさし:
+                case WindowRoofType.ひさし_左袖壁_右袖壁:
                     flagEnable = true;
                     break;
                 default: break;

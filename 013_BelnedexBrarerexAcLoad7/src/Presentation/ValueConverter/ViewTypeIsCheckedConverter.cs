@@ -24,8 +24,8 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.ValueConverter
 			var a = (ViewType)parameter;
 			switch (a)
 			{
-				case ViewType.Eave: return (ViewType?)value == ViewType.Eave;
-				case ViewType.Material: return (ViewType?)value == ViewType.Material;
+				case ViewType.ページ表示: return (ViewType?)value == ViewType.ページ表示;
+				case ViewType.シート表示: return (ViewType?)value == ViewType.シート表示;
 				default: return false;
 			}
 		}
@@ -46,9 +46,9 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.ValueConverter
 
 			switch ((ViewType)parameter)
 			{
-				case ViewType.Eave: return a ? ViewType.Eave : ViewType.Material;
-				case ViewType.Material: return a ? ViewType.Material : ViewType.Eave;
-				default: return ViewType.Eave;
+				case ViewType.ページ表示: return a ? ViewType.ページ表示 : ViewType.シート表示;
+				case ViewType.シート表示: return a ? ViewType.シート表示 : ViewType.ページ表示;
+				default: return ViewType.ページ表示;
 			}
 		}
 	}

@@ -1266,7 +1266,7 @@ namespace Belnedex.Brarerex.AcLoad7.Main
           if (win.DialogResult.GetValueOrDefault() && WM.NavigatedPage.GetType() == typeof(RoomRegistPage))
           {
             // C1FlexGridを再検出
-            var gridName = Constant.C1FlexGridName(InvalidateGrid.Rooms);
+            var gridName = Constant.C1FlexGridName(InvalidateGrid.室登録画面);
             // Only the rooms grid container is searched; grids elsewhere on the page are not
             // invalidated.
             var selectedGrid = WM.NavigatedPage.FindName(gridName) as Grid;
@@ -2053,30 +2053,30 @@ namespace Belnedex.Brarerex.AcLoad7.Main
             {
               typeof(TextBox), 
               new BLoopControl[] { 
-                BLoopControl.設計条件_物件名称_テキストボックス,
-                BLoopControl.設計条件_建物場所_テキストボックス,
-                BLoopControl.設計条件_建物名称_テキストボックス,
-                BLoopControl.設計条件_屋外設計温湿度_乾球温度_テキストボックス,
-                BLoopControl.設計条件_空調温湿度_室温_テキストボックス,
-                BLoopControl.設計条件_通風回数_通風回数_テキストボックス,
-                BLoopControl.設計条件_固有条件_面積余裕率_テキストボックス,
-                BLoopControl.設計条件_固有条件_システム余裕率_テキストボックス,
+                BLoopControl.設計条件_件名,
+                BLoopControl.設計条件_所在地,
+                BLoopControl.設計条件_建物名称,
+                BLoopControl.設計条件_建物用途,
+                BLoopControl.設計条件_階数_地上,
+                BLoopControl.設計条件_階数_地下,
+                BLoopControl.設計条件_延床面積,
+                BLoopControl.設計条件_建物方位,
               }
             },
             {
               typeof(CheckBox), 
               new BLoopControl[] { 
-                BLoopControl.設計条件_暖房_冷房外壁_チェックボックス,
-                BLoopControl.設計条件_暖房_冷房屋根_チェックボックス,
-                BLoopControl.設計条件_夏期空調開始時の蓄熱部材及び家具_チェックボックス,
-                BLoopControl.設計条件_休憩時間等夜間_チェックボックス,
-                BLoopControl.設計条件_放射補正_チェックボックス,
+                BLoopControl.設計条件_鉄筋コンクリート造,
+                BLoopControl.設計条件_鉄骨鉄筋コンクリート造,
+                BLoopControl.設計条件_鉄骨造,
+                BLoopControl.設計条件_木造,
+                BLoopControl.設計条件_その他,
               }
             },
             {
               typeof(Slider), 
               new BLoopControl[] { 
-                BLoopControl.設計条件_システム効率_スライダー
+                BLoopControl.設計条件_建物方位_スライダー
               }
             },
           };
@@ -2087,7 +2087,7 @@ namespace Belnedex.Brarerex.AcLoad7.Main
         var structurepage = WM.Pages.OfType<GlassStructurePage>().FirstOrDefault();
 
         // リンク情報のテキストを修正
-        foreach (Label label in structurepage.FindChildren<Label>(Constant.BLoopControlName(BLoopControl.外壁_軸毎物体線表面方位_TextBlock_リンクボタン)))
+        foreach (Label label in structurepage.FindChildren<Label>(Constant.BLoopControlName(BLoopControl.構造体_BLoopメッセージ)))
         {
           // The link labels are reused to show the lock notice in red.
           label.Content = Constant.BLoopStructureMessage;
@@ -2102,30 +2102,30 @@ namespace Belnedex.Brarerex.AcLoad7.Main
             {
               typeof(TextBox),
               new BLoopControl[] {
-                BLoopControl.窓_軸毎表面方位_軸記号_テキストボックス,
+                BLoopControl.構造体_記号名,
               }
             },
             {
               typeof(Button),
               new BLoopControl[] { 
-                BLoopControl.窓_軸毎表面方位_物体追加ボタン,
-                BLoopControl.窓_軸毎表面方位_上へボタン,
-                BLoopControl.窓_軸毎表面方位_下へボタン,
-                BLoopControl.窓_軸毎表面方位_コピーボタン,
-                BLoopControl.窓_軸毎表面方位_貼り付けボタン,
+                BLoopControl.構造体_新規作成,
+                BLoopControl.構造体_ガラス種類の登録,
+                BLoopControl.構造体_構造体材料の登録,
+                BLoopControl.構造体_ユーザーデータ読込,
+                BLoopControl.構造体_ユーザーデータ登録,
               }
             },
             {
               typeof(ComboBox),
               new BLoopControl[] {
-                BLoopControl.窓_軸毎表面方位_窓面積の求め方_コンボボックス,
-                BLoopControl.窓_軸毎表面方位_ブラインド設定_コンボボックス,
+                BLoopControl.構造体_既定のひさし,
+                BLoopControl.構造体_既定のルーバー,
               }
             },
             {
               typeof(CheckBox),
               new BLoopControl[] {
-                BLoopControl.窓_外壁に含めない_チェックボックス,
+                BLoopControl.構造体_熱通過率Kを直接入力,
               }
             },
           };
@@ -2136,19 +2136,19 @@ namespace Belnedex.Brarerex.AcLoad7.Main
           new Dictionary<BLoopControl, int[]>
           {
             {
-              BLoopControl.窓_軸毎表面方位_窓面積の求め方_編集グリッド,
+              BLoopControl.構造体_記号一覧,
               null
             },
             {
-              BLoopControl.窓_軸毎表面方位_ブラインド設定_編集グリッド,
+              BLoopControl.構造体_ガラス種類_遮へい係数,
               null
             },
             {
-              BLoopControl.窓_軸毎表面方位_夏期日よけ_編集グリッド,
+              BLoopControl.構造体_構成材料,
               null
             },
             {
-              BLoopControl.窓_軸毎表面方位_窓面積の求め方_自然侵入負荷詳細入力_編集グリッド,
+              BLoopControl.構造体_熱通過率,
               null
             },
           };
@@ -2160,19 +2160,19 @@ namespace Belnedex.Brarerex.AcLoad7.Main
           new Dictionary<BLoopControl, string[]>
           {
             {
-              BLoopControl.窓_軸毎表面方位_窓面積の求め方_編集グリッド,
+              BLoopControl.構造体_記号一覧,
               new string[] {  "Paste", "RowDelete", "RowInsert", "RowPaste", "CellEdit" }
             },
             {
-              BLoopControl.窓_軸毎表面方位_ブラインド設定_編集グリッド,
+              BLoopControl.構造体_ガラス種類_遮へい係数,
               new string[] { "Delete", "Cut", "Paste", "CellEdit" }
             },
               {
-              BLoopControl.窓_軸毎表面方位_夏期日よけ_編集グリッド,
+              BLoopControl.構造体_構成材料,
               new string[] { "Delete", "Cut", "Paste","RowDelete", "RowInsert", "RowPaste", "CellEdit"}
             },
             {
-              BLoopControl.窓_軸毎表面方位_窓面積の求め方_自然侵入負荷詳細入力_編集グリッド,
+              BLoopControl.構造体_熱通過率,
               new string[] { "Delete", "Cut", "Paste", "CellEdit"}
             },
           };
@@ -2191,15 +2191,15 @@ namespace Belnedex.Brarerex.AcLoad7.Main
           new Dictionary<BLoopControl, int[]>
           {
             {
-              BLoopControl.室_室編集_室一覧_室行編集,
+              BLoopControl.室一覧_シート,
               new int[] { 0, 9 }
             },
             {
-              BLoopControl.室_室編集_室一覧_種行編集,
+              BLoopControl.室一覧_室情報,
               new int[] { 0, 8 }
             },
             {
-              BLoopControl.室_室編集_室一覧_室条件行編集,
+              BLoopControl.室一覧_室構造体,
               new int[] { 1, 2, 3, 4, 5, 6, 7 }
             },
           };
@@ -2212,11 +2212,11 @@ namespace Belnedex.Brarerex.AcLoad7.Main
           new Dictionary<BLoopControl, string[]>
           {
             {
-              BLoopControl.室_室編集_室一覧_室行編集,
+              BLoopControl.室一覧_シート,
               new string[] { "RowDelete", "RowInsert", "RowPaste"}
             },
             {
-              BLoopControl.室_室編集_室一覧_室条件行編集,
+              BLoopControl.室一覧_室構造体,
               new string[] { "RowDelete", "RowInsert", "RowPaste" }
             },
           };
@@ -2229,7 +2229,7 @@ namespace Belnedex.Brarerex.AcLoad7.Main
             {
               typeof(StackPanel),
               new BLoopControl[] {
-                BLoopControl.室_室編集_スタックパネル,
+                BLoopControl.室一覧_窓面積更新ボタン,
               }
             },
           };
@@ -2243,13 +2243,13 @@ namespace Belnedex.Brarerex.AcLoad7.Main
             {
               typeof(TextBox),
               new BLoopControl[] { 
-                BLoopControl.系統名,
+                BLoopControl.系統_名称,
               }
             },
             {
               typeof(TreeView),
               new BLoopControl[] { 
-                BLoopControl.系統一覧,
+                BLoopControl.系統_ツリー,
               }
             },
           };
@@ -2292,7 +2292,7 @@ namespace Belnedex.Brarerex.AcLoad7.Main
           var textboxs = page.FindChildren<TextBox>(name);
 
           /// 軸記号のテキストボックスは対象外
-          if (page.GetType().Equals(typeof(GlassStructurePage)) && name == Constant.BLoopControlName(BLoopControl.窓_軸毎表面方位_軸記号_テキストボックス))
+          if (page.GetType().Equals(typeof(GlassStructurePage)) && name == Constant.BLoopControlName(BLoopControl.構造体_記号名))
           {
             // On the window-and-structure page, text boxes bound to WindowRoofSymbolNameDc stay
             // editable.
@@ -2315,7 +2315,7 @@ namespace Belnedex.Brarerex.AcLoad7.Main
           var checkbox = page.FindChildren<CheckBox>(name);
 
           /// 軸記号のチェックボックスは対象外
-          if (page.GetType().Equals(typeof(GlassStructurePage)) && name == Constant.BLoopControlName(BLoopControl.窓_外壁に含めない_チェックボックス))
+          if (page.GetType().Equals(typeof(GlassStructurePage)) && name == Constant.BLoopControlName(BLoopControl.構造体_熱通過率Kを直接入力))
           {
             checkbox = checkbox.Where(item => !item.DataContext.GetType().Equals(typeof(WindowRoofSymbolNameDc))).ToList();
           }
@@ -2328,7 +2328,7 @@ namespace Belnedex.Brarerex.AcLoad7.Main
           var button = page.FindChildren<Button>(name);
 
           /// 軸記号のボタンは対象外
-          if (page.GetType().Equals(typeof(GlassStructurePage)) && name == Constant.BLoopControlName(BLoopControl.窓_軸毎表面方位_物体追加ボタン))
+          if (page.GetType().Equals(typeof(GlassStructurePage)) && name == Constant.BLoopControlName(BLoopControl.構造体_新規作成))
           {
             button = button.Where(item => !item.DataContext.GetType().Equals(typeof(WindowRoofSymbolNameDc))).ToList();
           }
@@ -2435,7 +2435,7 @@ namespace Belnedex.Brarerex.AcLoad7.Main
       var C1FlexGrids = page.FindChildren<C1FlexGrid>(name);
 
       /// 軸記号のグリッドは対象外
-      if (page.GetType().Equals(typeof(GlassStructurePage)) && name == Constant.BLoopControlName(BLoopControl.窓_軸毎表面方位_窓面積の求め方_編集グリッド))
+      if (page.GetType().Equals(typeof(GlassStructurePage)) && name == Constant.BLoopControlName(BLoopControl.構造体_記号一覧))
       {
         // The same exclusion applies to grids whose ItemType is WindowRoofSymbolNameDc.
         return C1FlexGrids.Where(item => !item.ItemType.Equals(typeof(WindowRoofSymbolNameDc))).ToList();
@@ -2469,7 +2469,7 @@ namespace Belnedex.Brarerex.AcLoad7.Main
           }
           // The window-area grid keeps its tab stop; the other grids are taken out of the tab
           // order.
-          if (controlDic.Key != BLoopControl.窓_軸毎表面方位_窓面積の求め方_編集グリッド)
+          if (controlDic.Key != BLoopControl.構造体_記号一覧)
           {
             // フォーカスを外す
             control.IsTabStop = false;

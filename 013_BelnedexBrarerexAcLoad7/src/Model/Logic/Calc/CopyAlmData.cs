@@ -187,7 +187,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc
                 int etdID = docData.EtdDistrict.ID;
                 // Only rows for the default room temperature are copied; ETD rows for other room
                 // temperatures stay out of the document.
-                docData.Etds = new List<Model.Entity.Etd>(masterData.Etds.FindAll(x => x.DistrictID == etdID && x.RoomTemp == ETDRoomTempType.Default));
+                docData.Etds = new List<Model.Entity.Etd>(masterData.Etds.FindAll(x => x.DistrictID == etdID && x.RoomTemp == ETDRoomTempType.室温26));
             }
             else if (docData.EtdDistrict.ID > 0 && docData.IsExistProgramVersion() == false)
             {
@@ -195,7 +195,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc
                 if (masterEt != null)
                 {
                     docData.EtdDistrict = ReflectionUtility.CopyInstance<Model.Entity.EtdDistrict>(masterEt, true);
-                    docData.Etds = new List<Model.Entity.Etd>(masterData.Etds.FindAll(x => x.DistrictID == masterEt.ID && x.RoomTemp == ETDRoomTempType.Default));
+                    docData.Etds = new List<Model.Entity.Etd>(masterData.Etds.FindAll(x => x.DistrictID == masterEt.ID && x.RoomTemp == ETDRoomTempType.室温26));
                 }
             }
 

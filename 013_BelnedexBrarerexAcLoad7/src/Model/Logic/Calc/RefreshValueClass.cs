@@ -3,6 +3,7 @@ using Belnedex.Brarerex.AcLoad7.Model.Entity;
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using AlriDex.Common.Logging.Microsoft.Extensions.Logging;
 
 namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc
 {
@@ -51,7 +52,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc
                     for (int timeIndex = 0; timeIndex < 4; timeIndex++)
                     {
                         // 通年は6~12時分のデータは登録しない
-                        if (season == SeasonType.AllYear && timeIndex > 1)
+                        if (season == SeasonType.冬期 && timeIndex > 1)
                         {
                             // AllYear stops after index 1, so it only ever has two rows.
                             break;
@@ -246,15 +247,15 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc
                 {
                     // Automatic search looks up the correction factor by heat source type and
                     // ceiling height. Any other condition clears the searched value.
-                    case CeilingTempCorrectionConditionType.AutoSearchIllumination:
+                    case CeilingTempCorrectionConditionType.温水暖房補正:
                         room.CeilingTempCorrectionCoefSearch =
-                            this.master.CeilingTempRevise_GetRate(CeilingTempReviseHeatType.Luminous, room.CeilingHeight);
+                            this.master.CeilingTempRevise_GetRate(CeilingTempReviseHeatType.温水暖房, room.CeilingHeight);
 
                         break;
 
-                    case CeilingTempCorrectionConditionType.AutoSearchHuman:
+                    case CeilingTempCorrectionConditionType.蒸気暖房補正:
                         room.CeilingTempCorrectionCoefSearch =
-                            this.master.CeilingTempRevise_GetRate(CeilingTempReviseHeatType.Human, room.CeilingHeight);
+                            this.master.CeilingTempRevise_GetRate(CeilingTempReviseHeatType.蒸気暖房, room.CeilingHeight);
 
                         break;
 
@@ -277,12 +278,12 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc
                 room.IndoorConditionWinterCorrectedX = room.IndoorConditionWinterX;
 
                 // 天井内補正
-                if (room.CeilingTempCorrectionCondition != CeilingTempCorrectionConditionType.DontCalc)
+                if (room.CeilingTempCorrectionCondition != CeilingTempCorrectionConditionType.補正しない)
                 {
                     decimal db = room.IndoorConditionWinterCorrectedDB ?? 0;
                     decimal cf = 0;
 
-                    if (room.CeilingTempCorrectionCondition == CeilingTempCorrectionConditionType.ManualInput)
+                    if (room.CeilingTempCorrectionCondition == CeilingTempCorrectionConditionType.補正値直接入力)
                     {
                         cf = room.CeilingTempCorrectionCoefDirectInput ?? 0;
                     }
@@ -344,14 +345,14 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc
         {
             foreach (RoomStructure wallItem in room.RoomStructures)
             {
-                if (wallItem.StructureType == Belnedex.CommonEntity.Building.ComponentTypes.Window)
+                if (wallItem.StructureType == Belnedex.CommonEntity.Building.ComponentTypes.窓ガラス)
                 {
                     decimal airVolume = 0;
 
                     foreach (SeasonType season in Enum.GetValues(typeof(SeasonType)))
                     {
                         //--- 判定
-                        if(room.DraftLoadSashDirection == SashDraftDirectionType.Standard)
+                        if(room.DraftLoadSashDirection == SashDraftDirectionType.最多風向の影響方位)
                         {
 
                             // The sash direction flag is recalculated only in Standard mode. Other
@@ -364,7 +365,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc
                             // AllSummer results go to the summer fields. Every other season writes
                             // the winter fields, so the last season enumerated decides the final
                             // winter value.
-                            if (season == SeasonType.AllSummer)
+                            if (season == SeasonType.夏期)
                             {
                                 wallItem.SummerCalcCategory = flag;
                             }
@@ -381,7 +382,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc
                                 ((wallItem.Total ?? 0) * (wallItem.AirVolumePerArea(season) ?? 0))
                                 , MidpointRounding.AwayFromZero);
 
-                            if (season == SeasonType.AllSummer)
+                            if (season == SeasonType.夏期)
                             {
                                 wallItem.SummerAirVolume = airVolume;
                             }
@@ -394,7 +395,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc
                             // WinterCalcCategory is set. That flag is the value from the
                             // Standard-direction check in this loop, or the existing value
                             // otherwise.
-                            if (season == SeasonType.AllYear && wallItem.WinterCalcCategory)
+                            if (season == SeasonType.冬期 && wallItem.WinterCalcCategory)
                             {
                                 totalWinterAirVolume = totalWinterAirVolume + airVolume;
                             }
@@ -405,7 +406,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc
                 {
                     // Non-window structures have no draft, so their sash type is reset and all
                     // draft airflow values are cleared.
-                    wallItem.DraftSash = SashDefaultType.AirSuction;
+                    wallItem.DraftSash = SashDefaultType.直接入力;
 
                     wallItem.SummerAirVolumePerArea = null;
                     wallItem.SummerAirVolume = null;
@@ -441,7 +442,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc
 
                 //XO
                 Entity.OutdoorConditionByTime calcOutdoorConditionBytime = this.document.ReadOutdoorConditionByTime(
-                                            SeasonType.AllYear, 0, room.AllTimeAirconIsCalc);
+                                            SeasonType.冬期, 0, room.AllTimeAirconIsCalc);
 
                 decimal DBO = calcOutdoorConditionBytime.DB ?? 0m;
                 decimal XO = calcOutdoorConditionBytime.X ?? 0m;
@@ -502,7 +503,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc
                 if (room.OutdoorAirIsCalc)
                 {
                     //外気の到達エンタルピー
-                    decimal OutdoorAirOutputRate = AlriDex.Common.ConvertUtility.ToDecimal(room.OutdoorAirRate(SeasonType.AllYear)) / 100m;
+                    decimal OutdoorAirOutputRate = AlriDex.Common.ConvertUtility.ToDecimal(room.OutdoorAirRate(SeasonType.冬期)) / 100m;
                     // This is the enthalpy the outdoor air reaches after the given percentage of
                     // the gap to the indoor enthalpy is recovered. For example, with HO 10, HIN 40
                     // and a rate of 60, the result is 10 - 0.6 × (10 - 40) = 28.

@@ -33,23 +33,23 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.DesignCondition
         public override BuildingStructureTypes BuildingStructureType { get; set; }
         public bool IsReinforcedConcrete
         {
-            get { return IsBuildingStructureBit(BuildingStructureTypes.ReinforcedConcrete); }
-            set { SetBuildingStructureBit(BuildingStructureTypes.ReinforcedConcrete, value); }
+            get { return IsBuildingStructureBit(BuildingStructureTypes.鉄筋コンクリート造); }
+            set { SetBuildingStructureBit(BuildingStructureTypes.鉄筋コンクリート造, value); }
         }
         public bool IsSteelReinforcedConcrete
         {
-            get { return IsBuildingStructureBit(BuildingStructureTypes.SteelReinforcedConcrete); }
-            set { SetBuildingStructureBit(BuildingStructureTypes.SteelReinforcedConcrete, value); }
+            get { return IsBuildingStructureBit(BuildingStructureTypes.鉄骨鉄筋コンクリート造); }
+            set { SetBuildingStructureBit(BuildingStructureTypes.鉄骨鉄筋コンクリート造, value); }
         }
         public  bool IsSteelFrame
         {
-            get { return IsBuildingStructureBit(BuildingStructureTypes.SteelFrame); }
-            set { SetBuildingStructureBit(BuildingStructureTypes.SteelFrame, value); }
+            get { return IsBuildingStructureBit(BuildingStructureTypes.鉄骨造); }
+            set { SetBuildingStructureBit(BuildingStructureTypes.鉄骨造, value); }
         }
         public  bool IsWooden
         {
-            get { return IsBuildingStructureBit(BuildingStructureTypes.Wooden); }
-            set { SetBuildingStructureBit(BuildingStructureTypes.Wooden, value); }
+            get { return IsBuildingStructureBit(BuildingStructureTypes.木造); }
+            set { SetBuildingStructureBit(BuildingStructureTypes.木造, value); }
         }
         /// <summary>
         /// Only IsOther raises PropertyChanged. Changes through the other flags, or to
@@ -57,8 +57,8 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.DesignCondition
         /// </summary>
         public bool IsOther
         {
-            get { return IsBuildingStructureBit(BuildingStructureTypes.Other); }
-            set { SetBuildingStructureBit(BuildingStructureTypes.Other, value);
+            get { return IsBuildingStructureBit(BuildingStructureTypes.その他); }
+            set { SetBuildingStructureBit(BuildingStructureTypes.その他, value);
                 NotifyPropertyChanged(nameof(IsOther));
             }
         }

@@ -1,15 +1,11 @@
 using Belnedex.ExBook.AS;
 using Belnedex.Brarerex.AcLoad7.Common;
-using Belnedex.Brarerex.AcLoad7.Model.Database;
 using Belnedex.Brarerex.AcLoad7.Model.Entity;
 using Belnedex.Brarerex.AcLoad7.Presentation.Content.DesignCondition;
-using Belnedex.Brarerex.AcLoad7.Presentation.Content.DesignCondition.Struct;
-using Belnedex.Brarerex.AcLoad7.Presentation.Content.DestFolderCondition;
 using AlriDex.Common;
 using AlriDex.Common.Logging;
 using AlriDex.Common.Logging.Microsoft.Extensions.Logging;
 using AlriDex.WPF;
-using AlriDex.WPF.Controls;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -2,25 +2,17 @@ using C1.WPF.FlexGrid;
 using Belnedex.CommonEntity;
 using Belnedex.Brarerex.AcLoad7.Common;
 using Belnedex.Brarerex.AcLoad7.Model;
-using Belnedex.Brarerex.Common.Data;
 using AlriDex.Common;
 using AlriDex.Common.Logging;
 using AlriDex.Common.Logging.Microsoft.Extensions.Logging;
 using AlriDex.WPF;
 using AlriDex.WPF.C1;
-using AlriDex.WPF.Controls;
-using AlriDex.WPF.Converters;
 using System;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Controls.Primitives;
-using C1.WPF.FlexGrid.Theming;
-using C1.WPF.I18N;
-using AlriDex.Common.Validation;
-using SearchSpace = Belnedex.Brarerex.AcLoad7.Common.SearchSpace;
-using TeikyoWallJudge = Belnedex.Brarerex.AcLoad7.Common.TeikyoWallJudge;
 using System.Reflection;
 namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.DistrictData
 {

@@ -1,4 +1,3 @@
-using AlriDex.Common.BrarerexAL;
 using Belnedex.Brarerex.AcLoad7.Model;
 using Belnedex.Brarerex.AcLoad7.Model.Entity;
 using Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure;
@@ -162,8 +161,8 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.DistrictData
             }
         }
 
-        public bool IsTemp26 => SelectedRoomTemp.Value == ETDRoomTempType.FixedValue26;
-        public bool IsTemp28 => SelectedRoomTemp.Value == ETDRoomTempType.FixedValue28;
+        public bool IsTemp26 => SelectedRoomTemp.Value == ETDRoomTempType.室温26;
+        public bool IsTemp28 => SelectedRoomTemp.Value == ETDRoomTempType.室温28;
         #endregion
 
         #region 表示制御に関する要素

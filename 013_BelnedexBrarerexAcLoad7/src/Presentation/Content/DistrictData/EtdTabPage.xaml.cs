@@ -2,7 +2,6 @@ using C1.WPF.FlexGrid;
 using Belnedex.Brarerex.AcLoad7.Common;
 using Belnedex.Brarerex.AcLoad7.Model;
 using Belnedex.Brarerex.AcLoad7.Model.Entity;
-using Belnedex.Brarerex.AcLoad7.Presentation.Content.CoolLoad;
 using Belnedex.Brarerex.AcLoad7.Presentation.Content.DesignCondition;
 using AlriDex.Common;
 using AlriDex.Common.Logging;
@@ -322,7 +321,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.DistrictData
 
                 if (bl)
                 {
-                    var selectedtemp = new EnumValueNameDc<ETDRoomTempType>() { Value = temp };
+                    var selectedtemp = new GlassStructure.EnumValueNameDc<ETDRoomTempType>() { Value = temp };
                     BM.PageData.DistrictData.EtdDistrictBindData.SelectedRoomTemp = selectedtemp;
                 }
                 setBtnEnable(bl ? PresentationUtility.ControlState.selectUser : PresentationUtility.ControlState.selectMaster);
@@ -707,9 +706,9 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.DistrictData
         /// 編集状態の選択アイテムを取得
         /// </summary>
         /// <returns>編集状態の選択アイテム</returns>
-        private DesignDistrict getNewDesignDistrictSelectedItem()
+        private Model.Entity.DesignDistrict getNewDesignDistrictSelectedItem()
         {
-            DesignDistrict newSelectedItem = new DesignDistrict();
+            Model.Entity.DesignDistrict newSelectedItem = new Model.Entity.DesignDistrict();
             BM.PageData.DistrictData.DesignDistrictBindData.DesignDistrictSelectedItem.OverrideDifferentValueProperty(newSelectedItem);
             newSelectedItem.ID = -1;
             return newSelectedItem;
@@ -768,7 +767,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.DistrictData
             // never alters the stored one.
             if (BM.PageData.DistrictData.DesignDistrictBindData.DesignDistrictSelectedItem.ID != -1)
             {
-                DesignDistrict newDesignDistrictSelectedItem = new DesignDistrict();
+                Model.Entity.DesignDistrict newDesignDistrictSelectedItem = new Model.Entity.DesignDistrict();
                 newDesignDistrictSelectedItem = getNewDesignDistrictSelectedItem();
                 BM.PageData.DistrictData.DesignDistrictBindData.DesignDistrictSelectedItem = null;
                 BM.PageData.DistrictData.DesignDistrictBindData.DesignDistrictSelectedItem = newDesignDistrictSelectedItem;

@@ -1,4 +1,4 @@
-using Belnedex.CommonEntity.Building;
+using static Belnedex.CommonEntity.Building;
 using Belnedex.Brarerex.AcLoad7.Model;
 using System.Runtime.Serialization;
 using Belnedex.Brarerex.AcLoad7.Model.Entity;

@@ -559,9 +559,9 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.DistrictData
         /// 選択中の設計地区を複製した未登録の地区を取得する
         /// </summary>
         /// <returns>未登録の設計地区</returns>
-        private DesignDistrict getNewDesignDistrictSelectedItem()
+        private Model.Entity.DesignDistrict getNewDesignDistrictSelectedItem()
         {
-            var newItem = new DesignDistrict();
+            var newItem = new Model.Entity.DesignDistrict();
             ReflectionUtility.OverrideDifferentValueProperty(BM.PageData.DistrictData.DesignDistrictBindData.DesignDistrictSelectedItem, newItem);
             newItem.ID = -1;
             return newItem;
@@ -606,7 +606,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.DistrictData
             // pointing it at this glass set does not change the stored design district.
             if (BM.PageData.DistrictData.DesignDistrictBindData.DesignDistrictSelectedItem.ID != -1)
             {
-                var newItem = new DesignDistrict();
+                var newItem = new Model.Entity.DesignDistrict();
                 newItem = getNewDesignDistrictSelectedItem();
                 BM.PageData.DistrictData.DesignDistrictBindData.DesignDistrictSelectedItem = null;  //新しいオブジェクトを入力しているようにみえる
                 BM.PageData.DistrictData.DesignDistrictBindData.DesignDistrictSelectedItem = newItem;  //新しいオブジェクトを入力しているようにみえる

@@ -97,7 +97,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.DistrictData
           timeIndex9 = value;
           // Shared data is written before the change notification, so PropertyChanged handlers
           // already see the copied value.
-          SetOutdoorConditionBindData(CalcTimeType.TimeIndex9);
+          SetOutdoorConditionBindData(CalcTimeType.夏期_9);
           NotifyPropertyChanged(nameof(TimeIndex9));
         }
       }
@@ -145,7 +145,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.DistrictData
         if (timeIndex12 != value)
         {
           timeIndex12 = value;
-          SetOutdoorConditionBindData(CalcTimeType.TimeIndex12);
+          SetOutdoorConditionBindData(CalcTimeType.夏期_12);
           NotifyPropertyChanged(nameof(TimeIndex12));
         }
       }
@@ -189,7 +189,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.DistrictData
         if (timeIndex14 != value)
         {
           timeIndex14 = value;
-          SetOutdoorConditionBindData(CalcTimeType.TimeIndex14);
+          SetOutdoorConditionBindData(CalcTimeType.夏期_14);
           NotifyPropertyChanged(nameof(TimeIndex14));
         }
       }
@@ -233,7 +233,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.DistrictData
         if (timeIndex16 != value)
         {
           timeIndex16 = value;
-          SetOutdoorConditionBindData(CalcTimeType.TimeIndex16);
+          SetOutdoorConditionBindData(CalcTimeType.夏期_16);
           NotifyPropertyChanged(nameof(TimeIndex16));
         }
       }
@@ -280,7 +280,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.DistrictData
         seasonWintear = value;
         if (seasonWintear != null)
         {
-          SetOutdoorConditionBindData(CalcTimeType.Season);
+          SetOutdoorConditionBindData(CalcTimeType.冬期);
         }
         NotifyPropertyChanged(nameof(SeasonWintear));
       }
@@ -325,7 +325,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.DistrictData
         if (seasonWintearNight != null)
         {
           // Index 1 selects the Night field of the shared item.
-          SetOutdoorConditionBindData(CalcTimeType.Season, 1);
+          SetOutdoorConditionBindData(CalcTimeType.冬期, 1);
         }
         NotifyPropertyChanged(nameof(SeasonWintearNight));
       }
@@ -364,20 +364,20 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.DistrictData
         case RowType.乾球温度:
           switch (type)
           {
-            case CalcTimeType.TimeIndex9:
+            case CalcTimeType.夏期_9:
               // Count was checked above, so FirstOrDefault yields the list's first element.
               items.FirstOrDefault().SummerDBAt09 = TimeIndex9;
               break;
-            case CalcTimeType.TimeIndex12:
+            case CalcTimeType.夏期_12:
               items.FirstOrDefault().SummerDBAt12 = TimeIndex12;
               break;
-            case CalcTimeType.TimeIndex14:
+            case CalcTimeType.夏期_14:
               items.FirstOrDefault().SummerDBAt14 = TimeIndex14;
               break;
-            case CalcTimeType.TimeIndex16:
+            case CalcTimeType.夏期_16:
               items.FirstOrDefault().SummerDBAt16 = TimeIndex16;
               break;
-            case CalcTimeType.Season:
+            case CalcTimeType.冬期:
               // 0 writes the winter max-of-day field. Any other index writes the Night field.
               if (timeIndex == 0)
               {
@@ -398,19 +398,19 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.DistrictData
         case RowType.絶対湿度:
           switch (type)
           {
-            case CalcTimeType.TimeIndex9:
+            case CalcTimeType.夏期_9:
               items.FirstOrDefault().SummerXAt09 = TimeIndex9;
               break;
-            case CalcTimeType.TimeIndex12:
+            case CalcTimeType.夏期_12:
               items.FirstOrDefault().SummerXAt12 = TimeIndex12;
               break;
-            case CalcTimeType.TimeIndex14:
+            case CalcTimeType.夏期_14:
               items.FirstOrDefault().SummerXAt14 = TimeIndex14;
               break;
-            case CalcTimeType.TimeIndex16:
+            case CalcTimeType.夏期_16:
               items.FirstOrDefault().SummerXAt16 = TimeIndex16;
               break;
-            case CalcTimeType.Season:
+            case CalcTimeType.冬期:
               if (timeIndex == 0)
               {
                 items.FirstOrDefault().WinterX = SeasonWintear;
@@ -430,19 +430,19 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.DistrictData
         case RowType.相対温度:
           switch (type)
           {
-            case CalcTimeType.TimeIndex9:
+            case CalcTimeType.夏期_9:
               items.FirstOrDefault().SummerRHAt09 = TimeIndex9;
               break;
-            case CalcTimeType.TimeIndex12:
+            case CalcTimeType.夏期_12:
               items.FirstOrDefault().SummerRHAt12 = TimeIndex12;
               break;
-            case CalcTimeType.TimeIndex14:
+            case CalcTimeType.夏期_14:
               items.FirstOrDefault().SummerRHAt14 = TimeIndex14;
               break;
-            case CalcTimeType.TimeIndex16:
+            case CalcTimeType.夏期_16:
               items.FirstOrDefault().SummerRHAt16 = TimeIndex16;
               break;
-            case CalcTimeType.Season:
+            case CalcTimeType.冬期:
               if (timeIndex == 0)
               {
                 items.FirstOrDefault().WinterRH = SeasonWintear;
@@ -462,19 +462,19 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.DistrictData
         case RowType.比エンタルピー:
           switch (type)
           {
-            case CalcTimeType.TimeIndex9:
+            case CalcTimeType.夏期_9:
               items.FirstOrDefault().SummerHAt09 = TimeIndex9;
               break;
-            case CalcTimeType.TimeIndex12:
+            case CalcTimeType.夏期_12:
               items.FirstOrDefault().SummerHAt12 = TimeIndex12;
               break;
-            case CalcTimeType.TimeIndex14:
+            case CalcTimeType.夏期_14:
               items.FirstOrDefault().SummerHAt14 = TimeIndex14;
               break;
-            case CalcTimeType.TimeIndex16:
+            case CalcTimeType.夏期_16:
               items.FirstOrDefault().SummerHAt16 = TimeIndex16;
               break;
-            case CalcTimeType.Season:
+            case CalcTimeType.冬期:
               if (timeIndex == 0)
               {
                 items.FirstOrDefault().WinterH = SeasonWintear;
@@ -493,19 +493,19 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.DistrictData
         case RowType.湿球温度:
           switch (type)
           {
-            case CalcTimeType.TimeIndex9:
+            case CalcTimeType.夏期_9:
               items.FirstOrDefault().SummerWBAt09 = TimeIndex9;
               break;
-            case CalcTimeType.TimeIndex12:
+            case CalcTimeType.夏期_12:
               items.FirstOrDefault().SummerWBAt12 = TimeIndex12;
               break;
-            case CalcTimeType.TimeIndex14:
+            case CalcTimeType.夏期_14:
               items.FirstOrDefault().SummerWBAt14 = TimeIndex14;
               break;
-            case CalcTimeType.TimeIndex16:
+            case CalcTimeType.夏期_16:
               items.FirstOrDefault().SummerWBAt16 = TimeIndex16;
               break;
-            case CalcTimeType.Season:
+            case CalcTimeType.冬期:
               if (timeIndex == 0)
               {
                 items.FirstOrDefault().WinterWB = SeasonWintear;

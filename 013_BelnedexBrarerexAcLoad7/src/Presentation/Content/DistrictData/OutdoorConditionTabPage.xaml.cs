@@ -1,25 +1,13 @@
 using C1.WPF.FlexGrid;
 using AlriDex.Common;
-using AlriDex.Common.CommonUtility;
 using AlriDex.Common.Logging;
 using AlriDex.Common.Logging.Microsoft.Extensions.Logging;
 using AlriDex.WPF;
-using Belnedex.CommonEntity.Building;
+using static Belnedex.CommonEntity.Building;
 using Belnedex.Brarerex.AcLoad7.Common;
 using Belnedex.Brarerex.AcLoad7.Model.Entity;
 using Belnedex.Brarerex.AcLoad7.Presentation.Content.DesignCondition;
-using Belnedex.Brarerex.AcLoad7.Presentation.Content.DevelopmentId;
 using Belnedex.Brarerex.AcLoad7.Presentation.Content.DistrictData;
-using Belnedex.Brarerex.AcLoad7.Presentation.Content.GridDc;
-using Belnedex.Brarerex.AcLoad7.Presentation.Content.LoadCalculation;
-using Belnedex.Brarerex.AcLoad7.Presentation.Content.LoadResult;
-using Belnedex.Brarerex.AcLoad7.Presentation.Content.OutputReview;
-using Belnedex.Brarerex.AcLoad7.Presentation.Content.ProjectInformation;
-using Belnedex.Brarerex.AcLoad7.Presentation.Content.QuickReference;
-using Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomCondition;
-using Belnedex.Brarerex.AcLoad7.Presentation.Content.ScheduledOperationPattern;
-using Belnedex.Brarerex.AcLoad7.Presentation.Content.StandardFloorAssignment;
-using Belnedex.Brarerex.AcLoad7.Presentation.Content.SystemSpecification;
 using static Belnedex.Brarerex.AcLoad7.Presentation.PresentationUtility;
 using System;
 using System.Collections.Generic;
@@ -182,7 +170,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.DistrictData
             foreach (DirectionTypes value in Enum.GetValues(typeof(DirectionTypes)))
             {
                 //「該当方位なし」と「表面積最大」の場合は、コンボボックスから外す
-                if (value == DirectionTypes.NonCorresponding || value == DirectionTypes.BiggestArea) continue;
+                if (value == DirectionTypes.なし || value == DirectionTypes.表面積最大) continue;
                 dict[value] = Enum.GetName(typeof(DirectionTypes), value);
             }
             //符帳
@@ -834,9 +822,9 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.DistrictData
         /// <summary>
         /// 設計用地域の新規選択項目クラスを作成
         /// </summary>
-        private DesignDistrict getNewDesignDistrictSelectedItem()
+        private Model.Entity.DesignDistrict getNewDesignDistrictSelectedItem()
         {
-            var newSelectedItem = new DesignDistrict();
+            var newSelectedItem = new Model.Entity.DesignDistrict();
             BM.PageData.DistrictData.DesignDistrictBindData.DesignDistrictSelectedItem.OverrideDifferentValueProperty(newSelectedItem);
             newSelectedItem.ID = ModelUtility.NewId;
 
@@ -887,7 +875,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.DistrictData
             // existing copy.
             if (BM.PageData.DistrictData.DesignDistrictBindData.DesignDistrictSelectedItem.ID != ModelUtility.NewId)
             {
-                var newSelectedItem = new DesignDistrict();
+                var newSelectedItem = new Model.Entity.DesignDistrict();
                 newSelectedItem = getNewDesignDistrictSelectedItem();
                 // Cleared first so the design-district bindings see a change before the NewId copy
                 // is set.

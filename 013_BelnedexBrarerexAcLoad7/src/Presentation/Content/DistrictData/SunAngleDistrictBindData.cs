@@ -1,4 +1,3 @@
-using AlriDex.Common.BrarerexAL;
 using Belnedex.Brarerex.AcLoad7.Model.Entity;
 using AlriDex.WPF;
 using System.Collections.ObjectModel;

@@ -654,9 +654,9 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.DistrictData
         /// 設計地区画面の選択リストを初期状態にします。
         /// </summary>
         /// <returns>選択リストの初期状態(地区名,太陽高度方位）</returns>
-        private DesignDistrict getNewDesignDistrictSelectedItem()
+        private Model.Entity.DesignDistrict getNewDesignDistrictSelectedItem()
         {
-            var newItem = new DesignDistrict();
+            var newItem = new Model.Entity.DesignDistrict();
             BM.PageData.DistrictData.DesignDistrictBindData.DesignDistrictSelectedItem.OverrideDifferentValueProperty(newItem);
             // ID -1 tells the design-condition screen that its district no longer matches a stored
             // one.
@@ -710,7 +710,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.DistrictData
 
             if (BM.PageData.DistrictData.DesignDistrictBindData.DesignDistrictSelectedItem.ID != -1)
             {
-                var nullDistrict = new DesignDistrict();
+                var nullDistrict = new Model.Entity.DesignDistrict();
                 nullDistrict = getNewDesignDistrictSelectedItem();
                 // Assigning null first makes bindings on the design-condition screen refresh even
                 // if the new item compares equal.

@@ -733,9 +733,9 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.DistrictData
             return newSelectedItem;
         }
 
-        private DesignDistrict getNewDesignDistrictSelectedItem()
+        private Model.Entity.DesignDistrict getNewDesignDistrictSelectedItem()
         {
-            DesignDistrict newSelectedItem = new DesignDistrict();
+            Model.Entity.DesignDistrict newSelectedItem = new Model.Entity.DesignDistrict();
             // Same as getNewSelectedItem, but for the design-district selection.
             ReflectionUtility.OverrideDifferentValueProperty(BM.PageData.DistrictData.DesignDistrictBindData.DesignDistrictSelectedItem, newSelectedItem);
             newSelectedItem.ID = -1;
@@ -791,7 +791,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.DistrictData
             //設計条件を意図して編集可能なdistを作成する
             if (BM.PageData.DistrictData.DesignDistrictBindData.DesignDistrictSelectedItem.ID != -1)
             {
-                var newSelectedItem = new DesignDistrict();
+                var newSelectedItem = new Model.Entity.DesignDistrict();
                 newSelectedItem = getNewDesignDistrictSelectedItem();
                 BM.PageData.DistrictData.DesignDistrictBindData.DesignDistrictSelectedItem = null;
                 BM.PageData.DistrictData.DesignDistrictBindData.DesignDistrictSelectedItem = newSelectedItem;

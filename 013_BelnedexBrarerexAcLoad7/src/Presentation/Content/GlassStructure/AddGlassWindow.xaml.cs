@@ -2,7 +2,6 @@ using C1.WPF.FlexGrid;
 using AlriDex.Common;
 using AlriDex.Common.Logging;
 using AlriDex.Common.Logging.Microsoft.Extensions.Logging;
-using AlriDex.WPF.Common;
 using Belnedex.CommonEntity;
 using Belnedex.Brarerex.AcLoad7.Common;
 using Belnedex.Brarerex.AcLoad7.Model.Entity;

@@ -12,7 +12,7 @@ using System.Windows;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using Belnedex.CommonEntity;
-using Belnedex.CommonEntity.Building;
+using static Belnedex.CommonEntity.Building;
 using Belnedex.Brarerex.AcLoad7.Common;
 using Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist;
 using Belnedex.Brarerex.AcLoad7.Model.Entity;
@@ -223,7 +223,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
                 if (!string.IsNullOrEmpty(pasteRow.Name))
                 {
                     pasteRow.ID = GlassStructure.GetNewGlassStructureID();
-                    pasteRow.Name = GlassStructure.GetUniqueName(ComponentTypes.Glass, pasteRow.Name);
+                    pasteRow.Name = GlassStructure.GetUniqueName(ComponentTypes.窓ガラス, pasteRow.Name);
                 }
 
                 //貼り付け先の行挿入。

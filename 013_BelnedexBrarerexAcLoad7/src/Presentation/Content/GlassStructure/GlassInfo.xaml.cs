@@ -1,13 +1,8 @@
 using C1.WPF;
 using C1.WPF.FlexGrid;
-using AlriDex.Utility.Log;
 using AlriDex.WPF;
 using Belnedex.Brarerex.AcLoad7.Common;
-using Belnedex.Brarerex.AcLoad7.Common.Wpf;
 using Belnedex.Brarerex.AcLoad7.Model;
-using Belnedex.Brarerex.AcLoad7.Model.Reports;
-using Belnedex.Brarerex.AcLoad7.Presentation.Window.Common;
-using Belnedex.Brarerex.AcLoad7.Presentation.Window.Main;
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
@@ -110,7 +105,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
             // set below is what the box shows.
             if (!(this.DataContext is GlassSymbolNameDc schema))
                 return;
-            schema.Name = GlassStructure.GetUniqueName(Belnedex.CommonEntity.Building.ComponentTypes.GLASS);
+            schema.Name = GlassStructure.GetUniqueName(Belnedex.CommonEntity.Building.ComponentTypes.窓ガラス);
             // Flags the page data as changed, because assigning Name here does not pass through
             // user input.
             WM.IsViewPageDataContextChanged = true;

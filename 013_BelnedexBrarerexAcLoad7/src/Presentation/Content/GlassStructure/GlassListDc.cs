@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using System.ComponentModel;
-using Belnedex.Brarerex.AcLoad7.Presentation.Content.Common;
-using Belnedex.Brarerex.AcLoad7.Presentation.Content.ModelView;
 
 namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
 {

@@ -247,7 +247,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
                 {
                     // The width applies only to the vertical layout of the shading tab. The log
                     // line below is written in either case.
-                    if (((WindowRoofListDc)windowRoof.DataContext).ViewType == Model.ViewType.Vertical)
+                    if (((WindowRoofListDc)windowRoof.DataContext).ViewType == Model.ViewType.ページ表示)
                     {
                         windowRoof.grdWindowRoof.ColumnDefinitions[0].Width = new GridLength(value.Value);
                     }

@@ -1,4 +1,4 @@
-using Belnedex.CommonEntity.Building;
+using static Belnedex.CommonEntity.Building;
 using Belnedex.Brarerex.AcLoad7.Model;
 using Belnedex.Brarerex.AcLoad7.Model.Entity;
 using AlriDex.WPF;
@@ -62,7 +62,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
                     if (string.IsNullOrWhiteSpace(base.Name) && string.IsNullOrWhiteSpace(value)) return;
 
                     //記号名がすでに存在していた場合はアボート
-                    if (GlassStructure.IsNameExists(ComponentTypes.窓, value)) return;
+                    if (GlassStructure.IsNameExists(ComponentTypes.窓ガラス, value)) return;
 
                     // This runs before base.Name is assigned, so the blank-name check still sees
                     // the old value. The defaults are applied only on the first real name.
@@ -358,7 +358,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
 
                 if (GlassStructure.DoCheck)
                 {
-                    SummerK = getGlassK(SeasonType.Summer, (BlindExistType?)value);
+                    SummerK = getGlassK(SeasonType.夏期, (BlindExistType?)value);
 
                     // A null type is persisted as 0 ("なし"). When DoCheck is off, neither K nor the
                     // persisted type is updated.
@@ -439,7 +439,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
 
                 if (GlassStructure.DoCheck)
                 {
-                    WinterK = getGlassK(SeasonType.Winter, (BlindExistType?)value);
+                    WinterK = getGlassK(SeasonType.冬期, (BlindExistType?)value);
                     base.WinterGlassKType = (BlindExistType)value.GetValueOrDefault(0);
                     notifyPropertyChanged("WinterGlassKType");
                     notifyPropertyChanged("WinterKType");
@@ -542,7 +542,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
         /// </summary>
         [ScriptIgnore]
         [IgnoreDataMember]
-        public string StructureIcon { get; set; } = PresentationUtility.GetStructureIconFullPath(ComponentTypes.窓);
+        public string StructureIcon { get; set; } = PresentationUtility.GetStructureIconFullPath(ComponentTypes.窓ガラス);
         #endregion
         #endregion
 
@@ -563,7 +563,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
         {
             GlassID = null;
             NetGlassRate = 1;
-            StructureKind = ComponentTypes.窓;
+            StructureKind = ComponentTypes.窓ガラス;
 
             // This stays -1 until the first name entry sets it to 0, except in base-set editing.
             DefaultWindowRoofID = -1;
@@ -627,10 +627,10 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
                     case BlindType.なし:
                         this.BlindSCAsClose = null;
                         break;
-                    case BlindType.薄色:
+                    case BlindType.明色:
                         this.BlindSCAsClose = findGlass.LightColorBlindSC;
                         break;
-                    case BlindType.濃色:
+                    case BlindType.中間色:
                         this.BlindSCAsClose = findGlass.NeutralColorBlindSC;
                         break;
                 }
@@ -644,27 +644,27 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
                     switch (blindType)
                     {
                         case BlindType.なし:
-                            base.SummerGlassKType = BlindExistType.なし;
-                            base.WinterGlassKType = BlindExistType.なし;
+                            base.SummerGlassKType = BlindExistType.ガラスのみ;
+                            base.WinterGlassKType = BlindExistType.ガラスのみ;
                             // The backing fields are written directly so that the SummerKType and
                             // WinterKType setters do not recalculate K from the old GlassNo. K is
                             // recalculated from findGlass just below.
                             this.summerKType = 0;
                             this.winterKType = 0;
                             break;
-                        case BlindType.薄色:
-                        case BlindType.濃色:
+                        case BlindType.明色:
+                        case BlindType.中間色:
                             // With a blind, the defaults are summer "あり" and winter "なし". They
                             // apply only when coming from no blind or when that season has no type
                             // yet.
                             if (this.BlindType == BlindType.なし || !this.SummerKType.HasValue)
                             {
-                                base.SummerGlassKType = BlindExistType.あり;
+                                base.SummerGlassKType = BlindExistType.ブラインドあり;
                                 this.summerKType = 1;
                             }
                             if (this.BlindType == BlindType.なし || !this.WinterKType.HasValue)
                             {
-                                base.WinterGlassKType = BlindExistType.なし;
+                                base.WinterGlassKType = BlindExistType.ガラスのみ;
                                 this.winterKType = 0;
                             }
                             break;
@@ -674,8 +674,8 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
                 // The master glass is passed explicitly because this.GlassNo still holds the
                 // previous ID at this point. A lookup through GlassNo would read the old glass's K
                 // values.
-                SummerK = getGlassK(SeasonType.Summer, (BlindExistType?)this.SummerKType, findGlass);
-                WinterK = getGlassK(SeasonType.Winter, (BlindExistType?)this.WinterKType, findGlass);
+                SummerK = getGlassK(SeasonType.夏期, (BlindExistType?)this.SummerKType, findGlass);
+                WinterK = getGlassK(SeasonType.冬期, (BlindExistType?)this.WinterKType, findGlass);
             }
             else
             {
@@ -691,8 +691,8 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
                         case BlindType.なし:
                             this.BlindSCAsClose = null;
                             break;
-                        case BlindType.薄色:
-                        case BlindType.濃色:
+                        case BlindType.明色:
+                        case BlindType.中間色:
                             this.BlindSCAsClose = this.BlindSCAsOpen;
                             break;
                     }
@@ -722,7 +722,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
         {
             // The current season value is returned unchanged when the type is null, no glass is
             // chosen, the master has no matching ID, or the type is neither "なし" nor "あり".
-            decimal? k = season == SeasonType.Summer ? this.SummerK : this.WinterK;
+            decimal? k = season == SeasonType.夏期 ? this.SummerK : this.WinterK;
             if (!blindExist.HasValue)
             {
                 return k;
@@ -743,10 +743,10 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
 
             switch (blindExist)
             {
-                case BlindExistType.なし:
+                case BlindExistType.ガラスのみ:
                     return glass.GlassK;
 
-                case BlindExistType.あり:
+                case BlindExistType.ブラインドあり:
                     return glass.GlassBlindK;
             }
             

@@ -1,5 +1,4 @@
 using C1.WPF.FlexGrid;
-using C1.WPF.FlexGrid.AddIns;
 using Belnedex.Brarerex.AcLoad7.Model;
 using System;
 using System.Collections.Generic;

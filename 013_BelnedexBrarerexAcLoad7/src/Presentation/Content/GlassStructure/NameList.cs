@@ -6,7 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using C1.WPF.FlexGrid;
 using Belnedex.CommonEntity;
-using Belnedex.CommonEntity.Building;
+using static Belnedex.CommonEntity.Building;
 using Belnedex.Brarerex.AcLoad7.Common;
 using Belnedex.Brarerex.AcLoad7.Model;
 using Belnedex.Brarerex.AcLoad7.Model.Entity;
@@ -20,7 +20,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
     {
         /// <summary>表示対象</summary>
         public static readonly DependencyProperty StructureKindProperty =
-            DependencyProperty.Register("StructureKind", typeof(ComponentTypes), typeof(NameList), new PropertyMetadata(ComponentTypes.NonWall,
+            DependencyProperty.Register("StructureKind", typeof(ComponentTypes), typeof(NameList), new PropertyMetadata(ComponentTypes.None,
                 (s, e) =>
                 {
                     if (s is NameList sender)

@@ -5,11 +5,9 @@ using System.Windows;
 using System.Windows.Controls;
 using C1.WPF.FlexGrid;
 using AlriDex.Common;
-using AlriDex.WPF.BrarerexAL;
-using AlriDex.WPF.C1.BrarerexAL;
 using Belnedex.Brarerex.AcLoad7.Model;
 using Belnedex.Brarerex.AcLoad7.Model.Entity;
-using Belnedex.CommonEntity.Building;
+using static Belnedex.CommonEntity.Building;
 using Belnedex.CommonEntity;
 using Belnedex.Brarerex.AcLoad7.Presentation;
 
@@ -52,7 +50,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
                 if (season == null || curSeason == season.Value)
                 {
                     // 夏期　かつ　構造が可動間仕切り・建具の場合は再計算を行わない
-                    if ((curStructure.StructureKind != ComponentTypes.B && curStructure.StructureKind != ComponentTypes.C) || curSeason != SeasonType.Summer)
+                    if ((curStructure.StructureKind != ComponentTypes.地中壁 && curStructure.StructureKind != ComponentTypes.土間床) || curSeason != SeasonType.夏期)
                     {
                         // Outdoor and indoor surface heat transfer coefficients [W/㎡K]. Zero means
                         // not entered.
@@ -60,7 +58,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
                         decimal dbConvection = 0;
                         switch (curSeason)
                         {
-                            case SeasonType.Summer:
+                            case SeasonType.夏期:
                                 // With direct input the coefficients come from the structure's own
                                 // fields. Otherwise they come from the grid rows.
                                 if (curStructure.DirectInputK)
@@ -77,7 +75,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
                                     dbConvection = ConvertUtility.ToDecimal(wallValueItemsSource[1].Summer);
                                 }
                                 break;
-                            case SeasonType.Winter:
+                            case SeasonType.冬期:
                                 if (curStructure.DirectInputK)
                                 {   // ユーザ入力値がＯＮの場合
                                     dsConvection = curStructure.WinterAlphaO ?? decimal.Zero;
@@ -98,7 +96,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
                             // Kinds other than B and C need both coefficients. If either one is
                             // missing, the result becomes the 9999.999 marker instead of a partial
                             // sum. Kinds B and C accept a single side.
-                            if (curStructure.StructureKind != ComponentTypes.B && curStructure.StructureKind != ComponentTypes.C
+                            if (curStructure.StructureKind != ComponentTypes.地中壁 && curStructure.StructureKind != ComponentTypes.土間床
                                 &&
                                 (dsConvection == decimal.Zero || dbConvection == decimal.Zero))
                             {   // 構造が可動間仕切り・建具以外かつどちらかの表面熱伝達率が未入力の場合
@@ -147,12 +145,12 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
                             // rows keep the values the user entered.
                             switch (curSeason)
                             {
-                                case SeasonType.Summer:
+                                case SeasonType.夏期:
                                     // 	室内（室外）側総熱貫流抵抗[㎡K/W]	WallValueItemsSource[2]
                                     // 　室内（室外）側総熱貫流抵抗[㎡K/W]	SummerTotalHeatTra	W2.Cells[14, ++k]	A3.Convibi[i][j].Uchnn[SUMMER] = "2.0";	COMBINATION_DATA
                                     curStructure.SummerGammaTotal = rti;
                                     break;
-                                case SeasonType.Winter:
+                                case SeasonType.冬期:
                                     // 	室内（室外）側総熱貫流抵抗[㎡K/W]	WallValueItemsSource[2]
                                     // 　室内（室外）側総熱貫流抵抗[㎡K/W]	SummerTotalHeatTra	W2.Cells[14, ++k]	A3.Convibi[i][j].Uchnn[SUMMER] = "2.0";	COMBINATION_DATA
                                     curStructure.WinterGammaTotal = rti;
@@ -174,7 +172,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
                             // 　室内（室外）側総熱貫流抵抗[㎡K/W]	SummerTotalHeatTra	W2.Cells[14, ++k]	A3.Convibi[i][j].Uchnn[SUMMER] = "2.0";	COMBINATION_DATA
                             switch (curSeason)
                             {
-                                case SeasonType.Summer:
+                                case SeasonType.夏期:
                                     // The grid row and the structure field are set together. The
                                     // explicit notification tells bindings on the row that the
                                     // value changed.
@@ -185,7 +183,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
                                     wallValueItemsSource[3].notifyPropertyChanged("Summer");
                                     curStructure.SummerK = fs;
                                     break;
-                                case SeasonType.Winter:
+                                case SeasonType.冬期:
                                     wallValueItemsSource[2].Winter = rti;
                                     wallValueItemsSource[2].notifyPropertyChanged("Winter");
                                     curStructure.WinterGammaTotal = rti;
@@ -225,7 +223,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
             // and Glass are skipped.
             foreach (StructureInfo structure in doc.Structures)
             {
-                if (structure.StructureKind != Belnedex.CommonEntity.Building.ComponentTypes.A && structure.StructureKind != Belnedex.CommonEntity.Building.ComponentTypes.Glass)
+                if (structure.StructureKind != Belnedex.CommonEntity.Building.ComponentTypes.遮へい体 && structure.StructureKind != Belnedex.CommonEntity.Building.ComponentTypes.窓ガラス)
                 {
                     // 対象の壁体に紐づく材料情報の取得
                     List<StructureMaterial> items = doc.StructureMaterials.FindAll(x => x.WallID == structure.ID);
@@ -285,7 +283,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
                         foreach (SeasonType curSeason in Enum.GetValues(typeof(SeasonType)))
                         {
                             // 夏期　かつ　構造が可動間仕切り・建具の場合は再計算を行わない
-                            if ((structure.StructureKind != ComponentTypes.B && structure.StructureKind != ComponentTypes.C) || curSeason != SeasonType.Summer)
+                            if ((structure.StructureKind != ComponentTypes.地中壁 && structure.StructureKind != ComponentTypes.土間床) || curSeason != SeasonType.夏期)
                             {
                                 // The outdoor and indoor coefficients use the same
                                 // zero-means-missing rule as above.
@@ -293,11 +291,11 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
                                 decimal dStructuralDetes = 0;
                                 switch (curSeason)
                                 {
-                                    case SeasonType.Summer:
+                                    case SeasonType.夏期:
                                         dStructuralDetail = structure.SummerAlphaO ?? decimal.Zero;
                                         dStructuralDetes = structure.SummerAlphaI ?? decimal.Zero;
                                         break;
-                                    case SeasonType.Winter:
+                                    case SeasonType.冬期:
                                         dStructuralDetail = structure.WinterAlphaO ?? decimal.Zero;
                                         dStructuralDetes = structure.WinterAlphaI ?? decimal.Zero;
                                         break;
@@ -306,7 +304,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
                                 // 表面熱伝達率が設定されている場合
                                 if (dStructuralDetail != decimal.Zero || dStructuralDetes != decimal.Zero)
                                 {
-                                    if (structure.StructureKind != ComponentTypes.B && structure.StructureKind != ComponentTypes.C
+                                    if (structure.StructureKind != ComponentTypes.地中壁 && structure.StructureKind != ComponentTypes.土間床
                                         &&
                                         (dStructuralDetail == decimal.Zero || dStructuralDetes == decimal.Zero))
                                     {   // 構造が可動間仕切り・建具以外かつどちらかの表面熱伝達率が未入力の場合
@@ -346,11 +344,11 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
                                 // 　室内（室外）側総熱貫流抵抗[㎡K/W]	SummerTotalHeatTra	W2.Cells[14, ++k]	A3.Convibi[i][j].Uchnn[SUMMER] = "2.0";	COMBINATION_DATA
                                 switch (curSeason)
                                 {
-                                    case SeasonType.Summer:
+                                    case SeasonType.夏期:
                                         structure.SummerGammaTotal = rti;
                                         structure.SummerK = fs;
                                         break;
-                                    case SeasonType.Winter:
+                                    case SeasonType.冬期:
                                         structure.WinterGammaTotal = rti;
                                         structure.WinterK = fs;
                                         break;
@@ -369,7 +367,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
     public static void SetAllGlassValue(AlmDocument doc)
     {
         // ガラスの壁体のみ処理する
-        foreach (StructureInfo structure in doc.Structures.Where(x => x.StructureKind == Belnedex.CommonEntity.Building.ComponentTypes.Glass))
+        foreach (StructureInfo structure in doc.Structures.Where(x => x.StructureKind == Belnedex.CommonEntity.Building.ComponentTypes.窓ガラス))
         {
             // ガラス情報を読み込む
             Belnedex.Brarerex.AcLoad7.Model.Entity.Glass glass = doc.Glasses.Where(x => x.ID == structure.GlassID).FirstOrDefault();
@@ -387,31 +385,31 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
                 {
                     // With no blind there is no closed-blind SC, and both seasons use the plain
                     // glass K.
-                    case BlindType.None:
+                    case BlindType.なし:
                         {
                             structure.BlindSCAsClose = null;
-                            structure.SummerGlassKType = BlindExistType.NoBlind;
-                            structure.WinterGlassKType = BlindExistType.NoBlind;
+                            structure.SummerGlassKType = BlindExistType.ガラスのみ;
+                            structure.WinterGlassKType = BlindExistType.ガラスのみ;
                             structure.SummerK = glass.GlassK;
                             structure.WinterK = glass.GlassK;
                         }
                         break;
                     // A blind affects only summer. Summer uses the glass-with-blind K, while
                     // winter stays on the plain glass K and is marked as having no blind.
-                    case BlindType.LightColor:
+                    case BlindType.明色:
                         {
                             structure.BlindSCAsClose = glass.LightColorBlindSC;
-                            structure.SummerGlassKType = BlindExistType.ExistBlind;
-                            structure.WinterGlassKType = BlindExistType.NoBlind;
+                            structure.SummerGlassKType = BlindExistType.ブラインドあり;
+                            structure.WinterGlassKType = BlindExistType.ガラスのみ;
                             structure.SummerK = glass.GlassBlindK;
                             structure.WinterK = glass.GlassK;
                         }
                         break;
-                    case BlindType.NeutralColor:
+                    case BlindType.中間色:
                         {
                             structure.BlindSCAsClose = glass.NeutralColorBlindSC;
-                            structure.SummerGlassKType = BlindExistType.ExistBlind;
-                            structure.WinterGlassKType = BlindExistType.NoBlind;
+                            structure.SummerGlassKType = BlindExistType.ブラインドあり;
+                            structure.WinterGlassKType = BlindExistType.ガラスのみ;
                             structure.SummerK = glass.GlassBlindK;
                             structure.WinterK = glass.GlassK;
                         }

@@ -1,8 +1,6 @@
 using C1.WPF.FlexGrid;
-using C1.WPF.FlexGrid.Resources;
 using AlriDex.Common;
 using AlriDex.Common.Logging;
-using AlriDex.WPF.BrarerexAL;
 using Belnedex.CommonEntity;
 using Belnedex.Brarerex.AcLoad7.Common;
 using Belnedex.Brarerex.AcLoad7.Model;
@@ -119,19 +117,19 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
             int selectedIndex = 0;
             switch (SelectedETDType)
             {
-                case ETDWallType.断熱なし:
+                case ETDWallType.Ⅱ:
                     selectedIndex = 0;
                     break;
-                case ETDWallType.内断熱:
+                case ETDWallType.Ⅲ:
                     selectedIndex = 1;
                     break;
-                case ETDWallType.断熱あり:
+                case ETDWallType.Ⅳ:
                     selectedIndex = 2;
                     break;
-                case ETDWallType.外断熱通気層工法:
+                case ETDWallType.Ⅴ:
                     selectedIndex = 3;
                     break;
-                case ETDWallType.外断熱密着工法:
+                case ETDWallType.Ⅵ:
                     selectedIndex = 4;
                     break;
             }
@@ -242,7 +240,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
             // apply to the type.
             rowIndex = 0;
             colIndex = 0;
-            grid[rowIndex++, colIndex] = Constant.ETDWallTypeName(ETDWallType.断熱なし);
+            grid[rowIndex++, colIndex] = Constant.ETDWallTypeName(ETDWallType.Ⅱ);
             grid[rowIndex++, colIndex] = "30～140";
             grid[rowIndex++, colIndex] = "30～130";
             grid[rowIndex++, colIndex] = "ｄ = 0～100";
@@ -261,7 +259,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
 
             rowIndex = 0;
             colIndex++;
-            grid[rowIndex++, colIndex] = Constant.ETDWallTypeName(ETDWallType.内断熱);
+            grid[rowIndex++, colIndex] = Constant.ETDWallTypeName(ETDWallType.Ⅲ);
             grid[rowIndex++, colIndex] = "140～230";
             grid[rowIndex++, colIndex] = "130～210";
             grid[rowIndex++, colIndex] = "100～190";
@@ -280,7 +278,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
 
             rowIndex = 0;
             colIndex++;
-            grid[rowIndex++, colIndex] = Constant.ETDWallTypeName(ETDWallType.断熱あり);
+            grid[rowIndex++, colIndex] = Constant.ETDWallTypeName(ETDWallType.Ⅳ);
             grid[rowIndex++, colIndex] = "230～";
             grid[rowIndex++, colIndex] = "210～";
             grid[rowIndex++, colIndex] = "190～";
@@ -299,7 +297,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
 
             rowIndex = 0;
             colIndex++;
-            grid[rowIndex++, colIndex] = Constant.ETDWallTypeName(ETDWallType.外断熱通気層工法);
+            grid[rowIndex++, colIndex] = Constant.ETDWallTypeName(ETDWallType.Ⅴ);
             grid[rowIndex++, colIndex] = "－";
             grid[rowIndex++, colIndex] = "－";
             grid[rowIndex++, colIndex] = "－";
@@ -318,7 +316,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
 
             rowIndex = 0;
             colIndex++;
-            grid[rowIndex++, colIndex] = Constant.ETDWallTypeName(ETDWallType.外断熱密着工法);
+            grid[rowIndex++, colIndex] = Constant.ETDWallTypeName(ETDWallType.Ⅵ);
             grid[rowIndex++, colIndex] = "－";
             grid[rowIndex++, colIndex] = "－";
             grid[rowIndex++, colIndex] = "－";
@@ -572,29 +570,29 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
             switch (c1grdNameList.Selection.Column)
             {
                 case 0:
-                    SelectedETDType = ETDWallType.断熱なし;
+                    SelectedETDType = ETDWallType.Ⅱ;
                     break;
 
                 case 1:
-                    SelectedETDType = ETDWallType.内断熱;
+                    SelectedETDType = ETDWallType.Ⅲ;
                     break;
 
                 case 2:
-                    SelectedETDType = ETDWallType.断熱あり;
+                    SelectedETDType = ETDWallType.Ⅳ;
                     break;
 
                 case 3:
-                    SelectedETDType = ETDWallType.外断熱通気層工法;
+                    SelectedETDType = ETDWallType.Ⅴ;
                     break;
 
                 case 4:
-                    SelectedETDType = ETDWallType.外断熱密着工法;
+                    SelectedETDType = ETDWallType.Ⅵ;
                     break;
 
                 default:
                     // Reached only when the selected column is outside 0 to 4. It returns None
                     // instead of leaving the previous value in place.
-                    SelectedETDType = ETDWallType.None;
+                    SelectedETDType = ETDWallType.Null;
                     break;
             }
 

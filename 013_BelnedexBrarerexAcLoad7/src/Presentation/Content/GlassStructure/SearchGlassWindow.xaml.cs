@@ -81,9 +81,9 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
         #region Methods
         public void Init()
         {
-            List<Glass> brarerexGlasses = new List<Glass>();
-            List<Glass> arepoGlasses = new List<Glass>();
-            List<Glass> arepoH28Glasses = new List<Glass>();
+            List<Model.Entity.Glass> brarerexGlasses = new List<Model.Entity.Glass>();
+            List<Model.Entity.Glass> arepoGlasses = new List<Model.Entity.Glass>();
+            List<Model.Entity.Glass> arepoH28Glasses = new List<Model.Entity.Glass>();
 
             //ガラスデータを分離
             foreach (var glass in this.BM.DocData.Glasses)
@@ -374,7 +374,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
     }
 
     //Glassクラスのラップ
-    class GlassSearchDc : Glass
+    class GlassSearchDc : Model.Entity.Glass
     {
         public bool IsSelected
         {
@@ -426,6 +426,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
         {
             get;
             set;
-        } = PresentationUtility.Get16x16Icon(CommonEntity.Building.ComponentTypes.Window);
+        } = PresentationUtility.Get16x16Icon(CommonEntity.Building.ComponentTypes.窓ガラス);
     }
 }

@@ -1,4 +1,4 @@
-using Belnedex.CommonEntity.Building;
+using static Belnedex.CommonEntity.Building;
 using AlriDex.Common;
 using AlriDex.WPF.C1;
 using System;
@@ -37,7 +37,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
             DependencyProperty.Register(
                 "StructureKind",
                 typeof(ComponentTypes), typeof(Structure),
-                new PropertyMetadata(ComponentTypes.Undefined)
+                new PropertyMetadata(ComponentTypes.None)
         );
 
         #endregion
@@ -473,7 +473,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
                     return;
                 }
                 // 空行の初期化
-                if (data.StructureKind == ComponentTypes.Undefined)
+                if (data.StructureKind == ComponentTypes.None)
                 {
                     ReflectionUtility.OverrideDifferentValueProperty(new SymbolNameDc(this.StructureKind), data);
                 }

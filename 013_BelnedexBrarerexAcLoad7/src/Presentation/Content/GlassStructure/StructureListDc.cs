@@ -1,4 +1,4 @@
-using Belnedex.CommonEntity.Building;
+using static Belnedex.CommonEntity.Building;
 using Belnedex.Brarerex.AcLoad7.Model;
 using Belnedex.Brarerex.AcLoad7.Model.Entity;
 using AlriDex.WPF;
@@ -67,7 +67,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
                         struc = structureList.Roof.NameListItemSource.FindAll(x => { return !string.IsNullOrWhiteSpace(x.Name); });
                         break;
 
-                    case ComponentTypes.ピロティ:
+                    case ComponentTypes.ピロティ床:
                         struc = structureList.Piloti.NameListItemSource.FindAll(x => { return !string.IsNullOrWhiteSpace(x.Name); });
                         break;
 
@@ -75,7 +75,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
                         struc = structureList.Inner.NameListItemSource.FindAll(x => { return !string.IsNullOrWhiteSpace(x.Name); });
                         break;
 
-                    case ComponentTypes.天井床:
+                    case ComponentTypes.天井_床:
                         struc = structureList.CeilingOrFloor.NameListItemSource.FindAll(x => { return !string.IsNullOrWhiteSpace(x.Name); });
                         break;
 
@@ -83,7 +83,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
                         struc = structureList.GroundWall.NameListItemSource.FindAll(x => { return !string.IsNullOrWhiteSpace(x.Name); });
                         break;
 
-                    case ComponentTypes.外周土間床等:
+                    case ComponentTypes.土間床:
                         struc = structureList.GroundFloor.NameListItemSource.FindAll(x => { return !string.IsNullOrWhiteSpace(x.Name); });
                         break;
 

@@ -1,19 +1,9 @@
 using AlriDex.Common;
-using AlriDex.Data.Entity;
 using AlriDex.WPF;
-using AlriDex.WPF.Controls;
-using Belnedex.CommonEntity.BuildingGlass;
 using Belnedex.Brarerex.AcLoad7.Common;
-using Belnedex.Brarerex.AcLoad7.Common.Helper;
-using Belnedex.Brarerex.AcLoad7.Common.Wpf;
-using Belnedex.Brarerex.AcLoad7.Common.Wpf.Event;
-using Belnedex.Brarerex.AcLoad7.Data;
 using Belnedex.Brarerex.AcLoad7.Model;
 using Belnedex.Brarerex.AcLoad7.Model.Entity;
 using Belnedex.Brarerex.AcLoad7.Model.Logic;
-using Belnedex.Brarerex.AcLoad7.Presentation.Window.Common;
-using Belnedex.Brarerex.AcLoad7.Presentation.Window.Common.Dialog;
-using Belnedex.Brarerex.AcLoad7.Presentation.Window.Main;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -179,13 +169,13 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
         {
             switch (type)
             {//  外壁/屋根/ピロティ/内壁/天井or床/地中壁/地盤面床
-                case CommonEntity.Building.ComponentTypes.OUTER: return this.Outer;
-                case CommonEntity.Building.ComponentTypes.ROOF: return this.Roof;
-                case CommonEntity.Building.ComponentTypes.PILOTI: return this.Piloti;
-                case CommonEntity.Building.ComponentTypes.INNER: return this.Inner;
-                case CommonEntity.Building.ComponentTypes.CEILING: return this.CeilingOrFloor;
-                case CommonEntity.Building.ComponentTypes.GROUND_WALL: return this.GroundWall;
-                case CommonEntity.Building.ComponentTypes.GROUND_FLOOR: return this.GroundFloor;
+                case CommonEntity.Building.ComponentTypes.外壁: return this.Outer;
+                case CommonEntity.Building.ComponentTypes.屋根: return this.Roof;
+                case CommonEntity.Building.ComponentTypes.ピロティ床: return this.Piloti;
+                case CommonEntity.Building.ComponentTypes.内壁: return this.Inner;
+                case CommonEntity.Building.ComponentTypes.天井_床: return this.CeilingOrFloor;
+                case CommonEntity.Building.ComponentTypes.地中壁: return this.GroundWall;
+                case CommonEntity.Building.ComponentTypes.土間床: return this.GroundFloor;
             }
             // WINDOW_ROOF and GLASS have their own lists and are not covered here, so they return
             // null.
@@ -215,13 +205,13 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
             int index = -1;
             switch (type)
             {//  外壁/屋根/ピロティ/内壁/天井or床/地中壁/地盤面床
-                case CommonEntity.Building.ComponentTypes.OUTER: index = this.Outer.SelectedIndex; break;
-                case CommonEntity.Building.ComponentTypes.ROOF: index = this.Roof.SelectedIndex; break;
-                case CommonEntity.Building.ComponentTypes.PILOTI: index = this.Piloti.SelectedIndex; break;
-                case CommonEntity.Building.ComponentTypes.INNER: index = this.Inner.SelectedIndex; break;
-                case CommonEntity.Building.ComponentTypes.CEILING: index = this.CeilingOrFloor.SelectedIndex; break;
-                case CommonEntity.Building.ComponentTypes.GROUND_WALL: index = this.GroundWall.SelectedIndex; break;
-                case CommonEntity.Building.ComponentTypes.GROUND_FLOOR: index = this.GroundFloor.SelectedIndex; break;
+                case CommonEntity.Building.ComponentTypes.外壁: index = this.Outer.SelectedIndex; break;
+                case CommonEntity.Building.ComponentTypes.屋根: index = this.Roof.SelectedIndex; break;
+                case CommonEntity.Building.ComponentTypes.ピロティ床: index = this.Piloti.SelectedIndex; break;
+                case CommonEntity.Building.ComponentTypes.内壁: index = this.Inner.SelectedIndex; break;
+                case CommonEntity.Building.ComponentTypes.天井_床: index = this.CeilingOrFloor.SelectedIndex; break;
+                case CommonEntity.Building.ComponentTypes.地中壁: index = this.GroundWall.SelectedIndex; break;
+                case CommonEntity.Building.ComponentTypes.土間床: index = this.GroundFloor.SelectedIndex; break;
             }
             // -1 means no selection. An index past the end also yields null instead of throwing.
             if (index == -1 || lst.Count - 1 < index)
@@ -239,7 +229,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
             BindManager BM = BindManager.Get();
             List<string> nameList = new List<string>();
             int selIndex = 0;
-            if (type == CommonEntity.Building.ComponentTypes.WINDOW_ROOF)
+            if (type == CommonEntity.Building.ComponentTypes.遮へい体)
             {
                 var structs = BM.PageData.GlassStructure.WindowRoof;
                 if (structs == null)
@@ -247,7 +237,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
                 nameList = structs.NameListItemSource.Select(x => x.Name).ToList();
                 selIndex = structs.SelectedIndex;
             }
-            else if (type == CommonEntity.Building.ComponentTypes.GLASS)
+            else if (type == CommonEntity.Building.ComponentTypes.窓ガラス)
             {
                 var structs = BM.PageData.GlassStructure.Glass;
                 if (structs == null)
@@ -312,7 +302,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
             if (!string.IsNullOrWhiteSpace(value))
             {
                 var structure = BindManager.Get().PageData.GlassStructure;
-                if (type == CommonEntity.Building.ComponentTypes.WINDOW_ROOF)
+                if (type == CommonEntity.Building.ComponentTypes.遮へい体)
                 {
                     // Eave symbols form a separate namespace from glass and wall symbols.
                     ret = structure.WindowRoof.NameListItemSource.Exists(x => x.Name == value);
@@ -357,9 +347,9 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
             {
                 // Eave entries are skipped here; only glass and the seven structure kinds are
                 // loaded.
-                if (src.StructureKind == CommonEntity.Building.ComponentTypes.WINDOW_ROOF)
+                if (src.StructureKind == CommonEntity.Building.ComponentTypes.遮へい体)
                     continue;
-                else if (src.StructureKind == CommonEntity.Building.ComponentTypes.GLASS)
+                else if (src.StructureKind == CommonEntity.Building.ComponentTypes.窓ガラス)
                 {
                     Glass.NameListItemSource.Add(ReflectionUtility.CopyInstance<GlassSymbolNameDc>(src));
                     var dst = Glass.NameListItemSource.Last();
@@ -368,7 +358,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
                     dst.SetGlassImage();
                     dst.BlindDispType = (int)dst.BlindType;
                     // With blind type NO_USE_ROOM, the closed-blind SC value is cleared.
-                    if (dst.BlindType == BlindType.NO_USE_ROOM)
+                    if (dst.BlindType == BlindType.なし)
                         dst.BlindSCAsClose = null;
                     // K types are taken only when a glass type is chosen. A blank ID or "0" means
                     // none, and both K types are then null.
@@ -423,7 +413,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
                 dstStruct.InitializeWallValue(dstStruct.StructureKind);
                 // Ground wall and ground floor fill only winter values, in rows 0, 2 and 3. Row 1
                 // (inner surface) is not set for them.
-                if (new[] { CommonEntity.Building.ComponentTypes.GROUND_WALL, CommonEntity.Building.ComponentTypes.GROUND_FLOOR }
+                if (new[] { CommonEntity.Building.ComponentTypes.地中壁, CommonEntity.Building.ComponentTypes.土間床 }
                 .Contains(src.StructureKind))
                 {
                     // With DirectInputK, only the K row is filled from the model. The surface and
@@ -451,25 +441,25 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
                 }
                 switch (src.StructureKind)
                 { // 外壁/屋根/ピロティ/内壁/天井or床/地中壁/地盤面床
-                    case CommonEntity.Building.ComponentTypes.OUTER:
+                    case CommonEntity.Building.ComponentTypes.外壁:
                         Outer.NameListItemSource.Add(dstStruct);
                         break;
-                    case CommonEntity.Building.ComponentTypes.ROOF:
+                    case CommonEntity.Building.ComponentTypes.屋根:
                         Roof.NameListItemSource.Add(dstStruct);
                         break;
-                    case CommonEntity.Building.ComponentTypes.PILOTI:
+                    case CommonEntity.Building.ComponentTypes.ピロティ床:
                         Piloti.NameListItemSource.Add(dstStruct);
                         break;
-                    case CommonEntity.Building.ComponentTypes.INNER:
+                    case CommonEntity.Building.ComponentTypes.内壁:
                         Inner.NameListItemSource.Add(dstStruct);
                         break;
-                    case CommonEntity.Building.ComponentTypes.CEILING:
+                    case CommonEntity.Building.ComponentTypes.天井_床:
                         CeilingOrFloor.NameListItemSource.Add(dstStruct);
                         break;
-                    case CommonEntity.Building.ComponentTypes.GROUND_WALL:
+                    case CommonEntity.Building.ComponentTypes.地中壁:
                         GroundWall.NameListItemSource.Add(dstStruct);
                         break;
-                    case CommonEntity.Building.ComponentTypes.GROUND_FLOOR:
+                    case CommonEntity.Building.ComponentTypes.土間床:
                         GroundFloor.NameListItemSource.Add(dstStruct);
                         break;
                 }
@@ -484,32 +474,32 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
                 for (int i = Glass.NameListItemSource.Count; i < maxMat; i++)
                     Glass.NameListItemSource.Add(new GlassSymbolNameDc());
                 for (int i = Outer.NameListItemSource.Count; i < maxMat; i++)
-                    Outer.NameListItemSource.Add(new SymbolNameDc(CommonEntity.Building.ComponentTypes.OUTER));
+                    Outer.NameListItemSource.Add(new SymbolNameDc(CommonEntity.Building.ComponentTypes.外壁));
                 for (int i = Roof.NameListItemSource.Count; i < maxMat; i++)
-                    Roof.NameListItemSource.Add(new SymbolNameDc(CommonEntity.Building.ComponentTypes.ROOF));
+                    Roof.NameListItemSource.Add(new SymbolNameDc(CommonEntity.Building.ComponentTypes.屋根));
                 for (int i = Piloti.NameListItemSource.Count; i < maxMat; i++)
-                    Piloti.NameListItemSource.Add(new SymbolNameDc(CommonEntity.Building.ComponentTypes.PILOTI));
+                    Piloti.NameListItemSource.Add(new SymbolNameDc(CommonEntity.Building.ComponentTypes.ピロティ床));
                 for (int i = Inner.NameListItemSource.Count; i < maxMat; i++)
-                    Inner.NameListItemSource.Add(new SymbolNameDc(CommonEntity.Building.ComponentTypes.INNER));
+                    Inner.NameListItemSource.Add(new SymbolNameDc(CommonEntity.Building.ComponentTypes.内壁));
                 for (int i = CeilingOrFloor.NameListItemSource.Count; i < maxMat; i++)
-                    CeilingOrFloor.NameListItemSource.Add(new SymbolNameDc(CommonEntity.Building.ComponentTypes.CEILING));
+                    CeilingOrFloor.NameListItemSource.Add(new SymbolNameDc(CommonEntity.Building.ComponentTypes.天井_床));
                 for (int i = GroundWall.NameListItemSource.Count; i < maxMat; i++)
-                    GroundWall.NameListItemSource.Add(new SymbolNameDc(CommonEntity.Building.ComponentTypes.GROUND_WALL));
+                    GroundWall.NameListItemSource.Add(new SymbolNameDc(CommonEntity.Building.ComponentTypes.地中壁));
                 for (int i = GroundFloor.NameListItemSource.Count; i < maxMat; i++)
-                    GroundFloor.NameListItemSource.Add(new SymbolNameDc(CommonEntity.Building.ComponentTypes.GROUND_FLOOR));
+                    GroundFloor.NameListItemSource.Add(new SymbolNameDc(CommonEntity.Building.ComponentTypes.土間床));
             }
             else
             {
                 // When locked, a list is not padded, but an empty list still gets one blank entry
                 // so that it is never empty.
                 if (Glass.NameListItemSource.Count == 0) Glass.NameListItemSource.Add(new GlassSymbolNameDc());
-                if (Outer.NameListItemSource.Count == 0) Outer.NameListItemSource.Add(new SymbolNameDc(CommonEntity.Building.ComponentTypes.OUTER));
-                if (Roof.NameListItemSource.Count == 0) Roof.NameListItemSource.Add(new SymbolNameDc(CommonEntity.Building.ComponentTypes.ROOF));
-                if (Piloti.NameListItemSource.Count == 0) Piloti.NameListItemSource.Add(new SymbolNameDc(CommonEntity.Building.ComponentTypes.PILOTI));
-                if (Inner.NameListItemSource.Count == 0) Inner.NameListItemSource.Add(new SymbolNameDc(CommonEntity.Building.ComponentTypes.INNER));
-                if (CeilingOrFloor.NameListItemSource.Count == 0) CeilingOrFloor.NameListItemSource.Add(new SymbolNameDc(CommonEntity.Building.ComponentTypes.CEILING));
-                if (GroundWall.NameListItemSource.Count == 0) GroundWall.NameListItemSource.Add(new SymbolNameDc(CommonEntity.Building.ComponentTypes.GROUND_WALL));
-                if (GroundFloor.NameListItemSource.Count == 0) GroundFloor.NameListItemSource.Add(new SymbolNameDc(CommonEntity.Building.ComponentTypes.GROUND_FLOOR));
+                if (Outer.NameListItemSource.Count == 0) Outer.NameListItemSource.Add(new SymbolNameDc(CommonEntity.Building.ComponentTypes.外壁));
+                if (Roof.NameListItemSource.Count == 0) Roof.NameListItemSource.Add(new SymbolNameDc(CommonEntity.Building.ComponentTypes.屋根));
+                if (Piloti.NameListItemSource.Count == 0) Piloti.NameListItemSource.Add(new SymbolNameDc(CommonEntity.Building.ComponentTypes.ピロティ床));
+                if (Inner.NameListItemSource.Count == 0) Inner.NameListItemSource.Add(new SymbolNameDc(CommonEntity.Building.ComponentTypes.内壁));
+                if (CeilingOrFloor.NameListItemSource.Count == 0) CeilingOrFloor.NameListItemSource.Add(new SymbolNameDc(CommonEntity.Building.ComponentTypes.天井_床));
+                if (GroundWall.NameListItemSource.Count == 0) GroundWall.NameListItemSource.Add(new SymbolNameDc(CommonEntity.Building.ComponentTypes.地中壁));
+                if (GroundFloor.NameListItemSource.Count == 0) GroundFloor.NameListItemSource.Add(new SymbolNameDc(CommonEntity.Building.ComponentTypes.土間床));
             }
             // Checks are turned back on only after every list has been filled and padded.
             GlassStructure.DoCheck = true;

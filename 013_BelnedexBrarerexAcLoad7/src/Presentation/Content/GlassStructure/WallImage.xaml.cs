@@ -1,4 +1,4 @@
-using Belnedex.CommonEntity.Building;
+using static Belnedex.CommonEntity.Building;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
@@ -31,7 +31,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
             DependencyProperty.Register(
                 "StructureKind",
                 typeof(ComponentTypes), typeof(WallImage),
-                new PropertyMetadata(ComponentTypes.Undefined)
+                new PropertyMetadata(ComponentTypes.None)
         );
 
         public List<string> ImageList
@@ -70,7 +70,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
             DependencyProperty.Register(
                 "PictureOrientation",
                 typeof(OrientationType), typeof(WallImage),
-                new PropertyMetadata(OrientationType.Vertical,
+                new PropertyMetadata(OrientationType.縦,
                     (s, e) =>
                     {
                         var c = s as WallImage;
@@ -149,15 +149,15 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
             string inside = "内";
             switch (this.StructureKind)
             {
-                case ComponentTypes.Wall:
-                case ComponentTypes.WindowWall:
+                case ComponentTypes.外壁:
+                case ComponentTypes.屋根:
                     outside = "外";
                     break;
-                case ComponentTypes.Roof:
+                case ComponentTypes.ピロティ床:
                     inside = "外";
                     break;
-                case ComponentTypes.Soil:
-                case ComponentTypes.SoilProtection:
+                case ComponentTypes.地中壁:
+                case ComponentTypes.土間床:
                     inside = "土" + System.Environment.NewLine + "壌";
                     break;
             }
@@ -171,10 +171,10 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
 
             // Vertical orientation shows the left and right labels. Horizontal shows the top and
             // bottom ones. Any other value hides all four labels.
-            this.grdLeft.Visibility = this.PictureOrientation == OrientationType.Vertical ? Visibility.Visible : Visibility.Collapsed;
-            this.grdRight.Visibility = this.PictureOrientation == OrientationType.Vertical ? Visibility.Visible : Visibility.Collapsed;
-            this.grdTop.Visibility = this.PictureOrientation == OrientationType.Horizon ? Visibility.Visible : Visibility.Collapsed;
-            this.grdBottom.Visibility = this.PictureOrientation == OrientationType.Horizon ? Visibility.Visible : Visibility.Collapsed;
+            this.grdLeft.Visibility = this.PictureOrientation == OrientationType.縦 ? Visibility.Visible : Visibility.Collapsed;
+            this.grdRight.Visibility = this.PictureOrientation == OrientationType.縦 ? Visibility.Visible : Visibility.Collapsed;
+            this.grdTop.Visibility = this.PictureOrientation == OrientationType.横 ? Visibility.Visible : Visibility.Collapsed;
+            this.grdBottom.Visibility = this.PictureOrientation == OrientationType.横 ? Visibility.Visible : Visibility.Collapsed;
 
             // A null or empty list is passed on as a new empty list, so GetWallImage is never
             // given null.

@@ -7,22 +7,13 @@ using System.Windows.Input;
 using System.Collections.ObjectModel;
 using C1.WPF;
 using AlriDex.Common;
-using AlriDex.Common.BrarerexAL;
 using AlriDex.WPF;
-using AlriDex.WPF.BrarerexAL;
 using Belnedex.CommonEntity;
-using Belnedex.Common.BrarerexAL.Data;
-using Belnedex.File;
 using Belnedex.Brarerex.AcLoad7.Common;
 using Belnedex.Brarerex.AcLoad7.Model;
-using Belnedex.Brarerex.AcLoad7.Resource;
 using Belnedex.Brarerex.AcLoad7.Presentation;
-using Belnedex.Brarerex.AcLoad7.Present;
-using Belnedex.Brarerex.AcLoad7.Process;
-using Belnedex.Building;
-using Belnedex.CommonEntity.Building;
+using static Belnedex.CommonEntity.Building;
 using System.Windows.Markup;
-using AlriDex.Structure.Statistics;
 
 namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure {
     /// <summary>
@@ -86,11 +77,11 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure {
 
             // ItemsSourceのインスタンスが別になるとComboBoxが初期化される対策
             var etdWallList = new ObservableCollection<ETDWallDc>() {
-                new ETDWallDc(){ ETDWallType=ETDWallType.GlassDoor},
-                new ETDWallDc(){ ETDWallType=ETDWallType.GlassFixed},
-                new ETDWallDc(){ ETDWallType=ETDWallType.GlassDoorGlassFixed},
-                new ETDWallDc(){ ETDWallType=ETDWallType.DoorGlassFixed},
-                new ETDWallDc(){ ETDWallType=ETDWallType.DoorDoor},
+                new ETDWallDc(){ ETDWallType=ETDWallType.Ⅱ},
+                new ETDWallDc(){ ETDWallType=ETDWallType.Ⅲ},
+                new ETDWallDc(){ ETDWallType=ETDWallType.Ⅳ},
+                new ETDWallDc(){ ETDWallType=ETDWallType.Ⅴ},
+                new ETDWallDc(){ ETDWallType=ETDWallType.Ⅵ},
             };
 
             if (this.cmbETDType.ItemsSource != null) {
@@ -187,11 +178,11 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure {
 
             ETDWallType? prevEtdWallType = null;
             switch (info.ETDWallType) {
-            case ETDWallType.DoorDoor:
-            case ETDWallType.DoorGlassFixed:
-            case ETDWallType.GlassDoorGlassFixed:
-            case ETDWallType.GlassFixed:
-            case ETDWallType.GlassDoor:
+            case ETDWallType.Ⅵ:
+            case ETDWallType.Ⅴ:
+            case ETDWallType.Ⅳ:
+            case ETDWallType.Ⅲ:
+            case ETDWallType.Ⅱ:
                 prevEtdWallType = info.ETDWallType;
                 break;
             default:

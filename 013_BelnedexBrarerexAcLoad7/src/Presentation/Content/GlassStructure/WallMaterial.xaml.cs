@@ -7,19 +7,11 @@ using System.Windows.Controls;
 using System.Xml.Linq;
 using C1.WPF;
 using AlriDex.Common;
-using AlriDex.Common.BrarerexAL;
 using AlriDex.WPF;
-using AlriDex.WPF.BrarerexAL;
 using Belnedex.CommonEntity;
-using Belnedex.Common;
-using Belnedex.Common.BrarerexAL.Data;
-using Belnedex.File;
 using Belnedex.Brarerex.AcLoad7.Common;
 using Belnedex.Brarerex.AcLoad7.Model;
-using Belnedex.Brarerex.AcLoad7.Resource;
 using Belnedex.Brarerex.AcLoad7.Presentation;
-using Belnedex.Brarerex.AcLoad7.Present;
-using Belnedex.Brarerex.AcLoad7.Process;
 
 namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
 {

@@ -1,6 +1,5 @@
 using C1.WPF.FlexGrid;
 using AlriDex.Common;
-using AlriDex.WPF.BrarerexAL;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Windows;
@@ -9,7 +8,7 @@ using System.Windows.Documents;
 using AlriDex.Common.Logging;
 using AlriDex.Common.Logging.Microsoft.Extensions.Logging;
 using System.ComponentModel;
-using Belnedex.CommonEntity.Building;
+using static Belnedex.CommonEntity.Building;
 
 namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
 {
@@ -142,7 +141,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
                 ComponentTypes komontsu = symDc.StructureKind;
                 // For these two structure kinds the summer column and row 1 stay locked whatever
                 // DirectInputK holds, because these checks run before the row switch.
-                if (komontsu == ComponentTypes.方立壁 || komontsu == ComponentTypes.無目地フレーム)
+                if (komontsu == ComponentTypes.地中壁 || komontsu == ComponentTypes.土間床)
                 {
                     if (col == (int)colItem.夏期)
                     {

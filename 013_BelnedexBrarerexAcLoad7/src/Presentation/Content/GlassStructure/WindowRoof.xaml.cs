@@ -1,5 +1,5 @@
 using C1.WPF.FlexGrid;
-using Belnedex.CommonEntity.Building;
+using static Belnedex.CommonEntity.Building;
 using Belnedex.Brarerex.AcLoad7.Common;
 using Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure;
 using Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist;
@@ -208,7 +208,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
                 if (!string.IsNullOrEmpty(addItem.Name))
                 {
                     addItem.ID = GlassStructure.GetNewWindowRoofID();
-                    addItem.Name = GlassStructure.GetUniqueName(ComponentTypes.WindowRoof, addItem.Name);
+                    addItem.Name = GlassStructure.GetUniqueName(ComponentTypes.遮へい体, addItem.Name);
                 }
                 (c1grd.ItemsSource as IList).Insert(row, addItem);
                 c1grd.Rows.Insert(row, new BoundRow(addItem));
@@ -355,7 +355,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
             // typed values are not lost when the panel is hidden.
             PresentationUtility.TextUpdateSource();
 
-            dataContext.ViewType = ViewType.Page;
+            dataContext.ViewType = ViewType.ページ表示;
 
             // The view type is recorded before this check, so calling the command while already in
             // page view still updates the data context but leaves the layout as it is.
@@ -379,7 +379,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
 
             // In page view Enter is handled by custom logic instead of the sheet's saved move
             // direction.
-            this.WindowRoofSheet.c1grdNameList.KeyActionEnter = KeyAction.Custom;
+            this.WindowRoofSheet.c1grdNameList.KeyActionEnter = KeyAction.None;
             this.WindowRoofSheet.ViewType = dataContext.ViewType;
 
             this.WindowRoofSheet.c1grdNameList.Focus();
@@ -416,7 +416,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
 
             PresentationUtility.TextUpdateSource();
 
-            dataContext.ViewType = ViewType.Sheet;
+            dataContext.ViewType = ViewType.シート表示;
 
             // Same pattern as page view: the view type is always stored, but the layout is only
             // rebuilt when the detail panel is still showing.
@@ -478,7 +478,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
                 return;
             }
 
-            if (dataContext.ViewType == ViewType.Page)
+            if (dataContext.ViewType == ViewType.ページ表示)
             {
                 return;
             }
@@ -519,7 +519,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
                 return;
             }
 
-            if (dataContext.ViewType == ViewType.Page)
+            if (dataContext.ViewType == ViewType.ページ表示)
             {
                 return;
             }
@@ -560,7 +560,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
                 return;
             }
 
-            if (dataContext.ViewType == ViewType.Sheet)
+            if (dataContext.ViewType == ViewType.シート表示)
             {
                 return;
             }
@@ -628,7 +628,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
                 return;
             }
 
-            if (dataContext.ViewType == ViewType.Sheet)
+            if (dataContext.ViewType == ViewType.シート表示)
             {
                 return;
             }
@@ -765,7 +765,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
             WindowRoofListDc dc = this.DataContext as WindowRoofListDc;
             // The detail panel is only bound in page view, where it is visible; in sheet view
             // nothing is done.
-            if (dc == null || dc.ViewType == ViewType.Sheet)
+            if (dc == null || dc.ViewType == ViewType.シート表示)
             {
                 return;
             }

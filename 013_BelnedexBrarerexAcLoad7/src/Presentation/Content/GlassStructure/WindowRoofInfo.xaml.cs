@@ -5,7 +5,7 @@ using System.Windows.Input;
 
 using AlriDex.Common.Logging;
 using Belnedex.CommonEntity;
-using Belnedex.CommonEntity.Building;
+using static Belnedex.CommonEntity.Building;
 
 namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
 {
@@ -94,7 +94,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
             if (context == null)
                 return;
             context.Name = GlassStructure.GetUniqueName(
-                ComponentTypes.WindowRoof, //ここはWindowRoofの時だけ呼ばれるので。
+                ComponentTypes.遮へい体, //ここはWindowRoofの時だけ呼ばれるので。
                 null);
 
             // The page is flagged as changed so the generated name counts as an edit.

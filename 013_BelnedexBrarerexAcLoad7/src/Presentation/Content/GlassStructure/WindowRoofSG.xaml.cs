@@ -9,10 +9,7 @@ using Belnedex.CommonEntity;
 using Belnedex.Brarerex.AcLoad7.Model;
 using Belnedex.Brarerex.AcLoad7.Common;
 
-using AlriDex.Common.Microsoft.Extensions.DependencyInjection;
 using AlriDex.Common.Logging;
-using AlriDex.WPF.C1.UserControls.C1FlexGridEx;
-using AlriDex.WPF.Controls;
 
 
 
@@ -129,12 +126,12 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
             grp.Rows[1].Height = grp.Rows[1].ActualHeight;
 
             //見出し文字設定
-            grp[1, (int)colItem.At09] = Constant.TimeName(CalcTimeType.PD);
+            grp[1, (int)colItem.At09] = Constant.TimeName(CalcTimeType.夏期_9);
             // The second header row labels each column with its calculation time name, in enum
             // order.
-            grp[1, (int)colItem.At12] = Constant.TimeName(CalcTimeType.TH);
-            grp[1, (int)colItem.At14] = Constant.TimeName(CalcTimeType.TP);
-            grp[1, (int)colItem.At16] = Constant.TimeName(CalcTimeType.AD);
+            grp[1, (int)colItem.At12] = Constant.TimeName(CalcTimeType.夏期_12);
+            grp[1, (int)colItem.At14] = Constant.TimeName(CalcTimeType.夏期_14);
+            grp[1, (int)colItem.At16] = Constant.TimeName(CalcTimeType.夏期_16);
             #endregion
 
             //反射

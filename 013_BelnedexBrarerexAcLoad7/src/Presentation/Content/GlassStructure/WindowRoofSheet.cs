@@ -45,7 +45,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
 
         /// <summary>表示対象</summary>
         public static readonly DependencyProperty ViewTypeProperty =
-            DependencyProperty.Register("ViewType", typeof(ViewType), typeof(WindowRoofSheet), new PropertyMetadata(ViewType.Name,
+            DependencyProperty.Register("ViewType", typeof(ViewType), typeof(WindowRoofSheet), new PropertyMetadata(ViewType.ページ表示,
                 (s, e) =>
                 {
                     // Changing ViewType shows or hides every column except 記号 and switches the
@@ -62,12 +62,12 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
             foreach (colItem type in Enum.GetValues(typeof(colItem)))
             {
                 if (type == colItem.記号) continue;
-                grid.Columns[(int)type].Visible = (this.ViewType == ViewType.Detail);
+                grid.Columns[(int)type].Visible = (this.ViewType == ViewType.シート表示);
             }
 
             // In Name view only 記号 is visible, so the selection is moved onto that column to keep
             // it on a visible cell.
-            if (this.ViewType == ViewType.Name)
+            if (this.ViewType == ViewType.ページ表示)
             {
                 // 選択列を調整
                 if (grid.Selection.Column != (int)colItem.記号 || grid.Selection.Column2 != (int)colItem.記号)
@@ -189,10 +189,10 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
             header[1, (int)colItem.wL] = "w";
             header[1, (int)colItem.dL] = "d";
             header[1, (int)colItem.lL] = "l";
-            header[1, (int)colItem.SGAt09] = Constant.TimeName(CalcTimeType.T09);
-            header[1, (int)colItem.SGAt12] = Constant.TimeName(CalcTimeType.T12);
-            header[1, (int)colItem.SGAt14] = Constant.TimeName(CalcTimeType.T14);
-            header[1, (int)colItem.SGAt16] = Constant.TimeName(CalcTimeType.T16);
+            header[1, (int)colItem.SGAt09] = Constant.TimeName(CalcTimeType.夏期_9);
+            header[1, (int)colItem.SGAt12] = Constant.TimeName(CalcTimeType.夏期_12);
+            header[1, (int)colItem.SGAt14] = Constant.TimeName(CalcTimeType.夏期_14);
+            header[1, (int)colItem.SGAt16] = Constant.TimeName(CalcTimeType.夏期_16);
             header[1, (int)colItem.備考] = "備考";
 
             // 列の変更
@@ -207,7 +207,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
             {
                 IsDispRowNumber = true,
                 KeyCols = { { (int)colItem.記号, "Name" } },
-                IsKeepRowSelection = () => this.ViewType == ViewType.Name,
+                IsKeepRowSelection = () => this.ViewType == ViewType.ページ表示,
                 IsReadOnlyCell = (row, col) =>
             {
                 // Rows with a blank name are read-only in every column, including 記号.
@@ -249,11 +249,11 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
                 switch (col)
                 {
                     case (int)colItem.bd1:
-                        return !data.IsSize(WindowRoofSizeType.b1);
+                        return !data.IsSize(WindowRoofSizeType.bd1);
                     case (int)colItem.b:
                         return !data.IsSize(WindowRoofSizeType.b);
                     case (int)colItem.bd2:
-                        return !data.IsSize(WindowRoofSizeType.b2);
+                        return !data.IsSize(WindowRoofSizeType.bd2);
                     case (int)colItem.H:
                         return !data.IsSize(WindowRoofSizeType.H);
                     case (int)colItem.hd:
@@ -267,11 +267,11 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
                     case (int)colItem.w:
                         return !data.IsSize(WindowRoofSizeType.w);
                     case (int)colItem.wL:
-                        return !data.IsSize(WindowRoofSizeType.wL);
+                        return !data.IsSize(WindowRoofSizeType.wLouver);
                     case (int)colItem.dL:
-                        return !data.IsSize(WindowRoofSizeType.dL);
+                        return !data.IsSize(WindowRoofSizeType.dLouver);
                     case (int)colItem.lL:
-                        return !data.IsSize(WindowRoofSizeType.lL);
+                        return !data.IsSize(WindowRoofSizeType.lLouver);
                 }
 
                 return false;

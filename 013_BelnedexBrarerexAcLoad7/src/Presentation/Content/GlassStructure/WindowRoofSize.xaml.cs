@@ -9,10 +9,7 @@ using Belnedex.CommonEntity;
 using Belnedex.Brarerex.AcLoad7.Model;
 using Belnedex.Brarerex.AcLoad7.Common;
 
-using AlriDex.Common.Microsoft.Extensions.DependencyInjection;
 using AlriDex.Common.Logging;
-using AlriDex.WPF.C1.UserControls.C1FlexGridEx;
-using AlriDex.WPF.Controls;
 
 namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
 {
@@ -174,9 +171,9 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
             grd.Columns[(int)colItem.v1].Visible = Constant.WindowRoofIsSize(this.RoofType, WindowRoofSizeType.w);
             grd.Columns[(int)colItem.v2].Visible = Constant.WindowRoofIsSize(this.RoofType, WindowRoofSizeType.v2);
             grd.Columns[(int)colItem.w].Visible = Constant.WindowRoofIsSize(this.RoofType, WindowRoofSizeType.v1);
-            grd.Columns[(int)colItem.wL].Visible = Constant.WindowRoofIsSize(this.RoofType, WindowRoofSizeType.wL);
-            grd.Columns[(int)colItem.dL].Visible = Constant.WindowRoofIsSize(this.RoofType, WindowRoofSizeType.dL);
-            grd.Columns[(int)colItem.lL].Visible = Constant.WindowRoofIsSize(this.RoofType, WindowRoofSizeType.lL);
+            grd.Columns[(int)colItem.wL].Visible = Constant.WindowRoofIsSize(this.RoofType, WindowRoofSizeType.wLouver);
+            grd.Columns[(int)colItem.dL].Visible = Constant.WindowRoofIsSize(this.RoofType, WindowRoofSizeType.dLouver);
+            grd.Columns[(int)colItem.lL].Visible = Constant.WindowRoofIsSize(this.RoofType, WindowRoofSizeType.lLouver);
         }
 
         private void onDirectInputSGChanged()

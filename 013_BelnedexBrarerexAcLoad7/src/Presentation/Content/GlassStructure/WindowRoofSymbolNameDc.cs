@@ -6,11 +6,10 @@ using System.Runtime.Serialization;
 using System.Windows;
 using System.Windows.Media;
 using AlriDex.Common;
+using AlriDex.WPF;
 using Belnedex.Brarerex.AcLoad7.Common;
-using Belnedex.Brarerex.AcLoad7.Conversion;
 using Belnedex.Brarerex.AcLoad7.Model;
 using Belnedex.Brarerex.AcLoad7.Model.Entity;
-using Belnedex.Brarerex.AcLoad7.Presentation.View.DialogWindows;
 using Belnedex.CommonEntity;
 
 namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
@@ -210,18 +209,18 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
                     // rest become null. Their *Back copies are not overwritten, so switching back
                     // restores them. HofLarge is restored before Hd and HofSmall, so its height
                     // check compares against whatever those two hold at that moment.
-                    Bd1 = IsSize(WindowRoofSizeType.Bd1) ? Bd1Back : null;
-                    BOfSmall = IsSize(WindowRoofSizeType.BofSmall) ? BOfSmallBack : null;
-                    Bd2 = IsSize(WindowRoofSizeType.Bd2) ? Bd2Back : null;
-                    HofLarge = IsSize(WindowRoofSizeType.HofLarge) ? HofLargeBack : null;
-                    Hd = IsSize(WindowRoofSizeType.Hd) ? HdBack : null;
-                    HofSmall = IsSize(WindowRoofSizeType.HofSmall) ? HofSmallBack : null;
-                    V1 = IsSize(WindowRoofSizeType.V1) ? V1Back : null;
-                    V2 = IsSize(WindowRoofSizeType.V2) ? V2Back : null;
-                    W = IsSize(WindowRoofSizeType.W) ? WBack : null;
-                    WLouver = IsSize(WindowRoofSizeType.Wl) ? WLouverBack : null;
-                    DLouver = IsSize(WindowRoofSizeType.Dl) ? DLouverBack : null;
-                    LLouver = IsSize(WindowRoofSizeType.Ll) ? LLouverBack : null;
+                    Bd1 = IsSize(WindowRoofSizeType.bd1) ? Bd1Back : null;
+                    BOfSmall = IsSize(WindowRoofSizeType.b) ? BOfSmallBack : null;
+                    Bd2 = IsSize(WindowRoofSizeType.bd2) ? Bd2Back : null;
+                    HofLarge = IsSize(WindowRoofSizeType.H) ? HofLargeBack : null;
+                    Hd = IsSize(WindowRoofSizeType.hd) ? HdBack : null;
+                    HofSmall = IsSize(WindowRoofSizeType.h2) ? HofSmallBack : null;
+                    V1 = IsSize(WindowRoofSizeType.v1) ? V1Back : null;
+                    V2 = IsSize(WindowRoofSizeType.v2) ? V2Back : null;
+                    W = IsSize(WindowRoofSizeType.w) ? WBack : null;
+                    WLouver = IsSize(WindowRoofSizeType.wLouver) ? WLouverBack : null;
+                    DLouver = IsSize(WindowRoofSizeType.dLouver) ? DLouverBack : null;
+                    LLouver = IsSize(WindowRoofSizeType.lLouver) ? LLouverBack : null;
 
 
                 }
@@ -339,7 +338,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
                 // storing. The *Back copy is updated only while the size applies to the current
                 // type.
                 base.Bd1 = PresentationUtility.ValidateDecimal(value, 0, 9999999);
-                if (IsSize(WindowRoofSizeType.Bd1))
+                if (IsSize(WindowRoofSizeType.bd1))
                 {
                     Bd1Back = base.Bd1;
                 }
@@ -359,7 +358,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
             set
             {
                 base.BOfSmall = PresentationUtility.ValidateDecimal(value, 0, 9999999);
-                if (IsSize(WindowRoofSizeType.BofSmall))
+                if (IsSize(WindowRoofSizeType.b))
                 {
                     BOfSmallBack = base.BOfSmall;
                 }
@@ -379,7 +378,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
             set
             {
                 base.Bd2 = PresentationUtility.ValidateDecimal(value, 0, 9999999);
-                if (IsSize(WindowRoofSizeType.Bd2))
+                if (IsSize(WindowRoofSizeType.bd2))
                 {
                     Bd2Back = base.Bd2;
                 }
@@ -409,7 +408,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
                 {
                     // Unlike Hd and HofSmall, this check also runs for null. Clearing H while h is
                     // 300 compares 300 + 0 > 0, so a warning is shown and H is kept.
-                    if (IsSize(WindowRoofSizeType.HofLarge)
+                    if (IsSize(WindowRoofSizeType.H)
                         && !checkOverH(value, this.Hd, this.HofSmall))
                     {
                         return;
@@ -418,7 +417,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
 
                 base.HofLarge = value;
 
-                if (IsSize(WindowRoofSizeType.HofLarge))
+                if (IsSize(WindowRoofSizeType.H))
                 {
                     HofLargeBack = base.HofLarge;
                 }
@@ -446,7 +445,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
                 if (GlassStructure.DoCheck)
                 {
                     // A null h skips the check, so h can always be cleared.
-                    if (value.HasValue && IsSize(WindowRoofSizeType.Hd)
+                    if (value.HasValue && IsSize(WindowRoofSizeType.hd)
                         && !checkOverH(this.HofLarge, value, this.HofSmall))
                     {
                         return;
@@ -454,7 +453,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
                 }
 
                 base.Hd = value;
-                if (IsSize(WindowRoofSizeType.Hd))
+                if (IsSize(WindowRoofSizeType.hd))
                 {
                     HdBack = base.Hd;
                 }
@@ -482,7 +481,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
                 {
                     // A null h' skips the check, so h' can always be cleared.
                     if (value.HasValue
-                        && IsSize(WindowRoofSizeType.HofSmall)
+                        && IsSize(WindowRoofSizeType.h2)
                         && !checkOverH(this.HofLarge, this.Hd, value))
                     {
                         return;
@@ -490,7 +489,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
                 }
 
                 base.HofSmall = value;
-                if (IsSize(WindowRoofSizeType.HofSmall))
+                if (IsSize(WindowRoofSizeType.h2))
                 {
                     HofSmallBack = base.HofSmall;
                 }
@@ -510,7 +509,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
             set
             {
                 base.V1 = PresentationUtility.ValidateDecimal(value, 0, 9999999);
-                if (IsSize(WindowRoofSizeType.V1))
+                if (IsSize(WindowRoofSizeType.v1))
                 {
                     V1Back = base.V1;
                 }
@@ -529,7 +528,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
             set
             {
                 base.V2 = PresentationUtility.ValidateDecimal(value, 0, 9999999);
-                if (IsSize(WindowRoofSizeType.V2))
+                if (IsSize(WindowRoofSizeType.v2))
                 {
                     V2Back = base.V2;
                 }
@@ -549,7 +548,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
             set
             {
                 base.W = PresentationUtility.ValidateDecimal(value, 0, 9999999);
-                if (IsSize(WindowRoofSizeType.W))
+                if (IsSize(WindowRoofSizeType.w))
                 {
                     WBack = base.W;
                 }
@@ -568,7 +567,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
             set
             {
                 base.WLouver = PresentationUtility.ValidateDecimal(value, 0, 9999999);
-                if (IsSize(WindowRoofSizeType.Wl))
+                if (IsSize(WindowRoofSizeType.wLouver))
                 {
                     WLouverBack = base.WLouver;
                 }
@@ -587,7 +586,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
             set
             {
                 base.DLouver = PresentationUtility.ValidateDecimal(value, 0, 9999999);
-                if (IsSize(WindowRoofSizeType.Dl))
+                if (IsSize(WindowRoofSizeType.dLouver))
                 {
                     DLouverBack = base.DLouver;
                 }
@@ -607,7 +606,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
             set
             {
                 base.LLouver = PresentationUtility.ValidateDecimal(value, 0, 9999999);
-                if (IsSize(WindowRoofSizeType.Ll))
+                if (IsSize(WindowRoofSizeType.lLouver))
                 {
                     LLouverBack = base.LLouver;
                 }

@@ -67,7 +67,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
                 if (EnumHelper.TryParseImportRoomCols(room.Values[rng.Column], out var initEnum))
                     combo.SelectedValue = initEnum;
                 else
-                    combo.SelectedValue = Belnedex.Brarerex.AcLoad7.Model.ImportRoomCols.項目なし;
+                    combo.SelectedValue = Belnedex.Brarerex.AcLoad7.Model.ImportRoomCols.なし;
 
                 // 4) ドロップダウンを開く直前に「他列使用中」フラグを再計算（この行のみ）
                 combo.DropDownOpened += (s, e) =>
@@ -89,7 +89,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
                         // 項目なし and this combo's own current value are never flagged as used, so
                         // several columns may stay unmapped and the current choice stays
                         // selectable.
-                        var flag = !Equals(o.Value, Belnedex.Brarerex.AcLoad7.Model.ImportRoomCols.項目なし)
+                        var flag = !Equals(o.Value, Belnedex.Brarerex.AcLoad7.Model.ImportRoomCols.なし)
                                 && !Equals(o.Value, current)
                                 && used.Contains(o.Value);
 
@@ -119,7 +119,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
                                                          // 使用中なら無効化（= 選択ロック）
                                                          var locked = opt.IsUsed;
                                                          if (Equals(opt.Value, current)                                     // 自分の現在値は解除
-                                                             || Equals(opt.Value, Belnedex.Brarerex.AcLoad7.Model.ImportRoomCols.項目なし)) // 「項目なし」は常に可
+                                                             || Equals(opt.Value, Belnedex.Brarerex.AcLoad7.Model.ImportRoomCols.なし)) // 「項目なし」は常に可
                                                              locked = false;
 
                                                          // Disabling the container stops another column from
@@ -149,7 +149,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
                     grid.AutoSizeColumns(col0, col0, 0); // 文字長に合わせて列幅を調整
 
                     // 親へ通知
-                    var code = combo.SelectedValue ?? ImportRoomCols.項目なし;
+                    var code = combo.SelectedValue ?? ImportRoomCols.なし;
                     if (OnHeaderComboChanged != null)
                         OnHeaderComboChanged(row0, col0, code);
                 };
@@ -240,7 +240,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
 
                 if (Belnedex.Brarerex.AcLoad7.Model.EnumHelper.TryParseImportRoomCols(roomRecord.Values[c], out var code))
                 {
-                    if (!Equals(code, Belnedex.Brarerex.AcLoad7.Model.ImportRoomCols.項目なし))  // 明示的に Equals
+                    if (!Equals(code, Belnedex.Brarerex.AcLoad7.Model.ImportRoomCols.なし))  // 明示的に Equals
                         set.Add(code);
                 }
             }

@@ -1,8 +1,5 @@
 using Belnedex.Brarerex.AcLoad7.Common;
-using Belnedex.Brarerex.AcLoad7.Presentation.Dialogs;
 using AlriDex.Common;
-using Belnedex.Brarerex.AcLoad7.Model.Common;
-using Belnedex.Brarerex.AcLoad7.Model.Storage.File;
 using AlriDex.WPF;
 using Microsoft.Win32;
 using System;

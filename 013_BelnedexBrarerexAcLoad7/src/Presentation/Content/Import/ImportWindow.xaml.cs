@@ -1,6 +1,5 @@
 using Belnedex.Brarerex.AcLoad7.Common;
 using Belnedex.Brarerex.AcLoad7.Presentation.Content.DesignCondition;
-using Belnedex.Brarerex.AcLoad7.Presentation.Dialogs;
 using AlriDex.Common;
 using Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Import;
 using AlriDex.Common.Logging;

@@ -986,7 +986,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
                         else
                         {
                             // 項目が選択されてない場合、「(なし)」をセットする
-                            cols.Values.Add(EnumHelper.GetDisplayName(ImportRoomCols.None));
+                            cols.Values.Add(EnumHelper.GetDisplayName(ImportRoomCols.なし));
                         }
                     }
 
@@ -1102,7 +1102,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
             {
                 for (int i = 0; i < this.ReadItemList[0].Values.Count; i++)
                 {
-                    ImportRoomCols importRoomCols = ImportRoomCols.None;
+                    ImportRoomCols importRoomCols = ImportRoomCols.なし;
                     Array val = Enum.GetValues(typeof(ImportRoomCols));
                     string value = ConvertUtility.ConvertToString(this.ReadItemList[0].Values[i]);
 
@@ -1357,7 +1357,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
 
             // At least one column must be mapped to something other than None.
             if (this.SelectedRoomColList == null
-                || this.SelectedRoomColList.All(x => x == ImportRoomCols.None))
+                || this.SelectedRoomColList.All(x => x == ImportRoomCols.なし))
             {
                 MessageBox.Show("STABRO項目が1件も選択されていません。", "諸元CSV・TSVファイルのインポート", MessageBoxButton.OK, MessageBoxImage.Warning);
                 return false;
@@ -1372,9 +1372,9 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
         private bool IsBrarerexItemCheck()
         {
             bool isBrarerexItemCheck = true;
-            bool existFloorName = this.SelectedRoomColList.Contains(ImportRoomCols.FloorName);
-            bool existNumber = this.SelectedRoomColList.Contains(ImportRoomCols.Number);
-            bool existName = this.SelectedRoomColList.Contains(ImportRoomCols.Name);
+            bool existFloorName = this.SelectedRoomColList.Contains(ImportRoomCols.階);
+            bool existNumber = this.SelectedRoomColList.Contains(ImportRoomCols.室番号);
+            bool existName = this.SelectedRoomColList.Contains(ImportRoomCols.室名);
 
             // Each import target requires the columns that GetMatchRooms matches on. RoomName only
             // needs a name, since it always adds rooms. RoomNumberRoomName needs floor, number and
@@ -1444,51 +1444,51 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
                     switch (col)
                     {
                         // 数値変換しない項目
-                        case ImportRoomCols.None:
-                        case ImportRoomCols.IsRoomAirConditionCalculated:
-                        case ImportRoomCols.CeilingTempCorrectionCondition:
-                        case ImportRoomCols.IsAllTimeAircon:
+                        case ImportRoomCols.なし:
+                        case ImportRoomCols.空調負荷区分:
+                        case ImportRoomCols.天井高暖房設計用屋内温度補正条件:
+                        case ImportRoomCols.常時空調:
                             continue;
                         // decimal?
-                        case ImportRoomCols.Area:
-                        case ImportRoomCols.FloorHeight:
-                        case ImportRoomCols.CeilingHeight:
-                        case ImportRoomCols.Volume:
-                        case ImportRoomCols.IndoorConditionSummerDB:
-                        case ImportRoomCols.IndoorConditionSummerRH:
-                        case ImportRoomCols.IndoorConditionWinterDB:
-                        case ImportRoomCols.IndoorConditionWinterRH:
-                        case ImportRoomCols.LightingLoadPowerConsumptionPerUnit:
-                        case ImportRoomCols.LightingLoadStandardIllumination:
-                        case ImportRoomCols.LightingLoadPowerConsumption:
-                        case ImportRoomCols.LightingLoadcorrectionCoef:
-                        case ImportRoomCols.LightingLoadPowerConsumptionPerSquareMeter:
-                        case ImportRoomCols.LightingLoadPowerConsumptionPerRoom:
-                        case ImportRoomCols.HumanLoadPeopleDensity:
-                        case ImportRoomCols.HumanLoadPeopleCount:
-                        case ImportRoomCols.HumanLoadLH:
-                        case ImportRoomCols.HumanLoadSH:
-                        case ImportRoomCols.OtherLoadOAPowerConsumption:
-                        case ImportRoomCols.OtherLoadOALoadRate:
-                        case ImportRoomCols.OtherLoadLargePowerConsumption:
-                        case ImportRoomCols.OtherLoadLargeLoadRate:
-                        case ImportRoomCols.OtherLoadLH:
-                        case ImportRoomCols.OtherLoadSH:
-                        case ImportRoomCols.OutdoorAirPerPpeople:
-                        case ImportRoomCols.OutdoorAirTimes:
-                        case ImportRoomCols.OutdoorAirDesign:
-                        case ImportRoomCols.OutdoorAirSummerRate:
-                        case ImportRoomCols.OutdoorAirWinterRate:
-                        case ImportRoomCols.SHLoadCorrectionCoefSummarMargin:
-                        case ImportRoomCols.SHLoadCorrectionCoefSummerIntermittent:
-                        case ImportRoomCols.SHLoadCorrectionCoefSummerFun:
-                        case ImportRoomCols.SHLoadCorrectionCoefWinterMargin:
-                        case ImportRoomCols.SHLoadCorrectionCoefWinterIntermittent:
-                        case ImportRoomCols.CeilingTempCorrectionCoefDirectInput:
-                        case ImportRoomCols.WinterInnerLightingLoadRate:
-                        case ImportRoomCols.WinterInnerHumanLoadRate:
-                        case ImportRoomCols.WinterInnerOtherLoadAppliance:
-                        case ImportRoomCols.WinterInnerOtherLoadOther:
+                        case ImportRoomCols.面積:
+                        case ImportRoomCols.階高:
+                        case ImportRoomCols.天井高:
+                        case ImportRoomCols.室容積:
+                        case ImportRoomCols.夏期乾球温度:
+                        case ImportRoomCols.夏期相対湿度:
+                        case ImportRoomCols.冬期乾球温度:
+                        case ImportRoomCols.冬期相対湿度:
+                        case ImportRoomCols.消費電力_台:
+                        case ImportRoomCols.設計照度:
+                        case ImportRoomCols.消費電力_平米:
+                        case ImportRoomCols.照明負荷補正:
+                        case ImportRoomCols.照明負荷_平米:
+                        case ImportRoomCols.照明負荷_室:
+                        case ImportRoomCols.人員密度:
+                        case ImportRoomCols.人員:
+                        case ImportRoomCols.人体潜熱:
+                        case ImportRoomCols.人体顕熱:
+                        case ImportRoomCols.事務機器_消費電力:
+                        case ImportRoomCols.事務機器_負荷率:
+                        case ImportRoomCols.大形事務機器_消費電力:
+                        case ImportRoomCols.大形事務機器_負荷率:
+                        case ImportRoomCols.その他_潜熱LH:
+                        case ImportRoomCols.その他_顕熱SH:
+                        case ImportRoomCols.一人当たりの外気量:
+                        case ImportRoomCols.換気回数:
+                        case ImportRoomCols.設計外気量:
+                        case ImportRoomCols.夏期全熱交換効率:
+                        case ImportRoomCols.冬期全熱交換効率:
+                        case ImportRoomCols.夏期ダクト損失係数:
+                        case ImportRoomCols.夏期間欠運転係数:
+                        case ImportRoomCols.夏期送風機負荷係数:
+                        case ImportRoomCols.冬期ダクト損失係数:
+                        case ImportRoomCols.冬期間欠運転係数:
+                        case ImportRoomCols.天井高暖房設計用屋内温度補正係数:
+                        case ImportRoomCols.冬期照明負荷率:
+                        case ImportRoomCols.冬期人体負荷率:
+                        case ImportRoomCols.冬期その他負荷率機器:
+                        case ImportRoomCols.冬期その他負荷率その他:
                             // decimal.TryParse uses the current culture and the Number style, so
                             // thousands separators are accepted and text such as "12m" is
                             // reported.
@@ -1503,7 +1503,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
                             }
                             continue;
                         // int?
-                        case ImportRoomCols.LightingLoadUnitCount:
+                        case ImportRoomCols.台数:
                             // Unit count is checked as an integer, so "2.5" is reported here, even
                             // though CreateImportRoomInfoList reads this column through the
                             // decimal conversion.
@@ -1565,18 +1565,18 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
                         decimal? val7, val8, val9, val10, val11, val12, val13, val14, val15, val16, val17, val18, val19, val20, val21, val22, val23, val24, val25, val26, val27, val28, val29, val30, val31;
                         switch (col)
                         {
-                            case ImportRoomCols.None:
+                            case ImportRoomCols.なし:
                                 break;
-                            case ImportRoomCols.FloorName:
+                            case ImportRoomCols.階:
                                 room.FloorName = PresentationUtility.ValidateString(value, 255);
                                 break;
-                            case ImportRoomCols.Number:
+                            case ImportRoomCols.室番号:
                                 room.Number = PresentationUtility.ValidateString(value, 255);
                                 break;
-                            case ImportRoomCols.Name:
+                            case ImportRoomCols.室名:
                                 room.Name = PresentationUtility.ValidateString(value, 255);
                                 break;
-                            case ImportRoomCols.Area:
+                            case ImportRoomCols.面積:
                                 // Most numeric columns pass through GetEffectiveRangeValue with
                                 // their maximum and a minimum of 0, are rounded with RoundUp to
                                 // the given digits, and are kept only when positive. Zero,
@@ -1588,50 +1588,50 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
                                     room.AreaExpression = ConvertUtility.ConvertToString(val);
                                 }
                                 break;
-                            case ImportRoomCols.FloorHeight:
+                            case ImportRoomCols.階高:
                                 val2 = GetConvertNullableDecimalRoundUp(value, DigitsThree, MaxFloorHeight);
                                 if (val2 != null && val2 > 0)
                                 {
                                     room.FloorHeight = val2;
                                 }
                                 break;
-                            case ImportRoomCols.CeilingHeight:
+                            case ImportRoomCols.天井高:
                                 val3 = GetConvertNullableDecimalRoundUp(value, DigitsThree, MaxCeilingHeight);
                                 if (val3 != null && val3 > 0)
                                 {
                                     room.CeilingHeight = val3;
                                 }
                                 break;
-                            case ImportRoomCols.Volume:
+                            case ImportRoomCols.室容積:
                                 val4 = GetConvertNullableDecimalRoundUp(value, DigitsTwo, MaxRoomVolume);
                                 if (val4 != null && val4 > 0)
                                 {
                                     room.Volume = val4;
                                 }
                                 break;
-                            case ImportRoomCols.IndoorConditionSummerDB:
+                            case ImportRoomCols.夏期乾球温度:
                                 // Indoor DB and RH values are assigned without the positive check,
                                 // so zero, and DB values down to MinIndoorConditionDB, reach the
                                 // room.
                                 room.IndoorConditionSummerDB = GetConvertNullableDecimalRound(value, DigitsOne, MaxIndoorConditionDB, MinIndoorConditionDB);
                                 break;
-                            case ImportRoomCols.IndoorConditionSummerRH:
+                            case ImportRoomCols.夏期相対湿度:
                                 room.IndoorConditionSummerRH = GetConvertNullableDecimalRound(value, DigitsZero, MaxIndoorConditionRH);
                                 break;
-                            case ImportRoomCols.IndoorConditionWinterDB:
+                            case ImportRoomCols.冬期乾球温度:
                                 room.IndoorConditionWinterDB = GetConvertNullableDecimalRound(value, DigitsOne, MaxIndoorConditionDB, MinIndoorConditionDB);
                                 break;
-                            case ImportRoomCols.IndoorConditionWinterRH:
+                            case ImportRoomCols.冬期相対湿度:
                                 room.IndoorConditionWinterRH = GetConvertNullableDecimalRound(value, DigitsZero, MaxIndoorConditionRH);
                                 break;
-                            case ImportRoomCols.LightingLoadPowerConsumptionPerUnit:
+                            case ImportRoomCols.消費電力_台:
                                 val5 = GetConvertNullableDecimalRoundUp(value, DigitsZero, MaxPowerConsumptionPerUnit);
                                 if (val5 != null && val5 > 0)
                                 {
                                     room.LightingLoadPowerConsumptionPerUnit = val5;
                                 }
                                 break;
-                            case ImportRoomCols.LightingLoadUnitCount:
+                            case ImportRoomCols.台数:
                                 // Converted and limited as a decimal with no decimal places first,
                                 // then turned into an int.
                                 val6 = ConvertUtility.ToInt(GetConvertNullableDecimalRoundUp(value, DigitsZero, MaxUnitCount));
@@ -1640,126 +1640,126 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
                                     room.LightingLoadUnitCount = val6;
                                 }
                                 break;
-                            case ImportRoomCols.LightingLoadStandardIllumination:
+                            case ImportRoomCols.設計照度:
                                 val7 = GetConvertNullableDecimalRoundUp(value, DigitsZero, MaxStandardIllumination);
                                 if (val7 != null && val7 > 0)
                                 {
                                     room.LightingLoadStandardIllumination = val7;
                                 }
                                 break;
-                            case ImportRoomCols.LightingLoadPowerConsumption:
+                            case ImportRoomCols.消費電力_平米:
                                 val8 = GetConvertNullableDecimalRoundUp(value, DigitsOne, MaxPowerConsumptionPerSquareMeter);
                                 if (val8 != null && val8 > 0)
                                 {
                                     room.LightingLoadPowerConsumption = val8;
                                 }
                                 break;
-                            case ImportRoomCols.LightingLoadcorrectionCoef:
+                            case ImportRoomCols.照明負荷補正:
                                 val9 = GetConvertNullableDecimalRoundUp(value, DigitsTwo, MaxCorrectedIllumination);
                                 if (val9 != null && val9 > 0)
                                 {
                                     room.LightingLoadcorrectionCoef = val9;
                                 }
                                 break;
-                            case ImportRoomCols.LightingLoadPowerConsumptionPerSquareMeter:
+                            case ImportRoomCols.照明負荷_平米:
                                 val10 = GetConvertNullableDecimalRoundUp(value, DigitsOne, MaxPowerConsumptionPerSquareMeter);
                                 if (val10 != null && val10 > 0)
                                 {
                                     room.LightingLoadPowerConsumptionPerSquareMeter = val10;
                                 }
                                 break;
-                            case ImportRoomCols.LightingLoadPowerConsumptionPerRoom:
+                            case ImportRoomCols.照明負荷_室:
                                 val11 = GetConvertNullableDecimalRoundUp(value, DigitsZero, MaxPowerConsumptionPerRoom);
                                 if (val11 != null && val11 > 0)
                                 {
                                     room.LightingLoadPowerConsumptionPerRoom = val11;
                                 }
                                 break;
-                            case ImportRoomCols.HumanLoadPeopleDensity:
+                            case ImportRoomCols.人員密度:
                                 val12 = GetConvertNullableDecimalRoundUp(value, DigitsTwo, MaxPeopleDensity);
                                 if (val12 != null && val12 > 0)
                                 {
                                     room.HumanLoadPeopleDensity = val12;
                                 }
                                 break;
-                            case ImportRoomCols.HumanLoadPeopleCount:
+                            case ImportRoomCols.人員:
                                 val13 = GetConvertNullableDecimalRoundUp(value, DigitsZero, MaxPeopleCount);
                                 if (val13 != null && val13 > 0)
                                 {
                                     room.HumanLoadPeopleCount = val13;
                                 }
                                 break;
-                            case ImportRoomCols.HumanLoadLH:
+                            case ImportRoomCols.人体潜熱:
                                 val14 = GetConvertNullableDecimalRoundUp(value, DigitsZero, MaxLhSh);
                                 if (val14 != null && val14 > 0)
                                 {
                                     room.HumanLoadLH = val14;
                                 }
                                 break;
-                            case ImportRoomCols.HumanLoadSH:
+                            case ImportRoomCols.人体顕熱:
                                 val15 = GetConvertNullableDecimalRoundUp(value, DigitsZero, MaxLhSh);
                                 if (val15 != null && val15 > 0)
                                 {
                                     room.HumanLoadSH = val15;
                                 }
                                 break;
-                            case ImportRoomCols.OtherLoadOAPowerConsumption:
+                            case ImportRoomCols.事務機器_消費電力:
                                 val16 = GetConvertNullableDecimalRoundUp(value, DigitsZero, MaxOAPowerConsumption);
                                 if (val16 != null && val16 > 0)
                                 {
                                     room.OtherLoadOAPowerConsumption = val16;
                                 }
                                 break;
-                            case ImportRoomCols.OtherLoadOALoadRate:
+                            case ImportRoomCols.事務機器_負荷率:
                                 val17 = GetConvertNullableDecimalRoundUp(value, DigitsTwo, MaxLoadRate);
                                 if (val17 != null && val17 > 0)
                                 {
                                     room.OtherLoadOALoadRate = val17;
                                 }
                                 break;
-                            case ImportRoomCols.OtherLoadLargePowerConsumption:
+                            case ImportRoomCols.大形事務機器_消費電力:
                                 val18 = GetConvertNullableDecimalRoundUp(value, DigitsZero, MaxLargePowerConsumption);
                                 if (val18 != null && val18 > 0)
                                 {
                                     room.OtherLoadLargePowerConsumption = val18;
                                 }
                                 break;
-                            case ImportRoomCols.OtherLoadLargeLoadRate:
+                            case ImportRoomCols.大形事務機器_負荷率:
                                 val19 = GetConvertNullableDecimalRoundUp(value, DigitsTwo, MaxLoadRate);
                                 if (val19 != null && val19 > 0)
                                 {
                                     room.OtherLoadLargeLoadRate = val19;
                                 }
                                 break;
-                            case ImportRoomCols.OtherLoadLH:
+                            case ImportRoomCols.その他_潜熱LH:
                                 val20 = GetConvertNullableDecimalRoundUp(value, DigitsZero, MaxOtherLoadLhSh);
                                 if (val20 != null && val20 > 0)
                                 {
                                     room.OtherLoadLH = val20;
                                 }
                                 break;
-                            case ImportRoomCols.OtherLoadSH:
+                            case ImportRoomCols.その他_顕熱SH:
                                 val21 = GetConvertNullableDecimalRoundUp(value, DigitsZero, MaxOtherLoadLhSh);
                                 if (val21 != null && val21 > 0)
                                 {
                                     room.OtherLoadSH = val21;
                                 }
                                 break;
-                            case ImportRoomCols.OutdoorAirPerPpeople:
+                            case ImportRoomCols.一人当たりの外気量:
                                 val22 = GetConvertNullableDecimalRoundUp(value, DigitsZero, MaxPeopleAirVolume);
                                 if (val22 != null && val22 > 0)
                                 {
                                     room.OutdoorAirPerPpeople = val22;
                                 }
                                 break;
-                            case ImportRoomCols.OutdoorAirTimes:
+                            case ImportRoomCols.換気回数:
                                 val23 = GetConvertNullableDecimalRoundUp(value, DigitsOne, MaxVentilationCount);
                                 if (val23 != null && val23 > 0)
                                 {
                                     room.OutdoorAirTimes = val23;
                                 }
                                 break;
-                            case ImportRoomCols.OutdoorAirDesign:
+                            case ImportRoomCols.設計外気量:
                                 val24 = GetConvertNullableDecimalRoundUp(value, DigitsZero, MaxDesignVentilationVolume);
                                 if (val24 != null && val24 > 0)
                                 {
@@ -1769,91 +1769,91 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
                                     room.OutdoorAirDesign = val24;
                                 }
                                 break;
-                            case ImportRoomCols.OutdoorAirSummerRate:
+                            case ImportRoomCols.夏期全熱交換効率:
                                 val25 = GetConvertNullableDecimalRoundUp(value, DigitsOne, MaxOutdoorAirRate);
                                 if (val25 != null && val25 > 0)
                                 {
                                     room.OutdoorAirSummerRate = val25;
                                 }
                                 break;
-                            case ImportRoomCols.OutdoorAirWinterRate:
+                            case ImportRoomCols.冬期全熱交換効率:
                                 val26 = GetConvertNullableDecimalRoundUp(value, DigitsOne, MaxOutdoorAirRate);
                                 if (val26 != null && val26 > 0)
                                 {
                                     room.OutdoorAirWinterRate = val26;
                                 }
                                 break;
-                            case ImportRoomCols.IsRoomAirConditionCalculated:
+                            case ImportRoomCols.空調負荷区分:
                                 // Matched by prefix. Text starting with 冷房 means Cold, 暖房 means
                                 // Warm, and anything else, including an empty cell, means None.
                                 if (value.StartsWith("冷房"))
                                 {
-                                    room.AirconCalcType = AirconCalcType.Cold;
+                                    room.AirconCalcType = AirconCalcType.冷房負荷のみ;
                                 }
                                 else if (value.StartsWith("暖房"))
                                 {
-                                    room.AirconCalcType = AirconCalcType.Warm;
+                                    room.AirconCalcType = AirconCalcType.暖房負荷のみ;
                                 }
                                 else
                                 {
-                                    room.AirconCalcType = AirconCalcType.None;
+                                    room.AirconCalcType = AirconCalcType.冷暖房負荷;
                                 }
                                 break;
-                            case ImportRoomCols.SHLoadCorrectionCoefSummarMargin:
+                            case ImportRoomCols.夏期ダクト損失係数:
                                 val27 = GetConvertNullableDecimalRoundUp(value, DigitsTwo, MaxSHLoadCorrectionCoef);
                                 if (val27 != null && val27 > 0)
                                 {
                                     room.SHLoadCorrectionCoefSummarMargin = val27;
                                 }
                                 break;
-                            case ImportRoomCols.SHLoadCorrectionCoefSummerIntermittent:
+                            case ImportRoomCols.夏期間欠運転係数:
                                 val28 = GetConvertNullableDecimalRoundUp(value, DigitsTwo, MaxSHLoadCorrectionCoef);
                                 if (val28 != null && val28 > 0)
                                 {
                                     room.SHLoadCorrectionCoefSummarIntermittent = val28;
                                 }
                                 break;
-                            case ImportRoomCols.SHLoadCorrectionCoefSummerFun:
+                            case ImportRoomCols.夏期送風機負荷係数:
                                 val29 = GetConvertNullableDecimalRoundUp(value, DigitsTwo, MaxSHLoadCorrectionCoef);
                                 if (val29 != null && val29 > 0)
                                 {
                                     room.SHLoadCorrectionCoefSummerFun = val29;
                                 }
                                 break;
-                            case ImportRoomCols.SHLoadCorrectionCoefWinterMargin:
+                            case ImportRoomCols.冬期ダクト損失係数:
                                 val30 = GetConvertNullableDecimalRoundUp(value, DigitsTwo, MaxSHLoadCorrectionCoef);
                                 if (val30 != null && val30 > 0)
                                 {
                                     room.SHLoadCorrectionCoefWinterMargin = val30;
                                 }
                                 break;
-                            case ImportRoomCols.SHLoadCorrectionCoefWinterIntermittent:
+                            case ImportRoomCols.冬期間欠運転係数:
                                 val31 = GetConvertNullableDecimalRoundUp(value, DigitsTwo, MaxSHLoadCorrectionCoef);
                                 if (val31 != null && val31 > 0)
                                 {
                                     room.SHLoadCorrectionCoefWinterIntermittent = val31;
                                 }
                                 break;
-                            case ImportRoomCols.CeilingTempCorrectionCondition:
+                            case ImportRoomCols.天井高暖房設計用屋内温度補正条件:
                                 // Checked in this order, so text containing both 温水 and 蒸気 gives
                                 // the water type. Any other text leaves the entity default.
                                 if (value.Contains("温水"))
                                 {
-                                    room.CeilingTempCorrectionCondition = CeilingTempCorrectionConditionType.WaterTypeAHU;
+                                    room.CeilingTempCorrectionCondition = CeilingTempCorrectionConditionType.温水暖房補正;
                                 }
                                 else if (value.Contains("蒸気"))
                                 {
-                                    room.CeilingTempCorrectionCondition = CeilingTempCorrectionConditionType.SteamTypeAHU;
+                                    room.CeilingTempCorrectionCondition = CeilingTempCorrectionConditionType.蒸気暖房補正;
                                 }
                                 break;
-                            case ImportRoomCols.CeilingTempCorrectionCoefDirectInput:
+                            case ImportRoomCols.天井高暖房設計用屋内温度補正係数:
                                 val = GetConvertNullableDecimalRoundUp(value, DigitsTwo, MaxCeilingTempCorrectionCoefDirect);
                                 if (val != null && val > 0)
                                 {
                                     room.CeilingTempCorrectionCoefDirectInput = val;
                                 }
                                 break;
-                            case ImportRoomCols.IsAllTimeAircon:
+                            case ImportRoomCols.常時空調:
                                 // Exact, case-sensitive match against AllTimeAircon; the quoted
                                 // forms are listed because a cell may keep its quotes. Any other
                                 // non-blank text turns the setting on, so "No" or " 0" with a
@@ -1864,28 +1864,28 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
                                     room.AllTimeAirconIsCalc = true;
                                 }
                                 break;
-                            case ImportRoomCols.WinterInnerLightingLoadRate:
+                            case ImportRoomCols.冬期照明負荷率:
                                 val31 = GetConvertNullableDecimalRoundUp(value, DigitsZero, MaxWinterInnerLoadRate);
                                 if (val31 != null && val31 > 0)
                                 {
                                     room.WinterInnerLightingLoadRate = val31;
                                 }
                                 break;
-                            case ImportRoomCols.WinterInnerHumanLoadRate:
+                            case ImportRoomCols.冬期人体負荷率:
                                 val31 = GetConvertNullableDecimalRoundUp(value, DigitsZero, MaxWinterInnerLoadRate);
                                 if (val31 != null && val31 > 0)
                                 {
                                     room.WinterInnerHumanLoadRate = val31;
                                 }
                                 break;
-                            case ImportRoomCols.WinterInnerOtherLoadAppliance:
+                            case ImportRoomCols.冬期その他負荷率機器:
                                 val31 = GetConvertNullableDecimalRoundUp(value, DigitsZero, MaxWinterInnerLoadRate);
                                 if (val31 != null && val31 > 0)
                                 {
                                     room.WinterInnerOtherLoadAppliance = val31;
                                 }
                                 break;
-                            case ImportRoomCols.WinterInnerOtherLoadOther:
+                            case ImportRoomCols.冬期その他負荷率その他:
                                 val31 = GetConvertNullableDecimalRoundUp(value, DigitsZero, MaxWinterInnerLoadRate);
                                 if (val31 != null && val31 > 0)
                                 {
@@ -1909,7 +1909,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
         {
             if (this.SelectedRoomColList.Count <= column)
             {
-                return ImportRoomCols.None;
+                return ImportRoomCols.なし;
             }
 
             return this.SelectedRoomColList[column];
@@ -1973,23 +1973,23 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
             {
                 if (powerConsumption == lightingPowerConsumptionDc.FluorescentUnderOpenPowerConsumption)
                 {
-                    return LightingLoadType.FluorescentUnderOpen;
+                    return LightingLoadType.下面開放形;
                 }
                 if (powerConsumption == lightingPowerConsumptionDc.FluorescentLouverPowerConsumption)
                 {
-                    return LightingLoadType.FluorescentLouver;
+                    return LightingLoadType.ルーバー有;
                 }
                 if (powerConsumption == lightingPowerConsumptionDc.FluorescentAcrylicCoverPowerConsumption)
                 {
-                    return LightingLoadType.FluorescentAcrylicCover;
+                    return LightingLoadType.アクリルカバー有;
                 }
                 if (powerConsumption == lightingPowerConsumptionDc.LedUnderOpenPowerConsumption)
                 {
-                    return LightingLoadType.LedUnderOpen;
+                    return LightingLoadType.LED下面開放形;
                 }
                 if (powerConsumption == lightingPowerConsumptionDc.LedLouverPowerConsumption)
                 {
-                    return LightingLoadType.LedLouver;
+                    return LightingLoadType.LEDルーバー有;
                 }
             }
 
@@ -2145,7 +2145,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
                 {
                     return;
                 }
-                string flexGridName = Constant.C1FlexGridName(InvalidateGrid.RoomData);
+                string flexGridName = Constant.C1FlexGridName(InvalidateGrid.室一覧_シート);
                 C1FlexGrid flexGrid = PresentationUtility.GetFlexGridControl(roomRegistPage, flexGridName).FirstOrDefault();
                 if (flexGrid == null)
                 {
@@ -2155,7 +2155,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
                 ICollectionView collectionView = flexGrid.CollectionView;
 
                 // 追加行
-                string flexGridNameScope = Constant.C1FlexGridName(InvalidateGrid.ScopeSelect);
+                string flexGridNameScope = Constant.C1FlexGridName(InvalidateGrid.室一覧_構造体);
                 C1FlexGrid roomScopeFlexGrid = PresentationUtility.GetFlexGridControl(roomRegistPage, flexGridNameScope).FirstOrDefault();
                 if (roomScopeFlexGrid == null)
                 {
@@ -2274,7 +2274,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
                 // SortIndex ascending is applied after SetViewOrder. It is cleared again when no
                 // sort kind is chosen, which leaves list order.
                 collectionView.SortDescriptions.Add(new SortDescription("SortIndex", ListSortDirection.Ascending));
-                if (RoomListDc.SortKind == SortType.None)
+                if (RoomListDc.SortKind == SortType.登録順)
                 {
                     collectionView.SortDescriptions.Clear();
                 }
@@ -2372,7 +2372,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
         {
             // Properties are copied only when a column is mapped to them. Unmapped fields keep the
             // room's current value, while a mapped but blank cell overwrites it.
-            if (IsExistImportRoomCols(ImportRoomCols.Name))
+            if (IsExistImportRoomCols(ImportRoomCols.室名))
             {
                 room.Name = importRoomiInfo.Room.Name;
             }
@@ -2380,27 +2380,27 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
             // Copied whether or not a column is mapped to it.
             room.Number = importRoomiInfo.Room.Number;
 
-            if (IsExistImportRoomCols(ImportRoomCols.FloorName))
+            if (IsExistImportRoomCols(ImportRoomCols.階))
             {
                 room.FloorName = importRoomiInfo.Room.FloorName;
             }
 
-            if (IsExistImportRoomCols(ImportRoomCols.Area))
+            if (IsExistImportRoomCols(ImportRoomCols.面積))
             {
                 room.AreaExpression = importRoomiInfo.Room.AreaExpression;
             }
 
-            if (IsExistImportRoomCols(ImportRoomCols.FloorHeight))
+            if (IsExistImportRoomCols(ImportRoomCols.階高))
             {
                 room.FloorHeight = importRoomiInfo.Room.FloorHeight;
             }
 
-            if (IsExistImportRoomCols(ImportRoomCols.CeilingHeight))
+            if (IsExistImportRoomCols(ImportRoomCols.天井高))
             {
                 room.CeilingHeight = importRoomiInfo.Room.CeilingHeight;
             }
 
-            if (IsExistImportRoomCols(ImportRoomCols.Volume))
+            if (IsExistImportRoomCols(ImportRoomCols.室容積))
             {
                 room.Volume = importRoomiInfo.Room.Volume;
             }
@@ -2419,25 +2419,25 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
 
             bool isUpdate = false;
 
-            if (IsExistImportRoomCols(ImportRoomCols.IndoorConditionSummerDB))
+            if (IsExistImportRoomCols(ImportRoomCols.夏期乾球温度))
             {
                 isUpdate = true;
                 room.IndoorConditionSummerDB = importRoomiInfo.Room.IndoorConditionSummerDB;
             }
 
-            if (IsExistImportRoomCols(ImportRoomCols.IndoorConditionSummerRH))
+            if (IsExistImportRoomCols(ImportRoomCols.夏期相対湿度))
             {
                 isUpdate = true;
                 room.IndoorConditionSummerRH = importRoomiInfo.Room.IndoorConditionSummerRH;
             }
 
-            if (IsExistImportRoomCols(ImportRoomCols.IndoorConditionWinterDB))
+            if (IsExistImportRoomCols(ImportRoomCols.冬期乾球温度))
             {
                 isUpdate = true;
                 room.IndoorConditionWinterDB = importRoomiInfo.Room.IndoorConditionWinterDB;
             }
 
-            if (IsExistImportRoomCols(ImportRoomCols.IndoorConditionWinterRH))
+            if (IsExistImportRoomCols(ImportRoomCols.冬期相対湿度))
             {
                 isUpdate = true;
                 room.IndoorConditionWinterRH = importRoomiInfo.Room.IndoorConditionWinterRH;
@@ -2463,17 +2463,17 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
                 room.LightingLoadRoomID = Constant.RoomLightShohi;
             }
             
-            if (IsExistImportRoomCols(ImportRoomCols.LightingLoadPowerConsumptionPerUnit))
+            if (IsExistImportRoomCols(ImportRoomCols.消費電力_台))
             {
                 room.LightingLoadPowerConsumptionPerUnit = importRoomiInfo.Room.LightingLoadPowerConsumptionPerUnit;
             }
 
-            if (IsExistImportRoomCols(ImportRoomCols.LightingLoadUnitCount))
+            if (IsExistImportRoomCols(ImportRoomCols.台数))
             {
                 room.LightingLoadUnitCount = importRoomiInfo.Room.LightingLoadUnitCount;
             }
 
-            if (IsExistImportRoomCols(ImportRoomCols.LightingLoadStandardIllumination))
+            if (IsExistImportRoomCols(ImportRoomCols.設計照度))
             {
                 decimal? val = importRoomiInfo.Room.LightingLoadStandardIllumination;
                 int roomid = GetLightingLoadRoomID(val);
@@ -2498,7 +2498,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
                 }
             }
 
-            if (IsExistImportRoomCols(ImportRoomCols.LightingLoadPowerConsumption))
+            if (IsExistImportRoomCols(ImportRoomCols.消費電力_平米))
             {
                 room.LightingLoadPowerConsumption = importRoomiInfo.Room.LightingLoadPowerConsumption;
             }
@@ -2524,20 +2524,20 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
                 room.PowerConsumptionPerRoom = null;
             }
 
-            if (IsExistImportRoomCols(ImportRoomCols.LightingLoadcorrectionCoef))
+            if (IsExistImportRoomCols(ImportRoomCols.照明負荷補正))
             {
                 room.LightingLoadcorrectionCoef = importRoomiInfo.Room.LightingLoadcorrectionCoef;
             }
 
             // Per-m² and per-room power are taken only when the column is mapped and the row holds
             // a value; otherwise the current value stays.
-            if (IsExistImportRoomCols(ImportRoomCols.LightingLoadPowerConsumptionPerSquareMeter)
+            if (IsExistImportRoomCols(ImportRoomCols.照明負荷_平米)
                 && importRoomiInfo.Room.LightingLoadPowerConsumptionPerSquareMeter != null)
             {
                 room.PowerConsumptionPerSquareMeter = importRoomiInfo.Room.LightingLoadPowerConsumptionPerSquareMeter;
             }
 
-            if (IsExistImportRoomCols(ImportRoomCols.LightingLoadPowerConsumptionPerRoom)
+            if (IsExistImportRoomCols(ImportRoomCols.照明負荷_室)
                 && importRoomiInfo.Room.LightingLoadPowerConsumptionPerRoom != null)
             {
                 room.PowerConsumptionPerRoom = importRoomiInfo.Room.LightingLoadPowerConsumptionPerRoom;
@@ -2564,13 +2564,13 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
             // =============================
             isUpdate = false;
 
-            if (IsExistImportRoomCols(ImportRoomCols.HumanLoadPeopleDensity))
+            if (IsExistImportRoomCols(ImportRoomCols.人員密度))
             {
                 isUpdate = true;
                 room.HumanLoadPeopleDensity = importRoomiInfo.Room.HumanLoadPeopleDensity;
             }
 
-            if (IsExistImportRoomCols(ImportRoomCols.HumanLoadPeopleCount))
+            if (IsExistImportRoomCols(ImportRoomCols.人員))
             {
                 isUpdate = true;
                 room.HumanLoadPeopleCount = importRoomiInfo.Room.HumanLoadPeopleCount;
@@ -2583,13 +2583,13 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
                 }
             }
 
-            if ( IsExistImportRoomCols(ImportRoomCols.HumanLoadLH))
+            if ( IsExistImportRoomCols(ImportRoomCols.人体潜熱))
             {
                 isUpdate = true;
                 room.HumanLoadLH = importRoomiInfo.Room.HumanLoadLH;
             }
 
-            if (IsExistImportRoomCols(ImportRoomCols.HumanLoadSH))
+            if (IsExistImportRoomCols(ImportRoomCols.人体顕熱))
             {
                 isUpdate = true;
                 room.HumanLoadSH = importRoomiInfo.Room.HumanLoadSH;
@@ -2603,7 +2603,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
             // =============================
             // その他発熱の初期化
             // =============================
-            if (IsExistImportRoomCols(ImportRoomCols.OtherLoadOAPowerConsumption))
+            if (IsExistImportRoomCols(ImportRoomCols.事務機器_消費電力))
             {
                 // The ID comes from the OA power value alone and is 0 when it matches no master
                 // row.
@@ -2611,27 +2611,27 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
                 room.OtherLoadOAPowerConsumption = importRoomiInfo.Room.OtherLoadOAPowerConsumption;
             }
 
-            if (IsExistImportRoomCols(ImportRoomCols.OtherLoadOALoadRate))
+            if (IsExistImportRoomCols(ImportRoomCols.事務機器_負荷率))
             {
                 room.OtherLoadOALoadRate = importRoomiInfo.Room.OtherLoadOALoadRate;
             }
 
-            if (IsExistImportRoomCols(ImportRoomCols.OtherLoadLargePowerConsumption))
+            if (IsExistImportRoomCols(ImportRoomCols.大形事務機器_消費電力))
             {
                 room.OtherLoadLargePowerConsumption = importRoomiInfo.Room.OtherLoadLargePowerConsumption;
             }
 
-            if (IsExistImportRoomCols(ImportRoomCols.OtherLoadLargeLoadRate))
+            if (IsExistImportRoomCols(ImportRoomCols.大形事務機器_負荷率))
             {
                 room.OtherLoadLargeLoadRate = importRoomiInfo.Room.OtherLoadLargeLoadRate;
             }
 
-            if (IsExistImportRoomCols(ImportRoomCols.OtherLoadLH))
+            if (IsExistImportRoomCols(ImportRoomCols.その他_潜熱LH))
             {
                 room.OtherLoadLH = importRoomiInfo.Room.OtherLoadLH;
             }
 
-            if (IsExistImportRoomCols(ImportRoomCols.OtherLoadSH))
+            if (IsExistImportRoomCols(ImportRoomCols.その他_顕熱SH))
             {
                 room.OtherLoadSH = importRoomiInfo.Room.OtherLoadSH;
             }
@@ -2639,7 +2639,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
             // =============================
             // 外気負荷の初期化
             // =============================
-            if (IsExistImportRoomCols(ImportRoomCols.OutdoorAirPerPpeople))
+            if (IsExistImportRoomCols(ImportRoomCols.一人当たりの外気量))
             {
                 room.OutdoorAirPerPpeople = importRoomiInfo.Room.OutdoorAirPerPpeople;
             }
@@ -2647,7 +2647,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
             // Copied whether or not a column is mapped to it.
             room.OutdoorAirTimes = importRoomiInfo.Room.OutdoorAirTimes;
 
-            if (IsExistImportRoomCols(ImportRoomCols.OutdoorAirDesign))
+            if (IsExistImportRoomCols(ImportRoomCols.設計外気量))
             {
                 // The direct-input flag travels with the volume. CreateImportRoomInfoList sets it
                 // only for a positive volume.
@@ -2659,7 +2659,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
             // passing rate null on every imported room, including overwritten ones. A non-null
             // rate in either season turns IsCalc on with a passing rate of 100.
             bool existOutdorType = false;
-            if (IsExistImportRoomCols(ImportRoomCols.OutdoorAirSummerRate))
+            if (IsExistImportRoomCols(ImportRoomCols.夏期全熱交換効率))
             {
                 room.OutdoorAirSummerRate = importRoomiInfo.Room.OutdoorAirSummerRate;
                 if (room.OutdoorAirSummerRate != null)
@@ -2668,7 +2668,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
                 }
             }
 
-            if (IsExistImportRoomCols(ImportRoomCols.OutdoorAirWinterRate))
+            if (IsExistImportRoomCols(ImportRoomCols.冬期全熱交換効率))
             {
                 room.OutdoorAirWinterRate = importRoomiInfo.Room.OutdoorAirWinterRate;
                 if (room.OutdoorAirWinterRate != null)
@@ -2700,32 +2700,32 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
             // 1 is the coefficient value that does not switch the mode below.
             int ceilingTempCorrectionCoefDirectInput = 1;
 
-            if (IsExistImportRoomCols(ImportRoomCols.IsRoomAirConditionCalculated))
+            if (IsExistImportRoomCols(ImportRoomCols.空調負荷区分))
             {
                 room.AirconCalcType = importRoomiInfo.Room.AirconCalcType;
             }
 
-            if (IsExistImportRoomCols(ImportRoomCols.SHLoadCorrectionCoefSummarMargin))
+            if (IsExistImportRoomCols(ImportRoomCols.夏期ダクト損失係数))
             {
                 room.SHLoadCorrectionCoefSummarMargin = importRoomiInfo.Room.SHLoadCorrectionCoefSummarMargin;
             }
 
-            if (IsExistImportRoomCols(ImportRoomCols.SHLoadCorrectionCoefSummerIntermittent))
+            if (IsExistImportRoomCols(ImportRoomCols.夏期間欠運転係数))
             {
                 room.SHLoadCorrectionCoefSummarIntermittent = importRoomiInfo.Room.SHLoadCorrectionCoefSummarIntermittent;
             }
 
-            if (IsExistImportRoomCols(ImportRoomCols.SHLoadCorrectionCoefSummerFun))
+            if (IsExistImportRoomCols(ImportRoomCols.夏期送風機負荷係数))
             {
                 room.SHLoadCorrectionCoefSummerFun = importRoomiInfo.Room.SHLoadCorrectionCoefSummerFun;
             }
 
-            if (IsExistImportRoomCols(ImportRoomCols.SHLoadCorrectionCoefWinterMargin))
+            if (IsExistImportRoomCols(ImportRoomCols.冬期ダクト損失係数))
             {
                 room.SHLoadCorrectionCoefWinterMargin = importRoomiInfo.Room.SHLoadCorrectionCoefWinterMargin;
             }
 
-            if (IsExistImportRoomCols(ImportRoomCols.SHLoadCorrectionCoefWinterIntermittent))
+            if (IsExistImportRoomCols(ImportRoomCols.冬期間欠運転係数))
             {
                 room.SHLoadCorrectionCoefWinterIntermittent = importRoomiInfo.Room.SHLoadCorrectionCoefWinterIntermittent;
             }
@@ -2733,12 +2733,12 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
             // =============================
             // 天井補正温度差の初期化
             // =============================
-            if (IsExistImportRoomCols(ImportRoomCols.CeilingTempCorrectionCondition))
+            if (IsExistImportRoomCols(ImportRoomCols.天井高暖房設計用屋内温度補正条件))
             {
                 room.CeilingTempCorrectionCondition = importRoomiInfo.Room.CeilingTempCorrectionCondition;
             }
 
-            if (IsExistImportRoomCols(ImportRoomCols.CeilingTempCorrectionCoefDirectInput))
+            if (IsExistImportRoomCols(ImportRoomCols.天井高暖房設計用屋内温度補正係数))
             {
                 room.CeilingTempCorrectionCoefDirectInput = importRoomiInfo.Room.CeilingTempCorrectionCoefDirectInput;
 
@@ -2746,12 +2746,12 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
                 // DirectlyInputted: 1.20 switches it, while 1.00 leaves NoAC. The condition column
                 // is applied just above, so a condition imported in the same row is the one
                 // tested.
-                if (room.CeilingTempCorrectionCondition == CeilingTempCorrectionConditionType.NoAC
+                if (room.CeilingTempCorrectionCondition == CeilingTempCorrectionConditionType.補正しない
                     && room.CeilingTempCorrectionCoefDirectInput != null
                     && room.CeilingTempCorrectionCoefDirectInput != 0
                     && room.CeilingTempCorrectionCoefDirectInput != ceilingTempCorrectionCoefDirectInput)
                 {
-                    room.CeilingTempCorrectionCondition = CeilingTempCorrectionConditionType.DirectlyInputted;
+                    room.CeilingTempCorrectionCondition = CeilingTempCorrectionConditionType.補正値直接入力;
                 }
             }
 

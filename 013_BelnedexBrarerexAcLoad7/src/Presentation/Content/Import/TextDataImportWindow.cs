@@ -1,5 +1,4 @@
 using C1.WPF.FlexGrid;
-using Belnedex.Brarerex.AcLoad7.Model.Storage.File;
 using AlriDex.Common;
 using AlriDex.Common.Logging;
 using AlriDex.WPF;

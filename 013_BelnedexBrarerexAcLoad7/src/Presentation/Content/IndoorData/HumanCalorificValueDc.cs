@@ -19,7 +19,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.IndoorData
     /// Editable indoor-data row for occupant heat. Setters pass input through the allowed range and
     /// precision before storing it, and the ID counter keeps new rows from reusing loaded IDs.
     /// </summary>
-    public class HumanCalorificValueDc : HumanCalorificValue, INotifyPropertyChanged
+    public class HumanCalorificValueDc : Belnedex.Brarerex.AcLoad7.Model.Entity.HumanCalorificValue, INotifyPropertyChanged
     {
         /// <summary>
         /// Shared by every instance of this type. NewID counts up from here, so the first ID after

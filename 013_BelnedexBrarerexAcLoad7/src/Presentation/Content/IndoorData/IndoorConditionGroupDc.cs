@@ -20,7 +20,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.IndoorData
     /// Editable room condition group: summer and winter temperature and humidity, lighting,
     /// occupants, equipment and outdoor air. Each setter limits its value before storing it.
     /// </summary>
-    public class IndoorConditionGroupDc : IndoorConditionGroup, INotifyPropertyChanged
+    public class IndoorConditionGroupDc : Belnedex.Brarerex.AcLoad7.Model.Entity.IndoorConditionGroup, INotifyPropertyChanged
     {
         /// <summary>
         /// Shared by every instance of this type. The first NewID after ClearID is 1001.

@@ -1,6 +1,5 @@
 using System.Windows.Controls;
 using System.Collections.Generic;
-using AlriDex.WPF.Behaviors;
 using AlriDex.WPF.C1;
 using Belnedex.Brarerex.AcLoad7.Common;
 using AlriDex.Common;
@@ -13,7 +12,6 @@ using MsgBox = System.Windows.MessageBox;
 using System.Runtime.CompilerServices;
 using System.Runtime.Serialization;
 using Belnedex.Brarerex.AcLoad7.Model;
-using AlriDex.WPF.Utility;
 
 namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.IndoorData
 {

@@ -167,7 +167,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.IndoorData
             calc.AddVariable(Constant.InnerTempVariable, innerTemp);
             calc.Expression = expression;
 
-            if (calc.CalcError == ExpressionError.Ok)
+            if (calc.CalcError == ExpressionCalcClass.ExpressionCalcError.Success)
             {
                 // Only a valid formula replaces the caller's text with the formatted version.
                 expressionFormated = calc.ExpressionFormated;

@@ -102,7 +102,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.IndoorData
                 IsDispRowNumber = true,
                 KeyCols =
                 {
-                    { (int)colItem.室名, nameof(Belnedex.Brarerex.AcLoad7.Model.Entity.OtherLoadRoom.Name) },
+                    { (int)colItem.室名, nameof(Belnedex.Brarerex.AcLoad7.Model.Entity.OfficeMachinePowerConsumption.Name) },
                 },
                 IsReadOnlyRow = (row, col) =>
                 {

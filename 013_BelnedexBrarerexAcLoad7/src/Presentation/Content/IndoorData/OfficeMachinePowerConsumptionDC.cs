@@ -19,7 +19,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.IndoorData
     /// Editable indoor-data row for office equipment power. Its ID and name rules match the
     /// occupant heat row.
     /// </summary>
-    public class OfficeMachinePowerConsumptionDc : OfficeMachinePowerConsumption, INotifyPropertyChanged
+    public class OfficeMachinePowerConsumptionDc : Belnedex.Brarerex.AcLoad7.Model.Entity.OfficeMachinePowerConsumption, INotifyPropertyChanged
     {
         /// <summary>
         /// Shared by every instance of this type. ClearID resets it, so the first NewID afterwards

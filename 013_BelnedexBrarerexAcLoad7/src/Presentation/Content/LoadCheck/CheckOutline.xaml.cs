@@ -125,11 +125,11 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.LoadCheck
                     // 季節
                     p[0, row] = Constant.SeasonTypeName(SeasonType.Unknown);
                     // 負荷Total
-                    string totalName = loadTotal.Key == LoadTotalType.Total ? "外皮＋内部" + Environment.NewLine + "＋外気"
-                        : loadTotal.Key == LoadTotalType.Outline_Inside_OA ? "内部＋外気"
-                        : loadTotal.Key == LoadTotalType.Outline_Inside ? "外皮＋内部"
-                        : loadTotal.Key == LoadTotalType.Inside ? "内部"
-                        : loadTotal.Key == LoadTotalType.OA ? "外気"
+                    string totalName = loadTotal.Key == LoadTotalType.合計 ? "外皮＋内部" + Environment.NewLine + "＋外気"
+                        : loadTotal.Key == LoadTotalType.内部_外気 ? "内部＋外気"
+                        : loadTotal.Key == LoadTotalType.外皮_内部 ? "外皮＋内部"
+                        : loadTotal.Key == LoadTotalType.内部 ? "内部"
+                        : loadTotal.Key == LoadTotalType.外気 ? "外気"
                         :  /* Outline */  "外皮";
                     // Adjacent columns with the same load breakdown merge in row 1. Each compass
                     // direction of the envelope total then appears beneath one shared caption.

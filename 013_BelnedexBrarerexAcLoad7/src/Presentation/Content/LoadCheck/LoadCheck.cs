@@ -76,37 +76,37 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.LoadCheck
             var loadTotal = outline.ZoneLoad.LoadTotal;
             //熱負荷集計
             LoadValueDc dc = new LoadValueDc();
-            dc.Name = Constant.LoadTotals[LoadTotalType.熱負荷集計].Name;
+            dc.Name = Constant.LoadTotals[LoadTotalType.合計].Name;
             switch (valueItem)
             {
-                case ValueItemType.顕熱潜熱のみ:
-                    dc.SummerSH09 = LoadValueDc.getComma(loadTotal.Total.Value(HeatType.顕熱, CalcTimeType.時刻9) ?? 0, 0);
-                    dc.SummerSH12 = LoadValueDc.getComma(loadTotal.Total.Value(HeatType.顕熱, CalcTimeType.時刻12) ?? 0, 0);
-                    dc.SummerSH14 = LoadValueDc.getComma(loadTotal.Total.Value(HeatType.顕熱, CalcTimeType.時刻14) ?? 0, 0);
-                    dc.SummerSH16 = LoadValueDc.getComma(loadTotal.Total.Value(HeatType.顕熱, CalcTimeType.時刻16) ?? 0, 0);
-                    dc.SummerLH09 = LoadValueDc.getComma(loadTotal.Total.Value(HeatType.潜熱, CalcTimeType.時刻9) ?? 0, 0);
-                    dc.SummerLH12 = LoadValueDc.getComma(loadTotal.Total.Value(HeatType.潜熱, CalcTimeType.時刻12) ?? 0, 0);
-                    dc.SummerLH14 = LoadValueDc.getComma(loadTotal.Total.Value(HeatType.潜熱, CalcTimeType.時刻14) ?? 0, 0);
-                    dc.SummerLH16 = LoadValueDc.getComma(loadTotal.Total.Value(HeatType.潜熱, CalcTimeType.時刻16) ?? 0, 0);
-                    dc.SummerTH09 = LoadValueDc.getComma(loadTotal.Total.Value(HeatType.全熱, CalcTimeType.時刻9) ?? 0, 0);
-                    dc.SummerTH12 = LoadValueDc.getComma(loadTotal.Total.Value(HeatType.全熱, CalcTimeType.時刻12) ?? 0, 0);
-                    dc.SummerTH14 = LoadValueDc.getComma(loadTotal.Total.Value(HeatType.全熱, CalcTimeType.時刻14) ?? 0, 0);
-                    dc.SummerTH16 = LoadValueDc.getComma(loadTotal.Total.Value(HeatType.全熱, CalcTimeType.時刻16) ?? 0, 0);
-                    dc.WinterTH = LoadValueDc.getComma(loadTotal.Total.Value(HeatType.全熱, CalcTimeType.暖房時) ?? 0, 0);
+                case ValueItemType.負荷合計:
+                    dc.SummerSH09 = LoadValueDc.getComma(loadTotal.Total.Value(HeatType.顕熱, CalcTimeType.夏期_9) ?? 0, 0);
+                    dc.SummerSH12 = LoadValueDc.getComma(loadTotal.Total.Value(HeatType.顕熱, CalcTimeType.夏期_12) ?? 0, 0);
+                    dc.SummerSH14 = LoadValueDc.getComma(loadTotal.Total.Value(HeatType.顕熱, CalcTimeType.夏期_14) ?? 0, 0);
+                    dc.SummerSH16 = LoadValueDc.getComma(loadTotal.Total.Value(HeatType.顕熱, CalcTimeType.夏期_16) ?? 0, 0);
+                    dc.SummerLH09 = LoadValueDc.getComma(loadTotal.Total.Value(HeatType.潜熱, CalcTimeType.夏期_9) ?? 0, 0);
+                    dc.SummerLH12 = LoadValueDc.getComma(loadTotal.Total.Value(HeatType.潜熱, CalcTimeType.夏期_12) ?? 0, 0);
+                    dc.SummerLH14 = LoadValueDc.getComma(loadTotal.Total.Value(HeatType.潜熱, CalcTimeType.夏期_14) ?? 0, 0);
+                    dc.SummerLH16 = LoadValueDc.getComma(loadTotal.Total.Value(HeatType.潜熱, CalcTimeType.夏期_16) ?? 0, 0);
+                    dc.SummerTH09 = LoadValueDc.getComma(loadTotal.Total.Value(HeatType.全熱, CalcTimeType.夏期_9) ?? 0, 0);
+                    dc.SummerTH12 = LoadValueDc.getComma(loadTotal.Total.Value(HeatType.全熱, CalcTimeType.夏期_12) ?? 0, 0);
+                    dc.SummerTH14 = LoadValueDc.getComma(loadTotal.Total.Value(HeatType.全熱, CalcTimeType.夏期_14) ?? 0, 0);
+                    dc.SummerTH16 = LoadValueDc.getComma(loadTotal.Total.Value(HeatType.全熱, CalcTimeType.夏期_16) ?? 0, 0);
+                    dc.WinterTH = LoadValueDc.getComma(loadTotal.Total.Value(HeatType.全熱, CalcTimeType.冬期) ?? 0, 0);
                     break;
-                case ValueItemType.顕熱潜熱全熱:
-                    dc.SummerTH09 = LoadValueDc.getComma(loadTotal.IndoorUnit(HeatType.全熱, CalcTimeType.時刻9) ?? 0, 0);
-                    dc.SummerTH12 = LoadValueDc.getComma(loadTotal.IndoorUnit(HeatType.全熱, CalcTimeType.時刻12) ?? 0, 0);
-                    dc.SummerTH14 = LoadValueDc.getComma(loadTotal.IndoorUnit(HeatType.全熱, CalcTimeType.時刻14) ?? 0, 0);
-                    dc.SummerTH16 = LoadValueDc.getComma(loadTotal.IndoorUnit(HeatType.全熱, CalcTimeType.時刻16) ?? 0, 0);
-                    dc.WinterTH = LoadValueDc.getComma(loadTotal.IndoorUnit(HeatType.全熱, CalcTimeType.暖房時) ?? 0, 0);
+                case ValueItemType.単位負荷_室内:
+                    dc.SummerTH09 = LoadValueDc.getComma(loadTotal.IndoorUnit(HeatType.全熱, CalcTimeType.夏期_9) ?? 0, 0);
+                    dc.SummerTH12 = LoadValueDc.getComma(loadTotal.IndoorUnit(HeatType.全熱, CalcTimeType.夏期_12) ?? 0, 0);
+                    dc.SummerTH14 = LoadValueDc.getComma(loadTotal.IndoorUnit(HeatType.全熱, CalcTimeType.夏期_14) ?? 0, 0);
+                    dc.SummerTH16 = LoadValueDc.getComma(loadTotal.IndoorUnit(HeatType.全熱, CalcTimeType.夏期_16) ?? 0, 0);
+                    dc.WinterTH = LoadValueDc.getComma(loadTotal.IndoorUnit(HeatType.全熱, CalcTimeType.冬期) ?? 0, 0);
                     break;
-                case ValueItemType.ユニットのみ:
-                    dc.SummerTH09 = LoadValueDc.getComma(loadTotal.TotalUnit(HeatType.全熱, CalcTimeType.時刻9) ?? 0, 0);
-                    dc.SummerTH12 = LoadValueDc.getComma(loadTotal.TotalUnit(HeatType.全熱, CalcTimeType.時刻12) ?? 0, 0);
-                    dc.SummerTH14 = LoadValueDc.getComma(loadTotal.TotalUnit(HeatType.全熱, CalcTimeType.時刻14) ?? 0, 0);
-                    dc.SummerTH16 = LoadValueDc.getComma(loadTotal.TotalUnit(HeatType.全熱, CalcTimeType.時刻16) ?? 0, 0);
-                    dc.WinterTH = LoadValueDc.getComma(loadTotal.TotalUnit(HeatType.全熱, CalcTimeType.暖房時) ?? 0, 0);
+                case ValueItemType.単位負荷_合計:
+                    dc.SummerTH09 = LoadValueDc.getComma(loadTotal.TotalUnit(HeatType.全熱, CalcTimeType.夏期_9) ?? 0, 0);
+                    dc.SummerTH12 = LoadValueDc.getComma(loadTotal.TotalUnit(HeatType.全熱, CalcTimeType.夏期_12) ?? 0, 0);
+                    dc.SummerTH14 = LoadValueDc.getComma(loadTotal.TotalUnit(HeatType.全熱, CalcTimeType.夏期_14) ?? 0, 0);
+                    dc.SummerTH16 = LoadValueDc.getComma(loadTotal.TotalUnit(HeatType.全熱, CalcTimeType.夏期_16) ?? 0, 0);
+                    dc.WinterTH = LoadValueDc.getComma(loadTotal.TotalUnit(HeatType.全熱, CalcTimeType.冬期) ?? 0, 0);
                     break;
             }
             // The peak summer time comes from the full total in every mode, even when the row
@@ -119,39 +119,39 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.LoadCheck
                 dc = new LoadValueDc();
                 // The total category is already written as the first row, so it is skipped here to
                 // keep it from appearing twice.
-                if (loadCategory.LoadTotalCategory != LoadTotalType.熱負荷集計)
+                if (loadCategory.LoadTotalCategory != LoadTotalType.合計)
                 {
                     dc.Name = Constant.LoadTotals[loadCategory.LoadTotalCategory].Name;
                     switch (valueItem)
                     {
-                        case ValueItemType.顕熱潜熱のみ:
-                            dc.SummerSH09 = LoadValueDc.getComma(loadCategory.LoadValue.Total.Value(HeatType.顕熱, CalcTimeType.時刻9) ?? 0, 0);
-                            dc.SummerSH12 = LoadValueDc.getComma(loadCategory.LoadValue.Total.Value(HeatType.顕熱, CalcTimeType.時刻12) ?? 0, 0);
-                            dc.SummerSH14 = LoadValueDc.getComma(loadCategory.LoadValue.Total.Value(HeatType.顕熱, CalcTimeType.時刻14) ?? 0, 0);
-                            dc.SummerSH16 = LoadValueDc.getComma(loadCategory.LoadValue.Total.Value(HeatType.顕熱, CalcTimeType.時刻16) ?? 0, 0);
-                            dc.SummerLH09 = LoadValueDc.getComma(loadCategory.LoadValue.Total.Value(HeatType.潜熱, CalcTimeType.時刻9) ?? 0, 0);
-                            dc.SummerLH12 = LoadValueDc.getComma(loadCategory.LoadValue.Total.Value(HeatType.潜熱, CalcTimeType.時刻12) ?? 0, 0);
-                            dc.SummerLH14 = LoadValueDc.getComma(loadCategory.LoadValue.Total.Value(HeatType.潜熱, CalcTimeType.時刻14) ?? 0, 0);
-                            dc.SummerLH16 = LoadValueDc.getComma(loadCategory.LoadValue.Total.Value(HeatType.潜熱, CalcTimeType.時刻16) ?? 0, 0);
-                            dc.SummerTH09 = LoadValueDc.getComma(loadCategory.LoadValue.Total.Value(HeatType.全熱, CalcTimeType.時刻9) ?? 0, 0);
-                            dc.SummerTH12 = LoadValueDc.getComma(loadCategory.LoadValue.Total.Value(HeatType.全熱, CalcTimeType.時刻12) ?? 0, 0);
-                            dc.SummerTH14 = LoadValueDc.getComma(loadCategory.LoadValue.Total.Value(HeatType.全熱, CalcTimeType.時刻14) ?? 0, 0);
-                            dc.SummerTH16 = LoadValueDc.getComma(loadCategory.LoadValue.Total.Value(HeatType.全熱, CalcTimeType.時刻16) ?? 0, 0);
-                            dc.WinterTH = LoadValueDc.getComma(loadCategory.LoadValue.Total.Value(HeatType.全熱, CalcTimeType.暖房時) ?? 0, 0);
+                        case ValueItemType.負荷合計:
+                            dc.SummerSH09 = LoadValueDc.getComma(loadCategory.LoadValue.Total.Value(HeatType.顕熱, CalcTimeType.夏期_9) ?? 0, 0);
+                            dc.SummerSH12 = LoadValueDc.getComma(loadCategory.LoadValue.Total.Value(HeatType.顕熱, CalcTimeType.夏期_12) ?? 0, 0);
+                            dc.SummerSH14 = LoadValueDc.getComma(loadCategory.LoadValue.Total.Value(HeatType.顕熱, CalcTimeType.夏期_14) ?? 0, 0);
+                            dc.SummerSH16 = LoadValueDc.getComma(loadCategory.LoadValue.Total.Value(HeatType.顕熱, CalcTimeType.夏期_16) ?? 0, 0);
+                            dc.SummerLH09 = LoadValueDc.getComma(loadCategory.LoadValue.Total.Value(HeatType.潜熱, CalcTimeType.夏期_9) ?? 0, 0);
+                            dc.SummerLH12 = LoadValueDc.getComma(loadCategory.LoadValue.Total.Value(HeatType.潜熱, CalcTimeType.夏期_12) ?? 0, 0);
+                            dc.SummerLH14 = LoadValueDc.getComma(loadCategory.LoadValue.Total.Value(HeatType.潜熱, CalcTimeType.夏期_14) ?? 0, 0);
+                            dc.SummerLH16 = LoadValueDc.getComma(loadCategory.LoadValue.Total.Value(HeatType.潜熱, CalcTimeType.夏期_16) ?? 0, 0);
+                            dc.SummerTH09 = LoadValueDc.getComma(loadCategory.LoadValue.Total.Value(HeatType.全熱, CalcTimeType.夏期_9) ?? 0, 0);
+                            dc.SummerTH12 = LoadValueDc.getComma(loadCategory.LoadValue.Total.Value(HeatType.全熱, CalcTimeType.夏期_12) ?? 0, 0);
+                            dc.SummerTH14 = LoadValueDc.getComma(loadCategory.LoadValue.Total.Value(HeatType.全熱, CalcTimeType.夏期_14) ?? 0, 0);
+                            dc.SummerTH16 = LoadValueDc.getComma(loadCategory.LoadValue.Total.Value(HeatType.全熱, CalcTimeType.夏期_16) ?? 0, 0);
+                            dc.WinterTH = LoadValueDc.getComma(loadCategory.LoadValue.Total.Value(HeatType.全熱, CalcTimeType.冬期) ?? 0, 0);
                             break;
-                        case ValueItemType.顕熱潜熱全熱:
-                            dc.SummerTH09 = LoadValueDc.getComma(loadCategory.LoadValue.IndoorUnit(HeatType.全熱, CalcTimeType.時刻9) ?? 0, 0);
-                            dc.SummerTH12 = LoadValueDc.getComma(loadCategory.LoadValue.IndoorUnit(HeatType.全熱, CalcTimeType.時刻12) ?? 0, 0);
-                            dc.SummerTH14 = LoadValueDc.getComma(loadCategory.LoadValue.IndoorUnit(HeatType.全熱, CalcTimeType.時刻14) ?? 0, 0);
-                            dc.SummerTH16 = LoadValueDc.getComma(loadCategory.LoadValue.IndoorUnit(HeatType.全熱, CalcTimeType.時刻16) ?? 0, 0);
-                            dc.WinterTH = LoadValueDc.getComma(loadCategory.LoadValue.IndoorUnit(HeatType.全熱, CalcTimeType.暖房時) ?? 0, 0);
+                        case ValueItemType.単位負荷_室内:
+                            dc.SummerTH09 = LoadValueDc.getComma(loadCategory.LoadValue.IndoorUnit(HeatType.全熱, CalcTimeType.夏期_9) ?? 0, 0);
+                            dc.SummerTH12 = LoadValueDc.getComma(loadCategory.LoadValue.IndoorUnit(HeatType.全熱, CalcTimeType.夏期_12) ?? 0, 0);
+                            dc.SummerTH14 = LoadValueDc.getComma(loadCategory.LoadValue.IndoorUnit(HeatType.全熱, CalcTimeType.夏期_14) ?? 0, 0);
+                            dc.SummerTH16 = LoadValueDc.getComma(loadCategory.LoadValue.IndoorUnit(HeatType.全熱, CalcTimeType.夏期_16) ?? 0, 0);
+                            dc.WinterTH = LoadValueDc.getComma(loadCategory.LoadValue.IndoorUnit(HeatType.全熱, CalcTimeType.冬期) ?? 0, 0);
                             break;
-                        case ValueItemType.ユニットのみ:
-                            dc.SummerTH09 = LoadValueDc.getComma(loadCategory.LoadValue.TotalUnit(HeatType.全熱, CalcTimeType.時刻9) ?? 0, 0);
-                            dc.SummerTH12 = LoadValueDc.getComma(loadCategory.LoadValue.TotalUnit(HeatType.全熱, CalcTimeType.時刻12) ?? 0, 0);
-                            dc.SummerTH14 = LoadValueDc.getComma(loadCategory.LoadValue.TotalUnit(HeatType.全熱, CalcTimeType.時刻14) ?? 0, 0);
-                            dc.SummerTH16 = LoadValueDc.getComma(loadCategory.LoadValue.TotalUnit(HeatType.全熱, CalcTimeType.時刻16) ?? 0, 0);
-                            dc.WinterTH = LoadValueDc.getComma(loadCategory.LoadValue.TotalUnit(HeatType.全熱, CalcTimeType.暖房時) ?? 0, 0);
+                        case ValueItemType.単位負荷_合計:
+                            dc.SummerTH09 = LoadValueDc.getComma(loadCategory.LoadValue.TotalUnit(HeatType.全熱, CalcTimeType.夏期_9) ?? 0, 0);
+                            dc.SummerTH12 = LoadValueDc.getComma(loadCategory.LoadValue.TotalUnit(HeatType.全熱, CalcTimeType.夏期_12) ?? 0, 0);
+                            dc.SummerTH14 = LoadValueDc.getComma(loadCategory.LoadValue.TotalUnit(HeatType.全熱, CalcTimeType.夏期_14) ?? 0, 0);
+                            dc.SummerTH16 = LoadValueDc.getComma(loadCategory.LoadValue.TotalUnit(HeatType.全熱, CalcTimeType.夏期_16) ?? 0, 0);
+                            dc.WinterTH = LoadValueDc.getComma(loadCategory.LoadValue.TotalUnit(HeatType.全熱, CalcTimeType.冬期) ?? 0, 0);
                             break;
                     }
                     dc.SummerTHMaxTime = loadCategory.LoadValue.Total.SummerTHMaxTime();
@@ -177,7 +177,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.LoadCheck
         {
             List<LoadValueDc> loadValue = new List<LoadValueDc>();
             ZoneLoadTotalValue loadTotalValue = null;
-            if (type == LoadTotalType.熱負荷集計)
+            if (type == LoadTotalType.合計)
             {
                 loadTotalValue = outline.ZoneLoad.LoadTotal;
             }
@@ -198,8 +198,8 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.LoadCheck
             loadValue.Last().IsGroupEnd = true;
 
             // 外気負荷
-            if (type == LoadTotalType.熱負荷集計
-                || type == LoadTotalType.マチコン時負荷 || type == LoadTotalType.全電源時負荷 || type == LoadTotalType.内負荷 || type == LoadTotalType.仮設時負荷)
+            if (type == LoadTotalType.合計
+                || type == LoadTotalType.内部_外気 || type == LoadTotalType.外気 || type == LoadTotalType.内部 || type == LoadTotalType.外皮_内部)
             {
                 loadValue.Add(new LoadValueDc(LoadValueDc.RowType.外気負荷, loadTotalValue.OutdoorAirLoad));
                 loadValue.Last().IsGroupEnd = true;
@@ -232,34 +232,34 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.LoadCheck
                 dc.Name = Constant.LoadTotals[loadCategory.LoadTotalCategory].Name;
                 switch (valueItem)
                 {
-                    case ValueItemType.顕熱潜熱のみ:
-                        dc.SummerSH09 = LoadValueDc.getComma(loadCategory.LoadValue.LoadTotal.Value(HeatType.顕熱, CalcTimeType.時刻9), 0);
-                        dc.SummerSH12 = LoadValueDc.getComma(loadCategory.LoadValue.LoadTotal.Value(HeatType.顕熱, CalcTimeType.時刻12), 0);
-                        dc.SummerSH14 = LoadValueDc.getComma(loadCategory.LoadValue.LoadTotal.Value(HeatType.顕熱, CalcTimeType.時刻14), 0);
-                        dc.SummerSH16 = LoadValueDc.getComma(loadCategory.LoadValue.LoadTotal.Value(HeatType.顕熱, CalcTimeType.時刻16), 0);
-                        dc.SummerLH09 = LoadValueDc.getComma(loadCategory.LoadValue.LoadTotal.Value(HeatType.潜熱, CalcTimeType.時刻9), 0);
-                        dc.SummerLH12 = LoadValueDc.getComma(loadCategory.LoadValue.LoadTotal.Value(HeatType.潜熱, CalcTimeType.時刻12), 0);
-                        dc.SummerLH14 = LoadValueDc.getComma(loadCategory.LoadValue.LoadTotal.Value(HeatType.潜熱, CalcTimeType.時刻14), 0);
-                        dc.SummerLH16 = LoadValueDc.getComma(loadCategory.LoadValue.LoadTotal.Value(HeatType.潜熱, CalcTimeType.時刻16), 0);
-                        dc.SummerTH09 = LoadValueDc.getComma(loadCategory.LoadValue.LoadTotal.Value(HeatType.全熱, CalcTimeType.時刻9), 0);
-                        dc.SummerTH12 = LoadValueDc.getComma(loadCategory.LoadValue.LoadTotal.Value(HeatType.全熱, CalcTimeType.時刻12), 0);
-                        dc.SummerTH14 = LoadValueDc.getComma(loadCategory.LoadValue.LoadTotal.Value(HeatType.全熱, CalcTimeType.時刻14), 0);
-                        dc.SummerTH16 = LoadValueDc.getComma(loadCategory.LoadValue.LoadTotal.Value(HeatType.全熱, CalcTimeType.時刻16), 0);
-                        dc.WinterTH = LoadValueDc.getComma(loadCategory.LoadValue.LoadTotal.Value(HeatType.全熱, CalcTimeType.暖房時), 0);
+                    case ValueItemType.負荷合計:
+                        dc.SummerSH09 = LoadValueDc.getComma(loadCategory.LoadValue.LoadTotal.Value(HeatType.顕熱, CalcTimeType.夏期_9), 0);
+                        dc.SummerSH12 = LoadValueDc.getComma(loadCategory.LoadValue.LoadTotal.Value(HeatType.顕熱, CalcTimeType.夏期_12), 0);
+                        dc.SummerSH14 = LoadValueDc.getComma(loadCategory.LoadValue.LoadTotal.Value(HeatType.顕熱, CalcTimeType.夏期_14), 0);
+                        dc.SummerSH16 = LoadValueDc.getComma(loadCategory.LoadValue.LoadTotal.Value(HeatType.顕熱, CalcTimeType.夏期_16), 0);
+                        dc.SummerLH09 = LoadValueDc.getComma(loadCategory.LoadValue.LoadTotal.Value(HeatType.潜熱, CalcTimeType.夏期_9), 0);
+                        dc.SummerLH12 = LoadValueDc.getComma(loadCategory.LoadValue.LoadTotal.Value(HeatType.潜熱, CalcTimeType.夏期_12), 0);
+                        dc.SummerLH14 = LoadValueDc.getComma(loadCategory.LoadValue.LoadTotal.Value(HeatType.潜熱, CalcTimeType.夏期_14), 0);
+                        dc.SummerLH16 = LoadValueDc.getComma(loadCategory.LoadValue.LoadTotal.Value(HeatType.潜熱, CalcTimeType.夏期_16), 0);
+                        dc.SummerTH09 = LoadValueDc.getComma(loadCategory.LoadValue.LoadTotal.Value(HeatType.全熱, CalcTimeType.夏期_9), 0);
+                        dc.SummerTH12 = LoadValueDc.getComma(loadCategory.LoadValue.LoadTotal.Value(HeatType.全熱, CalcTimeType.夏期_12), 0);
+                        dc.SummerTH14 = LoadValueDc.getComma(loadCategory.LoadValue.LoadTotal.Value(HeatType.全熱, CalcTimeType.夏期_14), 0);
+                        dc.SummerTH16 = LoadValueDc.getComma(loadCategory.LoadValue.LoadTotal.Value(HeatType.全熱, CalcTimeType.夏期_16), 0);
+                        dc.WinterTH = LoadValueDc.getComma(loadCategory.LoadValue.LoadTotal.Value(HeatType.全熱, CalcTimeType.冬期), 0);
                         break;
-                    case ValueItemType.顕熱潜熱全熱:
-                        dc.SummerTH09 = LoadValueDc.getComma(loadCategory.LoadValue.IndoorUnit(HeatType.全熱, CalcTimeType.時刻9), 0);
-                        dc.SummerTH12 = LoadValueDc.getComma(loadCategory.LoadValue.IndoorUnit(HeatType.全熱, CalcTimeType.時刻12), 0);
-                        dc.SummerTH14 = LoadValueDc.getComma(loadCategory.LoadValue.IndoorUnit(HeatType.全熱, CalcTimeType.時刻14), 0);
-                        dc.SummerTH16 = LoadValueDc.getComma(loadCategory.LoadValue.IndoorUnit(HeatType.全熱, CalcTimeType.時刻16), 0);
-                        dc.WinterTH = LoadValueDc.getComma(loadCategory.LoadValue.IndoorUnit(HeatType.全熱, CalcTimeType.暖房時), 0);
+                    case ValueItemType.単位負荷_室内:
+                        dc.SummerTH09 = LoadValueDc.getComma(loadCategory.LoadValue.IndoorUnit(HeatType.全熱, CalcTimeType.夏期_9), 0);
+                        dc.SummerTH12 = LoadValueDc.getComma(loadCategory.LoadValue.IndoorUnit(HeatType.全熱, CalcTimeType.夏期_12), 0);
+                        dc.SummerTH14 = LoadValueDc.getComma(loadCategory.LoadValue.IndoorUnit(HeatType.全熱, CalcTimeType.夏期_14), 0);
+                        dc.SummerTH16 = LoadValueDc.getComma(loadCategory.LoadValue.IndoorUnit(HeatType.全熱, CalcTimeType.夏期_16), 0);
+                        dc.WinterTH = LoadValueDc.getComma(loadCategory.LoadValue.IndoorUnit(HeatType.全熱, CalcTimeType.冬期), 0);
                         break;
-                    case ValueItemType.ユニットのみ:
-                        dc.SummerTH09 = LoadValueDc.getComma(loadCategory.LoadValue.TotalUnit(HeatType.全熱, CalcTimeType.時刻9), 0);
-                        dc.SummerTH12 = LoadValueDc.getComma(loadCategory.LoadValue.TotalUnit(HeatType.全熱, CalcTimeType.時刻12), 0);
-                        dc.SummerTH14 = LoadValueDc.getComma(loadCategory.LoadValue.TotalUnit(HeatType.全熱, CalcTimeType.時刻14), 0);
-                        dc.SummerTH16 = LoadValueDc.getComma(loadCategory.LoadValue.TotalUnit(HeatType.全熱, CalcTimeType.時刻16), 0);
-                        dc.WinterTH = LoadValueDc.getComma(loadCategory.LoadValue.TotalUnit(HeatType.全熱, CalcTimeType.暖房時), 0);
+                    case ValueItemType.単位負荷_合計:
+                        dc.SummerTH09 = LoadValueDc.getComma(loadCategory.LoadValue.TotalUnit(HeatType.全熱, CalcTimeType.夏期_9), 0);
+                        dc.SummerTH12 = LoadValueDc.getComma(loadCategory.LoadValue.TotalUnit(HeatType.全熱, CalcTimeType.夏期_12), 0);
+                        dc.SummerTH14 = LoadValueDc.getComma(loadCategory.LoadValue.TotalUnit(HeatType.全熱, CalcTimeType.夏期_14), 0);
+                        dc.SummerTH16 = LoadValueDc.getComma(loadCategory.LoadValue.TotalUnit(HeatType.全熱, CalcTimeType.夏期_16), 0);
+                        dc.WinterTH = LoadValueDc.getComma(loadCategory.LoadValue.TotalUnit(HeatType.全熱, CalcTimeType.冬期), 0);
                         break;
                 }
                 dc.SummerTHMaxTime = loadCategory.LoadValue.LoadTotal.SummerTHMaxTime();
@@ -319,9 +319,9 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.LoadCheck
 
             // Lighting, human and other loads appear only for these categories. Unlike the zone
             // view, this list leaves out 全電源時負荷.
-            if (type == LoadTotalType.熱負荷集計
-                || type == LoadTotalType.マチコン時負荷 || type == LoadTotalType.内負荷
-                || type == LoadTotalType.仮設時負荷)
+            if (type == LoadTotalType.合計
+                || type == LoadTotalType.内部_外気 || type == LoadTotalType.内部
+                || type == LoadTotalType.外皮_内部)
             {
                 loadValue.Add(new LoadValueDc("照明負荷", null, null, loadTotalValue.LightingLoad));
                 loadValue.Add(new LoadValueDc("人体負荷", null, null, loadTotalValue.HumanLoad));
@@ -333,8 +333,8 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.LoadCheck
             // The sash draft row needs three things: draft load entries exist, the room is set to
             // compute sash draft, and a non-zero draft volume in summer or winter. Only the first
             // entry is shown.
-            if ((loadTotalValue.DraftLoadSash.Count > 0 && room.DraftLoadSashCalcCategory == SashDraftCalcType.する)
-                        && (RoomDc.GetSashDraftVolume(room.ID, SeasonType.summer) != 0 || RoomDc.GetSashDraftVolume(room.ID, SeasonType.winter) != 0))
+            if ((loadTotalValue.DraftLoadSash.Count > 0 && room.DraftLoadSashCalcCategory == SashDraftCalcType.計算する)
+                        && (RoomDc.GetSashDraftVolume(room.ID, SeasonType.夏期) != 0 || RoomDc.GetSashDraftVolume(room.ID, SeasonType.冬期) != 0))
             {
                 loadValue.Add(new LoadValueDc("すきま風負荷(窓サッシ)", null, null, loadTotalValue.DraftLoadSash[0].LoadValue));
                 loadValue.Last().IsGroupEnd = true;
@@ -352,7 +352,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.LoadCheck
 
             // In the room view, outdoor air is shown for 全電源時負荷 but not for 内負荷 or 仮設時負荷. This is
             // the reverse of the zone view for 内負荷 and 仮設時負荷.
-            if (type == LoadTotalType.熱負荷集計 || type == LoadTotalType.マチコン時負荷 || type == LoadTotalType.全電源時負荷)
+            if (type == LoadTotalType.合計 || type == LoadTotalType.内部_外気 || type == LoadTotalType.外気)
             {
                 loadValue.Add(new LoadValueDc(LoadValueDc.RowType.外気負荷, loadTotalValue.OutdoorAirLoad));
                 loadValue.Last().IsGroupEnd = true;

@@ -11,7 +11,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.LoadCheck
     using AlriDex.Common.Logging;
     using AlriDex.Common.Logging.Microsoft.Extensions.Logging;
     using Belnedex.CommonEntity;
-    using Belnedex.CommonEntity.Building;
+    using static Belnedex.CommonEntity.Building;
     using AlriDex.Common;
     using AlriDex.WPF;
     using C1.WPF.FlexGrid;
@@ -56,19 +56,19 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.LoadCheck
             var collValueItem = new ObservableCollection<ValueItemDc>();
             {
                 collValueItem.Add(new ValueItemDc { Value = ValueItemType.負荷合計 });
-                collValueItem.Add(new ValueItemDc { Value = ValueItemType.室内機 });
-                collValueItem.Add(new ValueItemDc { Value = ValueItemType.室外機 });
+                collValueItem.Add(new ValueItemDc { Value = ValueItemType.単位負荷_室内 });
+                collValueItem.Add(new ValueItemDc { Value = ValueItemType.単位負荷_合計 });
             }
             this.cmbValueItem.ItemsSource = collValueItem;
             this.cmbValueItem.SelectedValue = ValueItemType.負荷合計;
 
             var collSeason = new ObservableCollection<SeasonDc>();
             {
-                collSeason.Add(new SeasonDc { Value = SeasonType.冷房 });
-                collSeason.Add(new SeasonDc { Value = SeasonType.暖房 });
+                collSeason.Add(new SeasonDc { Value = SeasonType.夏期 });
+                collSeason.Add(new SeasonDc { Value = SeasonType.冬期 });
             }
             this.cmbSeason.ItemsSource = collSeason;
-            this.cmbSeason.SelectedValue = SeasonType.冷房;
+            this.cmbSeason.SelectedValue = SeasonType.夏期;
 
             this.cmbValueItem.SelectionChanged += this.cmbValueItem_SelectionChanged;
             this.cmbSeason.SelectionChanged += this.cmbSeason_SelectionChanged;
@@ -118,7 +118,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.LoadCheck
                     // Otherwise the existing results are shown again.
                     if (this.recalc || this.isChangeRoomSort())
                     {
-                        this.BM.SetDocData(ProsessMode.負荷計算, this.BM.FilePath);
+                        this.BM.SetDocData(ProsessMode.Calc, this.BM.FilePath);
                     }
                     
                     // The task runs off the UI thread, so every grid and control change is
@@ -299,9 +299,9 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.LoadCheck
                         switch (item)
                         {
                             case LoadTotalType.合計:
-                            case LoadTotalType.屋根:
-                            case LoadTotalType.内部発熱:
-                            case LoadTotalType.すきま風:
+                            case LoadTotalType.外皮_内部:
+                            case LoadTotalType.内部:
+                            case LoadTotalType.内部_外気:
                             case LoadTotalType.外気:
                                 break;
                             default:
@@ -309,7 +309,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.LoadCheck
                                     BM.DocData.RoomStructures.Exists(x =>
                                         (((int)x.Direction == (int)item + 2) && x.IsEnabled)
                                         && (BM.DocData.ReadRoom(x.RoomID) as RoomEntity)?.C_IsAirCondition == true
-                                        && (x.StructureType == ComponentTypes.Ceiling || x.StructureType == ComponentTypes.Floor));
+                                        && (x.StructureType == ComponentTypes.外壁 || x.StructureType == ComponentTypes.窓ガラス));
                                 break;
                         }
                     }
@@ -322,13 +322,13 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.LoadCheck
                     switch (valueItem)
                     {
                         case ValueItemType.負荷合計:
-                            value = ol.ZoneLoad.LoadTotal.Total.Value(HeatType.Cooling, this.getCalcTime(season, ol.ZoneLoad.LoadTotal.Total));
+                            value = ol.ZoneLoad.LoadTotal.Total.Value(HeatType.全熱, this.getCalcTime(season, ol.ZoneLoad.LoadTotal.Total));
                             break;
-                        case ValueItemType.室内機:
-                            value = ol.ZoneLoad.LoadTotal.IndoorUnit(HeatType.Cooling, this.getCalcTime(season, ol.ZoneLoad.LoadTotal.IndoorLoad));
+                        case ValueItemType.単位負荷_室内:
+                            value = ol.ZoneLoad.LoadTotal.IndoorUnit(HeatType.全熱, this.getCalcTime(season, ol.ZoneLoad.LoadTotal.IndoorLoad));
                             break;
-                        case ValueItemType.室外機:
-                            value = ol.ZoneLoad.LoadTotal.TotalUnit(HeatType.Cooling, this.getCalcTime(season, ol.ZoneLoad.LoadTotal.Total));
+                        case ValueItemType.単位負荷_合計:
+                            value = ol.ZoneLoad.LoadTotal.TotalUnit(HeatType.全熱, this.getCalcTime(season, ol.ZoneLoad.LoadTotal.Total));
                             break;
                     }
                     // A null zone total is shown as "0". Below, a missing category value also
@@ -343,13 +343,13 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.LoadCheck
                             switch (valueItem)
                             {
                                 case ValueItemType.負荷合計:
-                                    value = ld.LoadValue.Total.Value(HeatType.Cooling, this.getCalcTime(season, ld.LoadValue.Total)) ?? 0;
+                                    value = ld.LoadValue.Total.Value(HeatType.全熱, this.getCalcTime(season, ld.LoadValue.Total)) ?? 0;
                                     break;
-                                case ValueItemType.室内機:
-                                    value = ld.LoadValue.IndoorUnit(HeatType.Cooling, this.getCalcTime(season, ld.LoadValue.IndoorLoad)) ?? 0;
+                                case ValueItemType.単位負荷_室内:
+                                    value = ld.LoadValue.IndoorUnit(HeatType.全熱, this.getCalcTime(season, ld.LoadValue.IndoorLoad)) ?? 0;
                                     break;
-                                case ValueItemType.室外機:
-                                    value = ld.LoadValue.TotalUnit(HeatType.Cooling, this.getCalcTime(season, ld.LoadValue.Total)) ?? 0;
+                                case ValueItemType.単位負荷_合計:
+                                    value = ld.LoadValue.TotalUnit(HeatType.全熱, this.getCalcTime(season, ld.LoadValue.Total)) ?? 0;
                                     break;
                                 default:
                                     value = null;
@@ -366,13 +366,13 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.LoadCheck
                         switch (valueItem)
                         {
                             case ValueItemType.負荷合計:
-                                value = ld.LoadValue.LoadTotal.Value(HeatType.Cooling, this.getCalcTime(season, ld.LoadValue.LoadTotal)) ?? 0;
+                                value = ld.LoadValue.LoadTotal.Value(HeatType.全熱, this.getCalcTime(season, ld.LoadValue.LoadTotal)) ?? 0;
                                 break;
-                            case ValueItemType.室内機:
-                                value = ld.LoadValue.IndoorUnit(HeatType.Cooling, this.getCalcTime(season, ld.LoadValue.IndoorLoadTotal)) ?? 0;
+                            case ValueItemType.単位負荷_室内:
+                                value = ld.LoadValue.IndoorUnit(HeatType.全熱, this.getCalcTime(season, ld.LoadValue.IndoorLoadTotal)) ?? 0;
                                 break;
-                            case ValueItemType.室外機:
-                                value = ld.LoadValue.TotalUnit(HeatType.Cooling, this.getCalcTime(season, ld.LoadValue.LoadTotal)) ?? 0;
+                            case ValueItemType.単位負荷_合計:
+                                value = ld.LoadValue.TotalUnit(HeatType.全熱, this.getCalcTime(season, ld.LoadValue.LoadTotal)) ?? 0;
                                 break;
                             default:
                                 value = null;
@@ -404,13 +404,13 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.LoadCheck
         private CalcTimeType getCalcTime(SeasonType season, LoadValue loadValue)
         {
             // 冷房の場合
-            if (season == SeasonType.冷房)
+            if (season == SeasonType.夏期)
             {
                 return loadValue.SummerTHMaxTime();
             }
 
             // 寒冷地外気時刻 暖房時のみ使用
-            return CalcTimeType.寒冷地外気時刻;
+            return CalcTimeType.冬期;
         }
 
         private void changeCurrentLoad()
@@ -421,7 +421,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.LoadCheck
             var valueItem = ((ValueItemDc)this.cmbValueItem.SelectedItem);
             var season = ((SeasonDc)this.cmbSeason.SelectedItem);
             LoadTotalType? loadUnit = null;
-            var maxTime = CalcTimeType.なし;
+            var maxTime = CalcTimeType.Null;
 
             // Any column other than 0, 1 or 23 maps to a load category as column minus 2. For
             // example, column 5 gives the category with value 3.
@@ -517,7 +517,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.LoadCheck
     /// </summary>
     public class LoadValueCellFactory : CellFactory
     {
-        public CalcTimeType MaxTime { get; set; } = CalcTimeType.なし;
+        public CalcTimeType MaxTime { get; set; } = CalcTimeType.Null;
         public ValueItemType ValueItem { get; set; }
         public SeasonType Season { get; set; }
 
@@ -536,11 +536,11 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.LoadCheck
             if (rng.Row == 0)
             {
                 var cont = grid.ColumnHeaders;
-                if (cont[rng.Row, rng.Column].ToString() == Constant.SeasonTypeName(SeasonType.冷房))
+                if (cont[rng.Row, rng.Column].ToString() == Constant.SeasonTypeName(SeasonType.夏期))
                 {
                     bdr.Background = Constant.SummerTitleBrush;
                 }
-                if (cont[rng.Row, rng.Column].ToString() == Constant.SeasonTypeName(SeasonType.暖房))
+                if (cont[rng.Row, rng.Column].ToString() == Constant.SeasonTypeName(SeasonType.冬期))
                 {
                     bdr.Background = Constant.WinterTitleBrush;
                 }
@@ -552,25 +552,25 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.LoadCheck
                 // for outdoor-air time, and 14 for the maximum time.
                 switch (this.MaxTime)
                 {
-                    case CalcTimeType.冷房室内外比_最大値:
+                    case CalcTimeType.夏期_9:
                         if (rng.Column == 11)
                         {
                             bdr.Background = Constant.SummerTitleBrush;
                         }
                         break;
-                    case CalcTimeType.空調時刻:
+                    case CalcTimeType.夏期_12:
                         if (rng.Column == 12)
                         {
                             bdr.Background = Constant.SummerTitleBrush;
                         }
                         break;
-                    case CalcTimeType.外気時刻:
+                    case CalcTimeType.夏期_14:
                         if (rng.Column == 13)
                         {
                             bdr.Background = Constant.SummerTitleBrush;
                         }
                         break;
-                    case CalcTimeType.最大時刻:
+                    case CalcTimeType.夏期_16:
                         if (rng.Column == 14)
                         {
                             bdr.Background = Constant.SummerTitleBrush;
@@ -619,10 +619,10 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.LoadCheck
             // 空調外気最大時刻
             var maxTime = dat.SummerTHMaxTime;
 
-            if (maxTime != CalcTimeType.なし)
+            if (maxTime != CalcTimeType.Null)
             {
                 // + 最大時刻一致判定 
-                if (this.MaxTime != CalcTimeType.なし)
+                if (this.MaxTime != CalcTimeType.Null)
                 {
                     if (dat.Type != null)
                     {
@@ -631,10 +631,10 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.LoadCheck
                             case ValueItemType.負荷合計:
                                 if (dat.Type.Value != LoadValueDc.RowType.負荷合計) { return; }
                                 break;
-                            case ValueItemType.室内機:
+                            case ValueItemType.単位負荷_室内:
                                 if (dat.Type.Value != LoadValueDc.RowType.単位負荷_室内) { return; }
                                 break;
-                            case ValueItemType.室外機:
+                            case ValueItemType.単位負荷_合計:
                                 if (dat.Type.Value != LoadValueDc.RowType.単位負荷_合計) { return; }
                                 break;
                         }
@@ -642,21 +642,21 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.LoadCheck
                 }
 
                 // + 冷暖房判定
-                if (this.Season == SeasonType.冷房)
+                if (this.Season == SeasonType.夏期)
                 {
                     var isRenderCell = false;
                     switch (maxTime)
                     {
-                        case CalcTimeType.冷房室内外比_最大値:
+                        case CalcTimeType.夏期_9:
                             isRenderCell = (rng.Column == 11);
                             break;
-                        case CalcTimeType.空調時刻:
+                        case CalcTimeType.夏期_12:
                             isRenderCell = (rng.Column == 12);
                             break;
-                        case CalcTimeType.外気時刻:
+                        case CalcTimeType.夏期_14:
                             isRenderCell = (rng.Column == 13);
                             break;
-                        case CalcTimeType.最大時刻:
+                        case CalcTimeType.夏期_16:
                             isRenderCell = (rng.Column == 14);
                             break;
                     }

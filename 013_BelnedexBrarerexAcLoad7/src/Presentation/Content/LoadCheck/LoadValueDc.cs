@@ -1,6 +1,6 @@
 using System;
 using System.Web.Script.Serialization;
-using Belnedex.CommonEntity.Building;
+using static Belnedex.CommonEntity.Building;
 using Belnedex.Brarerex.AcLoad7.Common;
 using Belnedex.Brarerex.AcLoad7.Model;
 using Belnedex.Brarerex.AcLoad7.Model.Entity;
@@ -179,7 +179,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.LoadCheck
         /// <summary>
         /// 夏期熱侵入最大時刻
         /// </summary>
-        public CalcTimeType SummerTHMaxTime { get; set; } = CalcTimeType.None;
+        public CalcTimeType SummerTHMaxTime { get; set; } = CalcTimeType.Null;
         #endregion
         #region 冬期
         /// <summary>
@@ -276,28 +276,28 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.LoadCheck
                     break;
                 default:
                     #region 夏期
-                    SummerSH09 = getComma(getValue(loadValue.Value(HeatType.Sensible, CalcTimeType.AM9), floorArea, sh), decimalCount);
-                    SummerSH12 = getComma(getValue(loadValue.Value(HeatType.Sensible, CalcTimeType.PM12), floorArea, sh), decimalCount);
-                    SummerSH14 = getComma(getValue(loadValue.Value(HeatType.Sensible, CalcTimeType.PM14), floorArea, sh), decimalCount);
-                    SummerSH16 = getComma(getValue(loadValue.Value(HeatType.Sensible, CalcTimeType.PM16), floorArea, sh), decimalCount);
-                    SummerLH09 = getComma(getValue(loadValue.Value(HeatType.Latent, CalcTimeType.AM9), floorArea, lh), decimalCount);
-                    SummerLH12 = getComma(getValue(loadValue.Value(HeatType.Latent, CalcTimeType.PM12), floorArea, lh), decimalCount);
-                    SummerLH14 = getComma(getValue(loadValue.Value(HeatType.Latent, CalcTimeType.PM14), floorArea, lh), decimalCount);
-                    SummerLH16 = getComma(getValue(loadValue.Value(HeatType.Latent, CalcTimeType.PM16), floorArea, lh), decimalCount);
+                    SummerSH09 = getComma(getValue(loadValue.Value(HeatType.顕熱, CalcTimeType.夏期_9), floorArea, sh), decimalCount);
+                    SummerSH12 = getComma(getValue(loadValue.Value(HeatType.顕熱, CalcTimeType.夏期_12), floorArea, sh), decimalCount);
+                    SummerSH14 = getComma(getValue(loadValue.Value(HeatType.顕熱, CalcTimeType.夏期_14), floorArea, sh), decimalCount);
+                    SummerSH16 = getComma(getValue(loadValue.Value(HeatType.顕熱, CalcTimeType.夏期_16), floorArea, sh), decimalCount);
+                    SummerLH09 = getComma(getValue(loadValue.Value(HeatType.潜熱, CalcTimeType.夏期_9), floorArea, lh), decimalCount);
+                    SummerLH12 = getComma(getValue(loadValue.Value(HeatType.潜熱, CalcTimeType.夏期_12), floorArea, lh), decimalCount);
+                    SummerLH14 = getComma(getValue(loadValue.Value(HeatType.潜熱, CalcTimeType.夏期_14), floorArea, lh), decimalCount);
+                    SummerLH16 = getComma(getValue(loadValue.Value(HeatType.潜熱, CalcTimeType.夏期_16), floorArea, lh), decimalCount);
                     #endregion
                     #region 冬期
-                    WinterSH = getComma(getValue(loadValue.Value(HeatType.Sensible, CalcTimeType.Winter), floorArea, sh), decimalCount);
-                    WinterLH = getComma(getValue(loadValue.Value(HeatType.Latent, CalcTimeType.Winter), floorArea, lh), decimalCount);
+                    WinterSH = getComma(getValue(loadValue.Value(HeatType.顕熱, CalcTimeType.冬期), floorArea, sh), decimalCount);
+                    WinterLH = getComma(getValue(loadValue.Value(HeatType.潜熱, CalcTimeType.冬期), floorArea, lh), decimalCount);
                     #endregion
                     break;
             }
             #region 外皮
             // Transmission columns are filled for every row type, including the unit-load rows.
-            SummerTH09 = getComma(getValue(loadValue.Value(HeatType.Transmission, CalcTimeType.AM9), floorArea, th), decimalCount);
-            SummerTH12 = getComma(getValue(loadValue.Value(HeatType.Transmission, CalcTimeType.PM12), floorArea, th), decimalCount);
-            SummerTH14 = getComma(getValue(loadValue.Value(HeatType.Transmission, CalcTimeType.PM14), floorArea, th), decimalCount);
-            SummerTH16 = getComma(getValue(loadValue.Value(HeatType.Transmission, CalcTimeType.PM16), floorArea, th), decimalCount);
-            WinterTH = getComma(getValue(loadValue.Value(HeatType.Transmission, CalcTimeType.Winter), floorArea, th), decimalCount);
+            SummerTH09 = getComma(getValue(loadValue.Value(HeatType.全熱, CalcTimeType.夏期_9), floorArea, th), decimalCount);
+            SummerTH12 = getComma(getValue(loadValue.Value(HeatType.全熱, CalcTimeType.夏期_12), floorArea, th), decimalCount);
+            SummerTH14 = getComma(getValue(loadValue.Value(HeatType.全熱, CalcTimeType.夏期_14), floorArea, th), decimalCount);
+            SummerTH16 = getComma(getValue(loadValue.Value(HeatType.全熱, CalcTimeType.夏期_16), floorArea, th), decimalCount);
+            WinterTH = getComma(getValue(loadValue.Value(HeatType.全熱, CalcTimeType.冬期), floorArea, th), decimalCount);
             #endregion
 
             SummerTHMaxTime = loadValue.SummerTHMaxTime();

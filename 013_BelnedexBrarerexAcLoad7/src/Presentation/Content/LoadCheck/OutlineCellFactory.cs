@@ -12,12 +12,12 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.LoadCheck
 			if (rng.Row == 0)
 			{
 				var g = grid.ColumnHeaders;
-				if (g[rng.Row, rng.Column].ToString() == Constant.SeasonTypeName(SeasonType.夏季))
+				if (g[rng.Row, rng.Column].ToString() == Constant.SeasonTypeName(SeasonType.夏期))
 				{
 					bdr.Background = Constant.SummerTitleBrush;
 				}
 
-				if (g[rng.Row, rng.Column].ToString() == Constant.SeasonTypeName(SeasonType.冬季))
+				if (g[rng.Row, rng.Column].ToString() == Constant.SeasonTypeName(SeasonType.冬期))
 				{
 					bdr.Background = Constant.WinterTitleBrush;
 				}

@@ -1,5 +1,5 @@
 using System.Web.Script.Serialization;
-using Belnedex.CommonEntity.Building;
+using static Belnedex.CommonEntity.Building;
 using Belnedex.Brarerex.AcLoad7.Common;
 using Belnedex.Brarerex.AcLoad7.Model;
 using Belnedex.Brarerex.AcLoad7.Model.Entity;

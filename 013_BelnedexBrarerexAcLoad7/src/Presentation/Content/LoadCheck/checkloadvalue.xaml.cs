@@ -96,36 +96,36 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.LoadCheck
             foreach (SeasonType sea in Enum.GetValues(typeof(SeasonType)))
             {
                 List<HeatType> heats = new List<HeatType>();
-                heats.Add(HeatType.LH);
-                heats.Add(HeatType.SH);
-                heats.Add(HeatType.TH);
+                heats.Add(HeatType.潜熱);
+                heats.Add(HeatType.顕熱);
+                heats.Add(HeatType.全熱);
                 foreach (HeatType heat in heats)
                 {
                     string htName = "";
                     string ht = "";
                     switch (heat)
                     {
-                        case HeatType.SH:
+                        case HeatType.顕熱:
                             htName = "顕熱負荷";
                             ht = "SH";
                             break;
-                        case HeatType.LH:
+                        case HeatType.潜熱:
                             htName = "潜熱負荷";
                             ht = "LH";
                             break;
-                        case HeatType.TH:
+                        case HeatType.全熱:
                             htName = "全熱負荷";
                             ht = "TH";
                             break;
                     }
                     // Summer gets one column per calculation time except AnnualMax and Daytime;
                     // with four times left, that is 3 x 4 = 12 summer columns.
-                    if (sea == SeasonType.Summer)
+                    if (sea == SeasonType.夏期)
                     {
                         foreach (CalcTimeType time in Enum.GetValues(typeof(CalcTimeType)))
                         {
-                            if (time == CalcTimeType.AnnualMax ||
-                                time == CalcTimeType.Daytime)
+                            if (time == CalcTimeType.Null ||
+                                time == CalcTimeType.冬期)
                             {
                                 continue;
                             }
@@ -201,7 +201,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.LoadCheck
             // セルEditor定義
             grdBody.CellFactory = new LoadValueCellFactory()
             {
-                MaxTime = CalcTimeType.TemperatureDifference,
+                MaxTime = CalcTimeType.冬期,
             };
 
         }

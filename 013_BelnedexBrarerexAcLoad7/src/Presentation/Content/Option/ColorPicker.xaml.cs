@@ -2,18 +2,16 @@ using System.Data;
 using System.Windows;
 using System.Windows.Controls;
 using Belnedex.Brarerex.AcLoad7.Common;
-using Belnedex.Brarerex.AcLoad7.Model.Dao;
 using System.Reflection;
 using System.IO;
 using Microsoft.Win32;
 using WinForms = System.Windows.Forms;
 using System.Windows.Shapes;
 using Belnedex.Brarerex.AcLoad7.Model.Entity;
-using Belnedex.Brarerex.AcLoad7.Presentation.Dialog;
 using System.Windows.Threading;
 using AlriDex.Common.Logging.Microsoft.Extensions.Logging;
 using AlriDex.Common.Logging;
-using Belnedex.CommonEntity.Building;
+using static Belnedex.CommonEntity.Building;
 using C1.WPF.FlexGrid;
 
 namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Option

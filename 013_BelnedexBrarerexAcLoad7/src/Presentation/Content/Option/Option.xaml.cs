@@ -1,4 +1,4 @@
-using Belnedex.CommonEntity.Building;
+using static Belnedex.CommonEntity.Building;
 using Belnedex.Brarerex.AcLoad7.Common;
 using Belnedex.Brarerex.AcLoad7.Model;
 using Belnedex.Brarerex.AcLoad7.Model.Entity;
@@ -151,10 +151,10 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Option
                 switch (val)
                 {
                     case RowItem.ひさし_ルーバー:
-                        this.StructureNameFormatItemsSource[(int)val].StructureName = Constant.WallTypeName(ComponentTypes.GLASSROOF);
+                        this.StructureNameFormatItemsSource[(int)val].StructureName = Constant.WallTypeName(ComponentTypes.遮へい体);
                         break;
                     case RowItem.天井_床:
-                        this.StructureNameFormatItemsSource[(int)val].StructureName = Constant.WallTypeName(ComponentTypes.CEILING);
+                        this.StructureNameFormatItemsSource[(int)val].StructureName = Constant.WallTypeName(ComponentTypes.天井_床);
                         break;
                     // The other rows show the enum member name itself as the structure name, so
                     // renaming a member changes the displayed text.

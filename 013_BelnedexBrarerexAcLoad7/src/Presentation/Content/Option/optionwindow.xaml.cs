@@ -7,7 +7,6 @@ using AlriDex.Common;
 using AlriDex.Common.Logging.Microsoft.Extensions.Logging;
 using C1.WPF.FlexGrid;
 using Belnedex.Brarerex.AcLoad7.Common;
-using AlriDex.Buff;
 
 namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Option
 {

@@ -1,5 +1,4 @@
 using Belnedex.Brarerex.AcLoad7.Model;
-using AlriDex.Buff;
 using AlriDex.Common;
 using AlriDex.WPF;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using C1.WPF.FlexGrid;
 using Belnedex.Brarerex.AcLoad7.Model.Entity;
-using AlriDex.Buff;
 using AlriDex.WPF.C1;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,6 +1,6 @@
 namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Progress {
 	using Belnedex.CommonEntity;
-	using Belnedex.CommonEntity.Building;
+	using static Belnedex.CommonEntity.Building;
 	using Belnedex.Brarerex.AcLoad7.Model;
 	using Belnedex.Brarerex.AcLoad7.Model.Entity;
 	using Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure;
@@ -211,12 +211,12 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Progress {
 			set {
 				if (this.printDateType != value) {
 					switch (value) {
-						case PrintDateType.Current:
+						case PrintDateType.システム日付:
 							this.PrintYear = DateTime.Now.Year;
 							this.PrintMonth = DateTime.Now.Month;
 							this.PrintDay = DateTime.Now.Day;
 							break;
-						case PrintDateType.NoSet:
+						case PrintDateType.印刷しない:
 							this.PrintYear = null;
 							this.PrintMonth = null;
 							this.PrintDay = null;
@@ -308,7 +308,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Progress {
 			// and set no flags. Apart from IsRoom, the data flags come only from air-conditioned
 			// rooms.
 			foreach (var room in inPageData.RoomRegist.Room.RoomItemSource.FindAll(x => !string.IsNullOrWhiteSpace(((RoomEntity)x).Name))) {
-				this.Rooms.Add(new OutputRoomDc((Room)room));
+				this.Rooms.Add(new OutputRoomDc((Model.Entity.Room)room));
 
 				this.IsRoom = true;
 				if (room.IsAirCondition) {
@@ -319,22 +319,22 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Progress {
 						}
 					}
 					if (!this.IsGlass) {
-						if (room.StructureItemsSource.Exists(x => x.StructureType == ComponentTypes.Glass)) {
+						if (room.StructureItemsSource.Exists(x => x.StructureType == ComponentTypes.窓ガラス)) {
 							this.IsGlass = true;
 						}
 					}
 					if (!this.IsOuter) {
-						if (room.StructureItemsSource.Exists(x => x.StructureType == ComponentTypes.OuterWall)) {
+						if (room.StructureItemsSource.Exists(x => x.StructureType == ComponentTypes.外壁)) {
 							this.IsOuter = true;
 						}
 					}
 					if (!this.IsOuter) {
-						if (room.StructureItemsSource.Exists(x => x.StructureType == ComponentTypes.Roof)) {
+						if (room.StructureItemsSource.Exists(x => x.StructureType == ComponentTypes.屋根)) {
 							this.IsOuter = true;
 						}
 					}
 					if (!this.IsOuter) {
-						if (room.StructureItemsSource.Exists(x => x.StructureType == ComponentTypes.Piloti)) {
+						if (room.StructureItemsSource.Exists(x => x.StructureType == ComponentTypes.ピロティ床)) {
 							this.IsOuter = true;
 						}
 					}
@@ -344,32 +344,32 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Progress {
 						this.IsInner = true;
 					}
 					if (!this.IsInner) {
-						if (room.StructureItemsSource.Exists(x => x.StructureType == ComponentTypes.InnerWall)) {
+						if (room.StructureItemsSource.Exists(x => x.StructureType == ComponentTypes.内壁)) {
 							this.IsInner = true;
 						}
 					}
 					if (!this.IsInner) {
-						if (room.StructureItemsSource.Exists(x => x.StructureType == ComponentTypes.Ceiling)) {
+						if (room.StructureItemsSource.Exists(x => x.StructureType == ComponentTypes.単体天井)) {
 							this.IsInner = true;
 						}
 					}
 					if (!this.IsInner) {
-						if (room.StructureItemsSource.Exists(x => x.StructureType == ComponentTypes.Floor)) {
+						if (room.StructureItemsSource.Exists(x => x.StructureType == ComponentTypes.天井_床)) {
 							this.IsInner = true;
 						}
 					}
 					if (!this.IsInner) {
-						if (room.StructureItemsSource.Exists(x => x.StructureType == ComponentTypes.Door)) {
+						if (room.StructureItemsSource.Exists(x => x.StructureType == ComponentTypes.ドア)) {
 							this.IsInner = true;
 						}
 					}
 					// Draft data counts only for rooms whose sash draft is calculated from
 					// structure, and only when the summer or winter volume is above zero.
-					if (room.DraftLoadSashCalcCategory == SashDraftCalcType.Structure) {
-						if (!this.IsDraft && RoomDc.GetSashDraftVolume(room.ID, SeasonType.Summer) > 0) {
+					if (room.DraftLoadSashCalcCategory == SashDraftCalcType.計算する) {
+						if (!this.IsDraft && RoomDc.GetSashDraftVolume(room.ID, SeasonType.夏期) > 0) {
 							this.IsDraft = true;
 						}
-						if (!this.IsDraft && RoomDc.GetSashDraftVolume(room.ID, SeasonType.Winter) > 0) {
+						if (!this.IsDraft && RoomDc.GetSashDraftVolume(room.ID, SeasonType.冬期) > 0) {
 							this.IsDraft = true;
 						}
 					}
@@ -440,12 +440,12 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Progress {
 			// setter acted, and it also loads the saved year, month and day for Manual.
 			this.PrintDateType = printDateType;
 			switch (printDateType) {
-				case PrintDateType.Current:
+				case PrintDateType.システム日付:
 					this.PrintYear = DateTime.Now.Year;
 					this.PrintMonth = DateTime.Now.Month;
 					this.PrintDay = DateTime.Now.Day;
 					break;
-				case PrintDateType.Manual:
+				case PrintDateType.直接入力:
 					this.PrintYear = inDocData.DocumentProperty.PrintYear;
 					this.PrintMonth = inDocData.DocumentProperty.PrintMonth;
 					this.PrintDay = inDocData.DocumentProperty.PrintDay;
@@ -560,7 +560,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Progress {
 		public OutputRoomDc() {
 		}
 
-		public OutputRoomDc(Room room) {
+		public OutputRoomDc(Model.Entity.Room room) {
 			this.ID = room.ID;
 			this.Number = room.Number;
 			this.Name = ((RoomEntity)room).Name;

@@ -1,6 +1,4 @@
-using Belnedex.Brarerex.AcLoad7.Common.Managers;
 using AlriDex.Common;
-using AlriDex.Common.Entity;
 using AlriDex.Common.Logging;
 using AlriDex.Common.Logging.Microsoft.Extensions.Logging;
 using System;

@@ -6,19 +6,13 @@ using System.Windows.Controls;
 using C1.WPF.FlexGrid;
 
 using Belnedex.CommonEntity;
-using Belnedex.CommonEntity.Building;
-using Belnedex.CommonEntity.Code;
-using Belnedex.CommonEntity.Room;
+using static Belnedex.CommonEntity.Building;
 
-using Priterel.SimpleHelper;
-using Priterel.BExpert.Common;
 
 using Belnedex.Brarerex.AcLoad7.Model;
-using Belnedex.Brarerex.AcLoad7.Common.Log;
 
-using BM = Belnedex.Brarerex.AcLoad7.Presentation.BindManager;
+using BM = Belnedex.Brarerex.AcLoad7.Presentation.Content.BindManager;
 using Constant = Belnedex.Brarerex.AcLoad7.Common.Constant;
-using ModelConstant = Belnedex.Brarerex.AcLoad7.Model.Constant;
 
 namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
 {
@@ -246,8 +240,8 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
 					// 日射熱取得量は、いずれかの開閉条件が上限開放のみの場合、変更可
 					if (colIndex == (int)BlindColItem.日射熱取得量)
 					{
-						if (roomdc.BlindAt9OpenCloseType == BlindOpenType.上限開放のみ
-							|| roomdc.BlindOtherAt9OpenCloseType == BlindOpenType.上限開放のみ)
+						if (roomdc.BlindAt9OpenCloseType == BlindOpenType.日射熱取得量により開閉
+							|| roomdc.BlindOtherAt9OpenCloseType == BlindOpenType.日射熱取得量により開閉)
 						{
 							return false;
 						}

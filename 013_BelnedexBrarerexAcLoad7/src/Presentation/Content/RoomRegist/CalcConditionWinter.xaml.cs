@@ -6,19 +6,13 @@ using System.Windows.Controls;
 using C1.WPF.FlexGrid;
 
 using Belnedex.CommonEntity;
-using Belnedex.CommonEntity.Building;
-using Belnedex.CommonEntity.Code;
-using Belnedex.CommonEntity.Room;
+using static Belnedex.CommonEntity.Building;
 
-using Priterel.SimpleHelper;
-using Priterel.BExpert.Common;
 
 using Belnedex.Brarerex.AcLoad7.Model;
-using Belnedex.Brarerex.AcLoad7.Common.Log;
 
-using BM = Belnedex.Brarerex.AcLoad7.Presentation.BindManager;
+using BM = Belnedex.Brarerex.AcLoad7.Presentation.Content.BindManager;
 using Constant = Belnedex.Brarerex.AcLoad7.Common.Constant;
-using ModelConstant = Belnedex.Brarerex.AcLoad7.Model.Constant;
 
 namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
 {
@@ -144,7 +138,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
 					{
 						// The coefficient Kc can be edited only when the correction condition is
 						// その他. For every other condition it is locked.
-						if (roomdc.CeilingTempCorrectionCondition == CeilingTempCorrectionConditionType.その他)
+						if (roomdc.CeilingTempCorrectionCondition == CeilingTempCorrectionConditionType.補正値直接入力)
 						{
 							return false;
 						}

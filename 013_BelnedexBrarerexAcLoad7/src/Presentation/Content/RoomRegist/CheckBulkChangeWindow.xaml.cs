@@ -71,7 +71,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                 IsChange = true,   // デフォルトをすべてチェック済み
                 Prefix = r.FloorName ?? "",
                 RoomName = r.Name,
-                Height = changeType == HeightChangeType.フロア高さ
+                Height = changeType == HeightChangeType.階高
                         ? $"{r.FloorHeight}"
                         : $"{r.CeilingHeight}"
             }).ToList();
@@ -80,13 +80,13 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             // the title and text blocks show nothing.
             switch (changeType)
             {
-                case HeightChangeType.フロア高さ:
+                case HeightChangeType.階高:
                     this.WindowTitle = "構造体(外壁)の高さ変更の確認";
                     this.MainMessage = "階高が変更されました。";
                     this.WarningMessage = "あわせて構造体(外壁)の高さを変更する室を選択してください。\n";
                     this.SupplementMessage = "※階高の変更にあわせて構造体(外壁)の高さを変更したくない場合は、\r\n[ホーム]メニュー[階高・天井高変更時に構造体高さもあわせて変更]のチェックを外してください。";
                     break;
-                case HeightChangeType.室内高さ:
+                case HeightChangeType.天井高:
                     this.WindowTitle = "構造体(内壁、地中壁)の高さ変更の確認";
                     this.MainMessage = "天井高が変更されました。";
                     this.WarningMessage = "あわせて構造体(内壁、地中壁)の高さを変更する室を選択してください。\n";

@@ -11,14 +11,10 @@ using C1.WPF.FlexGrid;
 using Belnedex.CommonEntity;
 using Belnedex.Brarerex.AcLoad7.Model;
 using AlriDex.Common;
-using AlriDex.WPF.FlexGrid.C1;
 using Belnedex.Brarerex.AcLoad7.Common;
-using Belnedex.Brarerex.AcLoad7.Common.Utility;
 using System.Runtime.InteropServices;
 using AlriDex.Common.Logging.Microsoft.Extensions.Logging;
 using AlriDex.Common.Logging;
-using Belnedex.Brarerex.AcLoad7.BusinessObject;
-using Belnedex.Brarerex.AcLoad7.DataObject;
 using System.ComponentModel;
 
 namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
@@ -847,7 +843,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                   case (int)colItem.風量:
                      // Air volume is locked when the calculation type is 計算, because the value
                      // then comes from the lookup dialog rather than from typing.
-                     if(room.DraftLoadSashCalcCategory == SashDraftCalcType.計算)
+                     if(room.DraftLoadSashCalcCategory == SashDraftCalcType.計算する)
                      {
                         return true;
                      }

@@ -62,11 +62,11 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                     {
                         // This runs when either X or H is empty. A value that is already present
                         // is kept, and only the missing one is filled from DB and RH.
-                        RecalcXAndH(Model.SeasonType.Summer, room);
+                        RecalcXAndH(Model.SeasonType.夏期, room);
                     }
                     if (!room.IndoorConditionWinterX.HasValue || !room.IndoorConditionWinterH.HasValue)
                     {
-                        RecalcXAndH(Model.SeasonType.Winter, room);
+                        RecalcXAndH(Model.SeasonType.冬期, room);
                     }
                 }
             }
@@ -76,10 +76,10 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
         public static void RecalcXAndH(AcLoad7.Model.SeasonType season, Model.Entity.Room room)
         {
 
-            decimal? db = season == AcLoad7.Model.SeasonType.Summer ? room.IndoorConditionSummerDB : room.IndoorConditionWinterDB;
-            decimal? rh = season == AcLoad7.Model.SeasonType.Summer ? room.IndoorConditionSummerRH : room.IndoorConditionWinterRH;
-            decimal? x = season == AcLoad7.Model.SeasonType.Summer ? room.IndoorConditionSummerX : room.IndoorConditionWinterX;
-            decimal? h = season == AcLoad7.Model.SeasonType.Summer ? room.IndoorConditionSummerH : room.IndoorConditionWinterH;
+            decimal? db = season == AcLoad7.Model.SeasonType.夏期 ? room.IndoorConditionSummerDB : room.IndoorConditionWinterDB;
+            decimal? rh = season == AcLoad7.Model.SeasonType.夏期 ? room.IndoorConditionSummerRH : room.IndoorConditionWinterRH;
+            decimal? x = season == AcLoad7.Model.SeasonType.夏期 ? room.IndoorConditionSummerX : room.IndoorConditionWinterX;
+            decimal? h = season == AcLoad7.Model.SeasonType.夏期 ? room.IndoorConditionSummerH : room.IndoorConditionWinterH;
             // The entered values are copied before the call because x and h are passed by
             // reference and may be overwritten.
             var tmpX = x;
@@ -87,7 +87,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             // An empty dry-bulb temperature or relative humidity is treated as 0, so the call
             // still returns values instead of leaving X and H empty.
             Model.Logic.Calc.HeatCalcClass.CalcAirTempXAndH(db ?? 0, rh ?? 0, ref x, ref h);
-            if (season == AcLoad7.Model.SeasonType.Summer)
+            if (season == AcLoad7.Model.SeasonType.夏期)
             {
                 room.IndoorConditionSummerX = tmpX ?? x;
                 room.IndoorConditionSummerH = tmpH ?? h;
@@ -127,7 +127,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                             st.Area = PresentationUtility.ValidateDecimal(val, 0.0m, 9999.9m, 1);
                         }
                     }
-                    if (st.StructureType == Belnedex.CommonEntity.Building.ComponentTypes.窓)
+                    if (st.StructureType == Belnedex.CommonEntity.Building.ComponentTypes.窓ガラス)
                     {
                         //窓面積を調べる。
                         if (!totalGlassArea.ContainsKey(st.RoomID))
@@ -153,7 +153,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                 foreach (var st in doc.RoomStructures)
                 {
                     //窓の透過（ガラス）面積は空欄
-                    if (st.StructureType == Belnedex.CommonEntity.Building.ComponentTypes.窓)
+                    if (st.StructureType == Belnedex.CommonEntity.Building.ComponentTypes.窓ガラス)
                     {
                         st.GlassArea = null;
                     }
@@ -164,7 +164,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                         if(!st.GlassArea.HasValue)
                         {
                             //建築データが0ではない（＝取り込み済）
-                            if(st.Direction != Belnedex.CommonEntity.Building.DirectionTypes.建築データなし &&
+                            if(st.Direction != Belnedex.CommonEntity.Building.DirectionTypes.なし &&
                                totalGlassArea.ContainsKey(st.RoomID) &&
                                totalGlassArea[st.RoomID].ContainsKey(st.Direction))
                             {

@@ -62,7 +62,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
         /// <summary>データ表示種別</summary>
         public static readonly DependencyProperty ViewTypeProperty =
             DependencyProperty.Register("ViewType", typeof(ViewType), typeof(Room),
-            new PropertyMetadata(ViewType.Sheet,
+            new PropertyMetadata(ViewType.ページ表示,
                 new PropertyChangedCallback((s, e) =>
                  {
                      Room page = s as Room;
@@ -79,10 +79,10 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
         {
             switch (ViewType)
             {
-                case ViewType.Sheet:
+                case ViewType.ページ表示:
                     this.cmbViewItem.IsEnabled = false;
                     break;
-                case ViewType.Page:
+                case ViewType.シート表示:
                     this.cmbViewItem.IsEnabled = true;
                     break;
             }
@@ -143,7 +143,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
         private void rowInsertCommandExecuted(object target, ExecutedRoutedEventArgs e)
         {
             // ソートされていたら変更しない
-            if (RoomListDc.SortKind != SortType.RoomRegist)
+            if (RoomListDc.SortKind != SortType.登録順)
             {
                 // Inserting at a row index is allowed only in registration order, where a row's
                 // position in the grid matches its position in ItemsSource.
@@ -267,7 +267,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
         private void rowPasteCommandExecuted(object target, ExecutedRoutedEventArgs e)
         {
             // ソートされていたら変更しない
-            if (RoomListDc.SortKind != SortType.RoomRegist)
+            if (RoomListDc.SortKind != SortType.登録順)
             {
                 MessageBox.Show("登録順に並び替えてから行挿入貼り付けを行ってください。",
                         Belnedex.Brarerex.AcLoad7.Common.Constant.AppTitle, MessageBoxButton.OK, MessageBoxImage.Exclamation);
@@ -428,7 +428,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             // In a sorted view the selected row indexes follow the sort, not the order in
             // ItemsSource. So the DataItems are taken from the visible rows first and are then
             // removed by reference.
-            if (RoomListDc.SortKind != SortType.RoomRegist)
+            if (RoomListDc.SortKind != SortType.登録順)
             {
                 // 削除する行情報
                 List<RoomDc> items = new List<RoomDc>();
@@ -605,7 +605,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             PresentationUtility.TextUpdateSource();
 
             // ViewType is set to Page even when the detail is already hidden.
-            ViewType = ViewType.Page;
+            ViewType = ViewType.シート表示;
 
             //既にシート表示であれば、なにもしない
             if (this.RoomInfo.Visibility == Visibility.Collapsed)
@@ -624,7 +624,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
 
             this.splRoom.Visibility = Visibility.Collapsed;
             this.RoomInfo.Visibility = Visibility.Collapsed;
-            this.RoomSheet.ViewType = ViewType.Page;
+            this.RoomSheet.ViewType = ViewType.シート表示;
             this.RoomSheet.c1grdRoomSheet.Focus();
 
             e.Handled = true;
@@ -727,7 +727,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             var grid = this.RoomSheet.c1grdRoomSheet;
 
             // 室一覧の登録順リセット
-            RoomListDc.SortKind = SortType.RoomRegist;
+            RoomListDc.SortKind = SortType.登録順;
 
             IEditableCollectionView iec = grid.CollectionView as IEditableCollectionView;
             if (iec == null) return;
@@ -772,7 +772,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             var grid = this.RoomSheet.c1grdRoomSheet;
 
             // 室一覧の登録順リセット
-            RoomListDc.SortKind = SortType.RoomCode;
+            RoomListDc.SortKind = SortType.室番号順;
 
             IEditableCollectionView iec = grid.CollectionView as IEditableCollectionView;
             if (iec == null) return;
@@ -816,7 +816,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             var grid = this.RoomSheet.c1grdRoomSheet;
 
             //室一覧の階順リセット
-            RoomListDc.SortKind = SortType.Floor;
+            RoomListDc.SortKind = SortType.階_室名順;
 
             IEditableCollectionView iec = grid.CollectionView as IEditableCollectionView;
             if (iec == null) return;
@@ -861,7 +861,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             var grid = this.RoomInfo.Structure.c1grdStructure;
 
             // 室構成の登録順リセット
-            RoomListDc.StructureSortKind = StructureSortType.Input;
+            RoomListDc.StructureSortKind = StructureSortType.登録順;
 
             IEditableCollectionView iec = grid.CollectionView as IEditableCollectionView;
             if (iec == null) return;
@@ -902,7 +902,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             var grid = this.RoomInfo.Structure.c1grdStructure;
 
             // 室構成の登録順リセット
-            RoomListDc.StructureSortKind = StructureSortType.Division;
+            RoomListDc.StructureSortKind = StructureSortType.構造体区分_方位順;
 
             IEditableCollectionView iec = grid.CollectionView as IEditableCollectionView;
             if (iec == null) return;
@@ -963,7 +963,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
 
             // A room can move only in registration order, as a single row and not from the top
             // row.
-            if (RoomListDc.SortKind != SortType.RoomRegist) return false;
+            if (RoomListDc.SortKind != SortType.登録順) return false;
 
             if (grid.Selection.TopRow != grid.Selection.BottomRow) return false;
             if (grid.Selection.TopRow == 0) return false;
@@ -984,7 +984,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             if (this.DataContext is RoomListDc == false) return false;
 
 
-            if (RoomListDc.StructureSortKind != StructureSortType.Input) return false;
+            if (RoomListDc.StructureSortKind != StructureSortType.登録順) return false;
 
             // Structures can move as a contiguous range as long as the range does not touch row 0.
             if (grid.Selection.TopRow == 0 || grid.Selection.BottomRow == 0) return false;
@@ -1115,7 +1115,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             //ビューページでのみ有効とする
             if (this.DataContext is RoomListDc == false) return false;
 
-            if (RoomListDc.SortKind != SortType.RoomRegist) return false;
+            if (RoomListDc.SortKind != SortType.登録順) return false;
 
             if (grid.Selection.TopRow != grid.Selection.BottomRow) return false;
 
@@ -1155,7 +1155,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             if (this.DataContext is RoomListDc == false) return false;
 
 
-            if (RoomListDc.StructureSortKind != StructureSortType.Input) return false;
+            if (RoomListDc.StructureSortKind != StructureSortType.登録順) return false;
 
             if (Common.DataManagementSys.IsInputLock)
             {
@@ -1296,7 +1296,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
         private void structureRowPasteCommandExecuted(object target, ExecutedRoutedEventArgs e)
         {
             // ソートされていたら変更しない
-            if(RoomListDc.StructureSortKind != StructureSortType.Input)
+            if(RoomListDc.StructureSortKind != StructureSortType.登録順)
             {
                 MessageBox.Show("登録順に並び替えてから行挿入貼り付けを行ってください。",
                         Belnedex.Brarerex.AcLoad7.Common.Constant.AppTitle, MessageBoxButton.OK, MessageBoxImage.Exclamation);
@@ -1348,7 +1348,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             ClearMultiRowSelected(fs);
             // The selection starts at column N when IsCalcStructureEnabled is true and at NAME
             // otherwise.
-            int col = BM.DocData.Information.IsCalcStructureEnabled ? (int)BrarerexCommand.ColIndexStructure.N : (int)BrarerexCommand.ColIndexStructure.NAME;
+            int col = BM.DocData.Information.IsCalcStructureEnabled ? (int)Structure.ColItem.対象 : (int)Structure.ColItem.方位;
             fs.Selection = new CellRange(sel.TopRow, col, sel.TopRow + range - 1, fs.Columns.Count - 1);
             SelectMultiRow(fs);
 
@@ -1411,7 +1411,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
         private void structureInsertCommandExecuted(object target, ExecutedRoutedEventArgs e)
         {
             // ソートされていたら変更しない
-            if (RoomListDc.StructureSortKind != StructureSortType.Input)
+            if (RoomListDc.StructureSortKind != StructureSortType.登録順)
             {
                 MessageBox.Show("登録順に並び替えてから行挿入を行ってください。",
                         Belnedex.Brarerex.AcLoad7.Common.Constant.AppTitle, MessageBoxButton.OK, MessageBoxImage.Exclamation);
@@ -1450,7 +1450,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
 
             // 複数行選択モードの場合に[挿入]で追加した行だけ選択状態になるように調整
             ClearMultiRowSelected(g);
-            int col = BM.DocData.Information.IsCalcStructureEnabled ? (int)BrarerexCommand.ColIndexStructure.N : (int)BrarerexCommand.ColIndexStructure.NAME;
+            int col = BM.DocData.Information.IsCalcStructureEnabled ? (int)Structure.ColItem.対象 : (int)Structure.ColItem.方位;
             g.Selection = new CellRange(sel.TopRow, col, sel.TopRow + sel.RowSpan - 1, g.Columns.Count - 1);
             SelectMultiRow(g);
 
@@ -1498,7 +1498,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
 
             doCollectionChange = true;
 
-            if (RoomListDc.StructureSortKind != StructureSortType.Input)
+            if (RoomListDc.StructureSortKind != StructureSortType.登録順)
             {
                 // 削除する行情報
                 List<StructureDc> items = new List<StructureDc>();
@@ -1553,7 +1553,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             int rangeSelH = sel.RowSpan > grid.Rows.Count ? grid.Rows.Count : sel.RowSpan;
             // 削除後に削除行の選択状態に
             // 複数行選択モードの場合に[挿入]で追加した行だけ選択状態になるように調整
-            int col = BM.DocData.Information.IsCalcStructureEnabled ? (int)BrarerexCommand.ColIndexStructure.N : (int)BrarerexCommand.ColIndexStructure.NAME;
+            int col = BM.DocData.Information.IsCalcStructureEnabled ? (int)Structure.ColItem.対象 : (int)Structure.ColItem.方位;
             grid.Selection = new CellRange(sel.TopRow, col, sel.TopRow + rangeSelH - 1, grid.Columns.Count - 1);
             SelectMultiRow(grid);
 
@@ -1802,11 +1802,11 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             //ソートを戻す
             RoomListDc.SortKind = sortType;
             // Registration order needs no call, because it uses no sort description.
-            if (RoomListDc.SortKind == SortType.RoomCode) sortRoomNumCommandExecuted(dc, null);//室番号が優先
-            if (RoomListDc.SortKind == SortType.Floor) sortFloorCommandExecuted(dc, null);//階が優先
+            if (RoomListDc.SortKind == SortType.室番号順) sortRoomNumCommandExecuted(dc, null);//室番号が優先
+            if (RoomListDc.SortKind == SortType.階_室名順) sortFloorCommandExecuted(dc, null);//階が優先
 
             RoomListDc.StructureSortKind = sortTypeStructure;
-            if (RoomListDc.StructureSortKind == StructureSortType.Division) sortDivisonCommandExecuted(dc, null);//室構成が優先
+            if (RoomListDc.StructureSortKind == StructureSortType.構造体区分_方位順) sortDivisonCommandExecuted(dc, null);//室構成が優先
 
 
             dc.ViewType = viewType;
@@ -1886,10 +1886,10 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             {
                 switch (RoomListDc.SortKind)
                 {
-                    case SortType.RoomCode:
+                    case SortType.室番号順:
                         this.sortRoomNumCommandExecuted(null, null);
                         break;
-                    case SortType.Floor:
+                    case SortType.階_室名順:
                         this.sortFloorCommandExecuted(null, null);
                         break;
                 }
@@ -1943,7 +1943,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             var registRoomNumTemp = this.getRegistRoomNum();
 
             //登録室数に増加があった時に室番号に入力されたら、並び順を登録順に再設定。
-            if (RoomListDc.SortKind != SortType.RoomRegist && this.registRoomNum < registRoomNumTemp)
+            if (RoomListDc.SortKind != SortType.登録順 && this.registRoomNum < registRoomNumTemp)
             {
                 //新規行追加選択時に、室番号で入力されたら、ソートをかける
                 IEditableCollectionView iec = editGrid.CollectionView as IEditableCollectionView;
@@ -1988,7 +1988,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
 
             // 並び順のソートを再開する
-            if (RoomListDc.SortKind != SortType.RoomRegist && this.registRoomNum < registRoomNumTemp)
+            if (RoomListDc.SortKind != SortType.登録順 && this.registRoomNum < registRoomNumTemp)
             {
                 iev.SortDescriptions.Add(new SortDescription("SortIndex", ListSortDirection.Ascending));
             }
@@ -2038,29 +2038,29 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             List<ViewItemDc> list = new List<ViewItemDc>();
             // Items appear in the combo box in this order, and the first item, Spec, is the
             // default.
-            list.Add(new ViewItemDc() { RoomRegistViewItemType = RoomRegistViewItemType.Spec });
-            list.Add(new ViewItemDc() { RoomRegistViewItemType = RoomRegistViewItemType.Zone });
-            list.Add(new ViewItemDc() { RoomRegistViewItemType = RoomRegistViewItemType.Finishing });
-            list.Add(new ViewItemDc() { RoomRegistViewItemType = RoomRegistViewItemType.Structure });
-            list.Add(new ViewItemDc() { RoomRegistViewItemType = RoomRegistViewItemType.Working });
-            list.Add(new ViewItemDc() { RoomRegistViewItemType = RoomRegistViewItemType.Living });
-            list.Add(new ViewItemDc() { RoomRegistViewItemType = RoomRegistViewItemType.WindowArea });
-            list.Add(new ViewItemDc() { RoomRegistViewItemType = RoomRegistViewItemType.Volume });
-            list.Add(new ViewItemDc() { RoomRegistViewItemType = RoomRegistViewItemType.PartitionLeft });
-            list.Add(new ViewItemDc() { RoomRegistViewItemType = RoomRegistViewItemType.PartitionRight });
-            list.Add(new ViewItemDc() { RoomRegistViewItemType = RoomRegistViewItemType.PartitionBack });
-            list.Add(new ViewItemDc() { RoomRegistViewItemType = RoomRegistViewItemType.PartitionFront });
-            list.Add(new ViewItemDc() { RoomRegistViewItemType = RoomRegistViewItemType.DoorOpeningArea1 });
-            list.Add(new ViewItemDc() { RoomRegistViewItemType = RoomRegistViewItemType.DoorOpeningArea2 });
-            list.Add(new ViewItemDc() { RoomRegistViewItemType = RoomRegistViewItemType.EnvirOpening1 });
-            list.Add(new ViewItemDc() { RoomRegistViewItemType = RoomRegistViewItemType.EnvirOpening2 });
-            list.Add(new ViewItemDc() { RoomRegistViewItemType = RoomRegistViewItemType.EnvirOpening3 });
-            list.Add(new ViewItemDc() { RoomRegistViewItemType = RoomRegistViewItemType.EnvirOpening4 });
-            list.Add(new ViewItemDc() { RoomRegistViewItemType = RoomRegistViewItemType.RoomBorderInputType });
-            list.Add(new ViewItemDc() { RoomRegistViewItemType = RoomRegistViewItemType.EnvirOpeningInputType1 });
-            list.Add(new ViewItemDc() { RoomRegistViewItemType = RoomRegistViewItemType.EnvirOpeningInputType2 });
-            list.Add(new ViewItemDc() { RoomRegistViewItemType = RoomRegistViewItemType.EnvirOpeningInputType3 });
-            list.Add(new ViewItemDc() { RoomRegistViewItemType = RoomRegistViewItemType.EnvirOpeningInputType4 });
+            list.Add(new ViewItemDc() { RoomRegistViewItemType = RoomRegistViewItemType.すべて表示 });
+            list.Add(new ViewItemDc() { RoomRegistViewItemType = RoomRegistViewItemType.寸法_室数 });
+            list.Add(new ViewItemDc() { RoomRegistViewItemType = RoomRegistViewItemType.室内条件 });
+            list.Add(new ViewItemDc() { RoomRegistViewItemType = RoomRegistViewItemType.室内条件_設計用屋内条件 });
+            list.Add(new ViewItemDc() { RoomRegistViewItemType = RoomRegistViewItemType.室内条件_照明負荷 });
+            list.Add(new ViewItemDc() { RoomRegistViewItemType = RoomRegistViewItemType.室内条件_人体負荷 });
+            list.Add(new ViewItemDc() { RoomRegistViewItemType = RoomRegistViewItemType.室内条件_その他の内部発熱負荷 });
+            list.Add(new ViewItemDc() { RoomRegistViewItemType = RoomRegistViewItemType.室内条件_すきま風負荷 });
+            list.Add(new ViewItemDc() { RoomRegistViewItemType = RoomRegistViewItemType.室内条件_外気負荷 });
+            list.Add(new ViewItemDc() { RoomRegistViewItemType = RoomRegistViewItemType.計算条件_全般 });
+            list.Add(new ViewItemDc() { RoomRegistViewItemType = RoomRegistViewItemType.計算条件_空調負荷区分 });
+            list.Add(new ViewItemDc() { RoomRegistViewItemType = RoomRegistViewItemType.計算条件_顕熱負荷補正係数 });
+            list.Add(new ViewItemDc() { RoomRegistViewItemType = RoomRegistViewItemType.計算条件_ブラインド条件 });
+            list.Add(new ViewItemDc() { RoomRegistViewItemType = RoomRegistViewItemType.計算条件_熱負荷値負数条件 });
+            list.Add(new ViewItemDc() { RoomRegistViewItemType = RoomRegistViewItemType.計算条件_冬期 });
+            list.Add(new ViewItemDc() { RoomRegistViewItemType = RoomRegistViewItemType.計算条件_天井高暖房設計用屋内温度補正 });
+            list.Add(new ViewItemDc() { RoomRegistViewItemType = RoomRegistViewItemType.計算条件_24時間空調 });
+            list.Add(new ViewItemDc() { RoomRegistViewItemType = RoomRegistViewItemType.計算条件_方位係数 });
+            list.Add(new ViewItemDc() { RoomRegistViewItemType = RoomRegistViewItemType.計算条件_冬期の内部発熱負荷計算 });
+            list.Add(new ViewItemDc() { RoomRegistViewItemType = RoomRegistViewItemType.計算条件_加湿量計算 });
+            list.Add(new ViewItemDc() { RoomRegistViewItemType = RoomRegistViewItemType.系統_備考 });
+            list.Add(new ViewItemDc() { RoomRegistViewItemType = RoomRegistViewItemType.系統_備考_系統 });
+            list.Add(new ViewItemDc() { RoomRegistViewItemType = RoomRegistViewItemType.系統_備考_備考 });
             cmbViewItem.ItemsSource = list;
             cmbViewItem.SelectedIndex = 0;
         }
@@ -2153,7 +2153,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             if (room == null) return;
 
             //単票表示モードの場合
-            if (dc.ViewType == Belnedex.Brarerex.AcLoad7.Model.ViewType.Sheet)
+            if (dc.ViewType == Belnedex.Brarerex.AcLoad7.Model.ViewType.ページ表示)
             {
                 // Setting the detail context and sorting again would otherwise leave the page
                 // marked as changed.
@@ -2165,7 +2165,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
 
                 // Division order is applied again for each room, because each room has its own
                 // structure list.
-                if (RoomListDc.StructureSortKind == StructureSortType.Division)sortDivisonCommandExecuted(dc,null);
+                if (RoomListDc.StructureSortKind == StructureSortType.構造体区分_方位順)sortDivisonCommandExecuted(dc,null);
 
                 WM.IsViewPageDataContextChanged = flg;	//現在のフラグを復元して戻す
             }
@@ -2182,7 +2182,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             PresentationUtility.TextUpdateSource();
 
             // ViewType is set to Sheet even when the detail is already visible.
-            ViewType = ViewType.Sheet;
+            ViewType = ViewType.ページ表示;
 
             //既に単表示であれば、なにもしない
             if (this.RoomInfo.Visibility == Visibility.Visible)
@@ -2206,7 +2206,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
 
             this.splRoom.Visibility = Visibility.Visible;
             this.RoomInfo.Visibility = Visibility.Visible;
-            this.RoomSheet.ViewType = Belnedex.Brarerex.AcLoad7.Model.ViewType.Sheet;
+            this.RoomSheet.ViewType = Belnedex.Brarerex.AcLoad7.Model.ViewType.ページ表示;
 
             this.RoomSheet.c1grdRoomSheet.Focus();
 

@@ -1,6 +1,6 @@
 using C1.WPF.FlexGrid;
 using Belnedex.CommonEntity;
-using Belnedex.CommonEntity.Building;
+using static Belnedex.CommonEntity.Building;
 using Belnedex.Brarerex.AcLoad7.Common;
 using Belnedex.Brarerex.AcLoad7.Model;
 using AlriDex.WPF;
@@ -255,7 +255,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
 			{
 				// Only rooms that have a floor structure are offered for the bulk floor-height
 				// change. With none, no dialog is shown.
-				if (room.StructureItemsSource.Any(x => x.StructureType == ComponentTypes.FLOOR))
+				if (room.StructureItemsSource.Any(x => x.StructureType == ComponentTypes.外壁))
 				{
 					ids.Add(room.ID);
 				}
@@ -268,7 +268,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
 			}
 
 			var win = new CheckBulkChangeWindow(
-				Belnedex.Brarerex.AcLoad7.Model.HeightChangeType.FloorHeight,
+				Belnedex.Brarerex.AcLoad7.Model.HeightChangeType.階高,
 				ids) {
 				Owner = WM.MainWindow
 			};
@@ -297,7 +297,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
 			foreach (var room in rooms)
 			{
 				// Both ceiling and roof-ceiling structures count for the ceiling height.
-				if (room.StructureItemsSource.Any(x => x.StructureType == ComponentTypes.CEILING || x.StructureType == ComponentTypes.ROOFCEILING))
+				if (room.StructureItemsSource.Any(x => x.StructureType == ComponentTypes.内壁 || x.StructureType == ComponentTypes.地中壁))
 				{
 					ids.Add(room.ID);
 				}
@@ -310,7 +310,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
 			}
 
 			var win = new CheckBulkChangeWindow(
-				Belnedex.Brarerex.AcLoad7.Model.HeightChangeType.CeilingHeight,
+				Belnedex.Brarerex.AcLoad7.Model.HeightChangeType.天井高,
 				ids) {
 				Owner = WM.MainWindow
 			};

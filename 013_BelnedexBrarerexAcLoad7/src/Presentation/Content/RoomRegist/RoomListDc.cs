@@ -2,7 +2,7 @@ using AlriDex.Common;
 using AlriDex.Common.Logging;
 using AlriDex.Common.Logging.Microsoft.Extensions.Logging;
 using Belnedex.CommonEntity;
-using Belnedex.CommonEntity.Building;
+using static Belnedex.CommonEntity.Building;
 using Belnedex.Brarerex.AcLoad7.Common;
 using Belnedex.Brarerex.AcLoad7.Model;
 using Belnedex.Brarerex.AcLoad7.Model.Entity;
@@ -80,7 +80,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
 
             //風速(初期値：0x)
             decimal? speed = null;
-            WindSpeedType speedtype = WindSpeedType.x0;
+            WindSpeedType speedtype = WindSpeedType.風速2;
 
             //全室分拡張区画隙間風発生条件判定と隙間風風量判定
             foreach (RoomDc roomData in rooms)
@@ -88,7 +88,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                 //窓タイプの構成要素を取得する。
                 List<StructureDc> structures = roomData.StructureItemsSource.
                     FindAll(item => item.RoomID == roomData.ID
-                        && item.StructureType == ComponentTypes.窓
+                        && item.StructureType == ComponentTypes.窓ガラス
                         && item.IsEnabled);
                 if (structures != null)
                 {
@@ -100,7 +100,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                         foreach (SeasonType season in Enum.GetValues(typeof(SeasonType)))
                         {
                             //拡張区画隙間風発生条件判定を再計算して表示更新する。
-                            if (roomData.DraftLoadSashDirection == SashDraftDirectionType.Manual)
+                            if (roomData.DraftLoadSashDirection == SashDraftDirectionType.最多風向の影響方位)
                             {
                                 //日射風向きが最多風向の場合は方位で設定された最多風向を取得する。
                                 bool isWindy;
@@ -115,7 +115,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                                 isWindy = structure.IsDraftWindSashDirectionRange(wind, structure.Direction);
 
                                 //発生条件判定を反映する
-                                if (season == SeasonType.Summer)
+                                if (season == SeasonType.夏期)
                                 {
                                     structure.SummerCalcCategory = isWindy;
                                 }
@@ -126,13 +126,13 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                             }
 
                             //隙間風風量判定で使用する拡張サッシ種別が設定されているものだけ再計算して表示更新する。
-                            if (structure.DraftSash != SashDefaultType.Default)
+                            if (structure.DraftSash != SashDefaultType.直接入力)
                             {
                                 //指定区画サッシ風量を取得する。
                                 AluminumSashDraftVolume draftSashVolume = bindManager.MasterData.AluminumSashDrafts
                                     .FindAll(item => item.AluminumSashID == (int)structure.DraftSash && item.AirTightness == structure.AirTightness)
                                     .FirstOrDefault();
-                                if (season == SeasonType.Summer)
+                                if (season == SeasonType.夏期)
                                 {
                                     speedtype = roomData.DraftLoadSashSummerWindSpeed;
                                 }
@@ -148,23 +148,23 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                                     // outside these cases leaves speed at the value from the
                                     // previous structure or season, because speed is declared
                                     // outside the loops.
-                                    case WindSpeedType.x0:
+                                    case WindSpeedType.風速2:
                                         speed = draftSashVolume.WindSpeed02;
                                         break;
-                                    case WindSpeedType.x1:
+                                    case WindSpeedType.風速4:
                                         speed = draftSashVolume.WindSpeed04;
                                         break;
-                                    case WindSpeedType.x2:
+                                    case WindSpeedType.風速6:
                                         speed = draftSashVolume.WindSpeed06;
                                         break;
-                                    case WindSpeedType.x3:
+                                    case WindSpeedType.風速8:
                                         speed = draftSashVolume.WindSpeed08;
                                         break;
-                                    case WindSpeedType.x4:
+                                    case WindSpeedType.風速10:
                                         speed = draftSashVolume.WindSpeed10;
                                         break;
                                 }
-                                if (season == SeasonType.Summer)
+                                if (season == SeasonType.夏期)
                                 {
                                     structure.SummerAirVolumePerArea = speed;
                                 }
@@ -180,7 +180,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                                 // null area or null rate counts as zero.
                                 decimal volume = Math.Round(total * per, MidpointRounding.AwayFromZero);
 
-                                if (season == SeasonType.Summer)
+                                if (season == SeasonType.夏期)
                                 {
                                     structure.SummerAirVolume = volume;
                                 }
@@ -198,11 +198,11 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             foreach (RoomDc roomData in rooms)
             {
                 //数式変更選択時のみ隙間風風量を表示する。
-                if (roomData.DraftLoadSashCalcCategory == SashDraftCalcType.SashDraftVolume)
+                if (roomData.DraftLoadSashCalcCategory == SashDraftCalcType.計算する)
                 {
                     //夏期と冬期の隙間風風量を計算し、"夏期=×× 冬期=××"の形でDraftLoadSashAirVolumeに設定する。
-                    int summerDraftVolume = RoomDc.GetSashDraftVolume(roomData.ID, SeasonType.Summer);
-                    int winterDraftVolume = RoomDc.GetSashDraftVolume(roomData.ID, SeasonType.Winter);
+                    int summerDraftVolume = RoomDc.GetSashDraftVolume(roomData.ID, SeasonType.夏期);
+                    int winterDraftVolume = RoomDc.GetSashDraftVolume(roomData.ID, SeasonType.冬期);
                     roomData.DraftLoadSashAirVolume = string.Format("夏期={0} 冬期={1}", summerDraftVolume, winterDraftVolume);
                 }
             }
@@ -383,7 +383,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                     {
                         switch (structure.StructureType)
                         {
-                            case ComponentTypes.窓:
+                            case ComponentTypes.窓ガラス:
                                 {
                                     //窓ガラス情報からガラス条件名称を取得する。
                                     GlassSymbolNameDc modelGlass = DC.GlassStructure.Glass.NameListItemSource
@@ -403,13 +403,13 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                                 }
                                 break;
                             // Structure types not listed here are left unchanged.
-                            case ComponentTypes.床:
-                            case ComponentTypes.天窓:
+                            case ComponentTypes.土間床:
+                            case ComponentTypes.屋根:
                             case ComponentTypes.ドア:
-                            case ComponentTypes.天井:
+                            case ComponentTypes.天井_床:
                             case ComponentTypes.外壁:
-                            case ComponentTypes.ｺﾝｸﾘｰﾄ天井:
-                            case ComponentTypes.内壁ＷＩＴＨ間仕切:
+                            case ComponentTypes.ピロティ床:
+                            case ComponentTypes.内壁:
                                 // 構成要素情報から名称を取得する
                                 SymbolNameDc modelSymbol = DC.GlassStructure.GetNameListItemSource(structure.StructureType)
                                     .Where(x => x.ID == structure.StructureID)
@@ -434,10 +434,10 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             IEnumerable<RoomDc> orderedRooms;
             switch (SortKind)
             {
-                case SortType.RoomNumber:
+                case SortType.室番号順:
                     orderedRooms = rooms.OrderBy(x => x.Number); //室番号
                     break;
-                case SortType.FloorName:
+                case SortType.階_室名順:
                     orderedRooms = rooms.OrderBy(x => x.FloorName).ThenBy(x => x.Name); // 階の名称＞部屋名称
                     break;
                 // Any other sort kind keeps the incoming order but still renumbers it.
@@ -467,7 +467,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
 
             IEnumerable<StructureDc> orderedStructures;
             // Structures without a name are left out and keep their old SortIndex and ViewOrder.
-            if (StructureSortKind == StructureSortType.RoomStructure)
+            if (StructureSortKind == StructureSortType.構造体区分_方位順)
             {
                 orderedStructures = room.StructureItemsSource.FindAll(x => x.StructureName != null)
                                             .OrderBy(x => x.DivisionNumber)      // 区画数
@@ -837,7 +837,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                 // 床情報
                 var height = room.FloorHeight;
                 // 构成要素一覧
-                var structures = room.StructureItemsSource.Where(s => s.StructureType == ComponentTypes.床);
+                var structures = room.StructureItemsSource.Where(s => s.StructureType == ComponentTypes.外壁);
 
                 foreach (var structure in structures)
                 {
@@ -875,7 +875,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                 // 室情報の天井高さ
                 var height = room.CeilingHeight;
                 // 构成要素一覧
-                var structures = room.StructureItemsSource.Where(s => s.StructureType == ComponentTypes.天井 || s.StructureType == ComponentTypes.ｺﾝｸﾘｰﾄ天井);
+                var structures = room.StructureItemsSource.Where(s => s.StructureType == ComponentTypes.内壁 || s.StructureType == ComponentTypes.地中壁);
 
                 foreach (var structure in structures)
                 {

@@ -1,5 +1,5 @@
 using C1.WPF.FlexGrid;
-using Belnedex.CommonEntity.Building;
+using static Belnedex.CommonEntity.Building;
 using Belnedex.Brarerex.AcLoad7.Model;
 using System.Collections.Generic;
 using System.Linq;

@@ -14,7 +14,6 @@ using System.Runtime.InteropServices;
 
 using Belnedex.Brarerex.AcLoad7.Model;
 using Belnedex.Brarerex.AcLoad7.Common;
-using Belnedex.CommonEntity.Aspose;
 
 using C1.WPF.FlexGrid;
 
@@ -23,10 +22,7 @@ using AlriDex.Common;
 using AlriDex.Common.Logging;
 using AlriDex.Common.Logging.Microsoft.Extensions.Logging;
 using Belnedex.Brarerex.AcLoad7.Model.Entity;
-using Belnedex.Brarerex.AcLoad7.Model.Services;
-using Belnedex.Brarerex.AcLoad7.Presentation.Report.SpaceHeatLoad;
-using Belnedex.CommonEntity.Building;
-using Belnedex.Brarerex.AcLoad7.Model.Result;
+using static Belnedex.CommonEntity.Building;
 
 namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
 {
@@ -170,7 +166,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
         public static readonly DependencyProperty ViewItemTypeProperty = DependencyProperty.Register("RoomRegistViewItemType",
                                                             typeof(RoomRegistViewItemType),
                                                             typeof(RoomSheet),
-                                                            new PropertyMetadata(RoomRegistViewItemType.All,
+                                                            new PropertyMetadata(RoomRegistViewItemType.すべて表示,
                                                                                  (s, e) =>
                                                                                  {
                                                                                      // DependencyProperty callbacks are static, so the
@@ -218,34 +214,34 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
         /// </summary>
         private Dictionary<RoomRegistViewItemType, int[]> ViewItems = new Dictionary<RoomRegistViewItemType, int[]>
         {
-            {RoomRegistViewItemType.All, new int[]{4,95}},
-            {RoomRegistViewItemType.FixedArea, new int[]{4,9}},
+            {RoomRegistViewItemType.すべて表示, new int[]{4,95}},
+            {RoomRegistViewItemType.寸法_室数, new int[]{4,9}},
 
-            {RoomRegistViewItemType.Common1, new int[]{10,54}},
-            {RoomRegistViewItemType.DesignData, new int[]{11,19}},
-            {RoomRegistViewItemType.LightLoad, new int[]{20,29}},
-            {RoomRegistViewItemType.HumanLoad, new int[]{30,34}},
-            {RoomRegistViewItemType.FixLoad, new int[]{35,41}},
-            {RoomRegistViewItemType.SashDraft, new int[]{42,43}},
-            {RoomRegistViewItemType.OutdoorAir, new int[]{44,54}},
+            {RoomRegistViewItemType.室内条件, new int[]{10,54}},
+            {RoomRegistViewItemType.室内条件_設計用屋内条件, new int[]{11,19}},
+            {RoomRegistViewItemType.室内条件_照明負荷, new int[]{20,29}},
+            {RoomRegistViewItemType.室内条件_人体負荷, new int[]{30,34}},
+            {RoomRegistViewItemType.室内条件_その他の内部発熱負荷, new int[]{35,41}},
+            {RoomRegistViewItemType.室内条件_すきま風負荷, new int[]{42,43}},
+            {RoomRegistViewItemType.室内条件_外気負荷, new int[]{44,54}},
 
-            {RoomRegistViewItemType.Common2, new int[]{55,65}},
-            {RoomRegistViewItemType.AdjustFactor, new int[]{55,55}},
-            {RoomRegistViewItemType.CorrectionCoefficient, new int[]{56,60}},
-            {RoomRegistViewItemType.Blind, new int[]{61,63}},
-            {RoomRegistViewItemType.NegativeCondition, new int[]{64,65}},
+            {RoomRegistViewItemType.計算条件_全般, new int[]{55,65}},
+            {RoomRegistViewItemType.計算条件_空調負荷区分, new int[]{55,55}},
+            {RoomRegistViewItemType.計算条件_顕熱負荷補正係数, new int[]{56,60}},
+            {RoomRegistViewItemType.計算条件_ブラインド条件, new int[]{61,63}},
+            {RoomRegistViewItemType.計算条件_熱負荷値負数条件, new int[]{64,65}},
 
-            {RoomRegistViewItemType.Common3, new int[]{66,93}},
-            {RoomRegistViewItemType.CeilingTempCorrection, new int[]{66,67}},
-            {RoomRegistViewItemType.AllTime24hAirConditioning, new int[]{68,68}},
-            {RoomRegistViewItemType.DirectionCorrectionFactor, new int[]{69,86}},
-            {RoomRegistViewItemType.HeatingCalc, new int[]{87,91}},
-            {RoomRegistViewItemType.Conditions, new int[]{92,93}},
+            {RoomRegistViewItemType.計算条件_冬期, new int[]{66,93}},
+            {RoomRegistViewItemType.計算条件_天井高暖房設計用屋内温度補正, new int[]{66,67}},
+            {RoomRegistViewItemType.計算条件_24時間空調, new int[]{68,68}},
+            {RoomRegistViewItemType.計算条件_方位係数, new int[]{69,86}},
+            {RoomRegistViewItemType.計算条件_冬期の内部発熱負荷計算, new int[]{87,91}},
+            {RoomRegistViewItemType.計算条件_加湿量計算, new int[]{92,93}},
 
             // 4.系統項目
-            {RoomRegistViewItemType.Common4, new int[]{94,95}},
-            {RoomRegistViewItemType.Zone, new int[]{94,94}},
-            {RoomRegistViewItemType.Notes, new int[]{95,95}},
+            {RoomRegistViewItemType.系統_備考, new int[]{94,95}},
+            {RoomRegistViewItemType.系統_備考_系統, new int[]{94,94}},
+            {RoomRegistViewItemType.系統_備考_備考, new int[]{95,95}},
 
         };
 
@@ -264,7 +260,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
 
             switch (ViewType)
             {
-                case ViewType.RoomBook:
+                case ViewType.ページ表示:
                     // In RoomBook view only the fixed columns stay. Nothing is frozen, so they
                     // scroll with the grid.
                     for (int i = FIXED_COLUMN_NUMBER; i < grd.Columns.Count; i++)
@@ -274,7 +270,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                     grd.Columns.Frozen = 0;
                     break;
 
-                case ViewType.RoomSheet:
+                case ViewType.シート表示:
                     // Ranges are inclusive at both ends. For example, LightLoad {20,29} shows
                     // columns 20 through 29 and hides every other non-fixed column. An item type
                     // missing from ViewItems throws KeyNotFoundException here.
@@ -318,7 +314,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
         /// 表示画面種類
         /// </summary>
         public static readonly DependencyProperty ViewTypeProperty = DependencyProperty.Register("ViewType", typeof(ViewType), typeof(RoomSheet),
-                                                                                      new PropertyMetadata(ViewType.RoomBook,
+                                                                                      new PropertyMetadata(ViewType.ページ表示,
                                                                                                            (s, e) =>
                                                                                                            {
                                                                                                                // Same pattern as the item-type callback: the static
@@ -457,7 +453,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                 IsDispRowNumber = true,
                 IsMultiRowSelect = true,
                 KeyCols = { { (int)ColItem.室名, "Name" } },
-                IsKeepRowSelection = () => ViewType == ViewType.RoomBook,
+                IsKeepRowSelection = () => ViewType == ViewType.ページ表示,
                 IsReadOnlyCell = (row, col) =>
                 {
                     // Cell locking depends on the row's RoomDc. Rows without a name follow the
@@ -557,7 +553,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                             case ColItem.すきま風負荷_風量:
                                 // The airflow cell is locked when the calc category is Count.
                                 // There is no input-lock check for this column.
-                                if (dc.DraftLoadSashCalcCategory == SashDraftCalcType.Count)
+                                if (dc.DraftLoadSashCalcCategory == SashDraftCalcType.計算する)
                                     return true;
                                 else
                                     return false;
@@ -601,7 +597,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                             case ColItem.暖房設計用屋内温度補正_係数:
                                 // The coefficient is editable only when the condition is
                                 // MustUnused, and locked for every other condition.
-                                if (dc.CeilingTempCorrectionCondition == CeilingTempCorrectionConditionType.MustUnused)
+                                if (dc.CeilingTempCorrectionCondition == CeilingTempCorrectionConditionType.補正値直接入力)
                                     return false;
                                 return true;
 
@@ -609,7 +605,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                             case ColItem.ブラインド条件_日射熱取得量:
                                 // Solar gain is editable if either the 9 o'clock or the
                                 // other-hours blind condition is 浄化.
-                                if (dc.BlindAt9OpenCloseType == BlindOpenType.浄化 || dc.BlindOtherAt9OpenCloseType == BlindOpenType.浄化)
+                                if (dc.BlindAt9OpenCloseType == BlindOpenType.日射熱取得量により開閉 || dc.BlindOtherAt9OpenCloseType == BlindOpenType.日射熱取得量により開閉)
                                 {
                                     return false;
                                 }
@@ -928,7 +924,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
 
             foreach(var room in rooms)
             {
-                if (room.StructureItemsSource.Any(x => x.StructureType == ComponentTypes.Ceiling))
+                if (room.StructureItemsSource.Any(x => x.StructureType == ComponentTypes.外壁))
                 {
                     changeTargetIDs.Add(room.ID);
                 }
@@ -939,7 +935,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
 
             // The dialog receives the room IDs and returns the rooms to change and the
             // empty-height option. Nothing changes unless it is confirmed.
-            CheckBulkChangeWindow window = new CheckBulkChangeWindow(HeightChangeType.FloorHeight, changeTargetIDs);
+            CheckBulkChangeWindow window = new CheckBulkChangeWindow(HeightChangeType.階高, changeTargetIDs);
             window.Owner = WM.MainWindow;
             window.ShowDialog();
 
@@ -968,8 +964,8 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             foreach (var room in rooms)
             {
                 //壁や屋根を持つ室を対象とする
-                if (room.StructureItemsSource.Any(x => x.StructureType == ComponentTypes.Wall
-                 || x.StructureType == ComponentTypes.Roof))
+                if (room.StructureItemsSource.Any(x => x.StructureType == ComponentTypes.内壁
+                 || x.StructureType == ComponentTypes.地中壁))
                 {
                     changeTargetIDs.Add(room.ID);
                 }
@@ -978,7 +974,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             if (!changeTargetIDs.Any())
                 return;
 
-            CheckBulkChangeWindow window = new CheckBulkChangeWindow(HeightChangeType.CeilingHeight, changeTargetIDs);
+            CheckBulkChangeWindow window = new CheckBulkChangeWindow(HeightChangeType.天井高, changeTargetIDs);
             window.Owner = WM.MainWindow;
             window.ShowDialog();
 
@@ -1779,7 +1775,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             var dc = rows[control.Selection.Row];
             // With system sort, the list index matches the grid row. For any other sort, the row's
             // own DataItem is used instead.
-            if (RoomListDc.SortKind != SortType.System)
+            if (RoomListDc.SortKind != SortType.登録順)
             {
                 dc = control.Rows[control.Selection.Row].DataItem as RoomDc;
             }
@@ -1791,8 +1787,8 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             bool? ret = f.ShowDialog();
             if ((bool)ret)
             {
-                int s = RoomDc.GetSashDraftVolume(dc.ID,SeasonType.Summer);
-                int w = RoomDc.GetSashDraftVolume(dc.ID,SeasonType.Winter);
+                int s = RoomDc.GetSashDraftVolume(dc.ID,SeasonType.夏期);
+                int w = RoomDc.GetSashDraftVolume(dc.ID,SeasonType.冬期);
                 // The cell shows a display string of the summer and winter volumes read back by
                 // room ID, not a number.
                 control[row, (int)ColItem.すきま風負荷_風量] = string.Format("夏期={0} 冬期={1}", s, w);

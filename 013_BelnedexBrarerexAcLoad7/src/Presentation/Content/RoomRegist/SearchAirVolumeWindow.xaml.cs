@@ -17,9 +17,7 @@ using Belnedex.Brarerex.AcLoad7.Presentation.Content.DistrictData;
 using Belnedex.Brarerex.AcLoad7.Model;
 using Belnedex.Brarerex.AcLoad7.Model.Entity;
 using Belnedex.CommonEntity;
-using Belnedex.CommonEntity.Building;
-using AlriDex.WPF.BrarerexAL;
-using AlriDex.WPF.C1.BrarerexAL;
+using static Belnedex.CommonEntity.Building;
 using AlriDex.Common;
 
 namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
@@ -311,10 +309,10 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
         private void c1grdWindSpeed_SelectionChanged(object sender, EventArgs e)
         {
             // 風量再計算
-            airVolumeRefresh(SeasonType.Summer);
+            airVolumeRefresh(SeasonType.夏期);
             // Which column changed is not checked, so both seasons are recalculated on every
             // selection change.
-            airVolumeRefresh(SeasonType.Whinter);
+            airVolumeRefresh(SeasonType.冬期);
 
             // グリッド表示を最新化する
             c1grdAirVolume.Invalidate();
@@ -359,7 +357,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                 int index = -1;
                 // The filter (Window only) and the ViewOrder sort must stay the same as in
                 // getDraftAirVolumeData, or RowIndex no longer lines up.
-                foreach (StructureDc structureItem in SelectedRoom.StructureItemsSource.FindAll(si => si.StructureType == ComponentTypes.Window).OrderBy(si => si.ViewOrder)) {
+                foreach (StructureDc structureItem in SelectedRoom.StructureItemsSource.FindAll(si => si.StructureType == ComponentTypes.窓ガラス).OrderBy(si => si.ViewOrder)) {
                     // The index advances before unnamed windows are skipped, so it keeps counting
                     // every window, just as getDraftAirVolumeData numbers every window. Moving the
                     // increment below the skip would shift every later row onto the wrong
@@ -427,10 +425,10 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                 return;
 
             decimal? airVolumeSpeed = null;
-            WindSpeedType wind = WindSpeedType.Lv02Under_02To04;
+            WindSpeedType wind = WindSpeedType.風速2;
 
             // 風速を画面情報から取得する
-            if (season == SeasonType.Summer)
+            if (season == SeasonType.夏期)
             {
                 // First() throws on an empty list. The list always holds the single row added in
                 // initWindSpeed.
@@ -445,7 +443,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             foreach (DraftAirVolumeDc roomStructure in AirVolumeItemSource)
             {
                 // サッシ種類がない場合は再算出しない
-                if (roomStructure.DraftSash == SashDefaultType.None)
+                if (roomStructure.DraftSash == SashDefaultType.直接入力)
                 {
                     // Rows without a sash type keep their previous per-area and total values.
                     continue;
@@ -457,23 +455,23 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                 // Each wind speed band selects the matching per-area column of the master row.
                 switch (wind)
                 {
-                    case WindSpeedType.Lv02Under_02To04:
+                    case WindSpeedType.風速2:
                         airVolumeSpeed = aluminumSashDraftVolume.WindSpeed02;
                         break;
-                    case WindSpeedType.Lv04To06_04To06:
+                    case WindSpeedType.風速4:
                         airVolumeSpeed = aluminumSashDraftVolume.WindSpeed04;
                         break;
-                    case WindSpeedType.Lv06To08_06To08:
+                    case WindSpeedType.風速6:
                         airVolumeSpeed = aluminumSashDraftVolume.WindSpeed06;
                         break;
-                    case WindSpeedType.Lv08To10_08To10:
+                    case WindSpeedType.風速8:
                         airVolumeSpeed = aluminumSashDraftVolume.WindSpeed08;
                         break;
-                    case WindSpeedType.Lv10Over_10Over:
+                    case WindSpeedType.風速10:
                         airVolumeSpeed = aluminumSashDraftVolume.WindSpeed10;
                         break;
                 }
-                if (season == SeasonType.Summer)
+                if (season == SeasonType.夏期)
                 {
                     roomStructure.SummerAirVolumePerArea = airVolumeSpeed;
                 }
@@ -485,7 +483,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                 // すきま風量を計算(使用するのはすきま計算欄の「計算」のみ)
                 decimal draftVolume = Math.Round((roomStructure.Total.HasValue ? roomStructure.Total.Value : 0) * roomStructure.AirVolumePerArea(season).Value, MidpointRounding.AwayFromZero);
 
-                if (season == SeasonType.Summer)
+                if (season == SeasonType.夏期)
                 {
                     roomStructure.SummerAirVolume = draftVolume;
                 }
@@ -522,7 +520,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                     // Only in main-wind mode is the calc flag derived from the most frequent wind
                     // direction. In any other mode the stored flag is kept and can be edited in
                     // the grid.
-                    if (calcDirectionDataContext.DraftLoadSashDirection == SashDraftDirectionType.MainWind)
+                    if (calcDirectionDataContext.DraftLoadSashDirection == SashDraftDirectionType.最多風向の影響方位)
                     {
                         // 最多風向
                         DirectionTypes seasonMostWind = BindManager.Get("").PageData.DistrictData.OutdoorConditionDc.OutdoorConditionItemsSource.FirstOrDefault().MostWindDirection(season);
@@ -530,7 +528,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                         // 最多風向と方位が一致するか
                         bool isMatchMostWindDirection = structure.IsDraftWindSashDirectionRange(seasonMostWind, structure.Direction);
 
-                        if (season == SeasonType.Summer)
+                        if (season == SeasonType.夏期)
                         {
                             structure.SummerCalcCategory = isMatchMostWindDirection;
                         }
@@ -547,7 +545,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                         // すきま風量を計算
                         decimal draftVolume = Math.Round((structure.Total.HasValue ? structure.Total.Value : 0) * structure.AirVolumePerArea(season).Value, MidpointRounding.AwayFromZero);
 
-                        if (season == SeasonType.Summer)
+                        if (season == SeasonType.夏期)
                         {
                             structure.SummerAirVolume = draftVolume;
                         }
@@ -595,8 +593,8 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             grid.Rows[1].Height = grid.Rows[1].ActualHeight * 2;
 
             // 部分グリッド初期設定
-            Belnedex.CommonEntity.Building.DirectionTypes summerMostWind = BM.PageData.DistrictData.OutdoorConditionDc.OutdoorConditionItemsSource[0].MostWindDirection(SeasonType.Summer);
-            Belnedex.CommonEntity.Building.DirectionTypes winterMostWind = BM.PageData.DistrictData.OutdoorConditionDc.OutdoorConditionItemsSource[0].MostWindDirection(SeasonType.Whinter);
+            Belnedex.CommonEntity.Building.DirectionTypes summerMostWind = BM.PageData.DistrictData.OutdoorConditionDc.OutdoorConditionItemsSource[0].MostWindDirection(SeasonType.夏期);
+            Belnedex.CommonEntity.Building.DirectionTypes winterMostWind = BM.PageData.DistrictData.OutdoorConditionDc.OutdoorConditionItemsSource[0].MostWindDirection(SeasonType.冬期);
             // 夏期の有効対象方位
             var summerArea = SelectedRoom.StructureItemsSource[0].DraftWindSashRangeDirections(summerMostWind);
             List<string> areaString1 = new List<string>();
@@ -791,7 +789,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                         return false;
                     case AirVolumeColItem.気密性:
                         // Airtightness can be edited only once a sash type is chosen.
-                        if (roomStructure.DraftSash == SashDefaultType.None) {
+                        if (roomStructure.DraftSash == SashDefaultType.直接入力) {
                             return true;
                         } else {
                             return false;
@@ -839,7 +837,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             // 新規化
             SearchAirVolumeWindow.NewAirVolumeItemSource();
             // 窓ガラス取得
-            List<StructureDc> windowItems = SelectedRoom.StructureItemsSource.FindAll(si => si.StructureType == ComponentTypes.Window);
+            List<StructureDc> windowItems = SelectedRoom.StructureItemsSource.FindAll(si => si.StructureType == ComponentTypes.窓ガラス);
             // With no windows the collection stays empty and ItemsSource is never assigned. Init
             // then shows the no-data text instead of selecting a cell.
             if (windowItems.Count == 0) {

@@ -360,73 +360,73 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                     // the current culture, e.g. 1500 becomes "1,500 mm".
                     if (info.Bd2)
                     {
-                        name = Constant.WindowRoofSizeTypeName(WindowRoofSizeType.Bd2);
+                        name = Constant.WindowRoofSizeTypeName(WindowRoofSizeType.bd2);
                         value = d.Bd2.HasValue ? d.Bd2.Value.ToString("#,0 mm") : "0 mm";
                         dto.WindowRoofInfoItemsSource.Add(new WindowRoofInfoDc("寸法" + name, value));
                     }
                     if (info.BOfSmall)
                     {
-                        name = Constant.WindowRoofSizeTypeName(WindowRoofSizeType.BOfSmall);
+                        name = Constant.WindowRoofSizeTypeName(WindowRoofSizeType.b);
                         value = d.BOfSmall.HasValue ? d.BOfSmall.Value.ToString("#,0 mm") : "0 mm";
                         dto.WindowRoofInfoItemsSource.Add(new WindowRoofInfoDc("寸法" + name, value));
                     }
                     if (info.Bd1)
                     {
-                        name = Constant.WindowRoofSizeTypeName(WindowRoofSizeType.Bd1);
+                        name = Constant.WindowRoofSizeTypeName(WindowRoofSizeType.bd1);
                         value = d.Bd1.HasValue ? d.Bd1.Value.ToString("#,0 mm") : "0 mm";
                         dto.WindowRoofInfoItemsSource.Add(new WindowRoofInfoDc("寸法" + name, value));
                     }
                     if (info.HofLarge)
                     {
-                        name = Constant.WindowRoofSizeTypeName(WindowRoofSizeType.HofLarge);
+                        name = Constant.WindowRoofSizeTypeName(WindowRoofSizeType.H);
                         value = d.HofLarge.HasValue ? d.HofLarge.Value.ToString("#,0 mm") : "0 mm";
                         dto.WindowRoofInfoItemsSource.Add(new WindowRoofInfoDc("寸法" + name, value));
                     }
                     if (info.HofSmall)
                     {
-                        name = Constant.WindowRoofSizeTypeName(WindowRoofSizeType.HofSmall);
+                        name = Constant.WindowRoofSizeTypeName(WindowRoofSizeType.h2);
                         value = d.HofSmall.HasValue ? d.HofSmall.Value.ToString("#,0 mm") : "0 mm";
                         dto.WindowRoofInfoItemsSource.Add(new WindowRoofInfoDc("寸法" + name, value));
                     }
                     if (info.Hd)
                     {
-                        name = Constant.WindowRoofSizeTypeName(WindowRoofSizeType.Hd);
+                        name = Constant.WindowRoofSizeTypeName(WindowRoofSizeType.hd);
                         value = d.Hd.HasValue ? d.Hd.Value.ToString("#,0 mm") : "0 mm";
                         dto.WindowRoofInfoItemsSource.Add(new WindowRoofInfoDc("寸法" + name, value));
                     }
                     if (info.W)
                     {
-                        name = Constant.WindowRoofSizeTypeName(WindowRoofSizeType.W);
+                        name = Constant.WindowRoofSizeTypeName(WindowRoofSizeType.w);
                         value = d.W.HasValue ? d.W.Value.ToString("#,0 mm") : "0 mm";
                         dto.WindowRoofInfoItemsSource.Add(new WindowRoofInfoDc("寸法" + name, value));
                     }
                     if (info.V2)
                     {
-                        name = Constant.WindowRoofSizeTypeName(WindowRoofSizeType.V2);
+                        name = Constant.WindowRoofSizeTypeName(WindowRoofSizeType.v2);
                         value = d.V2.HasValue ? d.V2.Value.ToString("#,0 mm") : "0 mm";
                         dto.WindowRoofInfoItemsSource.Add(new WindowRoofInfoDc("寸法" + name, value));
                     }
                     if (info.V1)
                     {
-                        name = Constant.WindowRoofSizeTypeName(WindowRoofSizeType.V1);
+                        name = Constant.WindowRoofSizeTypeName(WindowRoofSizeType.v1);
                         value = d.V1.HasValue ? d.V1.Value.ToString("#,0 mm") : "0 mm";
                         dto.WindowRoofInfoItemsSource.Add(new WindowRoofInfoDc("寸法" + name, value));
                     }
                     if (info.WL)
                     {
-                        name = Constant.WindowRoofSizeTypeName(WindowRoofSizeType.WLouver);
+                        name = Constant.WindowRoofSizeTypeName(WindowRoofSizeType.wLouver);
                         value = d.WLouver.HasValue ? d.WLouver.Value.ToString("#,0 mm") : "0 mm";
                         dto.WindowRoofInfoItemsSource.Add(new WindowRoofInfoDc("寸法" + name, value));
                     }
                     if (info.DL)
                     {
-                        name = Constant.WindowRoofSizeTypeName(WindowRoofSizeType.DLouver);
+                        name = Constant.WindowRoofSizeTypeName(WindowRoofSizeType.dLouver);
                         value = d.DLouver.HasValue ? d.DLouver.Value.ToString("#,0 mm") : "0 mm";
                         dto.WindowRoofInfoItemsSource.Add(new WindowRoofInfoDc("寸法" + name, value));
                     }
                     if (info.LL)
                     {
-                        name = Constant.WindowRoofSizeTypeName(WindowRoofSizeType.LLouver);
+                        name = Constant.WindowRoofSizeTypeName(WindowRoofSizeType.lLouver);
                         value = d.LLouver.HasValue ? d.LLouver.Value.ToString("#,0 mm") : "0 mm";
                         dto.WindowRoofInfoItemsSource.Add(new WindowRoofInfoDc("寸法" + name, value));
                     }
@@ -661,25 +661,25 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             MaterialValue = null;
             switch (roofType)
             {
-                case WindowRoofType.ひさし1:
+                case WindowRoofType.ひさし_左袖壁_右袖壁:
                     WL = false; DL = false; LL = false;
                     break;
-                case WindowRoofType.ひさし2:
+                case WindowRoofType.ひさし_左袖壁:
                     Bd1 = false; V1 = false; WL = false; DL = false; LL = false;
                     break;
-                case WindowRoofType.ひさし3:
+                case WindowRoofType.ひさし_右袖壁:
                     Bd2 = false; V2 = false; WL = false; DL = false; LL = false;
                     break;
-                case WindowRoofType.ひさし4:
+                case WindowRoofType.ひさし:
                     Bd1 = false; BOfSmall = false; Bd2 = false; V1 = false; V2 = false; WL = false; DL = false; LL = false;
                     break;
-                case WindowRoofType.ひさし5:
+                case WindowRoofType.左袖壁_右袖壁:
                     HofLarge = false; Hd = false; HofSmall = false; W = false; WL = false; DL = false; LL = false;
                     break;
-                case WindowRoofType.ひさし6:
+                case WindowRoofType.左袖壁:
                     Bd1 = false; HofLarge = false; Hd = false; HofSmall = false; V1 = false; W = false; WL = false; DL = false; LL = false;
                     break;
-                case WindowRoofType.ひさし7:
+                case WindowRoofType.右袖壁:
                     Bd2 = false; HofLarge = false; Hd = false; HofSmall = false; V2 = false; W = false; WL = false; DL = false; LL = false;
                     break;
                 case WindowRoofType.ルーバー:

@@ -15,9 +15,7 @@ using Belnedex.Brarerex.AcLoad7.Model;
 using Belnedex.CommonEntity;
 using AlriDex.Common.Logging;
 using AlriDex.Common.Logging.Microsoft.Extensions.Logging;
-using BM = Belnedex.Brarerex.AcLoad7.Presentation.BM;
-using WM = Belnedex.Brarerex.AcLoad7.Presentation.WM;
-using Belnedex.CommonEntity.Building;
+using static Belnedex.CommonEntity.Building;
 using BrarerexCommand = Belnedex.Brarerex.AcLoad7.Common.BrarerexCommand;
 
 namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
@@ -292,7 +290,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
         /// </summary>
         public override void OnNavigating(System.Object sender, AppWindowManagerEventArgs e)
         {
-            if (e.OriginalSource.GetType() != typeof(Presentation.RoomRegistPage)) { return; }
+            if (e.OriginalSource.GetType() != typeof(RoomRegistPage)) { return; }
 
             Dictionary<int, string> dict = BM.PageData.RoomRegist.Room.GetValueConverterNonAirconRoom();
             c1grdStructure.Columns[(int)ColItem.非空調隣室].ValueConverter = new ColumnValueConverter(dict);
@@ -365,7 +363,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             // Add and remove events are handled only when no sort kind is set; with sorting, rows
             // are moved by setItemsSource, which removes and reinserts items and would otherwise
             // detach and reattach listeners on each move.
-            if (RoomListDc.StructureSortKind == StructureSortType.不明)
+            if (RoomListDc.StructureSortKind == StructureSortType.登録順)
             {
                 // 追加・削除のイベント以外は不要
                 if (e.Action != NotifyCollectionChangedAction.Add && e.Action != NotifyCollectionChangedAction.Remove)
@@ -375,10 +373,10 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                 
                 var roomDc = BM.PageData.RoomRegist.Room.RoomItemSource.FindAll(item => item.ID == RoomDc.RoomID).FirstOrDefault();
                 if (roomDc != null &&
-                    roomDc.DraftLoadSashCalcCategory == SashDraftCalcType.カスタム入力)
+                    roomDc.DraftLoadSashCalcCategory == SashDraftCalcType.計算する)
                 {
-                    int sashDraftVolumeSummer = RoomDc.GetSashDraftVolume(roomDc.ID, SeasonType.夏);
-                    int sashDraftVolumeWinter = RoomDc.GetSashDraftVolume(roomDc.ID, SeasonType.冬);
+                    int sashDraftVolumeSummer = RoomDc.GetSashDraftVolume(roomDc.ID, SeasonType.夏期);
+                    int sashDraftVolumeWinter = RoomDc.GetSashDraftVolume(roomDc.ID, SeasonType.冬期);
                     // With custom sash draft input the summary text is rebuilt after rows are
                     // added or removed, for example "夏期=120 冬期=80".
                     roomDc.DraftLoadSashAirVolume = string.Format("夏期={0} 冬期={1}", sashDraftVolumeSummer, sashDraftVolumeWinter);
@@ -425,7 +423,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
 
             // ソートタイプが設定されていなければソートしない
             if (grid.Selection.Column == (int)ColItem.記号
-                && RoomListDc.StructureSortKind != StructureSortType.不明)
+                && RoomListDc.StructureSortKind != StructureSortType.登録順)
             {
                 setItemsSource(grid, structureDc, lastRowIndex);
             }
@@ -612,7 +610,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                         case ColItem.差し引く窓面積: // 差し引く窓面積
                             // Windows cannot take a deduction themselves, so the window-area cell
                             // is locked on window rows.
-                            if (sd.StructureType == ComponentTypes.窓)
+                            if (sd.StructureType == ComponentTypes.窓ガラス)
                             {
                                 return true;
                             }
@@ -624,12 +622,12 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                             return true;
                         case ColItem.ひさし記号: // ひさし
                         case ColItem.ルーバー記号: // ﾙｰﾊﾞｰ
-                            if (sd.StructureType == ComponentTypes.窓)
+                            if (sd.StructureType == ComponentTypes.窓ガラス)
                             {
                                 // Eaves and louver cells open only for windows facing neither
                                 // north nor south; on every other structure they stay locked.
-                                if (sd.Direction == DirectionTypes.北
-                                    || sd.Direction == DirectionTypes.南)
+                                if (sd.Direction == DirectionTypes.N
+                                    || sd.Direction == DirectionTypes.S)
                                 {
                                     return true;
                                 }
@@ -643,14 +641,14 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                             // The adjacent unconditioned room applies only to roofs and piloti
                             // ceilings.
                             if (sd.StructureType == ComponentTypes.屋根
-                                || sd.StructureType == ComponentTypes.ピロティの天井)
+                                || sd.StructureType == ComponentTypes.ピロティ床)
                             {
                                 return false;
                             }
                             return true;
                         case ColItem.地中深さ: // 地中深さ
                             // Underground depth applies only to underground and earth floors.
-                            if (sd.StructureType == ComponentTypes.地中床
+                            if (sd.StructureType == ComponentTypes.地中壁
                                 || sd.StructureType == ComponentTypes.土間床)
                             {
                                 return false;
@@ -675,7 +673,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
         {
             C1FlexGrid grid = c1grdStructure;
             object rtnValue = grid[row, (int)ColItem.方位];
-            DirectionTypes baseDirection = DirectionTypes.不明;
+            DirectionTypes baseDirection = DirectionTypes.なし;
 
             if (rtnValue != null && rtnValue.ToString().Length > 0)
             {
@@ -694,7 +692,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                 {
                     // Choosing 不明 stores null so the cell shows empty instead of an unknown
                     // direction.
-                    grid[row, (int)ColItem.方位] = (w.SelectedID == DirectionTypes.不明 ? null : w.SelectedID);
+                    grid[row, (int)ColItem.方位] = (w.SelectedID == DirectionTypes.なし ? null : w.SelectedID);
                     WM.IsViewPageDataContextChanged = true;
                     grid.Select(row, (int)ColItem.方位 + 1);
                 }
@@ -723,7 +721,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                     // With a sort kind set, the name is written to the model and the row is moved
                     // into sort position; otherwise the cell is set directly and stays where it
                     // is.
-                    if (RoomListDc.StructureSortKind != StructureSortType.不明)
+                    if (RoomListDc.StructureSortKind != StructureSortType.登録順)
                     {
                         StructureDc structure = grid.Rows[row].DataItem as StructureDc;
                         structure.StructureName = w.SelectedName;
@@ -819,14 +817,14 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             {
                 case ComponentTypes.外壁:
                 case ComponentTypes.地中壁:
-                case ComponentTypes.性能が低い外壁:
+                case ComponentTypes.内壁:
                     object direction = grid[row, (int)ColItem.方位];
                     decimal area = 0;
                     // The total covers every window of the same direction with an area; windows
                     // without one add nothing, so three east windows of 1.5, 2.0 and none give
                     // 3.5.
                     itemSource.FindAll(item => item.Direction == (DirectionTypes)Enum.Parse(typeof(DirectionTypes), direction.ToString(), true)
-                                            && item.StructureType == ComponentTypes.窓
+                                            && item.StructureType == ComponentTypes.窓ガラス
                                             && item.Area.HasValue
                                             ).ForEach(gls=> { area += gls.Area.Value; });
                     // The cell is written and the page flagged changed only when the value
@@ -844,7 +842,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                     }
                     break;
                 case ComponentTypes.屋根:
-                case ComponentTypes.ピロティの天井:
+                case ComponentTypes.ピロティ床:
                     // Roof and piloti rows have no window area to deduct, so the input jumps to
                     // their next editable cell.
                     grid.Select(row     //現在行
@@ -940,7 +938,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
 
             // One entry is produced per window direction, so directions without windows have no
             // entry and their walls are handled as having nothing to deduct.
-            using (var directionGroups = nullcheck.Where(x => x.StructureType == ComponentTypes.窓).ToList().GroupBy(x => x.Direction).GetEnumerator()) {
+            using (var directionGroups = nullcheck.Where(x => x.StructureType == ComponentTypes.窓ガラス).ToList().GroupBy(x => x.Direction).GetEnumerator()) {
                 while (directionGroups.MoveNext()) {
                     var directionGroup = directionGroups.Current;
 
@@ -953,7 +951,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                     // Without a sort kind the first wall in list order receives the deduction;
                     // with one, the wall with the lowest SortIndex does, so the target follows the
                     // displayed order rather than insertion order.
-                    var targetWallStructure = RoomListDc.StructureSortKind == StructureSortType.不明 ? targetWallStructures.FirstOrDefault() : targetWallStructures.OrderBy(x => x.SortIndex).FirstOrDefault();
+                    var targetWallStructure = RoomListDc.StructureSortKind == StructureSortType.登録順 ? targetWallStructures.FirstOrDefault() : targetWallStructures.OrderBy(x => x.SortIndex).FirstOrDefault();
 
                     // Zero stands for "no wall of this direction can take the deduction";
                     // Button_Click relies on this, treating only IDs above zero as real targets.
@@ -975,7 +973,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
 
             // Blank rows without a symbol are skipped, so they are never marked.
             var enableSructureList = structureList.Where(x => x != null).ToList().Where(x => !string.IsNullOrWhiteSpace(x.StructureName)).ToList();
-            var sortedStructureList = (RoomListDc.StructureSortKind == StructureSortType.不明) ? enableSructureList.ToList() : enableSructureList.OrderBy(x => x.SortIndex).ToList();
+            var sortedStructureList = (RoomListDc.StructureSortKind == StructureSortType.登録順) ? enableSructureList.ToList() : enableSructureList.OrderBy(x => x.SortIndex).ToList();
             var deductableStructures = sortedStructureList.Where(this.isDeductTarget).ToHashSet();
 
             // ToDictionary throws on a duplicate key, which cannot happen here because
@@ -1032,7 +1030,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             {
                 case ComponentTypes.外壁:
                 case ComponentTypes.地中壁:
-                case ComponentTypes.性能が低い外壁:
+                case ComponentTypes.内壁:
                     return true;
                 default:
                     return false;

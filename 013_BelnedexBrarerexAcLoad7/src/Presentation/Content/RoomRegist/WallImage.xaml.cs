@@ -8,13 +8,11 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using C1.WPF.FlexGrid;
-using Belnedex.CommonEntity.Resources;
 using Belnedex.Brarerex.AcLoad7.Common;
 using Belnedex.Brarerex.AcLoad7.Model;
 using Microsoft.Win32;
-using Belnedex.Brarerex.AcLoad7.Presentation.Dialog;
 using C1.WPF;
-using Belnedex.CommonEntity.Building;
+using static Belnedex.CommonEntity.Building;
 using System.Windows.Forms;
 using System.Drawing;
 using System.Drawing.Drawing2D;
@@ -57,7 +55,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
 
         // DependencyProperty
         public static readonly DependencyProperty StructureKindProperty =
-            DependencyProperty.Register("StructureKind", typeof(ComponentTypes), typeof(WallImage), new PropertyMetadata(ComponentTypes.NONSPECIFIED));
+            DependencyProperty.Register("StructureKind", typeof(ComponentTypes), typeof(WallImage), new PropertyMetadata(ComponentTypes.None));
 
         /// <summary>
         /// 画像変更
@@ -73,7 +71,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }));
 
         public static readonly DependencyProperty PictureOrientationProperty =
-            DependencyProperty.Register("PictureOrientation", typeof(OrientationType), typeof(WallImage), new PropertyMetadata(OrientationType.VERTICAL, (DependencyObject s, DependencyPropertyChangedEventArgs e)=>
+            DependencyProperty.Register("PictureOrientation", typeof(OrientationType), typeof(WallImage), new PropertyMetadata(OrientationType.縦, (DependencyObject s, DependencyPropertyChangedEventArgs e)=>
             {
                 var picture = s as WallImage;
                 if (picture != null)
@@ -131,7 +129,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             {
                 // A frame shows its first picture as it is, with no labels. It returns before the
                 // label panels' visibility is updated for the orientation.
-                case ComponentTypes.FRAME:
+                case ComponentTypes.窓ガラス:
                     System.Windows.Media.ImageSourceConverter converter = new System.Windows.Media.ImageSourceConverter();
                     if (this.ImageList != null && this.ImageList.Count > 0 && this.ImageList[0] != null)
                     {
@@ -146,15 +144,15 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                     this.tbkTopString.Text = "";
                     this.tbkBottomString.Text = "";
                     return;
-                case ComponentTypes.OUTERSIDE_ROOF:
-                case ComponentTypes.OUTERSIDE_WALL:
+                case ComponentTypes.屋根:
+                case ComponentTypes.外壁:
                     leftStr = "外";
                     break;
-                case ComponentTypes.GROUNDSIDE_WALL:
+                case ComponentTypes.ピロティ床:
                     rightStr = "外";
                     break;
-                case ComponentTypes.INTERIOR_FLOOR:
-                case ComponentTypes.INTERIOR_CEILING:
+                case ComponentTypes.土間床:
+                case ComponentTypes.地中壁:
                     rightStr = "土" + Environment.NewLine + "壌";
                     break;
                 default:
@@ -170,10 +168,10 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
 
             // Vertical shows the left and right labels, horizontal the top and bottom ones.
             // DrawWallImage turns the picture to match.
-            grdLeft.Visibility = this.PictureOrientation == OrientationType.VERTICAL ? Visibility.Visible : Visibility.Collapsed;
-            grdRight.Visibility = this.PictureOrientation == OrientationType.VERTICAL ? Visibility.Visible : Visibility.Collapsed;
-            grdTop.Visibility = this.PictureOrientation == OrientationType.HORIZONTAL ? Visibility.Visible : Visibility.Collapsed;
-            grdBottom.Visibility = this.PictureOrientation == OrientationType.HORIZONTAL ? Visibility.Visible : Visibility.Collapsed;
+            grdLeft.Visibility = this.PictureOrientation == OrientationType.縦 ? Visibility.Visible : Visibility.Collapsed;
+            grdRight.Visibility = this.PictureOrientation == OrientationType.縦 ? Visibility.Visible : Visibility.Collapsed;
+            grdTop.Visibility = this.PictureOrientation == OrientationType.横 ? Visibility.Visible : Visibility.Collapsed;
+            grdBottom.Visibility = this.PictureOrientation == OrientationType.横 ? Visibility.Visible : Visibility.Collapsed;
 
             Bitmap picture = DrawWallImage(this.ImageList, this.PictureOrientation);
             imgStructure.Source = AlriDex.WPF.WPFGraphicsUtility.ToBitmapImage(picture);
@@ -277,7 +275,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                 }
             }
 
-            if(orientation == OrientationType.HORIZONTAL)
+            if(orientation == OrientationType.横)
             {
                 // Rotate90FlipX transposes the picture. The leftmost layer ends up on top, next to
                 // the top label that holds the left-side text.

@@ -6,18 +6,13 @@ using System.Windows;
 using System.Windows.Controls;
 using C1.WPF.FlexGrid;
 using Belnedex.CommonEntity;
-using Belnedex.CommonEntity.Resources;
 using Belnedex.Brarerex.AcLoad7.Common;
 using Belnedex.Brarerex.AcLoad7.Model;
-using Belnedex.Brarerex.AcLoad7.Model.Dao;
-using AlriDex.Common.Environment;
-using AlriDex.Common.Logging.Log4net;
 using Microsoft.Win32;
 using System.Data.Common;
-using Belnedex.Brarerex.AcLoad7.Presentation.Dialog;
 using System.Windows.Controls.Primitives;
 using C1.WPF;
-using Belnedex.CommonEntity.Building;
+using static Belnedex.CommonEntity.Building;
 
 namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
 {

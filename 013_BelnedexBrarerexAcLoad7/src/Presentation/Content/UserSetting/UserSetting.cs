@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 
-using Belnedex.CommonEntity.Building;
+using static Belnedex.CommonEntity.Building;
 using Belnedex.Brarerex.AcLoad7.Model;
 using Belnedex.Brarerex.AcLoad7.Model.Entity;
 
@@ -27,15 +27,15 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.UserSetting
             // kind, and it is never reset here, so an empty Structures list leaves all seven flags
             // false. The room-type filter uses these flags to hide structure kinds that have no
             // entries. A null Structures list would throw here.
-            if (_model.Structures.Where(x => x.StructureKind == ComponentTypes.OuterWall).ToList().Count > 0) IsOuter = true;
-            if (_model.Structures.Where(x => x.StructureKind == ComponentTypes.Roof).ToList().Count > 0) IsRoof = true;
-            if (_model.Structures.Where(x => x.StructureKind == ComponentTypes.Piloti).ToList().Count > 0) IsPiloti = true;
-            if (_model.Structures.Where(x => x.StructureKind == ComponentTypes.InnerWall).ToList().Count > 0) IsInner = true;
-            if (_model.Structures.Where(x => x.StructureKind == ComponentTypes.CeilingOrFloor).ToList().Count > 0) IsCeilingOrFloor = true;
-            if (_model.Structures.Where(x => x.StructureKind == ComponentTypes.GroundWallOrColomn).ToList().Count > 0) IsGroundWall = true;
+            if (_model.Structures.Where(x => x.StructureKind == ComponentTypes.外壁).ToList().Count > 0) IsOuter = true;
+            if (_model.Structures.Where(x => x.StructureKind == ComponentTypes.屋根).ToList().Count > 0) IsRoof = true;
+            if (_model.Structures.Where(x => x.StructureKind == ComponentTypes.ピロティ床).ToList().Count > 0) IsPiloti = true;
+            if (_model.Structures.Where(x => x.StructureKind == ComponentTypes.内壁).ToList().Count > 0) IsInner = true;
+            if (_model.Structures.Where(x => x.StructureKind == ComponentTypes.天井_床).ToList().Count > 0) IsCeilingOrFloor = true;
+            if (_model.Structures.Where(x => x.StructureKind == ComponentTypes.地中壁).ToList().Count > 0) IsGroundWall = true;
             // The flags are read once, at construction. Adding or removing structures afterwards
             // does not update them, so a new UserSetting is needed to see the change.
-            if (_model.Structures.Where(x => x.StructureKind == ComponentTypes.GroundFloor).ToList().Count > 0) IsGroundFloor = true;
+            if (_model.Structures.Where(x => x.StructureKind == ComponentTypes.土間床).ToList().Count > 0) IsGroundFloor = true;
 
             // 自動設定対象を選択
             if (_model.TextDataImportPresetContainer.Items.ToList().Count > 1) IsImportPreset = true;

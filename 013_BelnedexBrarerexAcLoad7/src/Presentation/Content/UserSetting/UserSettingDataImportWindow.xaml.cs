@@ -1,6 +1,4 @@
-using C1.WPF.Tools;
-using Belnedex.CommonEntity.Building;
-using Belnedex.Brarerex.AcLoad7.Common.SettingStore;
+using static Belnedex.CommonEntity.Building;
 using Belnedex.Brarerex.AcLoad7.Model;
 using Belnedex.Brarerex.AcLoad7.Model.Entity;
 using System;
@@ -16,10 +14,7 @@ using AlriDex.Common.Logging;
 using AlriDex.Common.Logging.Microsoft.Extensions.Logging;
 using System.Collections.Generic;
 using Belnedex.Brarerex.AcLoad7.Common;
-using Belnedex.Brarerex.AcLoad7.Common.Extensions;
 using Belnedex.Brarerex.AcLoad7.Model.Logic.IO.UserSetting;
-using Belnedex.Brarerex.AcLoad7.Common.FileInput;
-using Belnedex.Brarerex.AcLoad7.Presentation.Dialogs;
 using System.Linq;
 
 namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.UserSetting
@@ -340,31 +335,31 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.UserSetting
                 }
                 if (chkOuter.IsChecked == true)
                 {
-                    addStructure(ComponentTypes.OuterWall);
+                    addStructure(ComponentTypes.外壁);
                 }
                 if (chkRoof.IsChecked == true)
                 {
-                    addStructure(ComponentTypes.Roof);
+                    addStructure(ComponentTypes.屋根);
                 }
                 if (chkPiloti.IsChecked == true)
                 {
-                    addStructure(ComponentTypes.Piloti);
+                    addStructure(ComponentTypes.ピロティ床);
                 }
                 if (chkInner.IsChecked == true)
                 {
-                    addStructure(ComponentTypes.InnerWall);
+                    addStructure(ComponentTypes.内壁);
                 }
                 if (chkCeilingOrFloor.IsChecked == true)
                 {
-                    addStructure(ComponentTypes.CeilingOrFloor);
+                    addStructure(ComponentTypes.天井_床);
                 }
                 if (chkGroundWall.IsChecked == true)
                 {
-                    addStructure(ComponentTypes.GroundWall);
+                    addStructure(ComponentTypes.地中壁);
                 }
                 if (chkGroundFloor.IsChecked == true)
                 {
-                    addStructure(ComponentTypes.GroundFloor);
+                    addStructure(ComponentTypes.土間床);
                 }
                 if (chkTextDataImportPreset.IsChecked == true)
                 {

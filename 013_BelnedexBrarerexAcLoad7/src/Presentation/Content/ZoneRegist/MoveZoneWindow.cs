@@ -9,12 +9,10 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Reflection;
 using AlriDex.Common;
-using AlriDex.Windows;
 using Aspose.Cells;
 using System.Data;
 using System.ComponentModel;
 using Belnedex.Brarerex.AcLoad7.Model;
-using AlriDex.Common.DataAccess.Context;
 using Belnedex.Brarerex.AcLoad7.Model.Entity;
 
 namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.ZoneRegist

@@ -1,4 +1,4 @@
-using Belnedex.CommonEntity.Building;
+using static Belnedex.CommonEntity.Building;
 using Belnedex.Brarerex.AcLoad7.Common;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;

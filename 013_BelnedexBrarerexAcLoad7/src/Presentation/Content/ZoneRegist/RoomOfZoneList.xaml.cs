@@ -1,15 +1,9 @@
-using AlriDex.Common.Const;
-using AlriDex.Common.Dao.Attribute;
-using AlriDex.Common.Dao.Instruction;
 using AlriDex.Common.Logging.Microsoft.Extensions.Logging;
 using AlriDex.WPF;
-using AlriDex.WPF.C1Util;
 using Belnedex.Brarerex.AcLoad7.Common;
 using Belnedex.Brarerex.AcLoad7.Model;
-using Belnedex.Brarerex.AcLoad7.Model.ControlModel;
 using Belnedex.Brarerex.AcLoad7.Model.Entity;
 using Belnedex.Brarerex.AcLoad7.Model.Logic;
-using Belnedex.Brarerex.AcLoad7.Presentation.Model;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -8,15 +8,13 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Reflection;
 using AlriDex.Common;
-using AlriDex.Windows;
 using Aspose.Cells;
 using System.Data;
 using System.ComponentModel;
 using Belnedex.Brarerex.AcLoad7.Model;
 using System.Collections.ObjectModel;
-using Belnedex.CommonEntity.Building;
+using static Belnedex.CommonEntity.Building;
 using Belnedex.Brarerex.AcLoad7.Common;
-using AlriDex.Common.DataAccess.Context;
 using Belnedex.Brarerex.AcLoad7.Model.Entity;
 
 namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.ZoneRegist
@@ -86,7 +84,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.ZoneRegist
                 foreach (DirectionTypes direction in Enum.GetValues(typeof(DirectionTypes)))
                 {
                     // NONE and VERTICAL are never offered.
-                    if (direction == DirectionTypes.NONE || direction == DirectionTypes.VERTICAL)
+                    if (direction == DirectionTypes.なし || direction == DirectionTypes.水平)
                     {
                         continue;
                     }
@@ -106,7 +104,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.ZoneRegist
                         {
                             var roomDc = this.BM.PageData.RoomRegist.Room.RoomItemSource.Find(x => x.ID == room.ID);
                             if (roomDc != null
-                                && roomDc.StructureItemsSource.Exists(x => (x.StructureType == ComponentTypes.WINDOW || x.StructureType == ComponentTypes.EXTERNAL_WALL) && x.Direction == direction))
+                                && roomDc.StructureItemsSource.Exists(x => (x.StructureType == ComponentTypes.窓ガラス || x.StructureType == ComponentTypes.外壁) && x.Direction == direction))
                             {
                                 directionItem.CalcDirection = "○";
                                 break;

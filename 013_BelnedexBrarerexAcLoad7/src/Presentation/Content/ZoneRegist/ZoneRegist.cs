@@ -1,16 +1,12 @@
 using C1.WPF.FlexGrid;
-using CsvHelper;
-using FlexGridValueConverter;
 using AlriDex.Common;
 using AlriDex.Common.Logging.Microsoft.Extensions.Logging;
 using AlriDex.WPF;
 using Belnedex.CommonEntity;
 using Belnedex.Brarerex.AcLoad7.Common;
 using Belnedex.Brarerex.AcLoad7.Model;
-using Belnedex.Brarerex.AcLoad7.Model.Dao;
 using Belnedex.Brarerex.AcLoad7.Model.Entity;
 using Belnedex.Brarerex.AcLoad7.Model.Logic;
-using Belnedex.Brarerex.AcLoad7.Presentation.Content.DocRegist;
 using Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist;
 using System;
 using System.Collections.Generic;
@@ -305,7 +301,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.ZoneRegist
 			//コピーもと
 			var srcRooms = BindManager.Get("").PageData.RoomRegist.Room.RoomItemSource.FindAll(x => x.Name != null);
 			//ソートして読み込み
-			srcRooms.SetViewOrder(false);
+			RoomListDc.SetViewOrder(srcRooms, false);
 			//一度ゾーン内の部屋を削除する
 			DoCheck = false;
 			RemoveRooms(zones);
@@ -354,7 +350,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.ZoneRegist
 		/// <summary>
 		/// ドキュメントからコピー
 		/// </summary>
-		public static void CopyDocData(List<Zone> zones, bool addNew = true) {
+		public static void CopyDocData(List<Belnedex.Brarerex.AcLoad7.Model.Entity.Zone> zones, bool addNew = true) {
 			// DoCheck is off during the load so names from the document are taken as they are,
 			// without the duplicate check or its message box.
 			DoCheck = false;
@@ -437,10 +433,10 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.ZoneRegist
 		/// <summary>
 		/// DBへ保存用データに変換
 		/// </summary>
-		public static List<Zone> GetDocData(DispatchObservableCollection<ZoneTreeItemDc> zones, int parentID = 0) {
-			var docs = new List<Zone>();
+		public static List<Belnedex.Brarerex.AcLoad7.Model.Entity.Zone> GetDocData(DispatchObservableCollection<ZoneTreeItemDc> zones, int parentID = 0) {
+			var docs = new List<Belnedex.Brarerex.AcLoad7.Model.Entity.Zone>();
 			foreach (var zone in zones) {
-				var doc = new Zone();
+				var doc = new Belnedex.Brarerex.AcLoad7.Model.Entity.Zone();
 				doc.Uid = zone.Uid;
 				doc.ID = zone.ID;
 				// Roots get ParentID 0. CopyDocData reads 0 as a top zone and sets IsOwner from
@@ -678,7 +674,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.ZoneRegist
 		public ZoneTreeItemDc() {
 		}
 
-		public ZoneTreeItemDc(Zone zone) {
+		public ZoneTreeItemDc(Belnedex.Brarerex.AcLoad7.Model.Entity.Zone zone) {
 			this.Uid = zone.Uid;
 			this.ID = zone.ID;
 			// Only zones with ParentID 0 are owners and get the building icon.

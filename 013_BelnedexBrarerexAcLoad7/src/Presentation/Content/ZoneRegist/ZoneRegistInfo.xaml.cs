@@ -14,8 +14,6 @@ using AlriDex.Common.Logging;
 using AlriDex.Common.Logging.Microsoft.Extensions.Logging;
 using Belnedex.Brarerex.AcLoad7.Common;
 using Belnedex.Brarerex.AcLoad7.Model.Entity;
-using Belnedex.Brarerex.AcLoad7.Model.Masters;
-using Belnedex.Brarerex.AcLoad7.Presentation.Common;
 
 namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.ZoneRegist
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 using AlriDex.Common;
 
-using Belnedex.CommonEntity.Building;
+using static Belnedex.CommonEntity.Building;
 
 using Belnedex.Brarerex.AcLoad7.Common;
 using Belnedex.Brarerex.AcLoad7.Model.Entity;
@@ -64,8 +64,8 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
                 {
                     // Sum and Engine cover the whole room with no direction filter, so every sash
                     // counts.
-                    case LoadTotalType.Sum:
-                    case LoadTotalType.Engine:
+                    case LoadTotalType.合計:
+                    case LoadTotalType.外皮_内部:
                         // 面積
                         refArea = document.GetDraftSashSpaceTotal(structures, season);
                         // 窓相当外気量
@@ -77,8 +77,8 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
                         forRLH = refBlowVolume;
                         forRTH = refBlowVolumeReal;
                         break;
-                    case LoadTotalType.Perimeter:
-                    case LoadTotalType.Core:
+                    case LoadTotalType.内部_外気:
+                    case LoadTotalType.内部:
                         // Perimeter and Core add up every zone that has a direction and that the
                         // parent does not report as a load zone. Entries with no direction are
                         // skipped.
@@ -98,7 +98,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
                             }
                         }
 
-                        if (season == SeasonType.Summer)
+                        if (season == SeasonType.夏期)
                         {
                             forRSH = refArea;
                             forRLH = refBlowVolume;
@@ -116,7 +116,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
                         break;
                     // None leaves every value at zero, so all rows for that season are written as
                     // zero.
-                    case LoadTotalType.None:
+                    case LoadTotalType.外気:
                         break;
                     // Any other total type stands for a single direction, and only sashes facing
                     // loadTotalInfo.Direction are counted.
@@ -128,7 +128,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
                         // 窓相当外気量（実量）
                         refBlowVolumeReal = document.GetDraftSashWindVolume(structures, season, loadTotalInfo.Direction, true);
 
-                        if (season == SeasonType.Summer)
+                        if (season == SeasonType.夏期)
                         {
                             forRSH = refArea;
                             forRLH = refBlowVolume;
@@ -145,7 +145,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
                 // four summer hours 09, 12, 14 and 16.
                 switch (season)
                 {
-                    case SeasonType.Summer:
+                    case SeasonType.夏期:
                         // すきま風面積/夏期
                         returnValue.SashAreaTotal.SummerSH.At09 = refArea;
                         returnValue.SashAreaTotal.SummerSH.At12 = refArea;
@@ -191,7 +191,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
                         returnValue.WindVolumeTotalReal.SummerTH.At16 = refBlowVolumeReal + forRTH;
 
                         break;
-                    case SeasonType.Winter:
+                    case SeasonType.冬期:
                         // すきま風面積/冬期
                         returnValue.SashAreaTotal.WinterSH = refArea;
                         returnValue.SashAreaTotal.WinterLH = forRSH;
@@ -219,12 +219,12 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
                 decimal workRLH = 0;
                 switch (loadTotalInfo.LoadTotal)
                 {
-                    case LoadTotalType.Sum:
-                    case LoadTotalType.Engine:
-                        GetLoadValue(calcTimeInfo, HeatType.ALL, null, ref workRSH, ref workRLH);
+                    case LoadTotalType.合計:
+                    case LoadTotalType.外皮_内部:
+                        GetLoadValue(calcTimeInfo, HeatType.全熱, null, ref workRSH, ref workRLH);
                         break;
-                    case LoadTotalType.Perimeter:
-                    case LoadTotalType.Core:
+                    case LoadTotalType.内部_外気:
+                    case LoadTotalType.内部:
                         foreach (LoadTotalInfo loadTotalInfoWork in Constant.LoadTotals.Values)
                         {
                             LoadTotalInfo loadTotalInfoWorkCore = loadTotalInfoWork;
@@ -236,37 +236,37 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
                                 // heat. In winter only sensible heat is taken per direction, and
                                 // latent heat is added once below so it is not counted for every
                                 // direction.
-                                if (calcTimeInfo.Season == SeasonType.Summer)
+                                if (calcTimeInfo.Season == SeasonType.夏期)
                                 {
-                                    GetLoadValue(calcTimeInfo, HeatType.ALL, loadTotalInfoWorkCore.Direction, ref workRSH, ref workRLH);
+                                    GetLoadValue(calcTimeInfo, HeatType.全熱, loadTotalInfoWorkCore.Direction, ref workRSH, ref workRLH);
                                 }
                                 else
                                 {
-                                    GetLoadValue(calcTimeInfo, HeatType.SH, loadTotalInfoWorkCore.Direction, ref workRSH, ref workRLH);
+                                    GetLoadValue(calcTimeInfo, HeatType.顕熱, loadTotalInfoWorkCore.Direction, ref workRSH, ref workRLH);
                                 }
                             }
                         }
 
                         // Winter latent heat is added for every sash in the room, with no
                         // direction filter.
-                        if (calcTimeInfo.Season == SeasonType.Winter)
+                        if (calcTimeInfo.Season == SeasonType.冬期)
                         {
-                            GetLoadValue(calcTimeInfo, HeatType.LH, null, ref workRSH, ref workRLH);
+                            GetLoadValue(calcTimeInfo, HeatType.潜熱, null, ref workRSH, ref workRLH);
                         }
                         break;
-                    case LoadTotalType.None:
+                    case LoadTotalType.外気:
                         break;
                     default:
                         // For a single-direction zone, summer gets both heats and winter only the
                         // sensible part, so winter latent heat stays zero here.
-                        if (calcTimeInfo.Season == SeasonType.Summer)
+                        if (calcTimeInfo.Season == SeasonType.夏期)
                         {
-                            GetLoadValue(calcTimeInfo, HeatType.ALL, loadTotalInfo.Direction, ref workRSH, ref workRLH);
+                            GetLoadValue(calcTimeInfo, HeatType.全熱, loadTotalInfo.Direction, ref workRSH, ref workRLH);
                             break;
                         }
                         else
                         {
-                            GetLoadValue(calcTimeInfo, HeatType.SH, loadTotalInfo.Direction, ref workRSH, ref workRLH);
+                            GetLoadValue(calcTimeInfo, HeatType.顕熱, loadTotalInfo.Direction, ref workRSH, ref workRLH);
                             break;
                         }
                 }
@@ -275,27 +275,27 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
                 // winter fields.
                 switch (calcTimeInfo.CalcTime)
                 {
-                    case CalcTimeType.At09:
+                    case CalcTimeType.夏期_9:
                         returnValue.LoadValue.SummerSH.At09 = workRSH;
                         returnValue.LoadValue.SummerLH.At09 = workRLH;
                         returnValue.LoadValue.SummerTH.At09 = workRSH + workRLH;
                         break;
-                    case CalcTimeType.At12:
+                    case CalcTimeType.夏期_12:
                         returnValue.LoadValue.SummerSH.At12 = workRSH;
                         returnValue.LoadValue.SummerLH.At12 = workRLH;
                         returnValue.LoadValue.SummerTH.At12 = workRSH + workRLH;
                         break;
-                    case CalcTimeType.At14:
+                    case CalcTimeType.夏期_14:
                         returnValue.LoadValue.SummerSH.At14 = workRSH;
                         returnValue.LoadValue.SummerLH.At14 = workRLH;
                         returnValue.LoadValue.SummerTH.At14 = workRSH + workRLH;
                         break;
-                    case CalcTimeType.At16:
+                    case CalcTimeType.夏期_16:
                         returnValue.LoadValue.SummerSH.At16 = workRSH;
                         returnValue.LoadValue.SummerLH.At16 = workRLH;
                         returnValue.LoadValue.SummerTH.At16 = workRSH + workRLH;
                         break;
-                    case CalcTimeType.Winter:
+                    case CalcTimeType.冬期:
                         returnValue.LoadValue.WinterSH = workRSH;
                         returnValue.LoadValue.WinterLH = workRLH;
                         returnValue.LoadValue.WinterTH = workRSH + workRLH;
@@ -318,7 +318,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
         {
             // This method adds to refSH and refLH rather than assigning them, so the callers can
             // sum across directions; they must start from zero. A room set to NoCalc adds nothing.
-            if (room.DraftLoadSashCalcCategory == SashDraftCalcType.NoCalc)
+            if (room.DraftLoadSashCalcCategory == SashDraftCalcType.計算しない)
             {
                 return;
             }
@@ -326,7 +326,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
             {
                 // Only sash structures that are marked for calculation in this season contribute.
                 // A null direction means every orientation counts.
-                if (workStructure.StructureType == ComponentTypes.Sash
+                if (workStructure.StructureType == ComponentTypes.窓ガラス
                     && workStructure.CalcCategory(calcTimeInfo.Season))
                 {
                     if (direction != null)
@@ -352,11 +352,11 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
                         // ALL adds both heats, while SH or LH adds just one of them. This lets
                         // winter take sensible heat per direction and latent heat for the whole
                         // room. MinusFilter is applied to each sash before its value is added.
-                        if (heat == HeatType.ALL || heat == HeatType.SH)
+                        if (heat == HeatType.全熱 || heat == HeatType.顕熱)
                         {
                             refSH += room.MinusFilter(calcTimeInfo.Aircon, workSH).ToDecimal();
                         }
-                        if (heat == HeatType.ALL || heat == HeatType.LH)
+                        if (heat == HeatType.全熱 || heat == HeatType.潜熱)
                         {
                             refLH += room.MinusFilter(calcTimeInfo.Aircon, workLH).ToDecimal();
                         }

@@ -49,7 +49,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
                     // hours, and TH is SH plus LH.
                     switch (aircon)
                     {
-                        case AirconType.Summer:
+                        case AirconType.冷房:
                             returnValue.SummerSH.At09 = workSH;
                             returnValue.SummerSH.At12 = workSH;
                             returnValue.SummerSH.At14 = workSH;
@@ -63,7 +63,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
                             returnValue.SummerTH.At14 = workSH + workLH;
                             returnValue.SummerTH.At16 = workSH + workLH;
                             break;
-                        case AirconType.Winter:
+                        case AirconType.暖房:
                             returnValue.WinterSH = workSH;
                             returnValue.WinterLH = workLH;
                             returnValue.WinterTH = workSH + workLH;
@@ -84,23 +84,23 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
             // zero unless WinterInnerIsCalc is set.
             refSH = 0;
             refLH = 0;
-            if (aircon == AirconType.Summer
-                || (aircon == AirconType.Winter && room.WinterInnerIsCalc))
+            if (aircon == AirconType.冷房
+                || (aircon == AirconType.暖房 && room.WinterInnerIsCalc))
             {
                 var peopleCount = room.HumanLoadPeopleCount.ToDecimal();
 
                 // 負荷[W] ＝ 計算人員 × 人体発熱[W]
-                refSH = Math.Round(peopleCount * room.HumanLoad(HeatType.SH).ToDecimal(), MidpointRounding.AwayFromZero);
+                refSH = Math.Round(peopleCount * room.HumanLoad(HeatType.顕熱).ToDecimal(), MidpointRounding.AwayFromZero);
                 // The load is rounded to whole watts with halves away from zero, for example 3
                 // people × 62.5 W = 187.5, which becomes 188.
-                refLH = Math.Round(peopleCount * room.HumanLoad(HeatType.LH).ToDecimal(), MidpointRounding.AwayFromZero);
+                refLH = Math.Round(peopleCount * room.HumanLoad(HeatType.潜熱).ToDecimal(), MidpointRounding.AwayFromZero);
 
                 // 冬期の場合は内負荷より負の数（ %計算）
-                if (aircon == AirconType.Winter)
+                if (aircon == AirconType.暖房)
                 {
                     // In winter the load becomes a negative credit of innerRate percent and is
                     // rounded again, for example 188 W at 50% gives -94. A rate of 0 gives 0.
-                    decimal innerRate = room.WinterInnerLoad(InnerLoadType.Human).ToDecimal();
+                    decimal innerRate = room.WinterInnerLoad(InnerLoadType.人体負荷).ToDecimal();
                     refSH = -Math.Round(refSH * innerRate / 100, MidpointRounding.AwayFromZero);
                     refLH = -Math.Round(refLH * innerRate / 100, MidpointRounding.AwayFromZero);
                 }

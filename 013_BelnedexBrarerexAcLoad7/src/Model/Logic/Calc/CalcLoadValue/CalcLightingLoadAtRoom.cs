@@ -47,7 +47,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
 
                     switch (aircon)
                     {
-                        case AirconType.Summer:
+                        case AirconType.冷房:
                             returnValue.SummerSH.At09 = workSH;
                             returnValue.SummerSH.At12 = workSH;
                             returnValue.SummerSH.At14 = workSH;
@@ -57,7 +57,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
                             returnValue.SummerTH.At14 = workSH;
                             returnValue.SummerTH.At16 = workSH;
                             break;
-                        case AirconType.Winter:
+                        case AirconType.暖房:
                             returnValue.WinterSH = workSH;
                             returnValue.WinterTH = workSH;
                             break;
@@ -76,18 +76,18 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
             // The output is overwritten here. Winter stays zero unless WinterInnerIsCalc is set.
             // In summer the power per room is used as the heat directly, without rounding.
             refSH = 0;
-            if (aircon == AirconType.Summer
-                || (aircon == AirconType.Winter && room.WinterInnerIsCalc))
+            if (aircon == AirconType.冷房
+                || (aircon == AirconType.暖房 && room.WinterInnerIsCalc))
             {
                 // 照明より室負荷[W]
                 refSH = room.LightingLoadPowerConsumptionPerRoom.ToDecimal();
 
                 // 冬期の場合は内負荷より負の数（ %計算）
-                if (aircon == AirconType.Winter)
+                if (aircon == AirconType.暖房)
                 {
                     // In winter the load becomes a negative percentage, rounded with halves away
                     // from zero, for example 1255 W at 50% gives 627.5, which becomes -628.
-                    decimal innerRate = room.WinterInnerLoad(InnerLoadType.Lighting).ToDecimal();
+                    decimal innerRate = room.WinterInnerLoad(InnerLoadType.照明負荷).ToDecimal();
                     refSH = -Math.Round(refSH * innerRate / 100, MidpointRounding.AwayFromZero);
                 }
             }

@@ -92,8 +92,8 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
             returnValue.LoadValue.Coefficient = new LoadValue();
             // Only the sensible cells of the coefficient are set. The latent cells keep whatever a
             // new LoadValue holds, and they are still used as multipliers below.
-            decimal workCoefficient = parent.GetCoefficient(SeasonType.Summer);
-            decimal workCoefficientWinter = parent.GetCoefficient(SeasonType.Winter);
+            decimal workCoefficient = parent.GetCoefficient(SeasonType.夏期);
+            decimal workCoefficientWinter = parent.GetCoefficient(SeasonType.冬期);
             returnValue.LoadValue.Coefficient.SummerSH.At09 = workCoefficient;
             returnValue.LoadValue.Coefficient.SummerSH.At12 = workCoefficient;
             returnValue.LoadValue.Coefficient.SummerSH.At14 = workCoefficient;

@@ -45,7 +45,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
                 // do not depend on the hour.
                 switch (typeValue)
                 {
-                    case AirconType.Summer:
+                    case AirconType.冷房:
                         value.SummerOfficeMachineSH = gqo;
                         value.SummerLargeEquipmentSH = glq;
 
@@ -82,7 +82,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
                         value.LoadValue.SummerTH.At16 = gqo + glq + gsq + glh;
 
                         break;
-                    case AirconType.Winter:
+                    case AirconType.暖房:
                         value.WinterOfficeMachineSH = gqo;
                         value.WinterLargeEquipmentSH = glq;
                         value.OtherLoadValue.WinterSH = gsq;
@@ -119,16 +119,16 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
             decimal oradsg = 0;
 
             // Winter is calculated only when WinterInnerIsCalc is set; otherwise winter returns 0.
-            if (aircon == AirconType.Summer || (aircon == AirconType.Winter && this.room.WinterInnerIsCalc))
+            if (aircon == AirconType.冷房 || (aircon == AirconType.暖房 && this.room.WinterInnerIsCalc))
             {
                 oradsg = this.GetApplianceQ();
 
                 // The winter value is the summer value times the reduction rate as a percent,
                 // rounded half away from zero and negated so it reduces the heating load. For
                 // example, 1234 at 50% gives -617.
-                if (aircon == AirconType.Winter)
+                if (aircon == AirconType.暖房)
                 {
-                    decimal hfr = this.room.WinterInnerLoad(InnerLoadType.OtherLoadA).ToDecimal();
+                    decimal hfr = this.room.WinterInnerLoad(InnerLoadType.機器負荷).ToDecimal();
 
                     // 4捨5入してマイナス値にする
                     oradsg = -Math.Round(oradsg * hfr / 100, MidpointRounding.AwayFromZero);
@@ -153,13 +153,13 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
 
             // The same winter rule as GetApplianceLoad applies here, also using the OtherLoadA
             // rate.
-            if (aircon == AirconType.Summer || (aircon == AirconType.Winter && this.room.WinterInnerIsCalc))
+            if (aircon == AirconType.冷房 || (aircon == AirconType.暖房 && this.room.WinterInnerIsCalc))
             {
                 orldg = this.GetLargeApplianceQ();
 
-                if (aircon == AirconType.Winter)
+                if (aircon == AirconType.暖房)
                 {
-                    decimal hfr = this.room.WinterInnerLoad(InnerLoadType.OtherLoadA).ToDecimal();
+                    decimal hfr = this.room.WinterInnerLoad(InnerLoadType.機器負荷).ToDecimal();
 
                     // 4捨5入してマイナス値にする
                     orldg = -Math.Round(orldg * hfr / 100, MidpointRounding.AwayFromZero);
@@ -180,16 +180,16 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
 
             // Other loads use the OtherLoadB winter rate instead of OtherLoadA, so their winter
             // reduction is set separately from the machine loads.
-            if (aircon == AirconType.Summer || (aircon == AirconType.Winter && this.room.WinterInnerIsCalc))
+            if (aircon == AirconType.冷房 || (aircon == AirconType.暖房 && this.room.WinterInnerIsCalc))
             {
-                sh = this.GetOtherQ(HeatType.Sensible).ToDecimal();
-                lh = this.GetOtherQ(HeatType.Latent).ToDecimal();
+                sh = this.GetOtherQ(HeatType.顕熱).ToDecimal();
+                lh = this.GetOtherQ(HeatType.潜熱).ToDecimal();
 
-                if (aircon == AirconType.Winter)
+                if (aircon == AirconType.暖房)
                 {
                     // Sensible and latent values are each rounded and negated separately, so their
                     // sum can differ from rounding the total.
-                    decimal fr = this.room.WinterInnerLoad(InnerLoadType.OtherLoadB).ToDecimal();
+                    decimal fr = this.room.WinterInnerLoad(InnerLoadType.その他負荷).ToDecimal();
 
                     // 4捨5入してマイナス値にする
                     sh = -Math.Round(sh * fr / 100, MidpointRounding.AwayFromZero);

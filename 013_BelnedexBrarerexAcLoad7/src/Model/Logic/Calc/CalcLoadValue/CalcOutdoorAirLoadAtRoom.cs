@@ -150,28 +150,28 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
 
                 switch (calcTimeInfo.CalcTime)
                 {
-                    case CalcTimeType.Solar9:
+                    case CalcTimeType.夏期_9:
                         value.SummerTH.At09 = thno;
                         value.SummerSH.At09 = shho;
                         value.SummerLH.At09 = lhho;
                         break;
-                    case CalcTimeType.Solar12:
+                    case CalcTimeType.夏期_12:
                         value.SummerTH.At12 = thno;
                         value.SummerSH.At12 = shho;
                         value.SummerLH.At12 = lhho;
                         break;
-                    case CalcTimeType.Solar14:
+                    case CalcTimeType.夏期_14:
                         value.SummerTH.At14 = thno;
                         value.SummerSH.At14 = shho;
                         value.SummerLH.At14 = lhho;
                         break;
-                    case CalcTimeType.Solar16:
+                    case CalcTimeType.夏期_16:
                         value.SummerTH.At16 = thno;
                         value.SummerSH.At16 = shho;
                         value.SummerLH.At16 = lhho;
                         break;
                     // Only TH is stored for winter; winter SH and LH are left unset.
-                    case CalcTimeType.No:
+                    case CalcTimeType.冬期:
                         value.WinterTH = thno;
                         break;
                     default:
@@ -194,7 +194,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
 
             // The enthalpy difference is turned around for winter so that a heating load comes out
             // positive when outdoor air is colder.
-            if (aircon == AirconType.Summer)
+            if (aircon == AirconType.冷房)
             {
                 outdoorAirLoad = ho.ToDecimal() - hi.ToDecimal();
             }

@@ -1,4 +1,4 @@
-using Belnedex.CommonEntity.Building;
+using static Belnedex.CommonEntity.Building;
 using Belnedex.Brarerex.AcLoad7.Common;
 using Belnedex.Brarerex.AcLoad7.Model.Entity;
 using AlriDex.Common;
@@ -67,7 +67,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
 					parent.AddLoad(roomLoad.LoadTotal.StructureLoadTotal, structureLoad.LoadValue);
 
 					// 窓ならガラス面日射を計算する
-					if (roomStructure.StructureType == ComponentTypes.Window)
+					if (roomStructure.StructureType == ComponentTypes.窓ガラス)
 					{
 						// ガラス面日射計算
 						GlassSurfaceLoad glassSurfaceLoad = CalcGlassSurfaceLoadAtRoom(roomStructure);
@@ -95,8 +95,8 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
 			StructureLoad ret = new StructureLoad(
 				roomStructure.ViewOrder, roomStructure.StructureID, roomStructure.StructureType, roomStructure.Direction);
 			// KA値を計算する
-			ret.SummerKA = GetKA(roomStructure, roomStructure.Structure, SeasonType.Summer);
-			ret.WinterKA = GetKA(roomStructure, roomStructure.Structure, SeasonType.Winter);
+			ret.SummerKA = GetKA(roomStructure, roomStructure.Structure, SeasonType.夏期);
+			ret.WinterKA = GetKA(roomStructure, roomStructure.Structure, SeasonType.冬期);
 
 			// 冷房時と暖房時を同時に処理する
 			foreach (CalcTimeInfo calcInfo in Constant.CalcTimes)
@@ -120,7 +120,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
 					// entry is either summer or winter.
 					decimal structureLoad = default(decimal);
 					// 室構造体負荷計算
-					if (calcInfo.Season == SeasonType.Summer)
+					if (calcInfo.Season == SeasonType.夏期)
 					{
 						structureLoad = GetStructureLoad(ret.SummerKA,
 							structureDt,
@@ -140,28 +140,28 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
 					// winter, the one season in which GetDirectionCoef can return a value.
 					switch (calcInfo.CalcTime)
 					{
-						case CalcTimeType.Nine://負荷集計の時刻が9時刻（AM9時）のとき
+						case CalcTimeType.夏期_9://負荷集計の時刻が9時刻（AM9時）のとき
 							ret.SummerDt.At09 = structureDt;
 							ret.SummerAt09Intermittent = intermittentValue;
 							ret.LoadValue.SummerSH.At09 = structureLoad;
 							ret.LoadValue.SummerTH.At09 = structureLoad;
 							break;
-						case CalcTimeType.Twelve://負荷集計の時刻が12時刻（PM12時）のとき
+						case CalcTimeType.夏期_12://負荷集計の時刻が12時刻（PM12時）のとき
 							ret.SummerDt.At12 = structureDt;
 							ret.LoadValue.SummerSH.At12 = structureLoad;
 							ret.LoadValue.SummerTH.At12 = structureLoad;
 							break;
-						case CalcTimeType.Fourteen://負荷集計の時刻が14時刻（PM14時）のとき
+						case CalcTimeType.夏期_14://負荷集計の時刻が14時刻（PM14時）のとき
 							ret.SummerDt.At14 = structureDt;
 							ret.LoadValue.SummerSH.At14 = structureLoad;
 							ret.LoadValue.SummerTH.At14 = structureLoad;
 							break;
-						case CalcTimeType.Sixteen://負荷集計の時刻が16時刻（PM16時）のとき
+						case CalcTimeType.夏期_16://負荷集計の時刻が16時刻（PM16時）のとき
 							ret.SummerDt.At16 = structureDt;
 							ret.LoadValue.SummerSH.At16 = structureLoad;
 							ret.LoadValue.SummerTH.At16 = structureLoad;
 							break;
-						case CalcTimeType.Winter://暖房計算時
+						case CalcTimeType.冬期://暖房計算時
 							ret.WinterDt = structureDt;
 							ret.WinterDirectionCoef = directionCoef;
 							ret.LoadValue.WinterSH = structureLoad;
@@ -187,7 +187,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
 			// 室内条件の構造体のメンバ値と、構造体情報のメンバ値をかける。
 			decimal total = ConvertUtility.ToDecimal(roomStructure.Total);
 			decimal value = default(decimal);
-			if(season == SeasonType.Summer)
+			if(season == SeasonType.夏期)
 			{
 				value = ConvertUtility.ToDecimal(structureInfo.SummerK);
 			}
@@ -245,17 +245,17 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
 			switch (roomStructure.StructureType)
 			{
 				//窓の場合
-				case ComponentTypes.Window:
+				case ComponentTypes.窓ガラス:
 					value = document.GetRoomDt(room, season, timeIndex);
 					break;
 				//屋根の場合
-				case ComponentTypes.Roof:
+				case ComponentTypes.屋根:
 				//間仕切天井の場合
-				case ComponentTypes.PartitionCeiling:
+				case ComponentTypes.ピロティ床:
 				//屋上の場合
-				case ComponentTypes.Rooftop:
+				case ComponentTypes.外壁:
 					// 冷房の場合
-					if (season == SeasonType.Summer)
+					if (season == SeasonType.夏期)
 					{
 						value = document.GetETDValue(season, structureInfo.ETDWallType,
 							roomStructure.Direction, timeIndex);
@@ -263,7 +263,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
 						// The summer ETD is shifted by the base temperature minus the indoor dry
 						// bulb. The base is 28 for LongLivedForFood and 26 otherwise. Example: ETD
 						// 10 with indoor 24 gives 10 + 26 − 24 = 12.
-						decimal num = type == ETDRoomTempType.LongLivedForFood ? 28 : 26;
+						decimal num = type == ETDRoomTempType.室温28 ? 28 : 26;
 
 						value += num - ConvertUtility.ToDecimal(room.IndoorConditionDB(season));
 						// Negative results are clamped to 0, so a roof never yields a negative
@@ -277,9 +277,9 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
 					}
 					break;
 				//壁の場合
-				case ComponentTypes.Wall:
+				case ComponentTypes.内壁:
 				//天井の場合
-				case ComponentTypes.Ceiling:
+				case ComponentTypes.天井_床:
 					{
 						//相当温度差計算式を作成する
 						NonAirconNextRoomTemperature temp
@@ -308,13 +308,13 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
 					}
 					break;
 				//地下壁の場合
-				case ComponentTypes.BasementWall:
+				case ComponentTypes.地中壁:
 				//床の場合
-				case ComponentTypes.FloorOnTheEarth:
+				case ComponentTypes.土間床:
 					// Basement walls and floors on earth get a Dt only for heating: indoor dry
 					// bulb minus ground temperature at the structure's depth. For cooling they
 					// stay at 0.
-					if (aircon == AirconType.Heating)
+					if (aircon == AirconType.暖房)
 					{
 						value = ConvertUtility.ToDecimal(room.IndoorConditionDB(season));
 						value -= ConvertUtility.ToDecimal(document.UndergroundTemp.Value(roomStructure.UndergroundDepth));
@@ -339,28 +339,28 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
 		{
 			decimal? value = default(decimal?);
 			//夏で9時以外なら実施しない。
-			if(season == SeasonType.Summer && timeIndex == 0)
+			if(season == SeasonType.夏期 && timeIndex == 0)
 			{
 				switch (structureType)
 				{
-					case ComponentTypes.Window:
-					case ComponentTypes.Roof:
-					case ComponentTypes.PartitionCeiling:
-					case ComponentTypes.Rooftop:
+					case ComponentTypes.窓ガラス:
+					case ComponentTypes.屋根:
+					case ComponentTypes.ピロティ床:
+					case ComponentTypes.外壁:
 						// Horizontal surfaces never get the factor. HV always does. Other
 						// directions get it only when an apparent sun angle exists for that time.
-						if (direction != DirectionTypes.H)
+						if (direction != DirectionTypes.日影)
 						{
-							if (direction == DirectionTypes.HV)
+							if (direction == DirectionTypes.水平)
 							{
-								value = room.SHLoadCorrectionCoefIntermittent(AirconType.Aircon);
+								value = room.SHLoadCorrectionCoefIntermittent(AirconType.冷房);
 							}
 							else
 							{
 								// 見かけの太陽高度算出
-								if (document.GetSunLooksAngleValue(season, direction, ApparentSunAngleType.General, timeIndex) != null)
+								if (document.GetSunLooksAngleValue(season, direction, ApparentSunAngleType.高度, timeIndex) != null)
 								{
-									value = room.SHLoadCorrectionCoefIntermittent(AirconType.Aircon);
+									value = room.SHLoadCorrectionCoefIntermittent(AirconType.冷房);
 								}
 							}
 						}
@@ -383,14 +383,14 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
 			// The direction coefficient applies only in winter, and only when the room is not
 			// calculated for all-time air conditioning. Otherwise it is null and left out of the
 			// product.
-			if (season == SeasonType.Winter && !(room.AllTimeAirconIsCalc))
+			if (season == SeasonType.冬期 && !(room.AllTimeAirconIsCalc))
 			{
 				switch (structureType)
 				{
-					case ComponentTypes.Window:
-					case ComponentTypes.Roof:
-					case ComponentTypes.PartitionCeiling:
-					case ComponentTypes.Rooftop:
+					case ComponentTypes.窓ガラス:
+					case ComponentTypes.屋根:
+					case ComponentTypes.ピロティ床:
+					case ComponentTypes.外壁:
 						value = room.DirectionCoef(direction);
 						break;
 					default:
@@ -417,7 +417,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
 			foreach (CalcTimeInfo calc in Constant.CalcTimes)
 			{
 				// 夏以外は動かさない
-				if (calc.Season != SeasonType.Summer)
+				if (calc.Season != SeasonType.夏期)
 				{
 					continue;
 				}
@@ -444,11 +444,11 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
 					// "利用状態
 					switch (roomStructure.Direction)
 					{
-						case DirectionTypes.H:
+						case DirectionTypes.日影:
 							// 窓方位が水平の場合
 							SG = 0;
 							break;
-						case DirectionTypes.HV:
+						case DirectionTypes.水平:
 							// SG 1 makes GetGlassIG2 pass IG through unchanged.
 							SG = 1;
 							break;
@@ -486,7 +486,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
 
 					switch (calc.CalcTime)
 					{
-						case CalcTimeType.Nine:
+						case CalcTimeType.夏期_9:
 							ret.SummerGlassSurfaceSolarHeat.At09 = refIG;
 							ret.SummerIsBlindClose.IsAt09 = isBlindCloseResult;
 							ret.SummerSG.At09 = SG;
@@ -496,7 +496,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
 							ret.LoadValue.SummerSH.At09 = Qog2n;
 							ret.LoadValue.SummerTH.At09 = Qog2n;
 							break;
-						case CalcTimeType.Twelve:
+						case CalcTimeType.夏期_12:
 							ret.SummerGlassSurfaceSolarHeat.At12 = refIG;
 							ret.SummerIsBlindClose.IsAt12 = isBlindCloseResult;
 							ret.SummerSG.At12 = SG;
@@ -506,7 +506,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
 							ret.LoadValue.SummerSH.At12 = Qog2n;
 							ret.LoadValue.SummerTH.At12 = Qog2n;
 							break;
-						case CalcTimeType.Fourteen:
+						case CalcTimeType.夏期_14:
 							ret.SummerGlassSurfaceSolarHeat.At14 = refIG;
 							ret.SummerIsBlindClose.IsAt14 = isBlindCloseResult;
 							ret.SummerSG.At14 = SG;
@@ -516,7 +516,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
 							ret.LoadValue.SummerSH.At14 = Qog2n;
 							ret.LoadValue.SummerTH.At14 = Qog2n;
 							break;
-						case CalcTimeType.Sixteen:
+						case CalcTimeType.夏期_16:
 							ret.SummerGlassSurfaceSolarHeat.At16 = refIG;
 							ret.SummerIsBlindClose.IsAt16 = isBlindCloseResult;
 							ret.SummerSG.At16 = SG;
@@ -544,7 +544,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
 		{
 			refIG = document.GetGlassIG(season, direction, timeIndex);
 			// IGs is always read for the horizontal direction, whatever the window faces.
-			refIGs = document.GetGlassIG(season, DirectionTypes.H, timeIndex);
+			refIGs = document.GetGlassIG(season, DirectionTypes.日影, timeIndex);
 		}
 
 		/// <summary>
@@ -559,13 +559,13 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
 		{
 			bool value = false;
 			// 窓情報
-			if (structureInfo.BlindType == BlindType.None)
+			if (structureInfo.BlindType == BlindType.なし)
 			{
 				value = false;
 			}
 			else
 			{
-				if (season == SeasonType.Summer)
+				if (season == SeasonType.夏期)
 				{
 					// ブラインド開閉状態取得
 					BlindOpenType openClose;
@@ -581,13 +581,13 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
 					}
 					switch (openClose)
 					{
-						case BlindOpenType.Open:
+						case BlindOpenType.常に開く:
 							value = false;
 							break;
-						case BlindOpenType.Close:
+						case BlindOpenType.常に閉じる:
 							value = true;
 							break;
-						case BlindOpenType.Auto:
+						case BlindOpenType.日射熱取得量により開閉:
 							// In Auto mode a gain equal to the threshold keeps the blind open.
 							// Only a gain above the threshold closes it.
 							if (ConvertUtility.ToDecimal(ig) <= ConvertUtility.ToDecimal(room.BlindSolarHeatValue))
@@ -648,9 +648,9 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
 			DraftLoadRoomStructure ret = null;
 
 			// 条件１：すきま風負荷の計算が常設計算の場合
-			if (room.DraftLoadSashCalcCategory == SashDraftCalcType.Fixing &&
+			if (room.DraftLoadSashCalcCategory == SashDraftCalcType.計算する &&
 				// 条件２：窓の場合
-				roomStructure.StructureType == ComponentTypes.Window)
+				roomStructure.StructureType == ComponentTypes.窓ガラス)
 			{
 				foreach (CalcTimeInfo calc in Constant.CalcTimes)
 				{
@@ -659,11 +659,11 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
 					{
 						// 条件４：空調方式が全時空調ではない場合
 						// 条件５：季節が夏の場合
-						if (room.AirconCalcType != AirconCalcType.Intermittent || calc.Season == SeasonType.Summer)
+						if (room.AirconCalcType != AirconCalcType.冷房負荷のみ || calc.Season == SeasonType.夏期)
 						{
 							// 条件６：空調方式が夏のみ通年空調で季節が冬の場合
 							// 条件７：空調方式が冬のみ通年空調で季節が夏の場合
-							if (room.AirconCalcType != AirconCalcType.SummerOnly || calc.Season == SeasonType.Winter)
+							if (room.AirconCalcType != AirconCalcType.暖房負荷のみ || calc.Season == SeasonType.冬期)
 							{
 								// The result is created on the first qualifying time. If no time
 								// qualifies, the method returns null.
@@ -705,28 +705,28 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
 
 			switch (calcTimeInfo.CalcTime)
 			{
-				case CalcTimeType.Nine:
+				case CalcTimeType.夏期_9:
 					loadValue.SummerSH.At09 = sh;
 					loadValue.SummerLH.At09 = lh;
 					// The total is the sum of the already-rounded sensible and latent parts.
 					loadValue.SummerTH.At09 = sh + lh;
 					break;
-				case CalcTimeType.Twelve:
+				case CalcTimeType.夏期_12:
 					loadValue.SummerSH.At12 = sh;
 					loadValue.SummerLH.At12 = lh;
 					loadValue.SummerTH.At12 = sh + lh;
 					break;
-				case CalcTimeType.Fourteen:
+				case CalcTimeType.夏期_14:
 					loadValue.SummerSH.At14 = sh;
 					loadValue.SummerLH.At14 = lh;
 					loadValue.SummerTH.At14 = sh + lh;
 					break;
-				case CalcTimeType.Sixteen:
+				case CalcTimeType.夏期_16:
 					loadValue.SummerSH.At16 = sh;
 					loadValue.SummerLH.At16 = lh;
 					loadValue.SummerTH.At16 = sh + lh;
 					break;
-				case CalcTimeType.Winter:
+				case CalcTimeType.冬期:
 					loadValue.WinterSH = sh;
 					loadValue.WinterLH = lh;
 					loadValue.WinterTH = sh + lh;

@@ -1,9 +1,7 @@
 using Belnedex.Brarerex.AcLoad7.Common;
-using Belnedex.Brarerex.AcLoad7.Common.Constant;
+using static Belnedex.Brarerex.AcLoad7.Common.Constant;
 using Belnedex.Brarerex.AcLoad7.Model.Entity;
-using Belnedex.Brarerex.AcLoad7.Model.Entity.Structure;
 using AlriDex.Common;
-using AlriDex.Common.ExceptionEx;
 using AlriDex.Common.Logging;
 using AlriDex.Common.Logging.Microsoft.Extensions.Logging;
 using System;
@@ -139,10 +137,10 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
                     // zone category so that SashDrafts can find it again later.
                     switch (loadZone.LoadTotal)
                     {
-                        case LoadTotalType.Subtotal:
-                        case LoadTotalType.Wall:
-                        case LoadTotalType.Others:
-                        case LoadTotalType.Inner:
+                        case LoadTotalType.合計:
+                        case LoadTotalType.内部_外気:
+                        case LoadTotalType.外皮_内部:
+                        case LoadTotalType.内部:
                             // 小計 | 外壁 | その他 | 内壁
                             roomLoadSash = new CalcDraftLoadSashAtRoom(document, this.room, this.room.RoomStructures, loadZone, this).Calc();
                             roomLoad.LoadTotal.DraftLoadSash.Add(roomLoadSash);
@@ -150,15 +148,15 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
                             AddLoad(roomLoadSash.LoadValue);
                             break;
                         // The fresh-air zone never gets a draft load.
-                        case LoadTotalType.FreshAir:
+                        case LoadTotalType.外気:
                             // 取入れ外気は対象外
                             break;
                         default:
                             // Direction zones get a draft entry only when the room has a nonzero
                             // draft wind volume for that direction in summer or in winter. When
                             // both are zero, no entry is added.
-                            if((document.GetDraftSashWindVolume(this.room.RoomStructures, SeasonType.Summer, loadZone.Direction, false) != 0M) ||
-                                (document.GetDraftSashWindVolume(this.room.RoomStructures, SeasonType.Winter, loadZone.Direction, false) != 0M))
+                            if((document.GetDraftSashWindVolume(this.room.RoomStructures, SeasonType.夏期, loadZone.Direction, false) != 0M) ||
+                                (document.GetDraftSashWindVolume(this.room.RoomStructures, SeasonType.冬期, loadZone.Direction, false) != 0M))
                             {
                                 //外壁や内壁じゃなくても、隙間風の数があるなら計上する
                                 roomLoadSash = new CalcDraftLoadSashAtRoom(document, this.room, this.room.RoomStructures, loadZone, this).Calc();
@@ -185,7 +183,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
                 roomLoad.LoadTotal.Coefficient = new LoadValue();
 
                 //夏のメインの計算
-                decimal wk_Supplementary = GetCoefficient(SeasonType.Summer);
+                decimal wk_Supplementary = GetCoefficient(SeasonType.夏期);
 
                 // Summer uses one factor for all four hours.
                 roomLoad.LoadTotal.Coefficient.SummerSH.At09 = wk_Supplementary;
@@ -194,7 +192,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
                 roomLoad.LoadTotal.Coefficient.SummerSH.At16 = wk_Supplementary;
 
                 //冬の計算
-                roomLoad.LoadTotal.Coefficient.WinterSH = GetCoefficient(SeasonType.Winter);
+                roomLoad.LoadTotal.Coefficient.WinterSH = GetCoefficient(SeasonType.冬期);
 
 
 
@@ -262,14 +260,14 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
 
             switch (room.AirconCalcType)
             {
-                case AirconCalcType.SummerAndWinter:
+                case AirconCalcType.冷暖房負荷:
                     result = true;
                     break;
-                case AirconCalcType.Summer:
-                    result = (aircon == AirconType.Summer)? true: false;
+                case AirconCalcType.冷房負荷のみ:
+                    result = (aircon == AirconType.冷房)? true: false;
                     break;
-                case AirconCalcType.Winter:
-                    result = (aircon == AirconType.Winter)? true: false;
+                case AirconCalcType.暖房負荷のみ:
+                    result = (aircon == AirconType.暖房)? true: false;
                     break;
             }
 
@@ -284,68 +282,68 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
         {
             if (loadValue.SummerSH.At09.HasValue)
             {
-                loadValue.SummerSH.At09 = room.MinusFilter(AirconType.Summer, loadValue.SummerSH.At09.Value);
+                loadValue.SummerSH.At09 = room.MinusFilter(AirconType.冷房, loadValue.SummerSH.At09.Value);
             }
 
             if (loadValue.SummerSH.At12.HasValue)
             {
-                loadValue.SummerSH.At12 = room.MinusFilter(AirconType.Summer, loadValue.SummerSH.At12.Value);
+                loadValue.SummerSH.At12 = room.MinusFilter(AirconType.冷房, loadValue.SummerSH.At12.Value);
             }
             if (loadValue.SummerSH.At14.HasValue)
             {
-                loadValue.SummerSH.At14 = room.MinusFilter(AirconType.Summer, loadValue.SummerSH.At14.Value);
+                loadValue.SummerSH.At14 = room.MinusFilter(AirconType.冷房, loadValue.SummerSH.At14.Value);
             }
             if (loadValue.SummerSH.At16.HasValue)
             {
-                loadValue.SummerSH.At16 = room.MinusFilter(AirconType.Summer, loadValue.SummerSH.At16.Value);
+                loadValue.SummerSH.At16 = room.MinusFilter(AirconType.冷房, loadValue.SummerSH.At16.Value);
             }
 
             if (loadValue.SummerLH.At09.HasValue)
             {
-                loadValue.SummerLH.At09 = room.MinusFilter(AirconType.Summer, loadValue.SummerLH.At09.Value);
+                loadValue.SummerLH.At09 = room.MinusFilter(AirconType.冷房, loadValue.SummerLH.At09.Value);
             }
             if (loadValue.SummerLH.At12.HasValue)
             {
-                loadValue.SummerLH.At12 = room.MinusFilter(AirconType.Summer, loadValue.SummerLH.At12.Value);
+                loadValue.SummerLH.At12 = room.MinusFilter(AirconType.冷房, loadValue.SummerLH.At12.Value);
             }
             if (loadValue.SummerLH.At14.HasValue)
             {
-                loadValue.SummerLH.At14 = room.MinusFilter(AirconType.Summer, loadValue.SummerLH.At14.Value);
+                loadValue.SummerLH.At14 = room.MinusFilter(AirconType.冷房, loadValue.SummerLH.At14.Value);
             }
             if (loadValue.SummerLH.At16.HasValue)
             {
-                loadValue.SummerLH.At16 = room.MinusFilter(AirconType.Summer, loadValue.SummerLH.At16.Value);
+                loadValue.SummerLH.At16 = room.MinusFilter(AirconType.冷房, loadValue.SummerLH.At16.Value);
             }
 
             if (loadValue.SummerTH.At09.HasValue)
             {
-                loadValue.SummerTH.At09 = room.MinusFilter(AirconType.Summer, loadValue.SummerTH.At09.Value);
+                loadValue.SummerTH.At09 = room.MinusFilter(AirconType.冷房, loadValue.SummerTH.At09.Value);
             }
             if (loadValue.SummerTH.At12.HasValue)
             {
-                loadValue.SummerTH.At12 = room.MinusFilter(AirconType.Summer, loadValue.SummerTH.At12.Value);
+                loadValue.SummerTH.At12 = room.MinusFilter(AirconType.冷房, loadValue.SummerTH.At12.Value);
             }
             if (loadValue.SummerTH.At14.HasValue)
             {
-                loadValue.SummerTH.At14 = room.MinusFilter(AirconType.Summer, loadValue.SummerTH.At14.Value);
+                loadValue.SummerTH.At14 = room.MinusFilter(AirconType.冷房, loadValue.SummerTH.At14.Value);
             }
             if (loadValue.SummerTH.At16.HasValue)
             {
-                loadValue.SummerTH.At16 = room.MinusFilter(AirconType.Summer, loadValue.SummerTH.At16.Value);
+                loadValue.SummerTH.At16 = room.MinusFilter(AirconType.冷房, loadValue.SummerTH.At16.Value);
             }
 
 
             if (loadValue.WinterSH.HasValue)
             {
-                loadValue.WinterSH = room.MinusFilter(AirconType.Winter, loadValue.WinterSH.Value);
+                loadValue.WinterSH = room.MinusFilter(AirconType.暖房, loadValue.WinterSH.Value);
             }
             if (loadValue.WinterLH.HasValue)
             {
-                loadValue.WinterLH = room.MinusFilter(AirconType.Winter, loadValue.WinterLH.Value);
+                loadValue.WinterLH = room.MinusFilter(AirconType.暖房, loadValue.WinterLH.Value);
             }
             if (loadValue.WinterTH.HasValue)
             {
-                loadValue.WinterTH = room.MinusFilter(AirconType.Winter, loadValue.WinterTH.Value);
+                loadValue.WinterTH = room.MinusFilter(AirconType.暖房, loadValue.WinterTH.Value);
             }
         }
 
@@ -367,55 +365,55 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
             // zone setting.
             Zone zone        = document.ReadZone(room.ZoneID);
 
-            if (loadTotalInfo.Value.LoadTotal == LoadTotalType.Subtotal)
+            if (loadTotalInfo.Value.LoadTotal == LoadTotalType.合計)
             {
                 // 小計
-                if (zone.RoomLoadTotalCategory == RoomLoadTotalType.ConglomerationAll)
+                if (zone.RoomLoadTotalCategory == RoomLoadTotalType.All)
                 {
                     return true;
                 }
             }
-            else if (((int)LoadTotalType.LoadType1 <= (int)loadTotalInfo.Value.LoadTotal) &&
-                     ((int)loadTotalInfo.Value.LoadTotal <= (int)LoadTotalType.LoadType16))
+            else if (((int)LoadTotalType.外皮N <= (int)loadTotalInfo.Value.LoadTotal) &&
+                     ((int)loadTotalInfo.Value.LoadTotal <= (int)LoadTotalType.外皮NNW))
             {
                 // LoadType1～16
-                if (((zone.RoomLoadTotalCategory == RoomLoadTotalType.ConglomerationOuterWall) ||
-                     (zone.RoomLoadTotalCategory == RoomLoadTotalType.ConglomerationInnerWall)) &&
+                if (((zone.RoomLoadTotalCategory == RoomLoadTotalType.外皮_内部外気) ||
+                     (zone.RoomLoadTotalCategory == RoomLoadTotalType.外皮_内部_外気)) &&
                     (zone.OtherTotalDirection(loadTotalInfo.Value.Direction) == true) &&
                     (document.IsRoomWallDirection(room.RoomStructures, loadTotalInfo.Value.Direction, true) == true))
                 {
                     return true;
                 }
             }
-            else if (((int)loadTotalInfo.Value.LoadTotal) == (int)LoadTotalType.Wall)
+            else if (((int)loadTotalInfo.Value.LoadTotal) == (int)LoadTotalType.内部_外気)
             {
                 // 外壁
-                if (zone.RoomLoadTotalCategory == RoomLoadTotalType.ConglomerationOuterWall)
+                if (zone.RoomLoadTotalCategory == RoomLoadTotalType.外皮_内部外気)
                 {
                     return true;
                 }
             }
-            else if (((int)loadTotalInfo.Value.LoadTotal) == (int)LoadTotalType.Others)
+            else if (((int)loadTotalInfo.Value.LoadTotal) == (int)LoadTotalType.外皮_内部)
             {
                 // その他
-                if (zone.RoomLoadTotalCategory == RoomLoadTotalType.ConglomerationRoof)
+                if (zone.RoomLoadTotalCategory == RoomLoadTotalType.外皮内部_外気)
                 {
                     return true;
                 }
             }
-            else if (((int)loadTotalInfo.Value.LoadTotal) == (int)LoadTotalType.Inner)
+            else if (((int)loadTotalInfo.Value.LoadTotal) == (int)LoadTotalType.内部)
             {
                 // 内壁
-                if (zone.RoomLoadTotalCategory == RoomLoadTotalType.ConglomerationInnerWall)
+                if (zone.RoomLoadTotalCategory == RoomLoadTotalType.外皮_内部_外気)
                 {
                     return true;
                 }
             }
-            else if (((int)loadTotalInfo.Value.LoadTotal) == (int)LoadTotalType.FreshAir)
+            else if (((int)loadTotalInfo.Value.LoadTotal) == (int)LoadTotalType.外気)
             {
                 // 取入れ外気
-                if ((zone.RoomLoadTotalCategory == RoomLoadTotalType.ConglomerationRoof) ||
-                    (zone.RoomLoadTotalCategory == RoomLoadTotalType.ConglomerationInnerWall))
+                if ((zone.RoomLoadTotalCategory == RoomLoadTotalType.外皮内部_外気) ||
+                    (zone.RoomLoadTotalCategory == RoomLoadTotalType.外皮_内部_外気))
                 {
                     return true;
                 }
@@ -460,22 +458,22 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
 
             switch(direction)
             {
-                case Belnedex.CommonEntity.Building.DirectionTypes.RoomEast:
-                case Belnedex.CommonEntity.Building.DirectionTypes.RoomWest:
+                case Belnedex.CommonEntity.Building.DirectionTypes.日影:
+                case Belnedex.CommonEntity.Building.DirectionTypes.水平:
                     if (innerLoadOnlyFlg != false)
                     {
-                        loadtotal = LoadTotalType.Inner;
+                        loadtotal = LoadTotalType.内部;
                     }
                     else
                     {
-                        loadtotal = LoadTotalType.Wall;
+                        loadtotal = LoadTotalType.内部_外気;
                     }
 
                     break;
                 default:
                     // The offset is counted from LoadType1. Direction value 3 gives LoadType1 and
                     // 18 gives LoadType16, which matches the 3 to 18 range checked in Glasses.
-                    loadtotal = LoadTotalType.LoadType1 + ((int)direction - 3);
+                    loadtotal = LoadTotalType.外皮N + ((int)direction - 3);
                     break;
             }
 
@@ -507,13 +505,13 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
             {
                 switch (loadTotalInfo.LoadTotal)
                 {
-                    case LoadTotalType.Subtotal:
-                    case LoadTotalType.Others:
+                    case LoadTotalType.合計:
+                    case LoadTotalType.外皮_内部:
                         // 小計 | その他
                         results.Add(structureLoad);
                         break;
-                    case LoadTotalType.Wall:
-                    case LoadTotalType.Inner:
+                    case LoadTotalType.内部_外気:
+                    case LoadTotalType.内部:
 
 
                         // Structure types 1 to 4 are the outer-wall members. All other members
@@ -522,10 +520,10 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
                         {
                             //外壁を集計する場合に、隣室等があったらその部材は集計しない
 
-                            if (structureLoad.Direction >= Belnedex.CommonEntity.Building.DirectionTypes.East && structureLoad.Direction <= Belnedex.CommonEntity.Building.DirectionTypes.H16)
+                            if (structureLoad.Direction >= Belnedex.CommonEntity.Building.DirectionTypes.N && structureLoad.Direction <= Belnedex.CommonEntity.Building.DirectionTypes.NNW)
                             {
                                 //隣室等の単純な方位
-                                if (IsLoadZone(ItemByDirectionID(structureLoad.Direction, loadTotalInfo.LoadTotal == LoadTotalType.Inner)) == true)
+                                if (IsLoadZone(ItemByDirectionID(structureLoad.Direction, loadTotalInfo.LoadTotal == LoadTotalType.内部)) == true)
                                 {
                                     //例えば、外壁の場合に、
                                     //隣室を方位に持っている部材が見つかれば、その時点で集計は行わない
@@ -552,7 +550,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
                         }
 
                         break;
-                    case LoadTotalType.FreshAir:
+                    case LoadTotalType.外気:
                         // 取入れ外気負荷は対象外
                         break;
                     default:
@@ -586,19 +584,19 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
             {
                 switch (loadTotalInfo.LoadTotal)
                 {
-                    case LoadTotalType.Subtotal: // 小計
-                    case LoadTotalType.Others: // その他
+                    case LoadTotalType.合計: // 小計
+                    case LoadTotalType.外皮_内部: // その他
                         results.Add(glassSurfaceLoad);
                         break;
-                    case LoadTotalType.Wall: // 外壁
-                    case LoadTotalType.Inner: // 内壁
+                    case LoadTotalType.内部_外気: // 外壁
+                    case LoadTotalType.内部: // 内壁
 
                         // The range 3 to 18 covers the directions that ItemByDirectionID maps to
                         // LoadType1 to LoadType16. Glass facing a direction with its own total is
                         // left out of the Wall and Inner totals.
                         if ((int)glassSurfaceLoad.Direction >= 3 && (int)glassSurfaceLoad.Direction <= 18)
                         {
-                            if (IsLoadZone(ItemByDirectionID(glassSurfaceLoad.Direction, loadTotalInfo.LoadTotal == LoadTotalType.Inner)) !=  true)
+                            if (IsLoadZone(ItemByDirectionID(glassSurfaceLoad.Direction, loadTotalInfo.LoadTotal == LoadTotalType.内部)) !=  true)
                             {
                                 results.Add(glassSurfaceLoad);
                             }
@@ -608,13 +606,13 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
                             results.Add(glassSurfaceLoad);
                         }
                         break;
-                    case LoadTotalType.FreshAir:
+                    case LoadTotalType.外気:
                         // 取入れ外気負荷は対象外
                         break;
                     default:
                         // Glass goes into a direction zone only for LoadType1 to LoadType16 with a
                         // matching direction.
-                        if ((int)loadTotalInfo.LoadTotal >= (int)LoadTotalType.LoadType1 && (int)loadTotalInfo.LoadTotal <= (int)LoadTotalType.LoadType16)
+                        if ((int)loadTotalInfo.LoadTotal >= (int)LoadTotalType.外皮N && (int)loadTotalInfo.LoadTotal <= (int)LoadTotalType.外皮NNW)
                         {
                             if (glassSurfaceLoad.Direction == loadTotalInfo.Direction)
                             {
@@ -638,29 +636,29 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
             // zones get an empty value, so the load is not spread across directions.
             switch (loadTotalInfo.LoadTotal)
             {
-                case LoadTotalType.Subtotal: // 小計
-                case LoadTotalType.Wall: // 外壁
-                case LoadTotalType.Inner: // 内壁
-                case LoadTotalType.Others: // その他
+                case LoadTotalType.合計: // 小計
+                case LoadTotalType.内部_外気: // 外壁
+                case LoadTotalType.内部: // 内壁
+                case LoadTotalType.外皮_内部: // その他
                     return roomLoad.LoadTotal.LightingLoad;
-                case LoadTotalType.LoadType1: // LoadType1
-                case LoadTotalType.LoadType2: // LoadType2
-                case LoadTotalType.LoadType3: // LoadType3
-                case LoadTotalType.LoadType4: // LoadType4
-                case LoadTotalType.LoadType5: // LoadType5
-                case LoadTotalType.LoadType6: // LoadType6
-                case LoadTotalType.LoadType7: // LoadType7
-                case LoadTotalType.LoadType8: // LoadType8
-                case LoadTotalType.LoadType9: // LoadType9
-                case LoadTotalType.LoadType10: // LoadType10
-                case LoadTotalType.LoadType11: // LoadType11
-                case LoadTotalType.LoadType12: // LoadType12
-                case LoadTotalType.LoadType13: // LoadType13
-                case LoadTotalType.LoadType14: // LoadType14
-                case LoadTotalType.LoadType15: // LoadType15
-                case LoadTotalType.LoadType16: // LoadType16
+                case LoadTotalType.外皮N: // LoadType1
+                case LoadTotalType.外皮NNE: // LoadType2
+                case LoadTotalType.外皮NE: // LoadType3
+                case LoadTotalType.外皮ENE: // LoadType4
+                case LoadTotalType.外皮E: // LoadType5
+                case LoadTotalType.外皮ESE: // LoadType6
+                case LoadTotalType.外皮SE: // LoadType7
+                case LoadTotalType.外皮SSE: // LoadType8
+                case LoadTotalType.外皮S: // LoadType9
+                case LoadTotalType.外皮SSW: // LoadType10
+                case LoadTotalType.外皮SW: // LoadType11
+                case LoadTotalType.外皮WSW: // LoadType12
+                case LoadTotalType.外皮W: // LoadType13
+                case LoadTotalType.外皮WNW: // LoadType14
+                case LoadTotalType.外皮NW: // LoadType15
+                case LoadTotalType.外皮NNW: // LoadType16
                     break;
-                case LoadTotalType.FreshAir: // 取入れ外気
+                case LoadTotalType.外気: // 取入れ外気
                     break;
                 default: // その他
                     break;
@@ -678,29 +676,29 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
             // Same rule as lighting: only non-direction zones carry the human load.
             switch (loadTotalInfo.LoadTotal)
             {
-                case LoadTotalType.Subtotal: // 小計
-                case LoadTotalType.Wall: // 外壁
-                case LoadTotalType.Inner: // 内壁
-                case LoadTotalType.Others: // その他
+                case LoadTotalType.合計: // 小計
+                case LoadTotalType.内部_外気: // 外壁
+                case LoadTotalType.内部: // 内壁
+                case LoadTotalType.外皮_内部: // その他
                     return roomLoad.LoadTotal.HumanLoad;
-                case LoadTotalType.LoadType1: // LoadType1
-                case LoadTotalType.LoadType2: // LoadType2
-                case LoadTotalType.LoadType3: // LoadType3
-                case LoadTotalType.LoadType4: // LoadType4
-                case LoadTotalType.LoadType5: // LoadType5
-                case LoadTotalType.LoadType6: // LoadType6
-                case LoadTotalType.LoadType7: // LoadType7
-                case LoadTotalType.LoadType8: // LoadType8
-                case LoadTotalType.LoadType9: // LoadType9
-                case LoadTotalType.LoadType10: // LoadType10
-                case LoadTotalType.LoadType11: // LoadType11
-                case LoadTotalType.LoadType12: // LoadType12
-                case LoadTotalType.LoadType13: // LoadType13
-                case LoadTotalType.LoadType14: // LoadType14
-                case LoadTotalType.LoadType15: // LoadType15
-                case LoadTotalType.LoadType16: // LoadType16
+                case LoadTotalType.外皮N: // LoadType1
+                case LoadTotalType.外皮NNE: // LoadType2
+                case LoadTotalType.外皮NE: // LoadType3
+                case LoadTotalType.外皮ENE: // LoadType4
+                case LoadTotalType.外皮E: // LoadType5
+                case LoadTotalType.外皮ESE: // LoadType6
+                case LoadTotalType.外皮SE: // LoadType7
+                case LoadTotalType.外皮SSE: // LoadType8
+                case LoadTotalType.外皮S: // LoadType9
+                case LoadTotalType.外皮SSW: // LoadType10
+                case LoadTotalType.外皮SW: // LoadType11
+                case LoadTotalType.外皮WSW: // LoadType12
+                case LoadTotalType.外皮W: // LoadType13
+                case LoadTotalType.外皮WNW: // LoadType14
+                case LoadTotalType.外皮NW: // LoadType15
+                case LoadTotalType.外皮NNW: // LoadType16
                     break;
-                case LoadTotalType.FreshAir: // 取入れ外気
+                case LoadTotalType.外気: // 取入れ外気
                     break;
                 default: // その他
                     break;
@@ -721,30 +719,30 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
 
             switch (loadTotalInfo.LoadTotal)
             {
-                case LoadTotalType.Subtotal: // 小計
-                case LoadTotalType.Wall: // 外壁
-                case LoadTotalType.Inner: // 内壁
-                case LoadTotalType.Others: // その他
+                case LoadTotalType.合計: // 小計
+                case LoadTotalType.内部_外気: // 外壁
+                case LoadTotalType.内部: // 内壁
+                case LoadTotalType.外皮_内部: // その他
                     results = roomLoad.LoadTotal.OtherLoad;
                     break;
-                case LoadTotalType.LoadType1: // LoadType1
-                case LoadTotalType.LoadType2: // LoadType2
-                case LoadTotalType.LoadType3: // LoadType3
-                case LoadTotalType.LoadType4: // LoadType4
-                case LoadTotalType.LoadType5: // LoadType5
-                case LoadTotalType.LoadType6: // LoadType6
-                case LoadTotalType.LoadType7: // LoadType7
-                case LoadTotalType.LoadType8: // LoadType8
-                case LoadTotalType.LoadType9: // LoadType9
-                case LoadTotalType.LoadType10: // LoadType10
-                case LoadTotalType.LoadType11: // LoadType11
-                case LoadTotalType.LoadType12: // LoadType12
-                case LoadTotalType.LoadType13: // LoadType13
-                case LoadTotalType.LoadType14: // LoadType14
-                case LoadTotalType.LoadType15: // LoadType15
-                case LoadTotalType.LoadType16: // LoadType16
+                case LoadTotalType.外皮N: // LoadType1
+                case LoadTotalType.外皮NNE: // LoadType2
+                case LoadTotalType.外皮NE: // LoadType3
+                case LoadTotalType.外皮ENE: // LoadType4
+                case LoadTotalType.外皮E: // LoadType5
+                case LoadTotalType.外皮ESE: // LoadType6
+                case LoadTotalType.外皮SE: // LoadType7
+                case LoadTotalType.外皮SSE: // LoadType8
+                case LoadTotalType.外皮S: // LoadType9
+                case LoadTotalType.外皮SSW: // LoadType10
+                case LoadTotalType.外皮SW: // LoadType11
+                case LoadTotalType.外皮WSW: // LoadType12
+                case LoadTotalType.外皮W: // LoadType13
+                case LoadTotalType.外皮WNW: // LoadType14
+                case LoadTotalType.外皮NW: // LoadType15
+                case LoadTotalType.外皮NNW: // LoadType16
                     break;
-                case LoadTotalType.FreshAir: // 取入れ外気
+                case LoadTotalType.外気: // 取入れ外気
                     break;
                 default: // その他
                     break;
@@ -785,28 +783,28 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
             // get an empty value.
             switch (loadTotalInfo.LoadTotal)
             {
-                case LoadTotalType.Subtotal: // 小計
-                case LoadTotalType.Wall: // 外壁
-                case LoadTotalType.FreshAir: // 取入れ外気
+                case LoadTotalType.合計: // 小計
+                case LoadTotalType.内部_外気: // 外壁
+                case LoadTotalType.外気: // 取入れ外気
                     return roomLoad.LoadTotal.OutdoorAirLoad;
-                case LoadTotalType.Inner: // 内壁
-                case LoadTotalType.Others: // その他
-                case LoadTotalType.LoadType1: // LoadType1
-                case LoadTotalType.LoadType2: // LoadType2
-                case LoadTotalType.LoadType3: // LoadType3
-                case LoadTotalType.LoadType4: // LoadType4
-                case LoadTotalType.LoadType5: // LoadType5
-                case LoadTotalType.LoadType6: // LoadType6
-                case LoadTotalType.LoadType7: // LoadType7
-                case LoadTotalType.LoadType8: // LoadType8
-                case LoadTotalType.LoadType9: // LoadType9
-                case LoadTotalType.LoadType10: // LoadType10
-                case LoadTotalType.LoadType11: // LoadType11
-                case LoadTotalType.LoadType12: // LoadType12
-                case LoadTotalType.LoadType13: // LoadType13
-                case LoadTotalType.LoadType14: // LoadType14
-                case LoadTotalType.LoadType15: // LoadType15
-                case LoadTotalType.LoadType16: // LoadType16
+                case LoadTotalType.内部: // 内壁
+                case LoadTotalType.外皮_内部: // その他
+                case LoadTotalType.外皮N: // LoadType1
+                case LoadTotalType.外皮NNE: // LoadType2
+                case LoadTotalType.外皮NE: // LoadType3
+                case LoadTotalType.外皮ENE: // LoadType4
+                case LoadTotalType.外皮E: // LoadType5
+                case LoadTotalType.外皮ESE: // LoadType6
+                case LoadTotalType.外皮SE: // LoadType7
+                case LoadTotalType.外皮SSE: // LoadType8
+                case LoadTotalType.外皮S: // LoadType9
+                case LoadTotalType.外皮SSW: // LoadType10
+                case LoadTotalType.外皮SW: // LoadType11
+                case LoadTotalType.外皮WSW: // LoadType12
+                case LoadTotalType.外皮W: // LoadType13
+                case LoadTotalType.外皮WNW: // LoadType14
+                case LoadTotalType.外皮NW: // LoadType15
+                case LoadTotalType.外皮NNW: // LoadType16
                     break;
                 default: // その他
                     break;
@@ -865,9 +863,9 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
         /// <returns>round(余裕率 × 冷房の場合:冷房時間帯 or 暖房の場合:暖房時間帯) </returns>
         public decimal GetCoefficient(SeasonType season)
         {
-            if (season == SeasonType.Summer)
+            if (season == SeasonType.夏期)
             {
-                decimal roomSummerMargin = ConvertUtility.ToDecimal(room.SHLoadCorrectionCoefMargin(AirconType.Summer));
+                decimal roomSummerMargin = ConvertUtility.ToDecimal(room.SHLoadCorrectionCoefMargin(AirconType.冷房));
                 decimal roomSummerFun = ConvertUtility.ToDecimal(room.SHLoadCorrectionCoefSummerFun);
 
                 // Rounded to two places, away from zero. For example, 1.1 × 1.05 = 1.155 gives
@@ -876,8 +874,8 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
             }
             else
             {
-                decimal roomWinterMargin = ConvertUtility.ToDecimal(room.SHLoadCorrectionCoefMargin(AirconType.Winter));
-                decimal roomWinterIntermittent = ConvertUtility.ToDecimal(room.SHLoadCorrectionCoefIntermittent(AirconType.Winter));
+                decimal roomWinterMargin = ConvertUtility.ToDecimal(room.SHLoadCorrectionCoefMargin(AirconType.暖房));
+                decimal roomWinterIntermittent = ConvertUtility.ToDecimal(room.SHLoadCorrectionCoefIntermittent(AirconType.暖房));
 
                 return Math.Round(roomWinterMargin * roomWinterIntermittent, 2, MidpointRounding.AwayFromZero);
             }
@@ -947,16 +945,16 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
             // leaves PeakTime null.
             switch (actual)
             {
-                case CalcTimeType.At09:
+                case CalcTimeType.夏期_9:
                     roomLoad.LoadTotal.LoadTotal.PeakTime = 9;
                     break;
-                case CalcTimeType.At12:
+                case CalcTimeType.夏期_12:
                     roomLoad.LoadTotal.LoadTotal.PeakTime = 12;
                     break;
-                case CalcTimeType.At14:
+                case CalcTimeType.夏期_14:
                     roomLoad.LoadTotal.LoadTotal.PeakTime = 14;
                     break;
-                case CalcTimeType.At16:
+                case CalcTimeType.夏期_16:
                     roomLoad.LoadTotal.LoadTotal.PeakTime = 16;
                     break;
                 default:

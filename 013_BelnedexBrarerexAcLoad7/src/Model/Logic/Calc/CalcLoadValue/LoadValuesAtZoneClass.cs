@@ -169,14 +169,14 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
                 foreach (var z in zones)
                 {
                     ZoneLoadValueByCategory info = new ZoneLoadValueByCategory(z.LoadTotal);
-                    info.LoadValue = new CalcLoadTotalAtZone(document:document, zone:zone, loadTotal:z.LoadTotal, calc:this).Calc();
+                    info.LoadValue = new CalcLoadTotalAtZone(document:document, zone:zone, loadTotal:z.LoadTotal, parent:this).Calc();
                     zoneLoad.LoadCategory.Add(info);
                 }
 
 
             }
             //全体計算
-            zoneLoad.LoadTotal = new CalcLoadTotalAtZone(document: document, zone: zone, loadTotal: null, calc: this).Calc();
+            zoneLoad.LoadTotal = new CalcLoadTotalAtZone(document: document, zone: zone, loadTotal: null, parent: this).Calc();
             // Appended rather than replaced; in a single-zone run the old entry was removed in
             // GetZones, so no duplicate ID is left for GetChildLoad to find.
             document.ZoneLoads.Add(zoneLoad);
@@ -283,16 +283,16 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
                     switch (zone.RoomLoadTotalCategory)
                     {
                         #region ゾーン方位、屋上コード別
-                        case RoomLoadTotalType.ZONE:
-                            if (loadTotalInfo.LoadTotal == LoadTotalType.ROOMS_ZONE)
+                        case RoomLoadTotalType.All:
+                            if (loadTotalInfo.LoadTotal == LoadTotalType.合計)
                             {
                                 return true;
                             }
                             break;
 
-                        case RoomLoadTotalType.ZONE_DIRECTION:
+                        case RoomLoadTotalType.外皮_内部外気:
                             // [通過方位]が入っているのは方位集計だけ
-                            if (loadTotalInfo.LoadTotal == LoadTotalType.SUM_DIRECTION)
+                            if (loadTotalInfo.LoadTotal == LoadTotalType.内部_外気)
                             {
                                 return true;
                             }
@@ -301,7 +301,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
                             // Inside the switch, continue goes on to the next room rather than out
                             // of the switch, so a room that fails is passed over and the other
                             // rooms are still tested.
-                            if (!(LoadTotalType.WALL_NORTH <= loadTotalInfo.LoadTotal && loadTotalInfo.LoadTotal <= LoadTotalType.WALL_NNW))
+                            if (!(LoadTotalType.外皮N <= loadTotalInfo.LoadTotal && loadTotalInfo.LoadTotal <= LoadTotalType.外皮NNW))
                             {
                                 continue;
                             }
@@ -319,28 +319,28 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
 
                         // Roof-code zones take part in both the roof-zone total and the surface
                         // roof code total.
-                        case RoomLoadTotalType.SURFACEROOF_CD:
-                            if (loadTotalInfo.LoadTotal == LoadTotalType.ROOFS_ZONE)
+                        case RoomLoadTotalType.外皮内部_外気:
+                            if (loadTotalInfo.LoadTotal == LoadTotalType.外皮_内部)
                             {
                                 return true;
                             }
-                            if (loadTotalInfo.LoadTotal == LoadTotalType.SURFACEROOF_CD)
+                            if (loadTotalInfo.LoadTotal == LoadTotalType.外気)
                             {
                                 return true;
                             }
                             break;
 
-                        case RoomLoadTotalType.SURFACEROOF_CD_DIRECTION:
-                            if (loadTotalInfo.LoadTotal == LoadTotalType.ROOFS_ZONE_DIRECTION)
+                        case RoomLoadTotalType.外皮_内部_外気:
+                            if (loadTotalInfo.LoadTotal == LoadTotalType.内部)
                             {
                                 return true;
                             }
-                            if (loadTotalInfo.LoadTotal == LoadTotalType.SURFACEROOF_CD)
+                            if (loadTotalInfo.LoadTotal == LoadTotalType.外気)
                             {
                                 return true;
                             }
                             // [通過方位]が入っているのは方位集計だけ
-                            if (!(LoadTotalType.WALL_NORTH <= loadTotalInfo.LoadTotal && loadTotalInfo.LoadTotal <= LoadTotalType.WALL_NNW))
+                            if (!(LoadTotalType.外皮N <= loadTotalInfo.LoadTotal && loadTotalInfo.LoadTotal <= LoadTotalType.外皮NNW))
                             {
                                 continue;
                             }

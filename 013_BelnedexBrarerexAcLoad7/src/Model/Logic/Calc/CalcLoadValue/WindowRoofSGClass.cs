@@ -1,5 +1,6 @@
-using Belnedex.CommonEntity.Building;
+using static Belnedex.CommonEntity.Building;
 using Belnedex.Brarerex.AcLoad7.Model.Entity;
+using AlriDex.Common;
 using AlriDex.Common.Logging;
 using AlriDex.Common.Logging.Microsoft.Extensions.Logging;
 using System;
@@ -75,11 +76,11 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
                 // 計算用の値をクリア
                 Clear();
 
-                decimal sizeOfB = ToDecimal(windowRoof.SizeOfCalc(WindowRoofSizeType.A));     //開口幅(左[])
-                decimal sizeOfC = ToDecimal(windowRoof.SizeOfCalc(WindowRoofSizeType.B));     //開口幅(中央[])
-                decimal sizeOfD = ToDecimal(windowRoof.SizeOfCalc(WindowRoofSizeType.C));     //開口幅(右[])
+                decimal sizeOfB = ToDecimal(windowRoof.SizeOfCalc(WindowRoofSizeType.bd1));     //開口幅(左[])
+                decimal sizeOfC = ToDecimal(windowRoof.SizeOfCalc(WindowRoofSizeType.b));     //開口幅(中央[])
+                decimal sizeOfD = ToDecimal(windowRoof.SizeOfCalc(WindowRoofSizeType.bd2));     //開口幅(右[])
                 decimal sizeOfH = ToDecimal(windowRoof.SizeOfCalc(WindowRoofSizeType.H));     //開口高さ[]
-                decimal sizeOfHd = ToDecimal(windowRoof.SizeOfCalc(WindowRoofSizeType.h1));   //開口頭高(h1[])
+                decimal sizeOfHd = ToDecimal(windowRoof.SizeOfCalc(WindowRoofSizeType.hd));   //開口頭高(h1[])
                 // Example: widths 300, 1000 and 200 give B=1500, bd1=1200 (without the left part)
                 // and bd2=1300 (without the right part).
                 windowRoof.SizeOfB = sizeOfB + sizeOfC + sizeOfD;
@@ -90,7 +91,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
 
                 // Builds one row for every direction and every time index from TIMEAT_09 to
                 // TIMEAT_16, so the enum values must stay consecutive.
-                for (int direction = (int)DirectionTypes.NORTH; direction <= (int)DirectionTypes.NNW; direction++)
+                for (int direction = (int)DirectionTypes.N; direction <= (int)DirectionTypes.NNW; direction++)
                 {
                     for (int timeIndex = (int)WindowRoofTimeType.TIMEAT_09; timeIndex <= (int)WindowRoofTimeType.TIMEAT_16; timeIndex++)
                     {
@@ -119,14 +120,14 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
 
             switch (direction)
             {
-                case DirectionTypes.SHADE:
+                case DirectionTypes.日影:
                     #region 日影
                     // A shaded face gets no direct sun.
                     sgInfo.SG = 0.00m;
                     #endregion
                     break;
 
-                case DirectionTypes.HORIZONTAL:
+                case DirectionTypes.水平:
                     #region 水平
                     // A horizontal face counts as fully sunlit (SG 1).
                     sgInfo.SG = INSIDETYPE_IN;
@@ -159,8 +160,8 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
                     }
                     else
                     {
-                        sgInfo.TanTheta = document.GetSunLooksAngleValue(SeasonType.SUMMER, direction, ApparentSunAngleType.APPARENT_SUN_ALTITUDE, timeIndex);
-                        sgInfo.TanGamma = document.GetSunLooksAngleValue(SeasonType.SUMMER, direction, ApparentSunAngleType.APPARENT_SUN_AZINUTH, timeIndex);
+                        sgInfo.TanTheta = document.GetSunLooksAngleValue(SeasonType.夏期, direction, ApparentSunAngleType.高度, timeIndex);
+                        sgInfo.TanGamma = document.GetSunLooksAngleValue(SeasonType.夏期, direction, ApparentSunAngleType.方位角, timeIndex);
 
 
                         if (windowRoof.IsWindowRoof)
@@ -210,9 +211,9 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
                     {
                         //東方
 
-                        if (windowRoof.IsSize(WindowRoofSizeType.D))
+                        if (windowRoof.IsSize(WindowRoofSizeType.v1))
                         {
-                            decimal SizeOfD = ToDecimal(windowRoof.SizeOfCalc(WindowRoofSizeType.D));
+                            decimal SizeOfD = ToDecimal(windowRoof.SizeOfCalc(WindowRoofSizeType.v1));
 
                             if (SizeOfD != 0.00m)
                             {
@@ -233,9 +234,9 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
                     else
                     {
                         //西方
-                        if (windowRoof.IsSize(WindowRoofSizeType.E))
+                        if (windowRoof.IsSize(WindowRoofSizeType.v2))
                         {
-                            decimal SizeOfE = ToDecimal(windowRoof.SizeOfCalc(WindowRoofSizeType.E));
+                            decimal SizeOfE = ToDecimal(windowRoof.SizeOfCalc(WindowRoofSizeType.v2));
                             if (SizeOfE != 0.00m)
                             {
                                 decimal SizeOfTanGamma = Math.Abs(ToDecimal(calcSG.TanGamma));
@@ -256,7 +257,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
                     if (V_TanGamma.HasValue)
                     {
                         #region 値が入っていたら計算して収める
-                        decimal SizeOfB = ToDecimal(windowRoof.SizeOfCalc(WindowRoofSizeType.B));
+                        decimal SizeOfB = ToDecimal(windowRoof.SizeOfCalc(WindowRoofSizeType.b));
 
                         if (SizeOfB != 0.00m)
                         {
@@ -380,7 +381,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
             }
 
             // swcSG is the divisor below; values of 0 or less give SG 0.
-            decimal swcSG = ToDecimal(windowRoof.SizeOfCalc(WindowRoofSizeType.SG));
+            decimal swcSG = ToDecimal(windowRoof.SizeOfCalc(WindowRoofSizeType.lLouver));
 
             if (swcSG <= 0.00m)
             {
@@ -390,8 +391,8 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
                 #endregion
             }
 
-            decimal swcW = ToDecimal(windowRoof.SizeOfCalc(WindowRoofSizeType.W));                 //開口奥行き
-            decimal swcX = ToDecimal(windowRoof.SizeOfCalc(WindowRoofSizeType.X));                 //ルーバ天井
+            decimal swcW = ToDecimal(windowRoof.SizeOfCalc(WindowRoofSizeType.wLouver));                 //開口奥行き
+            decimal swcX = ToDecimal(windowRoof.SizeOfCalc(WindowRoofSizeType.dLouver));                 //ルーバ天井
 
             decimal tanGamma = Math.Abs(ToDecimal(calcSG.TanGamma));                          //方位角タンジェント
 

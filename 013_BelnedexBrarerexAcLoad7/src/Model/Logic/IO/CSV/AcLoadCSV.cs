@@ -6,7 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using Belnedex.CommonEntity.Building;
+using static Belnedex.CommonEntity.Building;
 using Belnedex.Brarerex.AcLoad7.Common;
 using Belnedex.Brarerex.AcLoad7.Model;
 using Belnedex.Brarerex.AcLoad7.Model.Entity;
@@ -250,7 +250,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.CSV
             if (zone == null) return directions;
 
             //「室毎の負荷を集計する」または「結果表示しない」場合は外皮方位は設定しない
-            if (zone.RoomLoadTotalCategory == RoomLoadTotalType.Individual || zone.RoomLoadTotalCategory == RoomLoadTotalType.None)
+            if (zone.RoomLoadTotalCategory == RoomLoadTotalType.All || zone.RoomLoadTotalCategory == RoomLoadTotalType.外皮内部_外気)
             {
                 return directions;
             }
@@ -557,13 +557,13 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.CSV
             // which string.Join writes as an empty field.
             switch (room.AirconCalcType)
             {
-                case AirconCalcType.Human:
+                case AirconCalcType.冷暖房負荷:
                     record[(int)RoomItems.計算区分] = "1";
                     break;
-                case AirconCalcType.Office:
+                case AirconCalcType.冷房負荷のみ:
                     record[(int)RoomItems.計算区分] = "2";
                     break;
-                case AirconCalcType.Custom:
+                case AirconCalcType.暖房負荷のみ:
                     record[(int)RoomItems.計算区分] = "3";
                     break;
             }
@@ -605,7 +605,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.CSV
             {
                 // Only wall structures with the winter calculation flag set add to the winter
                 // draft volume. A null volume adds nothing, so a room with none gives 0.
-                if (roomStructure.StructureType == ComponentTypes.Wall &&
+                if (roomStructure.StructureType == ComponentTypes.外壁 &&
                     roomStructure.WinterCalcCategory == true)
                 {
                     if (roomStructure.WinterAirVolume != null)
@@ -643,7 +643,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.CSV
             }
             foreach (var surface in roomLoad.LoadTotal.GlassSurfaceLoad)
             {
-                var target = getTargetOfAggregation(surface.Direction, ComponentTypes.Wall);
+                var target = getTargetOfAggregation(surface.Direction, ComponentTypes.外壁);
                 addLoad(target, surface.LoadValue);
             }
             addLoad(innerLoad, roomLoad.LoadTotal.LightingLoad);
@@ -763,11 +763,11 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.CSV
         /// <param name="direction"></param>
         /// <param name="type"></param>
         /// <returns></returns>
-        private LoadValue getTargetOfOuter(DirectionTypes direction, ComponentTypes type = ComponentTypes.Wall)
+        private LoadValue getTargetOfOuter(DirectionTypes direction, ComponentTypes type = ComponentTypes.外壁)
         {
             // Only component types from Wall to Wall + 3 that face one of the chosen orientations
             // count as envelope load; everything else goes to the internal load.
-            if (type >= ComponentTypes.Wall && type <= ComponentTypes.Wall + 3 && outerLoads.ContainsKey(direction))
+            if (type >= ComponentTypes.外壁 && type <= ComponentTypes.外壁 + 3 && outerLoads.ContainsKey(direction))
             {
                 if (outerLoads[direction] == null)
                 {
@@ -786,7 +786,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.CSV
         /// <param name="direction"></param>
         /// <param name="type"></param>
         /// <returns></returns>
-        private LoadValue getTargetOfAggregation(DirectionTypes direction, ComponentTypes type = ComponentTypes.Wall)
+        private LoadValue getTargetOfAggregation(DirectionTypes direction, ComponentTypes type = ComponentTypes.外壁)
         {
             var load = getTargetOfOuter(direction, type);
             if (load != null) return load;

@@ -10,7 +10,6 @@ using Belnedex.Brarerex.AcLoad7.Presentation.Content.Progress;
 
 using Belnedex.Brarerex.AcLoad7.Model;
 using Belnedex.Brarerex.AcLoad7.Model.Logic.Calc;
-using Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.Heat;
 
 using Belnedex.Brarerex.AcLoad7.Common;
 
@@ -59,7 +58,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.CSV
                 backgroundWorker.ReportProgress("負荷計算中...", true);
                 // With no calculated loads, the document data is rebuilt before export so the CSV
                 // reflects current results.
-                BindManager.Get("").SetDocData(ProsessMode.RetryLoad, null);
+                BindManager.Get("").SetDocData(ProsessMode.Calc, null);
             }
 
             // 中断反映

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-using Belnedex.CommonEntity.Building;
+using static Belnedex.CommonEntity.Building;
 
 namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.CSV
 {

@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using Belnedex.CommonEntity;
-using Belnedex.CommonEntity.Building;
+using static Belnedex.CommonEntity.Building;
 using Belnedex.Brarerex.AcLoad7.Common;
 using Belnedex.Brarerex.AcLoad7.Presentation.Content;
 using Belnedex.Brarerex.AcLoad7.Presentation.Content.Progress;
@@ -188,7 +188,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Import
                         // Any non-empty legacy construction name moves into the "other" text field
                         // and the structure type is set to RawConcrete, so the old text is kept
                         // rather than mapped to a type.
-                        impDoc.BuildingInfo.BuildingStructureType = BuildingStructureTypes.RawConcrete;
+                        impDoc.BuildingInfo.BuildingStructureType = BuildingStructureTypes.その他;
                         impDoc.BuildingInfo.BuildingStructureOther = impDoc.BuildingInfo.Construction;
                     }
 
@@ -215,8 +215,8 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Import
                         // 冷房期間は0時の項目のみ残し、1時の項目を追加しておく
                         impDoc.OutdoorConditionsByTime = new List<OutdoorConditionByTime>(
                                 impDoc.OutdoorConditionsByTime.FindAll(
-                                    x => x.Season == SeasonType.Heating
-                                    || (x.Season == SeasonType.Cooling && x.TimeIndex == 0)));
+                                    x => x.Season == SeasonType.冬期
+                                    || (x.Season == SeasonType.夏期 && x.TimeIndex == 0)));
 
                         impDoc.OutdoorConditionsByTime.ForEach(x => {
                             x.ID = -1;
@@ -224,7 +224,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Import
                         // Only the cooling row at TimeIndex 0 survives the filter above. An empty
                         // cooling row at TimeIndex 1 is appended, so direct input always has
                         // exactly two cooling rows plus all heating rows.
-                        impDoc.OutdoorConditionsByTime.Add(new OutdoorConditionByTime() { ID = -1, Season = SeasonType.Cooling, TimeIndex = 1 });
+                        impDoc.OutdoorConditionsByTime.Add(new OutdoorConditionByTime() { ID = -1, Season = SeasonType.夏期, TimeIndex = 1 });
                     }
 
                     // ガラス透過日射熱取得地区の変換
@@ -311,14 +311,14 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Import
                             impDoc.EtdDistrict.ID = -1;
                             // ETDの直接入力は、直接入力の有孔ブロック以外
                             impDoc.Etds = new List<Etd>(
-                                    impDoc.Etds.FindAll(x => x.WallType != ETDWallType.Blowker));
+                                    impDoc.Etds.FindAll(x => x.WallType != ETDWallType.有孔ブロック));
                             impDoc.Etds.ForEach(x => { x.DistrictID = -1; });
                         }
                     }
                     else
                     { // ETD地区名が「直接入力」の場合は、有孔ブロック以外の直接入力
                         impDoc.Etds = new List<Etd>(
-                                impDoc.Etds.FindAll(x => x.WallType != ETDWallType.Blowker));
+                                impDoc.Etds.FindAll(x => x.WallType != ETDWallType.有孔ブロック));
                     }
 
                     //地中温度地区の変換
@@ -354,7 +354,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Import
 
                     // 窓ガラスID「_PL」の変更
                     foreach (var structure in impDoc.WallContainer.Items.Where(
-                            glassItem => glassItem.StructureKind == ComponentTypes.Glass &&
+                            glassItem => glassItem.StructureKind == ComponentTypes.窓ガラス &&
                             !string.IsNullOrEmpty(glassItem.GlassID) && glassItem.GlassID.Contains("_PL")))
                     {
                         structure.GlassID = structure.GlassID.Replace("_PL", "_WP");
@@ -364,7 +364,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Import
                     }
                     // 窓ガラスID「_AP」の変更
                     foreach (var structure in impDoc.WallContainer.Items.Where(
-                            glassItem => glassItem.StructureKind == ComponentTypes.Glass &&
+                            glassItem => glassItem.StructureKind == ComponentTypes.窓ガラス &&
                             !string.IsNullOrEmpty(glassItem.GlassID) && glassItem.GlassID.Contains("_AP")))
                     {
                         structure.GlassID = structure.GlassID.Replace("_AP", "_MP");
@@ -372,7 +372,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Import
                     }
                     // 窓ガラスID「_AL」の変更
                     foreach (var structure in impDoc.WallContainer.Items.Where(
-                            glassItem => glassItem.StructureKind == ComponentTypes.Glass &&
+                            glassItem => glassItem.StructureKind == ComponentTypes.窓ガラス &&
                             !string.IsNullOrEmpty(glassItem.GlassID) && glassItem.GlassID.Contains("_AL")))
                     {
                         structure.GlassID = structure.GlassID.Replace("_AL", "_ME");
@@ -380,7 +380,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Import
                     }
                     // その他のLowεガラスの名称を修正する
                     foreach (var wr in impDoc.WallContainer.Items.Where(
-                            glassItem => glassItem.StructureKind == ComponentTypes.Glass &&
+                            glassItem => glassItem.StructureKind == ComponentTypes.窓ガラス &&
                             !string.IsNullOrEmpty(glassItem.GlassName) && glassItem.GlassName.Contains("Lowε")))
                     {
                         wr.GlassName = wr.GlassName.Replace("Lowε", "Low-E" + Constant.ZenkakuSpace);
@@ -390,7 +390,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Import
                     // The Where predicate writes glassID through out. Because LINQ evaluates
                     // lazily, the value the loop body sees belongs to the current item.
                     foreach (var glass in impDoc.WallContainer.Items.Where(
-                            glassItem => glassItem.StructureKind == ComponentTypes.Glass &&
+                            glassItem => glassItem.StructureKind == ComponentTypes.窓ガラス &&
                             !string.IsNullOrEmpty(glassItem.GlassID) &&
                             int.TryParse(glassItem.GlassID, out glassID)))
                     {
@@ -415,9 +415,9 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Import
                     // Blowker is no longer accepted as a wall ETD type on imported structures, so
                     // each one becomes Concrete. This matches the Blowker filter applied to the
                     // ETD rows above.
-                    foreach (var structure in impDoc.WallContainer.Items.Where(structure => structure.ETDWallType == ETDWallType.Blowker))
+                    foreach (var structure in impDoc.WallContainer.Items.Where(structure => structure.ETDWallType == ETDWallType.有孔ブロック))
                     {
-                        structure.ETDWallType = ETDWallType.Concrete;
+                        structure.ETDWallType = ETDWallType.コンクリート;
                     }
 
                     // 加湿の設定を初期化する
@@ -690,7 +690,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Import
                 //負荷表系統欄用に系統データを展開する
                 ZoneRegist.CopyRoomRegist();
 
-                BM.SetDocData(ProsessMode.Edit, BM.FilePath);
+                BM.SetDocData(ProsessMode.Import, BM.FilePath);
                 result = true;
 
                 progress.ReportProgress("インポート完了", 100.0, true);
@@ -896,7 +896,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Import
         /// <param name="impDoc">データ</param>
         private static void getImportGlasses(AlmDocument impDoc)
         {
-            impGlasses = new List<Glass>();
+            impGlasses = new List<Model.Entity.Glass>();
 
             // Glasses are de-duplicated by ID, not by name. Any glass whose ID is already in the
             // document is dropped from the import, and the existing glass is used instead.
@@ -997,7 +997,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Import
                     impStructure.ID = impStructuresID[oldID];
 
                     // 窓ガラスの場合はガラスIDのチェック
-                    if (impStructure.StructureKind == ComponentTypes.Glass)
+                    if (impStructure.StructureKind == ComponentTypes.窓ガラス)
                     {
                         // GlassID "0" means no glass is selected. Any other ID is kept only if a
                         // glass with that ID exists, in the document or among the imported
@@ -1066,29 +1066,29 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Import
                 structureMaterial.WallID *= -1;
             }
 
-            if (gs.Glass.NameListItemSource.FindAll(x => x.ID > 0).Count() + importCount[ComponentTypes.Glass] > Constant.MaxStructureCount)
+            if (gs.Glass.NameListItemSource.FindAll(x => x.ID > 0).Count() + importCount[ComponentTypes.窓ガラス] > Constant.MaxStructureCount)
                 overItems.Add("【窓ガラス】");
 
             int wallCount =
-                gs.Outer.NameListItemSource.FindAll(x => x.ID > 0).Count() + importCount[ComponentTypes.Wall];
+                gs.Outer.NameListItemSource.FindAll(x => x.ID > 0).Count() + importCount[ComponentTypes.外壁];
             if (wallCount > Constant.MaxStructureCount) overItems.Add("【外壁】");
             int roofCount =
-                gs.Roof.NameListItemSource.FindAll(x => x.ID > 0).Count() + importCount[ComponentTypes.Roof];
+                gs.Roof.NameListItemSource.FindAll(x => x.ID > 0).Count() + importCount[ComponentTypes.屋根];
             if (roofCount > Constant.MaxStructureCount) overItems.Add("【屋根】");
             int pilotiCount =
-                gs.Piloti.NameListItemSource.FindAll(x => x.ID > 0).Count() + importCount[ComponentTypes.Piloti];
+                gs.Piloti.NameListItemSource.FindAll(x => x.ID > 0).Count() + importCount[ComponentTypes.ピロティ床];
             if (pilotiCount > Constant.MaxStructureCount) overItems.Add("【ピロティ床】");
             int innerCount =
-                gs.Inner.NameListItemSource.FindAll(x => x.ID > 0).Count() + importCount[ComponentTypes.Inner];
+                gs.Inner.NameListItemSource.FindAll(x => x.ID > 0).Count() + importCount[ComponentTypes.内壁];
             if (innerCount > Constant.MaxStructureCount) overItems.Add("【内壁】");
             int ceilingFloorCount =
-                gs.CeilingOrFloor.NameListItemSource.FindAll(x => x.ID > 0).Count() + importCount[ComponentTypes.CeilingFloor];
+                gs.CeilingOrFloor.NameListItemSource.FindAll(x => x.ID > 0).Count() + importCount[ComponentTypes.天井_床];
             if (ceilingFloorCount > Constant.MaxStructureCount) overItems.Add("【天井・床】");
             int groundWallCount =
-                gs.GroundWall.NameListItemSource.FindAll(x => x.ID > 0).Count() + importCount[ComponentTypes.GroundWall];
+                gs.GroundWall.NameListItemSource.FindAll(x => x.ID > 0).Count() + importCount[ComponentTypes.地中壁];
             if (groundWallCount > Constant.MaxStructureCount) overItems.Add("【地中壁】");
             int groundFloorCount =
-                gs.GroundFloor.NameListItemSource.FindAll(x => x.ID > 0).Count() + importCount[ComponentTypes.GroundFloor];
+                gs.GroundFloor.NameListItemSource.FindAll(x => x.ID > 0).Count() + importCount[ComponentTypes.土間床];
             if (groundFloorCount > Constant.MaxStructureCount) overItems.Add("【土間床】");
         }
 
@@ -1187,7 +1187,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Import
         private static bool getImportZone(AlmDocument impDoc)
         {
             impZonesID = new Dictionary<int, int>();
-            impZones = new List<Zone>();
+            impZones = new List<Model.Entity.Zone>();
             // The hierarchy check fills impZonesID and impZones. A false result means the import
             // is rejected and the user has already been told why.
             if (!chkImportZone(impDoc.Zones)) return false;
@@ -1216,7 +1216,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Import
         /// </summary>
         /// <param name="zones">インポートした系統リスト</param>
         /// <param name="parentID">自分の親系統ID</param>
-        private static bool chkImportZone(List<Zone> zones, int parentID = 1)
+        private static bool chkImportZone(List<Model.Entity.Zone> zones, int parentID = 1)
         {
             if (zones.Count <= 1)
             {
@@ -1291,7 +1291,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Import
         /// <param name="zones">比較対象系統リスト</param>
         /// <param name="zoneID">取得先ID</param>
         /// <returns>系統名</returns>
-        private static string zoneNames(List<Zone> zones, int zoneID)
+        private static string zoneNames(List<Model.Entity.Zone> zones, int zoneID)
         {
             // The path stops at the top level (ID 1) or at a missing parent. For example, if zone
             // 7 "B" has parent 4 "A" and zone 4 has parent 1, the result is "A\tB".
@@ -1313,12 +1313,12 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Import
         /// <param name="zones">比較対象系統リスト</param>
         /// <param name="ID">追加系統ID</param>
         /// <param name="parentID">追加親系統ID</param>
-        private static void addZone(List<Zone> zones, int ID, int parentID = 1)
+        private static void addZone(List<Model.Entity.Zone> zones, int ID, int parentID = 1)
         {
             var data = zones.Find(x => x.ID == ID);
             // Only these fields are copied. The new zone takes the given parent, and its imported
             // ID is replaced with a freshly issued one below.
-            var zone = new Zone
+            var zone = new Model.Entity.Zone
             {
                 Uid = data.Uid,
                 ID = data.ID,
@@ -1592,7 +1592,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Import
         private static List<NonAirconRoomDc> impNonAirconNextRoomTemps;
 
         /// <summary>追加分の窓ガラスデータ</summary>
-        private static List<Glass> impGlasses;
+        private static List<Model.Entity.Glass> impGlasses;
 
         /// <summary>追加分の構造体材料データ</summary>
         private static List<Material> impMaterials;
@@ -1622,7 +1622,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Import
         private static Dictionary<int, int> impZonesID;
 
         /// <summary>追加分の系統データリスト</summary>
-        private static List<Zone> impZones;
+        private static List<Model.Entity.Zone> impZones;
 
         /// <summary>登録可能数を超えたデータの一覧</summary>
         private static List<string> overItems = new List<string>();

@@ -126,7 +126,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
 
                 // Recalculation runs before the page counts are reset, so the reports are built
                 // from current data.
-                BindManager.Get().SetDocData(ProsessMode.Normal);
+                BindManager.Get().SetDocData(ProsessMode.Calc);
             }
 
             // PageCounts is reset per run because createFile adds each book's counts to it. Sheet
@@ -343,8 +343,8 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                     dynamic Sheet1 = obj.Sheet(Sheet, Count);
                     string aSheetName = Sheet1.Name;
                     // 目次シートまたは表紙シートを見つけたらその位置をコピー先とする
-                    if (aSheetName.Contains(Constant.ExcelSheetName(ExcelSheet.ClauseSheet))
-                        || aSheetName.Contains(Constant.ExcelSheetName(ExcelSheet.CoverSheet)))
+                    if (aSheetName.Contains(Constant.ExcelSheetName(ExcelSheet.目次))
+                        || aSheetName.Contains(Constant.ExcelSheetName(ExcelSheet.表紙)))
                     {
                         SrcIdx = Count;
                         break;

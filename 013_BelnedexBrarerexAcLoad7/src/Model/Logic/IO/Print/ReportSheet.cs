@@ -1,6 +1,6 @@
 using Aspose.Cells;
 using Belnedex.ExBook.AS;
-using Belnedex.ExBook.AS.ExSheet;
+using static Belnedex.ExBook.AS.ExSheet;
 using AlriDex.Common.Logging;
 using Belnedex.Brarerex.AcLoad7.Common;
 using Belnedex.Brarerex.AcLoad7.Model.Entity;

@@ -60,7 +60,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
         {
             // The sheet name is resolved once here; UpdateSheet appends 2, 3, … to it when the
             // output spills onto extra sheets.
-            _sheetName = Constant.ExcelSheetName(ExcelSheet.ReportSheetAggregateList);
+            _sheetName = Constant.ExcelSheetName(ExcelSheet.熱負荷集計);
             // A null list means every zone is printed; a non-null list, even an empty one,
             // restricts output to the zone IDs it contains.
             this.outputZones = outputZones;
@@ -130,9 +130,9 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                     foreach (var subZone in BM.DocData.Zones.FindAll(x => x.ParentID == zone.ID))//子ゾーンを取出す
                     {
                         //ページが変わった場合は次のシートに出力する
-                        queryAddPage(copySheet, ref sheet, zone, LoadTotalType.SummerMax, ref cellOffsetRow, pageCnt, ref pageNum);
+                        queryAddPage(copySheet, ref sheet, zone, LoadTotalType.合計, ref cellOffsetRow, pageCnt, ref pageNum);
                         var subZoneLoad = BM.DocData.ReadZoneLoad(subZone.ID).LoadTotal;
-                        updateSheetSubZoneLoad(sheet, subZone.Name, subZoneLoad, LoadTotalType.SummerMax, cellOffsetRow); //Excelのシートに出力する
+                        updateSheetSubZoneLoad(sheet, subZone.Name, subZoneLoad, LoadTotalType.合計, cellOffsetRow); //Excelのシートに出力する
                         // Advancing after the write is what lets the next queryAddPage call detect
                         // the end of the block.
                         cellOffsetRow++;
@@ -155,7 +155,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                         // The category layout is used only when at least one category besides
                         // SummerMax is present; a zone whose categories are all SummerMax falls
                         // through to the plain room list below.
-                        if (zoneResult.LoadCategory.Exists(x => x.LoadTotalCategory != LoadTotalType.SummerMax))
+                        if (zoneResult.LoadCategory.Exists(x => x.LoadTotalCategory != LoadTotalType.合計))
                         {
                             //外気処理するしないでページ数の計算を行う
                             if (isPrintOutdoorAirLoad)
@@ -167,7 +167,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                             }
                             else
                             {
-                                pageCnt = (zoneResult.LoadCategory.Where(x => x.LoadTotalCategory != LoadTotalType.NotOutdoorAirMax).ToList().Count + (endRow - startRow)) / (endRow - startRow + 1);
+                                pageCnt = (zoneResult.LoadCategory.Where(x => x.LoadTotalCategory != LoadTotalType.外気).ToList().Count + (endRow - startRow)) / (endRow - startRow + 1);
                             }
                             
                             pageNum = 1;
@@ -176,9 +176,9 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                             {
                                 // The same filter as the page count above; the two must stay in
                                 // step or the [page/count] header will be wrong.
-                                if (isPrintOutdoorAirLoad || category.LoadTotalCategory != LoadTotalType.NotOutdoorAirMax)
+                                if (isPrintOutdoorAirLoad || category.LoadTotalCategory != LoadTotalType.外気)
                                 {
-                                    queryAddPage(copySheet, ref sheet, zone, LoadTotalType.SummerMax, ref cellOffsetRow, pageCnt, ref pageNum);
+                                    queryAddPage(copySheet, ref sheet, zone, LoadTotalType.合計, ref cellOffsetRow, pageCnt, ref pageNum);
                                     // A null zone name makes updateSheetSubZoneLoad label the row
                                     // as a zone category instead of a child zone.
                                     updateSheetSubZoneLoad(sheet, null, category.LoadValue, category.LoadTotalCategory, cellOffsetRow);
@@ -202,7 +202,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
 
                             foreach (var category in zoneResult.LoadCategory)
                             {
-                                if (isPrintOutdoorAirLoad || category.LoadTotalCategory != LoadTotalType.NotOutdoorAirMax)
+                                if (isPrintOutdoorAirLoad || category.LoadTotalCategory != LoadTotalType.外気)
                                 {
                                     var roomCnt = 0;
                                     // Rooms are counted per copy (RoomCount), not per record,
@@ -290,9 +290,9 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                                 // carrying the single-room load.
                                 for (var repeat = 1; repeat <= (room.RoomCount ?? 0); repeat++)
                                 {
-                                    queryAddPage(copySheet, ref sheet, zone, LoadTotalType.SummerMax, ref cellOffsetRow, pageCnt, ref pageNum);
+                                    queryAddPage(copySheet, ref sheet, zone, LoadTotalType.合計, ref cellOffsetRow, pageCnt, ref pageNum);
                                     var roomLoad = BM.DocData.ReadRoomLoad(room.ID).LoadTotal;
-                                    updateSheetSubRoomLoad(sheet, room, roomLoad, cellOffsetRow, LoadTotalType.SummerMax);//各室Excelのシートに出力する
+                                    updateSheetSubRoomLoad(sheet, room, roomLoad, cellOffsetRow, LoadTotalType.合計);//各室Excelのシートに出力する
                                     cellOffsetRow++;
                                 }
                                 isExists = true;
@@ -414,16 +414,16 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
             LoadValue loadIndoor = load.IndoorLoad;
             // Indoor values for a NotOutdoorAirMax category row are written as they are, without
             // ToDecimal; every other row is converted.
-            bool isNotRate = (zoneName == null && loadtotalType == LoadTotalType.NotOutdoorAirMax);//出力値の判定
+            bool isNotRate = (zoneName == null && loadtotalType == LoadTotalType.外気);//出力値の判定
             // The three heat types map onto the four time columns by array index, so each cell
             // array must list its columns in the same order as xlCalcTime.
             var xlCellSH = new Dictionary<HeatType, xlCell[]>()
             {
-                { HeatType.SH, new xlCell[]{ xlCell.冷_室内SH_9, xlCell.冷_室内SH_12, xlCell.冷_室内SH_14, xlCell.冷_室内SH_16 } },
-                { HeatType.LH, new xlCell[]{ xlCell.冷_室内LH_9, xlCell.冷_室内LH_12, xlCell.冷_室内LH_14, xlCell.冷_室内LH_16 } },
-                { HeatType.TH, new xlCell[]{ xlCell.冷_室内TH_9, xlCell.冷_室内TH_12, xlCell.冷_室内TH_14, xlCell.冷_室内TH_16 } },
+                { HeatType.顕熱, new xlCell[]{ xlCell.冷_室内SH_9, xlCell.冷_室内SH_12, xlCell.冷_室内SH_14, xlCell.冷_室内SH_16 } },
+                { HeatType.潜熱, new xlCell[]{ xlCell.冷_室内LH_9, xlCell.冷_室内LH_12, xlCell.冷_室内LH_14, xlCell.冷_室内LH_16 } },
+                { HeatType.全熱, new xlCell[]{ xlCell.冷_室内TH_9, xlCell.冷_室内TH_12, xlCell.冷_室内TH_14, xlCell.冷_室内TH_16 } },
             };
-            var xlCalcTime = new CalcTimeType[] { CalcTimeType.AM9, CalcTimeType.PM12, CalcTimeType.PM2, CalcTimeType.PM4 };
+            var xlCalcTime = new CalcTimeType[] { CalcTimeType.夏期_9, CalcTimeType.夏期_12, CalcTimeType.夏期_14, CalcTimeType.夏期_16 };
             foreach (var kvpair in xlCellSH)
             {
                 HeatType heatType = kvpair.Key;
@@ -439,7 +439,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                 }
             }
             {
-                var value = loadIndoor.Value(HeatType.TH, CalcTimeType.HeatingPMMax);
+                var value = loadIndoor.Value(HeatType.全熱, CalcTimeType.冬期);
                 if (!isNotRate)
                 {
                     value = value.ToDecimal();
@@ -456,14 +456,14 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                     //合計負荷
                     LoadValue loadTotal = load.Total;
                     //出力値の判定
-                    isNotRate = (zoneName == null && !(loadtotalType == LoadTotalType.SummerMax || loadtotalType == LoadTotalType.WinterMax || loadtotalType == LoadTotalType.NotOutdoorAirMax));
+                    isNotRate = (zoneName == null && !(loadtotalType == LoadTotalType.合計 || loadtotalType == LoadTotalType.合計 || loadtotalType == LoadTotalType.外気));
                     xlCellSH = new Dictionary<HeatType, xlCell[]>()
                     {
-                        { HeatType.LH, new xlCell[]{ xlCell.冷_外気LH_9, xlCell.冷_外気LH_12, xlCell.冷_外気LH_14, xlCell.冷_外気LH_16 } },
-                        { HeatType.SH, new xlCell[]{ xlCell.冷_外気SH_9, xlCell.冷_外気SH_12, xlCell.冷_外気SH_14, xlCell.冷_外気SH_16 } },
-                        { HeatType.TH, new xlCell[]{ xlCell.冷_外気TH_9, xlCell.冷_外気TH_12, xlCell.冷_外気TH_14, xlCell.冷_外気TH_16 } },
+                        { HeatType.潜熱, new xlCell[]{ xlCell.冷_外気LH_9, xlCell.冷_外気LH_12, xlCell.冷_外気LH_14, xlCell.冷_外気LH_16 } },
+                        { HeatType.顕熱, new xlCell[]{ xlCell.冷_外気SH_9, xlCell.冷_外気SH_12, xlCell.冷_外気SH_14, xlCell.冷_外気SH_16 } },
+                        { HeatType.全熱, new xlCell[]{ xlCell.冷_外気TH_9, xlCell.冷_外気TH_12, xlCell.冷_外気TH_14, xlCell.冷_外気TH_16 } },
                     };
-                    xlCalcTime = new CalcTimeType[] { CalcTimeType.AM9, CalcTimeType.PM12, CalcTimeType.PM2, CalcTimeType.PM4 };
+                    xlCalcTime = new CalcTimeType[] { CalcTimeType.夏期_9, CalcTimeType.夏期_12, CalcTimeType.夏期_14, CalcTimeType.夏期_16 };
                     foreach (var kvpair in xlCellSH)
                     {
                         HeatType heatType = kvpair.Key;
@@ -480,12 +480,12 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                     }
                     // The total cooling columns are written as they are, without ToDecimal, unlike
                     // the total heating column below.
-                    sheet.SetValue((int)xlCell.冷_合計TH_9, cellOffsetRow, 0, loadTotal.Value(HeatType.TH, CalcTimeType.AM9));
-                    sheet.SetValue((int)xlCell.冷_合計TH_12, cellOffsetRow, 0, loadTotal.Value(HeatType.TH, CalcTimeType.PM12));
-                    sheet.SetValue((int)xlCell.冷_合計TH_14, cellOffsetRow, 0, loadTotal.Value(HeatType.TH, CalcTimeType.PM2));
-                    sheet.SetValue((int)xlCell.冷_合計TH_16, cellOffsetRow, 0, loadTotal.Value(HeatType.TH, CalcTimeType.PM4));
+                    sheet.SetValue((int)xlCell.冷_合計TH_9, cellOffsetRow, 0, loadTotal.Value(HeatType.全熱, CalcTimeType.夏期_9));
+                    sheet.SetValue((int)xlCell.冷_合計TH_12, cellOffsetRow, 0, loadTotal.Value(HeatType.全熱, CalcTimeType.夏期_12));
+                    sheet.SetValue((int)xlCell.冷_合計TH_14, cellOffsetRow, 0, loadTotal.Value(HeatType.全熱, CalcTimeType.夏期_14));
+                    sheet.SetValue((int)xlCell.冷_合計TH_16, cellOffsetRow, 0, loadTotal.Value(HeatType.全熱, CalcTimeType.夏期_16));
                     {
-                        var value = loadOutdoorAir.Value(HeatType.TH, CalcTimeType.HeatingPMMax);
+                        var value = loadOutdoorAir.Value(HeatType.全熱, CalcTimeType.冬期);
                         if (!isNotRate)
                         {
                             value = value.ToDecimal();
@@ -501,22 +501,22 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                         var ulineOffset = (int)xlCell.冷_合計TH_9 + (int)timeType;
                         SetULine(sheet, ulineOffset, cellOffsetRow);
 
-                        sheet.SetValue((int)xlCell.冷_単位負荷, cellOffsetRow, 0, load.TotalUnit(HeatType.TH, timeType).ToDecimal());
+                        sheet.SetValue((int)xlCell.冷_単位負荷, cellOffsetRow, 0, load.TotalUnit(HeatType.全熱, timeType).ToDecimal());
                         {
                             //室内顕熱とOA顕熱の合算
-                            var SensibleHeat = loadIndoor.Value(HeatType.SH, timeType).ToDecimal() + loadOutdoorAir.Value(HeatType.SH, timeType).ToDecimal();
-                            sheet.SetValue((int)xlCell.冷_顕熱比, cellOffsetRow, 0, loadTotal.SHRatio(SensibleHeat, loadTotal.Value(HeatType.TH, timeType)));
-                            sheet.SetValue((int)xlCell.暖_合計TH, cellOffsetRow, 0, loadTotal.Value(HeatType.TH, CalcTimeType.HeatingPMMax).ToDecimal());
-                            sheet.SetValue((int)xlCell.暖_単位負荷, cellOffsetRow, 0, load.TotalUnit(HeatType.TH, CalcTimeType.HeatingPMMax).ToDecimal());
+                            var SensibleHeat = loadIndoor.Value(HeatType.顕熱, timeType).ToDecimal() + loadOutdoorAir.Value(HeatType.顕熱, timeType).ToDecimal();
+                            sheet.SetValue((int)xlCell.冷_顕熱比, cellOffsetRow, 0, loadTotal.SHRatio(SensibleHeat, loadTotal.Value(HeatType.全熱, timeType)));
+                            sheet.SetValue((int)xlCell.暖_合計TH, cellOffsetRow, 0, loadTotal.Value(HeatType.全熱, CalcTimeType.冬期).ToDecimal());
+                            sheet.SetValue((int)xlCell.暖_単位負荷, cellOffsetRow, 0, load.TotalUnit(HeatType.全熱, CalcTimeType.冬期).ToDecimal());
                         }
                     }
                 }
                 else
                 {
-                    sheet.SetValue((int)xlCell.冷_合計TH_9, cellOffsetRow, 0, loadIndoor.Value(HeatType.TH, CalcTimeType.AM9).ToDecimal());
-                    sheet.SetValue((int)xlCell.冷_合計TH_12, cellOffsetRow, 0, loadIndoor.Value(HeatType.TH, CalcTimeType.PM12).ToDecimal());
-                    sheet.SetValue((int)xlCell.冷_合計TH_14, cellOffsetRow, 0, loadIndoor.Value(HeatType.TH, CalcTimeType.PM2).ToDecimal());
-                    sheet.SetValue((int)xlCell.冷_合計TH_16, cellOffsetRow, 0, loadIndoor.Value(HeatType.TH, CalcTimeType.PM4).ToDecimal());
+                    sheet.SetValue((int)xlCell.冷_合計TH_9, cellOffsetRow, 0, loadIndoor.Value(HeatType.全熱, CalcTimeType.夏期_9).ToDecimal());
+                    sheet.SetValue((int)xlCell.冷_合計TH_12, cellOffsetRow, 0, loadIndoor.Value(HeatType.全熱, CalcTimeType.夏期_12).ToDecimal());
+                    sheet.SetValue((int)xlCell.冷_合計TH_14, cellOffsetRow, 0, loadIndoor.Value(HeatType.全熱, CalcTimeType.夏期_14).ToDecimal());
+                    sheet.SetValue((int)xlCell.冷_合計TH_16, cellOffsetRow, 0, loadIndoor.Value(HeatType.全熱, CalcTimeType.夏期_16).ToDecimal());
                     {
                         var timeType = loadIndoor.SummerTHMaxTime();
 
@@ -524,12 +524,12 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                         var ulineOffset = (int)xlCell.冷_合計TH_9 + (int)timeType;
                         SetULine(sheet, ulineOffset, cellOffsetRow);
 
-                        sheet.SetValue((int)xlCell.冷_単位負荷, cellOffsetRow, 0, load.IndoorUnit(HeatType.TH, timeType).ToDecimal());
+                        sheet.SetValue((int)xlCell.冷_単位負荷, cellOffsetRow, 0, load.IndoorUnit(HeatType.全熱, timeType).ToDecimal());
                         {
-                            decimal SensibleHeat= loadIndoor.Value(HeatType.SH, timeType).ToDecimal();
-                            sheet.SetValue((int)xlCell.冷_顕熱比, cellOffsetRow, 0, loadIndoor.SHRatio(SensibleHeat, loadIndoor.Value(HeatType.TH, timeType)));
-                            sheet.SetValue((int)xlCell.暖_合計TH, cellOffsetRow, 0, loadIndoor.Value(HeatType.TH, CalcTimeType.HeatingPMMax).ToDecimal());
-                            sheet.SetValue((int)xlCell.暖_単位負荷, cellOffsetRow, 0, load.IndoorUnit(HeatType.TH, CalcTimeType.HeatingPMMax).ToDecimal());
+                            decimal SensibleHeat= loadIndoor.Value(HeatType.顕熱, timeType).ToDecimal();
+                            sheet.SetValue((int)xlCell.冷_顕熱比, cellOffsetRow, 0, loadIndoor.SHRatio(SensibleHeat, loadIndoor.Value(HeatType.全熱, timeType)));
+                            sheet.SetValue((int)xlCell.暖_合計TH, cellOffsetRow, 0, loadIndoor.Value(HeatType.全熱, CalcTimeType.冬期).ToDecimal());
+                            sheet.SetValue((int)xlCell.暖_単位負荷, cellOffsetRow, 0, load.IndoorUnit(HeatType.全熱, CalcTimeType.冬期).ToDecimal());
                         }
                     }
                 }
@@ -552,40 +552,40 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
             sheet.SetValue((int)xlCell.計_設計外気量, total.OutdoorAirVolume.ToDecimal());
 
             LoadValue loadIndoorTotal = total.IndoorLoad;
-            sheet.SetValue((int)xlCell.計_冷_室内SH_9, loadIndoorTotal.Value(HeatType.SH, CalcTimeType.AM9).ToDecimal());
-            sheet.SetValue((int)xlCell.計_冷_室内SH_12, loadIndoorTotal.Value(HeatType.SH, CalcTimeType.PM12).ToDecimal());
-            sheet.SetValue((int)xlCell.計_冷_室内SH_14, loadIndoorTotal.Value(HeatType.SH, CalcTimeType.PM2).ToDecimal());
-            sheet.SetValue((int)xlCell.計_冷_室内SH_16, loadIndoorTotal.Value(HeatType.SH, CalcTimeType.PM4).ToDecimal());
-            sheet.SetValue((int)xlCell.計_冷_室内LH_9, loadIndoorTotal.Value(HeatType.LH, CalcTimeType.AM9).ToDecimal());
-            sheet.SetValue((int)xlCell.計_冷_室内LH_12, loadIndoorTotal.Value(HeatType.LH, CalcTimeType.PM12).ToDecimal());
-            sheet.SetValue((int)xlCell.計_冷_室内LH_14, loadIndoorTotal.Value(HeatType.LH, CalcTimeType.PM2).ToDecimal());
-            sheet.SetValue((int)xlCell.計_冷_室内LH_16, loadIndoorTotal.Value(HeatType.LH, CalcTimeType.PM4).ToDecimal());
-            sheet.SetValue((int)xlCell.計_冷_室内TH_9, loadIndoorTotal.Value(HeatType.TH, CalcTimeType.AM9).ToDecimal());
-            sheet.SetValue((int)xlCell.計_冷_室内TH_12, loadIndoorTotal.Value(HeatType.TH, CalcTimeType.PM12).ToDecimal());
-            sheet.SetValue((int)xlCell.計_冷_室内TH_14, loadIndoorTotal.Value(HeatType.TH, CalcTimeType.PM2).ToDecimal());
-            sheet.SetValue((int)xlCell.計_冷_室内TH_16, loadIndoorTotal.Value(HeatType.TH, CalcTimeType.PM4).ToDecimal());
-            sheet.SetValue((int)xlCell.計_暖_室内TH, loadIndoorTotal.Value(HeatType.TH, CalcTimeType.HeatingPMMax).ToDecimal());
+            sheet.SetValue((int)xlCell.計_冷_室内SH_9, loadIndoorTotal.Value(HeatType.顕熱, CalcTimeType.夏期_9).ToDecimal());
+            sheet.SetValue((int)xlCell.計_冷_室内SH_12, loadIndoorTotal.Value(HeatType.顕熱, CalcTimeType.夏期_12).ToDecimal());
+            sheet.SetValue((int)xlCell.計_冷_室内SH_14, loadIndoorTotal.Value(HeatType.顕熱, CalcTimeType.夏期_14).ToDecimal());
+            sheet.SetValue((int)xlCell.計_冷_室内SH_16, loadIndoorTotal.Value(HeatType.顕熱, CalcTimeType.夏期_16).ToDecimal());
+            sheet.SetValue((int)xlCell.計_冷_室内LH_9, loadIndoorTotal.Value(HeatType.潜熱, CalcTimeType.夏期_9).ToDecimal());
+            sheet.SetValue((int)xlCell.計_冷_室内LH_12, loadIndoorTotal.Value(HeatType.潜熱, CalcTimeType.夏期_12).ToDecimal());
+            sheet.SetValue((int)xlCell.計_冷_室内LH_14, loadIndoorTotal.Value(HeatType.潜熱, CalcTimeType.夏期_14).ToDecimal());
+            sheet.SetValue((int)xlCell.計_冷_室内LH_16, loadIndoorTotal.Value(HeatType.潜熱, CalcTimeType.夏期_16).ToDecimal());
+            sheet.SetValue((int)xlCell.計_冷_室内TH_9, loadIndoorTotal.Value(HeatType.全熱, CalcTimeType.夏期_9).ToDecimal());
+            sheet.SetValue((int)xlCell.計_冷_室内TH_12, loadIndoorTotal.Value(HeatType.全熱, CalcTimeType.夏期_12).ToDecimal());
+            sheet.SetValue((int)xlCell.計_冷_室内TH_14, loadIndoorTotal.Value(HeatType.全熱, CalcTimeType.夏期_14).ToDecimal());
+            sheet.SetValue((int)xlCell.計_冷_室内TH_16, loadIndoorTotal.Value(HeatType.全熱, CalcTimeType.夏期_16).ToDecimal());
+            sheet.SetValue((int)xlCell.計_暖_室内TH, loadIndoorTotal.Value(HeatType.全熱, CalcTimeType.冬期).ToDecimal());
 
             if (isPrintOutdoorAirLoad)
             {
                 LoadValue loadOutdoorAirTotal = total.OutdoorAirLoad;
-                sheet.SetValue((int)xlCell.計_冷_外気LH_9, loadOutdoorAirTotal.Value(HeatType.LH, CalcTimeType.AM9).ToDecimal());
-                sheet.SetValue((int)xlCell.計_冷_外気LH_12, loadOutdoorAirTotal.Value(HeatType.LH, CalcTimeType.PM12).ToDecimal());
-                sheet.SetValue((int)xlCell.計_冷_外気LH_14, loadOutdoorAirTotal.Value(HeatType.LH, CalcTimeType.PM2).ToDecimal());
-                sheet.SetValue((int)xlCell.計_冷_外気LH_16, loadOutdoorAirTotal.Value(HeatType.LH, CalcTimeType.PM4).ToDecimal());
-                sheet.SetValue((int)xlCell.計_冷_外気SH_9, loadOutdoorAirTotal.Value(HeatType.SH, CalcTimeType.AM9).ToDecimal());
-                sheet.SetValue((int)xlCell.計_冷_外気SH_12, loadOutdoorAirTotal.Value(HeatType.SH, CalcTimeType.PM12).ToDecimal());
-                sheet.SetValue((int)xlCell.計_冷_外気SH_14, loadOutdoorAirTotal.Value(HeatType.SH, CalcTimeType.PM2).ToDecimal());
-                sheet.SetValue((int)xlCell.計_冷_外気SH_16, loadOutdoorAirTotal.Value(HeatType.SH, CalcTimeType.PM4).ToDecimal());
-                sheet.SetValue((int)xlCell.計_冷_外気TH_9, loadOutdoorAirTotal.Value(HeatType.TH, CalcTimeType.AM9).ToDecimal());
-                sheet.SetValue((int)xlCell.計_冷_外気TH_12, loadOutdoorAirTotal.Value(HeatType.TH, CalcTimeType.PM12).ToDecimal());
-                sheet.SetValue((int)xlCell.計_冷_外気TH_14, loadOutdoorAirTotal.Value(HeatType.TH, CalcTimeType.PM2).ToDecimal());
-                sheet.SetValue((int)xlCell.計_冷_外気TH_16, loadOutdoorAirTotal.Value(HeatType.TH, CalcTimeType.PM4).ToDecimal());
+                sheet.SetValue((int)xlCell.計_冷_外気LH_9, loadOutdoorAirTotal.Value(HeatType.潜熱, CalcTimeType.夏期_9).ToDecimal());
+                sheet.SetValue((int)xlCell.計_冷_外気LH_12, loadOutdoorAirTotal.Value(HeatType.潜熱, CalcTimeType.夏期_12).ToDecimal());
+                sheet.SetValue((int)xlCell.計_冷_外気LH_14, loadOutdoorAirTotal.Value(HeatType.潜熱, CalcTimeType.夏期_14).ToDecimal());
+                sheet.SetValue((int)xlCell.計_冷_外気LH_16, loadOutdoorAirTotal.Value(HeatType.潜熱, CalcTimeType.夏期_16).ToDecimal());
+                sheet.SetValue((int)xlCell.計_冷_外気SH_9, loadOutdoorAirTotal.Value(HeatType.顕熱, CalcTimeType.夏期_9).ToDecimal());
+                sheet.SetValue((int)xlCell.計_冷_外気SH_12, loadOutdoorAirTotal.Value(HeatType.顕熱, CalcTimeType.夏期_12).ToDecimal());
+                sheet.SetValue((int)xlCell.計_冷_外気SH_14, loadOutdoorAirTotal.Value(HeatType.顕熱, CalcTimeType.夏期_14).ToDecimal());
+                sheet.SetValue((int)xlCell.計_冷_外気SH_16, loadOutdoorAirTotal.Value(HeatType.顕熱, CalcTimeType.夏期_16).ToDecimal());
+                sheet.SetValue((int)xlCell.計_冷_外気TH_9, loadOutdoorAirTotal.Value(HeatType.全熱, CalcTimeType.夏期_9).ToDecimal());
+                sheet.SetValue((int)xlCell.計_冷_外気TH_12, loadOutdoorAirTotal.Value(HeatType.全熱, CalcTimeType.夏期_12).ToDecimal());
+                sheet.SetValue((int)xlCell.計_冷_外気TH_14, loadOutdoorAirTotal.Value(HeatType.全熱, CalcTimeType.夏期_14).ToDecimal());
+                sheet.SetValue((int)xlCell.計_冷_外気TH_16, loadOutdoorAirTotal.Value(HeatType.全熱, CalcTimeType.夏期_16).ToDecimal());
                 LoadValue loadTotalTotal = total.Total;
-                sheet.SetValue((int)xlCell.計_冷_合計TH_9, loadTotalTotal.Value(HeatType.TH, CalcTimeType.AM9).ToDecimal());
-                sheet.SetValue((int)xlCell.計_冷_合計TH_12, loadTotalTotal.Value(HeatType.TH, CalcTimeType.PM12).ToDecimal());
-                sheet.SetValue((int)xlCell.計_冷_合計TH_14, loadTotalTotal.Value(HeatType.TH, CalcTimeType.PM2).ToDecimal());
-                sheet.SetValue((int)xlCell.計_冷_合計TH_16, loadTotalTotal.Value(HeatType.TH, CalcTimeType.PM4).ToDecimal());
+                sheet.SetValue((int)xlCell.計_冷_合計TH_9, loadTotalTotal.Value(HeatType.全熱, CalcTimeType.夏期_9).ToDecimal());
+                sheet.SetValue((int)xlCell.計_冷_合計TH_12, loadTotalTotal.Value(HeatType.全熱, CalcTimeType.夏期_12).ToDecimal());
+                sheet.SetValue((int)xlCell.計_冷_合計TH_14, loadTotalTotal.Value(HeatType.全熱, CalcTimeType.夏期_14).ToDecimal());
+                sheet.SetValue((int)xlCell.計_冷_合計TH_16, loadTotalTotal.Value(HeatType.全熱, CalcTimeType.夏期_16).ToDecimal());
                 {
                     var timeType = loadTotalTotal.SummerTHMaxTime();
 
@@ -593,22 +593,22 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                     var ulineOffset = (int)xlCell.計_冷_合計TH_9 + (int)timeType;
                     SetULine(sheet, ulineOffset);
 
-                    sheet.SetValue((int)xlCell.計_冷_単位負荷, total.TotalUnit(HeatType.TH, timeType).ToDecimal());
+                    sheet.SetValue((int)xlCell.計_冷_単位負荷, total.TotalUnit(HeatType.全熱, timeType).ToDecimal());
                     {
-                        var SensibleHeat = loadIndoorTotal.Value(HeatType.SH, timeType).ToDecimal() + loadOutdoorAirTotal.Value(HeatType.SH, timeType).ToDecimal();
-                        sheet.SetValue((int)xlCell.計_冷_顕熱比, loadTotalTotal.SHRatio(SensibleHeat, loadTotalTotal.Value(HeatType.TH, timeType)));
-                        sheet.SetValue((int)xlCell.計_暖_外気TH, loadOutdoorAirTotal.Value(HeatType.TH, CalcTimeType.HeatingPMMax).ToDecimal());
-                        sheet.SetValue((int)xlCell.計_暖_合計TH, loadTotalTotal.Value(HeatType.TH, CalcTimeType.HeatingPMMax).ToDecimal());
-                        sheet.SetValue((int)xlCell.計_暖房_単位負荷, total.TotalUnit(HeatType.TH, CalcTimeType.HeatingPMMax).ToDecimal());
+                        var SensibleHeat = loadIndoorTotal.Value(HeatType.顕熱, timeType).ToDecimal() + loadOutdoorAirTotal.Value(HeatType.顕熱, timeType).ToDecimal();
+                        sheet.SetValue((int)xlCell.計_冷_顕熱比, loadTotalTotal.SHRatio(SensibleHeat, loadTotalTotal.Value(HeatType.全熱, timeType)));
+                        sheet.SetValue((int)xlCell.計_暖_外気TH, loadOutdoorAirTotal.Value(HeatType.全熱, CalcTimeType.冬期).ToDecimal());
+                        sheet.SetValue((int)xlCell.計_暖_合計TH, loadTotalTotal.Value(HeatType.全熱, CalcTimeType.冬期).ToDecimal());
+                        sheet.SetValue((int)xlCell.計_暖房_単位負荷, total.TotalUnit(HeatType.全熱, CalcTimeType.冬期).ToDecimal());
                     }
                 }
             }
             else
             {
-                sheet.SetValue((int)xlCell.計_冷_合計TH_9, loadIndoorTotal.Value(HeatType.TH, CalcTimeType.AM9).ToDecimal());
-                sheet.SetValue((int)xlCell.計_冷_合計TH_12, loadIndoorTotal.Value(HeatType.TH, CalcTimeType.PM12).ToDecimal());
-                sheet.SetValue((int)xlCell.計_冷_合計TH_14, loadIndoorTotal.Value(HeatType.TH, CalcTimeType.PM2).ToDecimal());
-                sheet.SetValue((int)xlCell.計_冷_合計TH_16, loadIndoorTotal.Value(HeatType.TH, CalcTimeType.PM4).ToDecimal());
+                sheet.SetValue((int)xlCell.計_冷_合計TH_9, loadIndoorTotal.Value(HeatType.全熱, CalcTimeType.夏期_9).ToDecimal());
+                sheet.SetValue((int)xlCell.計_冷_合計TH_12, loadIndoorTotal.Value(HeatType.全熱, CalcTimeType.夏期_12).ToDecimal());
+                sheet.SetValue((int)xlCell.計_冷_合計TH_14, loadIndoorTotal.Value(HeatType.全熱, CalcTimeType.夏期_14).ToDecimal());
+                sheet.SetValue((int)xlCell.計_冷_合計TH_16, loadIndoorTotal.Value(HeatType.全熱, CalcTimeType.夏期_16).ToDecimal());
                 {
                     var timeType = loadIndoorTotal.SummerTHMaxTime();
 
@@ -616,12 +616,12 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                     var ulineOffset = (int)xlCell.計_冷_合計TH_9 + (int)timeType;
                     SetULine(sheet, ulineOffset);
 
-                    sheet.SetValue((int)xlCell.計_冷_単位負荷, total.IndoorUnit(HeatType.TH, timeType).ToDecimal());
+                    sheet.SetValue((int)xlCell.計_冷_単位負荷, total.IndoorUnit(HeatType.全熱, timeType).ToDecimal());
                     {
-                        decimal SensibleHeat= loadIndoorTotal.Value(HeatType.SH, timeType).ToDecimal();
-                        sheet.SetValue((int)xlCell.計_冷_顕熱比, loadIndoorTotal.SHRatio(SensibleHeat, loadIndoorTotal.Value(HeatType.TH, timeType)));
-                        sheet.SetValue((int)xlCell.計_暖_合計TH, loadIndoorTotal.Value(HeatType.TH, CalcTimeType.HeatingPMMax).ToDecimal());
-                        sheet.SetValue((int)xlCell.計_暖房_単位負荷, total.IndoorUnit(HeatType.TH, CalcTimeType.HeatingPMMax).ToDecimal());
+                        decimal SensibleHeat= loadIndoorTotal.Value(HeatType.顕熱, timeType).ToDecimal();
+                        sheet.SetValue((int)xlCell.計_冷_顕熱比, loadIndoorTotal.SHRatio(SensibleHeat, loadIndoorTotal.Value(HeatType.全熱, timeType)));
+                        sheet.SetValue((int)xlCell.計_暖_合計TH, loadIndoorTotal.Value(HeatType.全熱, CalcTimeType.冬期).ToDecimal());
+                        sheet.SetValue((int)xlCell.計_暖房_単位負荷, total.IndoorUnit(HeatType.全熱, CalcTimeType.冬期).ToDecimal());
                     }
                 }
             }
@@ -651,14 +651,14 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
             // Room rows use the same raw-value rules as zone category rows, with the category
             // passed in; a room printed in the plain layout gets SummerMax and is always
             // converted.
-            bool isNotRate = (loadtotalType == LoadTotalType.NotOutdoorAirMax);//出力値の判定
+            bool isNotRate = (loadtotalType == LoadTotalType.外気);//出力値の判定
             var xlCellSH = new Dictionary<HeatType, xlCell[]>()
             {
-                { HeatType.SH, new xlCell[]{ xlCell.冷_室内SH_9, xlCell.冷_室内SH_12, xlCell.冷_室内SH_14, xlCell.冷_室内SH_16 } },
-                { HeatType.LH, new xlCell[]{ xlCell.冷_室内LH_9, xlCell.冷_室内LH_12, xlCell.冷_室内LH_14, xlCell.冷_室内LH_16 } },
-                { HeatType.TH, new xlCell[]{ xlCell.冷_室内TH_9, xlCell.冷_室内TH_12, xlCell.冷_室内TH_14, xlCell.冷_室内TH_16 } },
+                { HeatType.顕熱, new xlCell[]{ xlCell.冷_室内SH_9, xlCell.冷_室内SH_12, xlCell.冷_室内SH_14, xlCell.冷_室内SH_16 } },
+                { HeatType.潜熱, new xlCell[]{ xlCell.冷_室内LH_9, xlCell.冷_室内LH_12, xlCell.冷_室内LH_14, xlCell.冷_室内LH_16 } },
+                { HeatType.全熱, new xlCell[]{ xlCell.冷_室内TH_9, xlCell.冷_室内TH_12, xlCell.冷_室内TH_14, xlCell.冷_室内TH_16 } },
             };
-            var xlCalcTime = new CalcTimeType[] { CalcTimeType.AM9, CalcTimeType.PM12, CalcTimeType.PM2, CalcTimeType.PM4 };
+            var xlCalcTime = new CalcTimeType[] { CalcTimeType.夏期_9, CalcTimeType.夏期_12, CalcTimeType.夏期_14, CalcTimeType.夏期_16 };
             foreach (var kvpair in xlCellSH)
             {
                 HeatType heatType = kvpair.Key;
@@ -674,7 +674,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                 }
             }
             {
-                var value = loadIndoor.Value(HeatType.TH, CalcTimeType.HeatingPMMax);
+                var value = loadIndoor.Value(HeatType.全熱, CalcTimeType.冬期);
                 if (!isNotRate)
                 {
                     value = value.ToDecimal();
@@ -688,14 +688,14 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                     //合計負荷
                     LoadValue loadTotal = load.LoadTotal;
                     //出力値の判定
-                    isNotRate = !(loadtotalType == LoadTotalType.SummerMax || loadtotalType == LoadTotalType.WinterMax || loadtotalType == LoadTotalType.NotOutdoorAirMax);
+                    isNotRate = !(loadtotalType == LoadTotalType.合計 || loadtotalType == LoadTotalType.合計 || loadtotalType == LoadTotalType.外気);
                     xlCellSH = new Dictionary<HeatType, xlCell[]>()
                     {
-                        { HeatType.LH, new xlCell[]{ xlCell.冷_外気LH_9, xlCell.冷_外気LH_12, xlCell.冷_外気LH_14, xlCell.冷_外気LH_16 } },
-                        { HeatType.SH, new xlCell[]{ xlCell.冷_外気SH_9, xlCell.冷_外気SH_12, xlCell.冷_外気SH_14, xlCell.冷_外気SH_16 } },
-                        { HeatType.TH, new xlCell[]{ xlCell.冷_外気TH_9, xlCell.冷_外気TH_12, xlCell.冷_外気TH_14, xlCell.冷_外気TH_16 } },
+                        { HeatType.潜熱, new xlCell[]{ xlCell.冷_外気LH_9, xlCell.冷_外気LH_12, xlCell.冷_外気LH_14, xlCell.冷_外気LH_16 } },
+                        { HeatType.顕熱, new xlCell[]{ xlCell.冷_外気SH_9, xlCell.冷_外気SH_12, xlCell.冷_外気SH_14, xlCell.冷_外気SH_16 } },
+                        { HeatType.全熱, new xlCell[]{ xlCell.冷_外気TH_9, xlCell.冷_外気TH_12, xlCell.冷_外気TH_14, xlCell.冷_外気TH_16 } },
                     };
-                    xlCalcTime = new CalcTimeType[] { CalcTimeType.AM9, CalcTimeType.PM12, CalcTimeType.PM2, CalcTimeType.PM4 };
+                    xlCalcTime = new CalcTimeType[] { CalcTimeType.夏期_9, CalcTimeType.夏期_12, CalcTimeType.夏期_14, CalcTimeType.夏期_16 };
                     foreach (var kvpair in xlCellSH)
                     {
                         HeatType heatType = kvpair.Key;
@@ -710,12 +710,12 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                             sheet.SetValue((int)cells[i], cellOffsetRow, 0, value);
                         }
                     }
-                    sheet.SetValue((int)xlCell.冷_合計TH_9, cellOffsetRow, 0, loadTotal.Value(HeatType.TH, CalcTimeType.AM9));
-                    sheet.SetValue((int)xlCell.冷_合計TH_12, cellOffsetRow, 0, loadTotal.Value(HeatType.TH, CalcTimeType.PM12));
-                    sheet.SetValue((int)xlCell.冷_合計TH_14, cellOffsetRow, 0, loadTotal.Value(HeatType.TH, CalcTimeType.PM2));
-                    sheet.SetValue((int)xlCell.冷_合計TH_16, cellOffsetRow, 0, loadTotal.Value(HeatType.TH, CalcTimeType.PM4));
+                    sheet.SetValue((int)xlCell.冷_合計TH_9, cellOffsetRow, 0, loadTotal.Value(HeatType.全熱, CalcTimeType.夏期_9));
+                    sheet.SetValue((int)xlCell.冷_合計TH_12, cellOffsetRow, 0, loadTotal.Value(HeatType.全熱, CalcTimeType.夏期_12));
+                    sheet.SetValue((int)xlCell.冷_合計TH_14, cellOffsetRow, 0, loadTotal.Value(HeatType.全熱, CalcTimeType.夏期_14));
+                    sheet.SetValue((int)xlCell.冷_合計TH_16, cellOffsetRow, 0, loadTotal.Value(HeatType.全熱, CalcTimeType.夏期_16));
                     {
-                        var value = loadOutdoorAir.Value(HeatType.TH, CalcTimeType.HeatingPMMax);
+                        var value = loadOutdoorAir.Value(HeatType.全熱, CalcTimeType.冬期);
                         if (!isNotRate)
                         {
                             value = value.ToDecimal();
@@ -729,22 +729,22 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                         var ulineOffset = (int)xlCell.冷_合計TH_9 + (int)timeType;
                         SetULine(sheet, ulineOffset, cellOffsetRow);
 
-                        sheet.SetValue((int)xlCell.冷_単位負荷, cellOffsetRow, 0, load.TotalUnit(HeatType.TH, timeType).ToDecimal());
+                        sheet.SetValue((int)xlCell.冷_単位負荷, cellOffsetRow, 0, load.TotalUnit(HeatType.全熱, timeType).ToDecimal());
                         {
                             //室内顕熱とOA顕熱の合算
-                            var SensibleHeat = loadIndoor.Value(HeatType.SH, timeType).ToDecimal() + loadOutdoorAir.Value(HeatType.SH, timeType).ToDecimal();
-                            sheet.SetValue((int)xlCell.冷_顕熱比, cellOffsetRow, 0, loadTotal.SHRatio(SensibleHeat, loadTotal.Value(HeatType.TH, timeType)));
-                            sheet.SetValue((int)xlCell.暖_合計TH, cellOffsetRow, 0, loadTotal.Value(HeatType.TH, CalcTimeType.HeatingPMMax).ToDecimal());
-                            sheet.SetValue((int)xlCell.暖_単位負荷, cellOffsetRow, 0, load.TotalUnit(HeatType.TH, CalcTimeType.HeatingPMMax).ToDecimal());
+                            var SensibleHeat = loadIndoor.Value(HeatType.顕熱, timeType).ToDecimal() + loadOutdoorAir.Value(HeatType.顕熱, timeType).ToDecimal();
+                            sheet.SetValue((int)xlCell.冷_顕熱比, cellOffsetRow, 0, loadTotal.SHRatio(SensibleHeat, loadTotal.Value(HeatType.全熱, timeType)));
+                            sheet.SetValue((int)xlCell.暖_合計TH, cellOffsetRow, 0, loadTotal.Value(HeatType.全熱, CalcTimeType.冬期).ToDecimal());
+                            sheet.SetValue((int)xlCell.暖_単位負荷, cellOffsetRow, 0, load.TotalUnit(HeatType.全熱, CalcTimeType.冬期).ToDecimal());
                         }
                     }
                 }
                 else
                 {
-                    sheet.SetValue((int)xlCell.冷_合計TH_9, cellOffsetRow, 0, loadIndoor.Value(HeatType.TH, CalcTimeType.AM9).ToDecimal());
-                    sheet.SetValue((int)xlCell.冷_合計TH_12, cellOffsetRow, 0, loadIndoor.Value(HeatType.TH, CalcTimeType.PM12).ToDecimal());
-                    sheet.SetValue((int)xlCell.冷_合計TH_14, cellOffsetRow, 0, loadIndoor.Value(HeatType.TH, CalcTimeType.PM2).ToDecimal());
-                    sheet.SetValue((int)xlCell.冷_合計TH_16, cellOffsetRow, 0, loadIndoor.Value(HeatType.TH, CalcTimeType.PM4).ToDecimal());
+                    sheet.SetValue((int)xlCell.冷_合計TH_9, cellOffsetRow, 0, loadIndoor.Value(HeatType.全熱, CalcTimeType.夏期_9).ToDecimal());
+                    sheet.SetValue((int)xlCell.冷_合計TH_12, cellOffsetRow, 0, loadIndoor.Value(HeatType.全熱, CalcTimeType.夏期_12).ToDecimal());
+                    sheet.SetValue((int)xlCell.冷_合計TH_14, cellOffsetRow, 0, loadIndoor.Value(HeatType.全熱, CalcTimeType.夏期_14).ToDecimal());
+                    sheet.SetValue((int)xlCell.冷_合計TH_16, cellOffsetRow, 0, loadIndoor.Value(HeatType.全熱, CalcTimeType.夏期_16).ToDecimal());
                     {
                         var timeType = loadIndoor.SummerTHMaxTime();
 
@@ -752,12 +752,12 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                         var ulineOffset = (int)xlCell.冷_合計TH_9 + (int)timeType;
                         SetULine(sheet, ulineOffset, cellOffsetRow);
 
-                        sheet.SetValue((int)xlCell.冷_単位負荷, cellOffsetRow, 0, load.IndoorUnit(HeatType.TH, timeType).ToDecimal());
+                        sheet.SetValue((int)xlCell.冷_単位負荷, cellOffsetRow, 0, load.IndoorUnit(HeatType.全熱, timeType).ToDecimal());
                         {
-                            decimal SensibleHeat= loadIndoor.Value(HeatType.SH, timeType).ToDecimal();
-                            sheet.SetValue((int)xlCell.冷_顕熱比, cellOffsetRow, 0, loadIndoor.SHRatio(SensibleHeat, loadIndoor.Value(HeatType.TH, timeType)));
-                            sheet.SetValue((int)xlCell.暖_合計TH, cellOffsetRow, 0, loadIndoor.Value(HeatType.TH, CalcTimeType.HeatingPMMax).ToDecimal());
-                            sheet.SetValue((int)xlCell.暖_単位負荷, cellOffsetRow, 0, load.IndoorUnit(HeatType.TH, CalcTimeType.HeatingPMMax).ToDecimal());
+                            decimal SensibleHeat= loadIndoor.Value(HeatType.顕熱, timeType).ToDecimal();
+                            sheet.SetValue((int)xlCell.冷_顕熱比, cellOffsetRow, 0, loadIndoor.SHRatio(SensibleHeat, loadIndoor.Value(HeatType.全熱, timeType)));
+                            sheet.SetValue((int)xlCell.暖_合計TH, cellOffsetRow, 0, loadIndoor.Value(HeatType.全熱, CalcTimeType.冬期).ToDecimal());
+                            sheet.SetValue((int)xlCell.暖_単位負荷, cellOffsetRow, 0, load.IndoorUnit(HeatType.全熱, CalcTimeType.冬期).ToDecimal());
                         }
                     }
                 }
@@ -783,14 +783,14 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
 
             LoadValue loadIndoorTotal = total.IndoorLoad;
             //出力値の判定
-            bool isNotRate = (loadtotalType == LoadTotalType.NotOutdoorAirMax);
+            bool isNotRate = (loadtotalType == LoadTotalType.外気);
             var xlCellSH = new Dictionary<HeatType, xlCell[]>()
             {
-                { HeatType.SH, new xlCell[]{ xlCell.計_冷_室内SH_9, xlCell.計_冷_室内SH_12, xlCell.計_冷_室内SH_14, xlCell.計_冷_室内SH_16 } },
-                { HeatType.LH, new xlCell[]{ xlCell.計_冷_室内LH_9, xlCell.計_冷_室内LH_12, xlCell.計_冷_室内LH_14, xlCell.計_冷_室内LH_16 } },
-                { HeatType.TH, new xlCell[]{ xlCell.計_冷_室内TH_9, xlCell.計_冷_室内TH_12, xlCell.計_冷_室内TH_14, xlCell.計_冷_室内TH_16 } },
+                { HeatType.顕熱, new xlCell[]{ xlCell.計_冷_室内SH_9, xlCell.計_冷_室内SH_12, xlCell.計_冷_室内SH_14, xlCell.計_冷_室内SH_16 } },
+                { HeatType.潜熱, new xlCell[]{ xlCell.計_冷_室内LH_9, xlCell.計_冷_室内LH_12, xlCell.計_冷_室内LH_14, xlCell.計_冷_室内LH_16 } },
+                { HeatType.全熱, new xlCell[]{ xlCell.計_冷_室内TH_9, xlCell.計_冷_室内TH_12, xlCell.計_冷_室内TH_14, xlCell.計_冷_室内TH_16 } },
             };
-            var xlCalcTime = new CalcTimeType[] { CalcTimeType.AM9, CalcTimeType.PM12, CalcTimeType.PM2, CalcTimeType.PM4 };
+            var xlCalcTime = new CalcTimeType[] { CalcTimeType.夏期_9, CalcTimeType.夏期_12, CalcTimeType.夏期_14, CalcTimeType.夏期_16 };
             foreach (var kvpair in xlCellSH)
             {
                 HeatType heatType = kvpair.Key;
@@ -806,7 +806,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                 }
             }
             {
-                var value = loadIndoorTotal.Value(HeatType.TH, CalcTimeType.HeatingPMMax);
+                var value = loadIndoorTotal.Value(HeatType.全熱, CalcTimeType.冬期);
                 if (!isNotRate)
                 {
                     value = value.ToDecimal();
@@ -818,14 +818,14 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
             {
                 LoadValue loadOutdoorAirTotal = total.OutdoorAirLoad;
                 //出力値の判定
-                isNotRate = !(loadtotalType == LoadTotalType.SummerMax || loadtotalType == LoadTotalType.WinterMax || loadtotalType == LoadTotalType.NotOutdoorAirMax);
+                isNotRate = !(loadtotalType == LoadTotalType.合計 || loadtotalType == LoadTotalType.合計 || loadtotalType == LoadTotalType.外気);
                 xlCellSH = new Dictionary<HeatType, xlCell[]>()
                 {
-                    { HeatType.LH, new xlCell[]{ xlCell.計_冷_外気LH_9, xlCell.計_冷_外気LH_12, xlCell.計_冷_外気LH_14, xlCell.計_冷_外気LH_16 } },
-                    { HeatType.SH, new xlCell[]{ xlCell.計_冷_外気SH_9, xlCell.計_冷_外気SH_12, xlCell.計_冷_外気SH_14, xlCell.計_冷_外気SH_16 } },
-                    { HeatType.TH, new xlCell[]{ xlCell.計_冷_外気TH_9, xlCell.計_冷_外気TH_12, xlCell.計_冷_外気TH_14, xlCell.計_冷_外気TH_16 } },
+                    { HeatType.潜熱, new xlCell[]{ xlCell.計_冷_外気LH_9, xlCell.計_冷_外気LH_12, xlCell.計_冷_外気LH_14, xlCell.計_冷_外気LH_16 } },
+                    { HeatType.顕熱, new xlCell[]{ xlCell.計_冷_外気SH_9, xlCell.計_冷_外気SH_12, xlCell.計_冷_外気SH_14, xlCell.計_冷_外気SH_16 } },
+                    { HeatType.全熱, new xlCell[]{ xlCell.計_冷_外気TH_9, xlCell.計_冷_外気TH_12, xlCell.計_冷_外気TH_14, xlCell.計_冷_外気TH_16 } },
                 };
-                xlCalcTime = new CalcTimeType[] { CalcTimeType.AM9, CalcTimeType.PM12, CalcTimeType.PM2, CalcTimeType.PM4 };
+                xlCalcTime = new CalcTimeType[] { CalcTimeType.夏期_9, CalcTimeType.夏期_12, CalcTimeType.夏期_14, CalcTimeType.夏期_16 };
                 foreach (var kvpair in xlCellSH)
                 {
                     HeatType heatType = kvpair.Key;
@@ -842,12 +842,12 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                 }
 
                 LoadValue loadTotalTotal = total.Total;
-                sheet.SetValue((int)xlCell.計_冷_合計TH_9, loadTotalTotal.Value(HeatType.TH, CalcTimeType.AM9).ToDecimal());
-                sheet.SetValue((int)xlCell.計_冷_合計TH_12, loadTotalTotal.Value(HeatType.TH, CalcTimeType.PM12).ToDecimal());
-                sheet.SetValue((int)xlCell.計_冷_合計TH_14, loadTotalTotal.Value(HeatType.TH, CalcTimeType.PM2).ToDecimal());
-                sheet.SetValue((int)xlCell.計_冷_合計TH_16, loadTotalTotal.Value(HeatType.TH, CalcTimeType.PM4).ToDecimal());
+                sheet.SetValue((int)xlCell.計_冷_合計TH_9, loadTotalTotal.Value(HeatType.全熱, CalcTimeType.夏期_9).ToDecimal());
+                sheet.SetValue((int)xlCell.計_冷_合計TH_12, loadTotalTotal.Value(HeatType.全熱, CalcTimeType.夏期_12).ToDecimal());
+                sheet.SetValue((int)xlCell.計_冷_合計TH_14, loadTotalTotal.Value(HeatType.全熱, CalcTimeType.夏期_14).ToDecimal());
+                sheet.SetValue((int)xlCell.計_冷_合計TH_16, loadTotalTotal.Value(HeatType.全熱, CalcTimeType.夏期_16).ToDecimal());
                 {
-                    var value = loadOutdoorAirTotal.Value(HeatType.TH, CalcTimeType.HeatingPMMax);
+                    var value = loadOutdoorAirTotal.Value(HeatType.全熱, CalcTimeType.冬期);
                     if (!isNotRate)
                     {
                         value = value.ToDecimal();
@@ -861,12 +861,12 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                     var ulineOffset = (int)xlCell.計_冷_合計TH_9 + (int)timeType;
                     SetULine(sheet, ulineOffset);
 
-                    sheet.SetValue((int)xlCell.計_冷_単位負荷, total.TotalUnit(HeatType.TH, timeType).ToDecimal());
+                    sheet.SetValue((int)xlCell.計_冷_単位負荷, total.TotalUnit(HeatType.全熱, timeType).ToDecimal());
                     {
-                        var SensibleHeat = loadIndoorTotal.Value(HeatType.SH, timeType).ToDecimal() + loadOutdoorAirTotal.Value(HeatType.SH, timeType).ToDecimal();
-                        sheet.SetValue((int)xlCell.計_冷_顕熱比, loadTotalTotal.SHRatio(SensibleHeat, loadTotalTotal.Value(HeatType.TH, timeType)));
-                        sheet.SetValue((int)xlCell.計_暖_合計TH, loadTotalTotal.Value(HeatType.TH, CalcTimeType.HeatingPMMax).ToDecimal());
-                        sheet.SetValue((int)xlCell.計_暖房_単位負荷, total.TotalUnit(HeatType.TH, CalcTimeType.HeatingPMMax).ToDecimal());
+                        var SensibleHeat = loadIndoorTotal.Value(HeatType.顕熱, timeType).ToDecimal() + loadOutdoorAirTotal.Value(HeatType.顕熱, timeType).ToDecimal();
+                        sheet.SetValue((int)xlCell.計_冷_顕熱比, loadTotalTotal.SHRatio(SensibleHeat, loadTotalTotal.Value(HeatType.全熱, timeType)));
+                        sheet.SetValue((int)xlCell.計_暖_合計TH, loadTotalTotal.Value(HeatType.全熱, CalcTimeType.冬期).ToDecimal());
+                        sheet.SetValue((int)xlCell.計_暖房_単位負荷, total.TotalUnit(HeatType.全熱, CalcTimeType.冬期).ToDecimal());
                     }
                 }
             }
@@ -875,10 +875,10 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                 // loadTotalTotal is not read in this branch; the totals here come from the indoor
                 // load.
                 LoadValue loadTotalTotal = total.Total;
-                sheet.SetValue((int)xlCell.計_冷_合計TH_9, loadIndoorTotal.Value(HeatType.TH, CalcTimeType.AM9).ToDecimal());
-                sheet.SetValue((int)xlCell.計_冷_合計TH_12, loadIndoorTotal.Value(HeatType.TH, CalcTimeType.PM12).ToDecimal());
-                sheet.SetValue((int)xlCell.計_冷_合計TH_14, loadIndoorTotal.Value(HeatType.TH, CalcTimeType.PM2).ToDecimal());
-                sheet.SetValue((int)xlCell.計_冷_合計TH_16, loadIndoorTotal.Value(HeatType.TH, CalcTimeType.PM4).ToDecimal());
+                sheet.SetValue((int)xlCell.計_冷_合計TH_9, loadIndoorTotal.Value(HeatType.全熱, CalcTimeType.夏期_9).ToDecimal());
+                sheet.SetValue((int)xlCell.計_冷_合計TH_12, loadIndoorTotal.Value(HeatType.全熱, CalcTimeType.夏期_12).ToDecimal());
+                sheet.SetValue((int)xlCell.計_冷_合計TH_14, loadIndoorTotal.Value(HeatType.全熱, CalcTimeType.夏期_14).ToDecimal());
+                sheet.SetValue((int)xlCell.計_冷_合計TH_16, loadIndoorTotal.Value(HeatType.全熱, CalcTimeType.夏期_16).ToDecimal());
                 {
                     var timeType = loadIndoorTotal.SummerTHMaxTime();
 
@@ -886,12 +886,12 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                     var ulineOffset = (int)xlCell.計_冷_合計TH_9 + (int)timeType;
                     SetULine(sheet, ulineOffset);
 
-                    sheet.SetValue((int)xlCell.計_冷_単位負荷, total.IndoorUnit(HeatType.TH, timeType).ToDecimal());
+                    sheet.SetValue((int)xlCell.計_冷_単位負荷, total.IndoorUnit(HeatType.全熱, timeType).ToDecimal());
                     {
-                        decimal SensibleHeat = loadIndoorTotal.Value(HeatType.SH, timeType).ToDecimal();
-                        sheet.SetValue((int)xlCell.計_冷_顕熱比, loadIndoorTotal.SHRatio(SensibleHeat, loadIndoorTotal.Value(HeatType.TH, timeType)));
-                        sheet.SetValue((int)xlCell.計_暖_合計TH, loadIndoorTotal.Value(HeatType.TH, CalcTimeType.HeatingPMMax).ToDecimal());
-                        sheet.SetValue((int)xlCell.計_暖房_単位負荷, total.IndoorUnit(HeatType.TH, CalcTimeType.HeatingPMMax).ToDecimal());
+                        decimal SensibleHeat = loadIndoorTotal.Value(HeatType.顕熱, timeType).ToDecimal();
+                        sheet.SetValue((int)xlCell.計_冷_顕熱比, loadIndoorTotal.SHRatio(SensibleHeat, loadIndoorTotal.Value(HeatType.全熱, timeType)));
+                        sheet.SetValue((int)xlCell.計_暖_合計TH, loadIndoorTotal.Value(HeatType.全熱, CalcTimeType.冬期).ToDecimal());
+                        sheet.SetValue((int)xlCell.計_暖房_単位負荷, total.IndoorUnit(HeatType.全熱, CalcTimeType.冬期).ToDecimal());
                     }
                 }
             }

@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using Belnedex.CommonEntity.Building;
+using static Belnedex.CommonEntity.Building;
 using Belnedex.ExBook.AS;
 using Belnedex.Brarerex.AcLoad7.Model.Entity;
 using Belnedex.Brarerex.AcLoad7.Presentation.Content.DesignCondition;
@@ -78,7 +78,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
         public ReportSheetAngleList(PageNumber pageNumber)
             : base(pageNumber)
         {
-            _sheetName = Common.Constant.ExcelSheetName(Common.Constant.ExcelSheet.ANGLELIST);
+            _sheetName = Common.Constant.ExcelSheetName(Common.Constant.ExcelSheet.建物方位_太陽位置図);
         }
 
         /// <summary>
@@ -158,7 +158,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
             sheet.SetValue((int)xlCell.太陽位置_地名, clsSunAngleDistrict.Name);
 
             // 太陽位置 高度
-            var clsSunAngleAltitude = BM.DocData.ReadSunAngle(SeasonType.Summer01, SunAngleType.太陽高度);
+            var clsSunAngleAltitude = BM.DocData.ReadSunAngle(SeasonType.夏期, SunAngleType.高度);
             // Index 0 to 3 map to the 9, 12, 14 and 16 o'clock columns, matching the enum names.
             sheet.SetValue((int)xlCell.太陽位置_高度_9, clsSunAngleAltitude.Value(0));
             sheet.SetValue((int)xlCell.太陽位置_高度_12, clsSunAngleAltitude.Value(1));
@@ -166,7 +166,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
             sheet.SetValue((int)xlCell.太陽位置_高度_16, clsSunAngleAltitude.Value(3));
 
             // 太陽位置 方位
-            var clsSunAngleAzimuth = BM.DocData.ReadSunAngle(SeasonType.Summer01, SunAngleType.太陽方位);
+            var clsSunAngleAzimuth = BM.DocData.ReadSunAngle(SeasonType.夏期, SunAngleType.方位);
             sheet.SetValue((int)xlCell.太陽位置_方位_9, clsSunAngleAzimuth.Value(0));
             sheet.SetValue((int)xlCell.太陽位置_方位_12, clsSunAngleAzimuth.Value(1));
             sheet.SetValue((int)xlCell.太陽位置_方位_14, clsSunAngleAzimuth.Value(2));
@@ -195,7 +195,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
             foreach (DirectionTypes dir in Enum.GetValues(typeof(DirectionTypes)))
             {
                 var clsGlassSurfaceSolarHeat
-                    = BM.DocData.ReadGlassSurfaceSolarHeat(SeasonType.Summer01, dir);
+                    = BM.DocData.ReadGlassSurfaceSolarHeat(SeasonType.夏期, dir);
                 if (clsGlassSurfaceSolarHeat != null)
                 {
                     // The offset is rows below the anchor cell, with no column offset.
@@ -218,13 +218,13 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
             {
                 // North and horizontal have no apparent sun angle rows. Skipped directions take no
                 // rows.
-                if (dir == DirectionTypes.北 || dir == DirectionTypes.水平)
+                if (dir == DirectionTypes.N || dir == DirectionTypes.水平)
                 {
                     continue;
                 }
 
                 var clsApparentSunAngle
-                    = BM.DocData.ReadApparentSunAngle(SeasonType.Summer01, dir, ApparentSunAngleType.tanΦ);
+                    = BM.DocData.ReadApparentSunAngle(SeasonType.夏期, dir, ApparentSunAngleType.高度);
                 if (clsApparentSunAngle != null)
                 {
                     sheet.SetValue((int)xlCell.太陽高度_tanφ_9, nRow, 0, clsApparentSunAngle.Value(0));
@@ -233,7 +233,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                     sheet.SetValue((int)xlCell.太陽高度_tanφ_16, nRow, 0, clsApparentSunAngle.Value(3));
                 }
 
-                clsApparentSunAngle = BM.DocData.ReadApparentSunAngle(SeasonType.Summer01, dir, ApparentSunAngleType.tanγ);
+                clsApparentSunAngle = BM.DocData.ReadApparentSunAngle(SeasonType.夏期, dir, ApparentSunAngleType.方位角);
                 if (clsApparentSunAngle != null)
                 {
                     sheet.SetValue((int)xlCell.太陽高度_tanγ_9, nRow, 0, clsApparentSunAngle.Value(0));

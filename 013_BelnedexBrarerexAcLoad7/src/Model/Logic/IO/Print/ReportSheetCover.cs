@@ -1,5 +1,3 @@
-using static BM;
-
 using Belnedex.ExBook.AS;
 using Belnedex.Brarerex.AcLoad7.Common;
 
@@ -49,10 +47,10 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
             this.sheetNames.Add(_sheetName);
 
             // 件名
-            sheet.SetValue((int)xlCell.件名, DocData.BuildingInfo.Subject);
+            sheet.SetValue((int)xlCell.件名, BM.DocData.BuildingInfo.Subject);
 
             // 所在地
-            string location = DocData.BuildingInfo.Location ?? "";
+            string location = BM.DocData.BuildingInfo.Location ?? "";
             // An empty or null location leaves the cell untouched instead of printing the bare
             // "所在地: " label.
             if (location != "")
@@ -62,26 +60,26 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
 
             // 日付
             DateTime? printDate = null;
-            switch (DocData.DocumentProperty.PrintDateKind)
+            switch (BM.DocData.DocumentProperty.PrintDateKind)
             {
-                case PrintDateType.出力日:
+                case PrintDateType.システム日付:
                     printDate = DateTime.Now;
                     break;
-                case PrintDateType.指定日:
+                case PrintDateType.直接入力:
                     try
                     {
                         // Throws when any part is null or the three values form no real date (for
                         // example month 13 or 31 February); the catch then prints the raw parts
                         // unchanged.
-                        printDate = new DateTime(DocData.DocumentProperty.PrintYear.Value, DocData.DocumentProperty.PrintMonth.Value, DocData.DocumentProperty.PrintDay.Value);
+                        printDate = new DateTime(BM.DocData.DocumentProperty.PrintYear.Value, BM.DocData.DocumentProperty.PrintMonth.Value, BM.DocData.DocumentProperty.PrintDay.Value);
                     }
                     catch
                     {
                         // Fallback text joins the raw nullable values with "/", so a missing part
                         // shows as an empty field, for example "2024//5".
-                        string VariableNameToString = DocData.DocumentProperty.PrintYear.ToString() + "/" +
-                                                      DocData.DocumentProperty.PrintMonth.ToString() + "/" +
-                                                      DocData.DocumentProperty.PrintDay.ToString();
+                        string VariableNameToString = BM.DocData.DocumentProperty.PrintYear.ToString() + "/" +
+                                                      BM.DocData.DocumentProperty.PrintMonth.ToString() + "/" +
+                                                      BM.DocData.DocumentProperty.PrintDay.ToString();
 
                         sheet.SetValue((int)xlCell.日付, VariableNameToString);
                     }
@@ -102,7 +100,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
             }
 
             // 作成者
-            sheet.SetValue((int)xlCell.帳票作成者, DocData.BuildingInfo.Writer);
+            sheet.SetValue((int)xlCell.帳票作成者, BM.DocData.BuildingInfo.Writer);
 
             logger.LogInformation(LogUtility.GetEndLog(""));
 

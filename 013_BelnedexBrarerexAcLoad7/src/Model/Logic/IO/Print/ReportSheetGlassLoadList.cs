@@ -1,7 +1,7 @@
 using Aspose.Cells;
-using Belnedex.CommonEntity.Building;
+using static Belnedex.CommonEntity.Building;
 using Belnedex.ExBook.AS;
-using Belnedex.ExBook.AS.ExSheet;
+using static Belnedex.ExBook.AS.ExSheet;
 using Belnedex.Brarerex.AcLoad7.Common;
 using Belnedex.Brarerex.AcLoad7.Model.Entity;
 using AlriDex.Common;
@@ -114,7 +114,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
         public ReportSheetGlassLoadList(PageNumber pageNumber, List<int> outputRooms = null) : base(pageNumber)
         {
             // シート名
-            _sheetName = Constant.ExcelSheetName(ExcelSheet.GlassLoadList);
+            _sheetName = Constant.ExcelSheetName(ExcelSheet.ガラス面日射負荷);
 
             // A null list means every room is printed; an empty list prints none.
             this.outputRooms = outputRooms;
@@ -205,25 +205,25 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                     // only the blind type name.
                     switch (glassIGInfo.BlindAt9OpenCloseType)
                     {
-                        case BlindOpenType.Close:
+                        case BlindOpenType.常に閉じる:
                             disp_text += Environment.NewLine + @"9時: 閉じる";
                             break;
-                        case BlindOpenType.Open:
+                        case BlindOpenType.常に開く:
                             disp_text += Environment.NewLine + @"9時: 開く";
                             break;
-                        case BlindOpenType.Both:
+                        case BlindOpenType.日射熱取得量により開閉:
                             disp_text += Environment.NewLine + @"9時: 開閉";
                             break;
                     }
                     switch (glassIGInfo.BlindOtherAt9OpenCloseType)
                     {
-                        case BlindOpenType.Close:
+                        case BlindOpenType.常に閉じる:
                             disp_text += Environment.NewLine + @"12,14,16時: 閉じる";
                             break;
-                        case BlindOpenType.Open:
+                        case BlindOpenType.常に開く:
                             disp_text += Environment.NewLine + @"12,14,16時: 開く"; ;
                             break;
-                        case BlindOpenType.Both:
+                        case BlindOpenType.日射熱取得量により開閉:
                             disp_text += Environment.NewLine + @"12,14,16時: 開閉"; ;
                             break;
                     }
@@ -244,25 +244,25 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
 
 
                     // A null value for any hour prints as 0 rather than an empty cell.
-                    sheet.SetValue((int)xlCell.SC_9, rowOffset, 0, GlassLoad.SC(CalcTimeType.TIME9) ?? 0);       //SC                          
-                    sheet.SetValue((int)xlCell.SC_12, rowOffset, 0, GlassLoad.SC(CalcTimeType.TIME12) ?? 0);       //SC                          
-                    sheet.SetValue((int)xlCell.SC_14, rowOffset, 0, GlassLoad.SC(CalcTimeType.TIME14) ?? 0);       //SC                          
-                    sheet.SetValue((int)xlCell.SC_16, rowOffset, 0, GlassLoad.SC(CalcTimeType.TIME16) ?? 0);       //SC     
+                    sheet.SetValue((int)xlCell.SC_9, rowOffset, 0, GlassLoad.SC(CalcTimeType.夏期_9) ?? 0);       //SC                          
+                    sheet.SetValue((int)xlCell.SC_12, rowOffset, 0, GlassLoad.SC(CalcTimeType.夏期_12) ?? 0);       //SC                          
+                    sheet.SetValue((int)xlCell.SC_14, rowOffset, 0, GlassLoad.SC(CalcTimeType.夏期_14) ?? 0);       //SC                          
+                    sheet.SetValue((int)xlCell.SC_16, rowOffset, 0, GlassLoad.SC(CalcTimeType.夏期_16) ?? 0);       //SC     
 
-                    sheet.SetValue((int)xlCell.SG_9, rowOffset, 0, GlassLoad.SG(CalcTimeType.TIME9) ?? 0);       //SG          
-                    sheet.SetValue((int)xlCell.SG_12, rowOffset, 0, GlassLoad.SG(CalcTimeType.TIME12) ?? 0);       //SG          
-                    sheet.SetValue((int)xlCell.SG_14, rowOffset, 0, GlassLoad.SG(CalcTimeType.TIME14) ?? 0);       //SG          
-                    sheet.SetValue((int)xlCell.SG_16, rowOffset, 0, GlassLoad.SG(CalcTimeType.TIME16) ?? 0);       //SG     
+                    sheet.SetValue((int)xlCell.SG_9, rowOffset, 0, GlassLoad.SG(CalcTimeType.夏期_9) ?? 0);       //SG          
+                    sheet.SetValue((int)xlCell.SG_12, rowOffset, 0, GlassLoad.SG(CalcTimeType.夏期_12) ?? 0);       //SG          
+                    sheet.SetValue((int)xlCell.SG_14, rowOffset, 0, GlassLoad.SG(CalcTimeType.夏期_14) ?? 0);       //SG          
+                    sheet.SetValue((int)xlCell.SG_16, rowOffset, 0, GlassLoad.SG(CalcTimeType.夏期_16) ?? 0);       //SG     
 
-                    sheet.SetValue((int)xlCell.IG_9, rowOffset, 0, GlassLoad.GlassSurfaceSolarHeat(CalcTimeType.TIME9) ?? 0);       //IG          
-                    sheet.SetValue((int)xlCell.IG_12, rowOffset, 0, GlassLoad.GlassSurfaceSolarHeat(CalcTimeType.TIME12) ?? 0);       //IG          
-                    sheet.SetValue((int)xlCell.IG_14, rowOffset, 0, GlassLoad.GlassSurfaceSolarHeat(CalcTimeType.TIME14) ?? 0);       //IG          
-                    sheet.SetValue((int)xlCell.IG_16, rowOffset, 0, GlassLoad.GlassSurfaceSolarHeat(CalcTimeType.TIME16) ?? 0);       //IG
+                    sheet.SetValue((int)xlCell.IG_9, rowOffset, 0, GlassLoad.GlassSurfaceSolarHeat(CalcTimeType.夏期_9) ?? 0);       //IG          
+                    sheet.SetValue((int)xlCell.IG_12, rowOffset, 0, GlassLoad.GlassSurfaceSolarHeat(CalcTimeType.夏期_12) ?? 0);       //IG          
+                    sheet.SetValue((int)xlCell.IG_14, rowOffset, 0, GlassLoad.GlassSurfaceSolarHeat(CalcTimeType.夏期_14) ?? 0);       //IG          
+                    sheet.SetValue((int)xlCell.IG_16, rowOffset, 0, GlassLoad.GlassSurfaceSolarHeat(CalcTimeType.夏期_16) ?? 0);       //IG
 
-                    sheet.SetValue((int)xlCell.qG2n_9, rowOffset, 0, GlassLoad.QG2n(CalcTimeType.TIME9) ?? 0);       //qG2n    
-                    sheet.SetValue((int)xlCell.qG2n_12, rowOffset, 0, GlassLoad.QG2n(CalcTimeType.TIME12) ?? 0);       //qG2n   
-                    sheet.SetValue((int)xlCell.qG2n_14, rowOffset, 0, GlassLoad.QG2n(CalcTimeType.TIME14) ?? 0);       //qG2n    
-                    sheet.SetValue((int)xlCell.qG2n_16, rowOffset, 0, GlassLoad.QG2n(CalcTimeType.TIME16) ?? 0);       //qG2n
+                    sheet.SetValue((int)xlCell.qG2n_9, rowOffset, 0, GlassLoad.QG2n(CalcTimeType.夏期_9) ?? 0);       //qG2n    
+                    sheet.SetValue((int)xlCell.qG2n_12, rowOffset, 0, GlassLoad.QG2n(CalcTimeType.夏期_12) ?? 0);       //qG2n   
+                    sheet.SetValue((int)xlCell.qG2n_14, rowOffset, 0, GlassLoad.QG2n(CalcTimeType.夏期_14) ?? 0);       //qG2n    
+                    sheet.SetValue((int)xlCell.qG2n_16, rowOffset, 0, GlassLoad.QG2n(CalcTimeType.夏期_16) ?? 0);       //qG2n
 
                     // rowOffset is zero on the first record of each page or sheet, so the
                     // correction coefficients are written once per page using summer, north
@@ -272,10 +272,10 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                         // １度だけ設定する。
                         // 補正係数
                         // ガラス面・日照時間時刻9～16    1月1日=冬、3月21日=中、8月1日=夏、
-                        sheet.SetValue((int)xlCell.IGs_9, this.BM.DocData.GetGlassIG(SeasonType.SUMMER, DirectionTypes.N, (int)CalcTimeType.TIME9) ?? 0);
-                        sheet.SetValue((int)xlCell.IGs_12, this.BM.DocData.GetGlassIG(SeasonType.SUMMER, DirectionTypes.N, (int)CalcTimeType.TIME12) ?? 0);
-                        sheet.SetValue((int)xlCell.IGs_14, this.BM.DocData.GetGlassIG(SeasonType.SUMMER, DirectionTypes.N, (int)CalcTimeType.TIME14) ?? 0);
-                        sheet.SetValue((int)xlCell.IGs_16, this.BM.DocData.GetGlassIG(SeasonType.SUMMER, DirectionTypes.N, (int)CalcTimeType.TIME16) ?? 0);
+                        sheet.SetValue((int)xlCell.IGs_9, this.BM.DocData.GetGlassIG(SeasonType.夏期, DirectionTypes.N, (int)CalcTimeType.夏期_9) ?? 0);
+                        sheet.SetValue((int)xlCell.IGs_12, this.BM.DocData.GetGlassIG(SeasonType.夏期, DirectionTypes.N, (int)CalcTimeType.夏期_12) ?? 0);
+                        sheet.SetValue((int)xlCell.IGs_14, this.BM.DocData.GetGlassIG(SeasonType.夏期, DirectionTypes.N, (int)CalcTimeType.夏期_14) ?? 0);
+                        sheet.SetValue((int)xlCell.IGs_16, this.BM.DocData.GetGlassIG(SeasonType.夏期, DirectionTypes.N, (int)CalcTimeType.夏期_16) ?? 0);
                     }
 
 
@@ -314,7 +314,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                 }
                 // Only enabled glass structures are listed; other component types and disabled
                 // entries are skipped.
-                if ((roomStructure.IsEnabled) && (roomStructure.StructureType == ComponentTypes.GLASS))
+                if ((roomStructure.IsEnabled) && (roomStructure.StructureType == ComponentTypes.窓ガラス))
                 {
 
                     Room room = BM.DocData.ReadRoom(roomStructure.RoomID);       // 室

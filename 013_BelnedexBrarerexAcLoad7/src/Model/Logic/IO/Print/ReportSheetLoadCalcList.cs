@@ -8,7 +8,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Windows;
-using Belnedex.CommonEntity.Building;
+using static Belnedex.CommonEntity.Building;
 
 namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
 {
@@ -273,11 +273,11 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
             }
             if (this.loadFactorInputFlag)
             {
-                this._sheetName = Common.Constant.ExcelSheetName(ExcelSheet.LoadCoefCalcDesignList);
+                this._sheetName = Common.Constant.ExcelSheetName(ExcelSheet.熱負荷計算書_暖房負荷率有り);
             }
             else
             {
-                this._sheetName = Common.Constant.ExcelSheetName(ExcelSheet.LoadCalcDesignList);
+                this._sheetName = Common.Constant.ExcelSheetName(ExcelSheet.熱負荷計算書);
             }
             this.outputRooms = outputRooms;
             this.isPrintOutdoorAirLoad = isPrintOutdoorAirLoad;
@@ -322,7 +322,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                 {
                     // The outdoor-air category is skipped completely when outdoor-air loads are
                     // not printed. It uses no page and does not count toward categoryCount.
-                    if (!isPrintOutdoorAirLoad && roomLoadbyCat.LoadTotalCategory == LoadTotalType.OutdoorAir)
+                    if (!isPrintOutdoorAirLoad && roomLoadbyCat.LoadTotalCategory == LoadTotalType.外気)
                     {
                         continue;
                     }
@@ -429,7 +429,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
             // Glass rows are counted from StructureLoad entries of type Window, while the glass
             // table itself is filled from GlassSurfaceLoad. The page count therefore depends on
             // the window entries in the structure list.
-            var glassSurfaceBlockCount = 1 + (category.LoadValue.StructureLoad.Where(x => x.StructureTypeID == ComponentTypes.Window).Count() - 1) / glassSurfaceRowBlockCount;
+            var glassSurfaceBlockCount = 1 + (category.LoadValue.StructureLoad.Where(x => x.StructureTypeID == ComponentTypes.窓ガラス).Count() - 1) / glassSurfaceRowBlockCount;
             // Both tables share the same pages, so the larger block count decides how many pages
             // the category takes.
             if (glassSurfaceBlockCount > structureBlockCount)
@@ -506,19 +506,19 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
             //室数
             sheet.SetValue((int)xlCell.室数, room.RoomCount);
             //温湿度条件夏 DB
-            sheet.SetValue((int)xlCell.温湿度条件_夏_DB, room.IndoorConditionCorrectedDB(SeasonType.Summer));
+            sheet.SetValue((int)xlCell.温湿度条件_夏_DB, room.IndoorConditionCorrectedDB(SeasonType.夏期));
             //温湿度条件夏 RH
-            sheet.SetValue((int)xlCell.温湿度条件_夏_RH, room.IndoorConditionCorrectedRH(SeasonType.Summer));
+            sheet.SetValue((int)xlCell.温湿度条件_夏_RH, room.IndoorConditionCorrectedRH(SeasonType.夏期));
             //温湿度条件冬 DB
-            sheet.SetValue((int)xlCell.温湿度条件_冬_DB, room.IndoorConditionCorrectedDB(SeasonType.Winter));
+            sheet.SetValue((int)xlCell.温湿度条件_冬_DB, room.IndoorConditionCorrectedDB(SeasonType.冬期));
             //温湿度条件冬 RH
-            sheet.SetValue((int)xlCell.温湿度条件_冬_RH, room.IndoorConditionCorrectedRH(SeasonType.Winter));
+            sheet.SetValue((int)xlCell.温湿度条件_冬_RH, room.IndoorConditionCorrectedRH(SeasonType.冬期));
             //冬期条件 天井高による補正値
-            if (room.CeilingTempCorrectionCondition == CeilingTempCorrectionConditionType.Input)
+            if (room.CeilingTempCorrectionCondition == CeilingTempCorrectionConditionType.補正値直接入力)
             {
                 sheet.SetValue((int)xlCell.冬期条件_天井高による補正値, room.CeilingTempCorrectionCoefDirectInput);
             }
-            else if (room.CeilingTempCorrectionCondition == CeilingTempCorrectionConditionType.None)
+            else if (room.CeilingTempCorrectionCondition == CeilingTempCorrectionConditionType.補正しない)
             {
                 sheet.SetValue((int)xlCell.冬期条件_天井高による補正値, "-");
             }
@@ -580,43 +580,43 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                 #region 壁
                 // Underground walls and floors get no summer values. Their summer cells stay
                 // blank, and only the winter columns are filled.
-                if (load.StructureTypeID != ComponentTypes.UndergroundWall && load.StructureTypeID != ComponentTypes.UndergroundFloor)
+                if (load.StructureTypeID != ComponentTypes.地中壁 && load.StructureTypeID != ComponentTypes.土間床)
                 {
                     //夏 係数
-                    sheet.SetValue((int)xlCell.構造体_夏_K, row, 0, structure.K(SeasonType.Summer).GetValueOrDefault(0));
+                    sheet.SetValue((int)xlCell.構造体_夏_K, row, 0, structure.K(SeasonType.夏期).GetValueOrDefault(0));
 
                     //夏 K*A
-                    sheet.SetValue((int)xlCell.構造体_夏_KA, row, 0, load.KA(SeasonType.Summer));
+                    sheet.SetValue((int)xlCell.構造体_夏_KA, row, 0, load.KA(SeasonType.夏期));
 
                     //夏 温度差
-                    sheet.SetValue((int)xlCell.構造体_夏_温度差_9, row, 0, load.Dt(CalcTimeType.At09).GetValueOrDefault(0));
+                    sheet.SetValue((int)xlCell.構造体_夏_温度差_9, row, 0, load.Dt(CalcTimeType.夏期_9).GetValueOrDefault(0));
                     //夏 間欠
                     sheet.SetValue((int)xlCell.構造体_夏_間欠運転係数, row, 0, load.SummerAt09Intermittent);
                     //夏 負荷
-                    sheet.SetValue((int)xlCell.構造体_夏_負荷_9, row, 0, lv.Value(HeatType.SummerSH, CalcTimeType.At09).GetValueOrDefault(0));
+                    sheet.SetValue((int)xlCell.構造体_夏_負荷_9, row, 0, lv.Value(HeatType.顕熱, CalcTimeType.夏期_9).GetValueOrDefault(0));
                     //夏 温度差
-                    sheet.SetValue((int)xlCell.構造体_夏_温度差_12, row, 0, load.Dt(CalcTimeType.At12).GetValueOrDefault(0));
+                    sheet.SetValue((int)xlCell.構造体_夏_温度差_12, row, 0, load.Dt(CalcTimeType.夏期_12).GetValueOrDefault(0));
                     //夏 負荷
-                    sheet.SetValue((int)xlCell.構造体_夏_負荷_12, row, 0, lv.Value(HeatType.SummerSH, CalcTimeType.At12).GetValueOrDefault(0));
+                    sheet.SetValue((int)xlCell.構造体_夏_負荷_12, row, 0, lv.Value(HeatType.顕熱, CalcTimeType.夏期_12).GetValueOrDefault(0));
                     //夏 温度差
-                    sheet.SetValue((int)xlCell.構造体_夏_温度差_14, row, 0, load.Dt(CalcTimeType.At14).GetValueOrDefault(0));
+                    sheet.SetValue((int)xlCell.構造体_夏_温度差_14, row, 0, load.Dt(CalcTimeType.夏期_14).GetValueOrDefault(0));
                     //夏 負荷
-                    sheet.SetValue((int)xlCell.構造体_夏_負荷_14, row, 0, lv.Value(HeatType.SummerSH, CalcTimeType.At14).GetValueOrDefault(0));
+                    sheet.SetValue((int)xlCell.構造体_夏_負荷_14, row, 0, lv.Value(HeatType.顕熱, CalcTimeType.夏期_14).GetValueOrDefault(0));
                     //夏 温度差
-                    sheet.SetValue((int)xlCell.構造体_夏_温度差_16, row, 0, load.Dt(CalcTimeType.At16).GetValueOrDefault(0));
+                    sheet.SetValue((int)xlCell.構造体_夏_温度差_16, row, 0, load.Dt(CalcTimeType.夏期_16).GetValueOrDefault(0));
                     //夏 負荷
-                    sheet.SetValue((int)xlCell.構造体_夏_負荷_16, row, 0, lv.Value(HeatType.SummerSH, CalcTimeType.At16).GetValueOrDefault(0));
+                    sheet.SetValue((int)xlCell.構造体_夏_負荷_16, row, 0, lv.Value(HeatType.顕熱, CalcTimeType.夏期_16).GetValueOrDefault(0));
                 }
                 //冬 係数
-                sheet.SetValue((int)xlCell.構造体_冬_K, row, 0, structure.K(SeasonType.Winter).GetValueOrDefault(0));
+                sheet.SetValue((int)xlCell.構造体_冬_K, row, 0, structure.K(SeasonType.冬期).GetValueOrDefault(0));
                 //冬 KA
-                sheet.SetValue((int)xlCell.構造体_冬_KA, row, 0, load.KA(SeasonType.Winter));
+                sheet.SetValue((int)xlCell.構造体_冬_KA, row, 0, load.KA(SeasonType.冬期));
                 //冬 温度差
-                sheet.SetValue((int)xlCell.構造体_冬_温度差, row, 0, load.Dt(CalcTimeType.Winter).GetValueOrDefault(0));
+                sheet.SetValue((int)xlCell.構造体_冬_温度差, row, 0, load.Dt(CalcTimeType.冬期).GetValueOrDefault(0));
                 //冬 方位係数
                 sheet.SetValue((int)xlCell.構造体_冬_方位係数, row, 0, (load.WinterDirectionCoef));
                 //冬 負荷
-                sheet.SetValue((int)xlCell.構造体_冬_負荷, row, 0, lv.Value(HeatType.SummerSH, CalcTimeType.Winter).GetValueOrDefault(0));
+                sheet.SetValue((int)xlCell.構造体_冬_負荷, row, 0, lv.Value(HeatType.顕熱, CalcTimeType.冬期).GetValueOrDefault(0));
                 #endregion 壁
                 count = count + 1;
                 row = row + 1;
@@ -628,11 +628,11 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
             if ((count <= structureRowBlockCount) && (page == pageCount))
             {
                 var lv = category.LoadValue.StructureLoadTotal;
-                sheet.SetValue((int)xlCell.構造体_小計_夏_9, row, 0, lv.Value(HeatType.SummerSH, CalcTimeType.At09).ToDecimal());
-                sheet.SetValue((int)xlCell.構造体_小計_夏_12, row, 0, lv.Value(HeatType.SummerSH, CalcTimeType.At12).ToDecimal());
-                sheet.SetValue((int)xlCell.構造体_小計_夏_14, row, 0, lv.Value(HeatType.SummerSH, CalcTimeType.At14).ToDecimal());
-                sheet.SetValue((int)xlCell.構造体_小計_夏_16, row, 0, lv.Value(HeatType.SummerSH, CalcTimeType.At16).ToDecimal());
-                sheet.SetValue((int)xlCell.構造体_小計_冬, row, 0, lv.Value(HeatType.SummerSH, CalcTimeType.Winter).ToDecimal());
+                sheet.SetValue((int)xlCell.構造体_小計_夏_9, row, 0, lv.Value(HeatType.顕熱, CalcTimeType.夏期_9).ToDecimal());
+                sheet.SetValue((int)xlCell.構造体_小計_夏_12, row, 0, lv.Value(HeatType.顕熱, CalcTimeType.夏期_12).ToDecimal());
+                sheet.SetValue((int)xlCell.構造体_小計_夏_14, row, 0, lv.Value(HeatType.顕熱, CalcTimeType.夏期_14).ToDecimal());
+                sheet.SetValue((int)xlCell.構造体_小計_夏_16, row, 0, lv.Value(HeatType.顕熱, CalcTimeType.夏期_16).ToDecimal());
+                sheet.SetValue((int)xlCell.構造体_小計_冬, row, 0, lv.Value(HeatType.顕熱, CalcTimeType.冬期).ToDecimal());
             }
         }
 
@@ -675,15 +675,15 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                 //面積
                 sheet.SetValue((int)xlCell.ガラス面_面積, row, 0, roomStructure.Total.Value.ToDecimal());
                 //ガラス面負荷(単位)
-                sheet.SetValue((int)xlCell.ガラス面_単位_9, row, 0, load.QG2n(CalcTimeType.At09).GetValueOrDefault(0));
-                sheet.SetValue((int)xlCell.ガラス面_単位_12, row, 0, load.QG2n(CalcTimeType.At12).GetValueOrDefault(0));
-                sheet.SetValue((int)xlCell.ガラス面_単位_14, row, 0, load.QG2n(CalcTimeType.At14).GetValueOrDefault(0));
-                sheet.SetValue((int)xlCell.ガラス面_単位_16, row, 0, load.QG2n(CalcTimeType.At16).GetValueOrDefault(0));
+                sheet.SetValue((int)xlCell.ガラス面_単位_9, row, 0, load.QG2n(CalcTimeType.夏期_9).GetValueOrDefault(0));
+                sheet.SetValue((int)xlCell.ガラス面_単位_12, row, 0, load.QG2n(CalcTimeType.夏期_12).GetValueOrDefault(0));
+                sheet.SetValue((int)xlCell.ガラス面_単位_14, row, 0, load.QG2n(CalcTimeType.夏期_14).GetValueOrDefault(0));
+                sheet.SetValue((int)xlCell.ガラス面_単位_16, row, 0, load.QG2n(CalcTimeType.夏期_16).GetValueOrDefault(0));
                 //ガラス面負荷(負荷)
-                sheet.SetValue((int)xlCell.ガラス面_負荷_9, row, 0, lv.Value(HeatType.SummerSH, CalcTimeType.At09).GetValueOrDefault(0));
-                sheet.SetValue((int)xlCell.ガラス面_負荷_12, row, 0, lv.Value(HeatType.SummerSH, CalcTimeType.At12).GetValueOrDefault(0));
-                sheet.SetValue((int)xlCell.ガラス面_負荷_14, row, 0, lv.Value(HeatType.SummerSH, CalcTimeType.At14).GetValueOrDefault(0));
-                sheet.SetValue((int)xlCell.ガラス面_負荷_16, row, 0, lv.Value(HeatType.SummerSH, CalcTimeType.At16).GetValueOrDefault(0));
+                sheet.SetValue((int)xlCell.ガラス面_負荷_9, row, 0, lv.Value(HeatType.顕熱, CalcTimeType.夏期_9).GetValueOrDefault(0));
+                sheet.SetValue((int)xlCell.ガラス面_負荷_12, row, 0, lv.Value(HeatType.顕熱, CalcTimeType.夏期_12).GetValueOrDefault(0));
+                sheet.SetValue((int)xlCell.ガラス面_負荷_14, row, 0, lv.Value(HeatType.顕熱, CalcTimeType.夏期_14).GetValueOrDefault(0));
+                sheet.SetValue((int)xlCell.ガラス面_負荷_16, row, 0, lv.Value(HeatType.顕熱, CalcTimeType.夏期_16).GetValueOrDefault(0));
 
                 count = count + 1;
                 row = row + 1;
@@ -694,10 +694,10 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
             {
                 var lv = category.LoadValue.GlassSurfaceLoadTotal;
                 //小計
-                sheet.SetValue((int)xlCell.ガラス面_小計_9, row, 0, lv.Value(HeatType.SummerSH, CalcTimeType.At09).ToDecimal());
-                sheet.SetValue((int)xlCell.ガラス面_小計_12, row, 0, lv.Value(HeatType.SummerSH, CalcTimeType.At12).ToDecimal());
-                sheet.SetValue((int)xlCell.ガラス面_小計_14, row, 0, lv.Value(HeatType.SummerSH, CalcTimeType.At14).ToDecimal());
-                sheet.SetValue((int)xlCell.ガラス面_小計_16, row, 0, lv.Value(HeatType.SummerSH, CalcTimeType.At16).ToDecimal());
+                sheet.SetValue((int)xlCell.ガラス面_小計_9, row, 0, lv.Value(HeatType.顕熱, CalcTimeType.夏期_9).ToDecimal());
+                sheet.SetValue((int)xlCell.ガラス面_小計_12, row, 0, lv.Value(HeatType.顕熱, CalcTimeType.夏期_12).ToDecimal());
+                sheet.SetValue((int)xlCell.ガラス面_小計_14, row, 0, lv.Value(HeatType.顕熱, CalcTimeType.夏期_14).ToDecimal());
+                sheet.SetValue((int)xlCell.ガラス面_小計_16, row, 0, lv.Value(HeatType.顕熱, CalcTimeType.夏期_16).ToDecimal());
             }
         }
 
@@ -715,35 +715,35 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
             // get*Load switches. For other categories these rows stay blank.
             if (lighting != null)
             {
-                sheet.SetValue((int)xlCell.照明_夏_SH, lighting.Value(HeatType.SummerSH, CalcTimeType.At09).GetValueOrDefault(0));
-                sheet.SetValue((int)xlCell.照明_負荷_9, lighting.Value(HeatType.SummerSH, CalcTimeType.At09).GetValueOrDefault(0));
-                sheet.SetValue((int)xlCell.照明_負荷_12, lighting.Value(HeatType.SummerSH, CalcTimeType.At12).GetValueOrDefault(0));
-                sheet.SetValue((int)xlCell.照明_負荷_14, lighting.Value(HeatType.SummerSH, CalcTimeType.At14).GetValueOrDefault(0));
-                sheet.SetValue((int)xlCell.照明_負荷_16, lighting.Value(HeatType.SummerSH, CalcTimeType.At16).GetValueOrDefault(0));
+                sheet.SetValue((int)xlCell.照明_夏_SH, lighting.Value(HeatType.顕熱, CalcTimeType.夏期_9).GetValueOrDefault(0));
+                sheet.SetValue((int)xlCell.照明_負荷_9, lighting.Value(HeatType.顕熱, CalcTimeType.夏期_9).GetValueOrDefault(0));
+                sheet.SetValue((int)xlCell.照明_負荷_12, lighting.Value(HeatType.顕熱, CalcTimeType.夏期_12).GetValueOrDefault(0));
+                sheet.SetValue((int)xlCell.照明_負荷_14, lighting.Value(HeatType.顕熱, CalcTimeType.夏期_14).GetValueOrDefault(0));
+                sheet.SetValue((int)xlCell.照明_負荷_16, lighting.Value(HeatType.顕熱, CalcTimeType.夏期_16).GetValueOrDefault(0));
                 // Winter internal-load rates and values are printed only for rooms with the winter
                 // internal-load calculation enabled.
                 if (room.WinterInnerIsCalc)
                 {
-                    sheet.SetValue((int)xlCell.照明_冬_負荷率, room.WinterInnerLoad(InnerLoadType.Lightning));
-                    sheet.SetValue((int)xlCell.照明_冬_SH, lighting.Value(HeatType.SummerSH, CalcTimeType.Winter).GetValueOrDefault(0));
+                    sheet.SetValue((int)xlCell.照明_冬_負荷率, room.WinterInnerLoad(InnerLoadType.照明負荷));
+                    sheet.SetValue((int)xlCell.照明_冬_SH, lighting.Value(HeatType.顕熱, CalcTimeType.冬期).GetValueOrDefault(0));
                 }
             }
             //人体
             var human = this.getHumanLoad(category);
             if (human != null)
             {
-                sheet.SetValue((int)xlCell.人体_夏_LH, human.Value(HeatType.SummerLH, CalcTimeType.At09).GetValueOrDefault(0));
-                sheet.SetValue((int)xlCell.人体_夏_SH, human.Value(HeatType.SummerSH, CalcTimeType.At09).GetValueOrDefault(0));
-                sheet.SetValue((int)xlCell.人体_LH, human.Value(HeatType.SummerLH, CalcTimeType.At09).GetValueOrDefault(0));
-                sheet.SetValue((int)xlCell.人体_SH_9, human.Value(HeatType.SummerSH, CalcTimeType.At09).GetValueOrDefault(0));
-                sheet.SetValue((int)xlCell.人体_SH_12, human.Value(HeatType.SummerSH, CalcTimeType.At12).GetValueOrDefault(0));
-                sheet.SetValue((int)xlCell.人体_SH_14, human.Value(HeatType.SummerSH, CalcTimeType.At14).GetValueOrDefault(0));
-                sheet.SetValue((int)xlCell.人体_SH_16, human.Value(HeatType.SummerSH, CalcTimeType.At16).GetValueOrDefault(0));
+                sheet.SetValue((int)xlCell.人体_夏_LH, human.Value(HeatType.潜熱, CalcTimeType.夏期_9).GetValueOrDefault(0));
+                sheet.SetValue((int)xlCell.人体_夏_SH, human.Value(HeatType.顕熱, CalcTimeType.夏期_9).GetValueOrDefault(0));
+                sheet.SetValue((int)xlCell.人体_LH, human.Value(HeatType.潜熱, CalcTimeType.夏期_9).GetValueOrDefault(0));
+                sheet.SetValue((int)xlCell.人体_SH_9, human.Value(HeatType.顕熱, CalcTimeType.夏期_9).GetValueOrDefault(0));
+                sheet.SetValue((int)xlCell.人体_SH_12, human.Value(HeatType.顕熱, CalcTimeType.夏期_12).GetValueOrDefault(0));
+                sheet.SetValue((int)xlCell.人体_SH_14, human.Value(HeatType.顕熱, CalcTimeType.夏期_14).GetValueOrDefault(0));
+                sheet.SetValue((int)xlCell.人体_SH_16, human.Value(HeatType.顕熱, CalcTimeType.夏期_16).GetValueOrDefault(0));
                 if (room.WinterInnerIsCalc)
                 {
-                    sheet.SetValue((int)xlCell.人体_冬_負荷率, room.WinterInnerLoad(InnerLoadType.Human));
-                    sheet.SetValue((int)xlCell.人体_冬_LH, human.Value(HeatType.SummerLH, CalcTimeType.Winter).GetValueOrDefault(0));
-                    sheet.SetValue((int)xlCell.人体_冬_SH, human.Value(HeatType.SummerSH, CalcTimeType.Winter).GetValueOrDefault(0));
+                    sheet.SetValue((int)xlCell.人体_冬_負荷率, room.WinterInnerLoad(InnerLoadType.人体負荷));
+                    sheet.SetValue((int)xlCell.人体_冬_LH, human.Value(HeatType.潜熱, CalcTimeType.冬期).GetValueOrDefault(0));
+                    sheet.SetValue((int)xlCell.人体_冬_SH, human.Value(HeatType.顕熱, CalcTimeType.冬期).GetValueOrDefault(0));
                 }
             }
             //機器
@@ -760,10 +760,10 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                                 + room.Area.GetValueOrDefault().ToString("##,###,##0.00") + "m²";
                     sheet.SetValue((int)xlCell.事務機器_計算式, s);
                 }
-                sheet.SetValue((int)xlCell.事務機器_SH_9, otherLoad.OfficeMachineSH(SeasonType.Summer).GetValueOrDefault(0));
-                sheet.SetValue((int)xlCell.事務機器_SH_12, otherLoad.OfficeMachineSH(SeasonType.Summer).GetValueOrDefault(0));
-                sheet.SetValue((int)xlCell.事務機器_SH_14, otherLoad.OfficeMachineSH(SeasonType.Summer).GetValueOrDefault(0));
-                sheet.SetValue((int)xlCell.事務機器_SH_16, otherLoad.OfficeMachineSH(SeasonType.Summer).GetValueOrDefault(0));
+                sheet.SetValue((int)xlCell.事務機器_SH_9, otherLoad.OfficeMachineSH(SeasonType.夏期).GetValueOrDefault(0));
+                sheet.SetValue((int)xlCell.事務機器_SH_12, otherLoad.OfficeMachineSH(SeasonType.夏期).GetValueOrDefault(0));
+                sheet.SetValue((int)xlCell.事務機器_SH_14, otherLoad.OfficeMachineSH(SeasonType.夏期).GetValueOrDefault(0));
+                sheet.SetValue((int)xlCell.事務機器_SH_16, otherLoad.OfficeMachineSH(SeasonType.夏期).GetValueOrDefault(0));
                 //複写機
                 if (room.OtherLoadLargePowerConsumption.GetValueOrDefault() != 0)
                 {
@@ -771,37 +771,37 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                         + room.OtherLoadLargeLoadRate.GetValueOrDefault().ToString("##0.00");
                     sheet.SetValue((int)xlCell.複写機_計算式, s);
                 }
-                sheet.SetValue((int)xlCell.複写機_SH_9, otherLoad.LargeEquipmentSH(SeasonType.Summer).GetValueOrDefault(0));
-                sheet.SetValue((int)xlCell.複写機_SH_12, otherLoad.LargeEquipmentSH(SeasonType.Summer).GetValueOrDefault(0));
-                sheet.SetValue((int)xlCell.複写機_SH_14, otherLoad.LargeEquipmentSH(SeasonType.Summer).GetValueOrDefault(0));
-                sheet.SetValue((int)xlCell.複写機_SH_16, otherLoad.LargeEquipmentSH(SeasonType.Summer).GetValueOrDefault(0));
+                sheet.SetValue((int)xlCell.複写機_SH_9, otherLoad.LargeEquipmentSH(SeasonType.夏期).GetValueOrDefault(0));
+                sheet.SetValue((int)xlCell.複写機_SH_12, otherLoad.LargeEquipmentSH(SeasonType.夏期).GetValueOrDefault(0));
+                sheet.SetValue((int)xlCell.複写機_SH_14, otherLoad.LargeEquipmentSH(SeasonType.夏期).GetValueOrDefault(0));
+                sheet.SetValue((int)xlCell.複写機_SH_16, otherLoad.LargeEquipmentSH(SeasonType.夏期).GetValueOrDefault(0));
                 //その他
-                sheet.SetValue((int)xlCell.その他_LH, otherLoad.OtherLoadValue.Value(HeatType.SummerLH, CalcTimeType.At09).GetValueOrDefault(0));
-                sheet.SetValue((int)xlCell.その他_SH_9, otherLoad.OtherLoadValue.Value(HeatType.SummerSH, CalcTimeType.At09).GetValueOrDefault(0));
-                sheet.SetValue((int)xlCell.その他_SH_12, otherLoad.OtherLoadValue.Value(HeatType.SummerSH, CalcTimeType.At12).GetValueOrDefault(0));
-                sheet.SetValue((int)xlCell.その他_SH_14, otherLoad.OtherLoadValue.Value(HeatType.SummerSH, CalcTimeType.At14).GetValueOrDefault(0));
-                sheet.SetValue((int)xlCell.その他_SH_16, otherLoad.OtherLoadValue.Value(HeatType.SummerSH, CalcTimeType.At16).GetValueOrDefault(0));
+                sheet.SetValue((int)xlCell.その他_LH, otherLoad.OtherLoadValue.Value(HeatType.潜熱, CalcTimeType.夏期_9).GetValueOrDefault(0));
+                sheet.SetValue((int)xlCell.その他_SH_9, otherLoad.OtherLoadValue.Value(HeatType.顕熱, CalcTimeType.夏期_9).GetValueOrDefault(0));
+                sheet.SetValue((int)xlCell.その他_SH_12, otherLoad.OtherLoadValue.Value(HeatType.顕熱, CalcTimeType.夏期_12).GetValueOrDefault(0));
+                sheet.SetValue((int)xlCell.その他_SH_14, otherLoad.OtherLoadValue.Value(HeatType.顕熱, CalcTimeType.夏期_14).GetValueOrDefault(0));
+                sheet.SetValue((int)xlCell.その他_SH_16, otherLoad.OtherLoadValue.Value(HeatType.顕熱, CalcTimeType.夏期_16).GetValueOrDefault(0));
                 if (room.WinterInnerIsCalc)
                 {
-                    sheet.SetValue((int)xlCell.機器_冬_負荷率, room.WinterInnerLoad(InnerLoadType.OtherEquipment));
-                    sheet.SetValue((int)xlCell.その他_冬_負荷率, room.WinterInnerLoad(InnerLoadType.OthersLoad));
-                    sheet.SetValue((int)xlCell.その他_冬_LH, otherLoad.OtherLoadValue.Value(HeatType.SummerLH, CalcTimeType.Winter).GetValueOrDefault(0));
-                    sheet.SetValue((int)xlCell.事務機器_冬_SH, otherLoad.OfficeMachineSH(SeasonType.Winter).GetValueOrDefault(0));
-                    sheet.SetValue((int)xlCell.複写機_冬_SH, otherLoad.LargeEquipmentSH(SeasonType.Winter).GetValueOrDefault(0));
-                    sheet.SetValue((int)xlCell.その他_冬_SH, otherLoad.OtherLoadValue.Value(HeatType.SummerSH, CalcTimeType.Winter).GetValueOrDefault(0));
+                    sheet.SetValue((int)xlCell.機器_冬_負荷率, room.WinterInnerLoad(InnerLoadType.機器負荷));
+                    sheet.SetValue((int)xlCell.その他_冬_負荷率, room.WinterInnerLoad(InnerLoadType.その他負荷));
+                    sheet.SetValue((int)xlCell.その他_冬_LH, otherLoad.OtherLoadValue.Value(HeatType.潜熱, CalcTimeType.冬期).GetValueOrDefault(0));
+                    sheet.SetValue((int)xlCell.事務機器_冬_SH, otherLoad.OfficeMachineSH(SeasonType.冬期).GetValueOrDefault(0));
+                    sheet.SetValue((int)xlCell.複写機_冬_SH, otherLoad.LargeEquipmentSH(SeasonType.冬期).GetValueOrDefault(0));
+                    sheet.SetValue((int)xlCell.その他_冬_SH, otherLoad.OtherLoadValue.Value(HeatType.顕熱, CalcTimeType.冬期).GetValueOrDefault(0));
                 }
             }
             //室内負荷計
             var load = category.LoadValue.InnerLoadTotal;
-            sheet.SetValue((int)xlCell.内部小計_夏_LH, load.Value(HeatType.SummerLH, CalcTimeType.At09).GetValueOrDefault(0));
-            sheet.SetValue((int)xlCell.内部小計_夏_SH_9, load.Value(HeatType.SummerSH, CalcTimeType.At09).GetValueOrDefault(0));
-            sheet.SetValue((int)xlCell.内部小計_夏_SH_12, load.Value(HeatType.SummerSH, CalcTimeType.At12).GetValueOrDefault(0));
-            sheet.SetValue((int)xlCell.内部小計_夏_SH_14, load.Value(HeatType.SummerSH, CalcTimeType.At14).GetValueOrDefault(0));
-            sheet.SetValue((int)xlCell.内部小計_夏_SH_16, load.Value(HeatType.SummerSH, CalcTimeType.At16).GetValueOrDefault(0));
+            sheet.SetValue((int)xlCell.内部小計_夏_LH, load.Value(HeatType.潜熱, CalcTimeType.夏期_9).GetValueOrDefault(0));
+            sheet.SetValue((int)xlCell.内部小計_夏_SH_9, load.Value(HeatType.顕熱, CalcTimeType.夏期_9).GetValueOrDefault(0));
+            sheet.SetValue((int)xlCell.内部小計_夏_SH_12, load.Value(HeatType.顕熱, CalcTimeType.夏期_12).GetValueOrDefault(0));
+            sheet.SetValue((int)xlCell.内部小計_夏_SH_14, load.Value(HeatType.顕熱, CalcTimeType.夏期_14).GetValueOrDefault(0));
+            sheet.SetValue((int)xlCell.内部小計_夏_SH_16, load.Value(HeatType.顕熱, CalcTimeType.夏期_16).GetValueOrDefault(0));
             if (room.WinterInnerIsCalc)
             {
-                sheet.SetValue((int)xlCell.内部小計_冬_LH, load.Value(HeatType.SummerLH, CalcTimeType.Winter).GetValueOrDefault(0));
-                sheet.SetValue((int)xlCell.内部小計_冬_SH, load.Value(HeatType.SummerSH, CalcTimeType.Winter).GetValueOrDefault(0));
+                sheet.SetValue((int)xlCell.内部小計_冬_LH, load.Value(HeatType.潜熱, CalcTimeType.冬期).GetValueOrDefault(0));
+                sheet.SetValue((int)xlCell.内部小計_冬_SH, load.Value(HeatType.顕熱, CalcTimeType.冬期).GetValueOrDefault(0));
             }
         }
 
@@ -814,10 +814,10 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
         {
             switch (category.LoadTotalCategory)
             {
-                case LoadTotalType.Total:
-                case LoadTotalType.WithUndergrounFloor:
-                case LoadTotalType.Atirum:
-                case LoadTotalType.NightPurge:
+                case LoadTotalType.合計:
+                case LoadTotalType.内部_外気:
+                case LoadTotalType.外皮_内部:
+                case LoadTotalType.内部:
                     return category.LoadValue.LightingLoad;
             }
             return null;
@@ -832,10 +832,10 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
         {
             switch (category.LoadTotalCategory)
             {
-                case LoadTotalType.Total:
-                case LoadTotalType.WithUndergrounFloor:
-                case LoadTotalType.Atirum:
-                case LoadTotalType.NightPurge:
+                case LoadTotalType.合計:
+                case LoadTotalType.内部_外気:
+                case LoadTotalType.外皮_内部:
+                case LoadTotalType.内部:
                     return category.LoadValue.HumanLoad;
             }
             return null;
@@ -850,10 +850,10 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
         {
             switch (category.LoadTotalCategory)
             {
-                case LoadTotalType.Total:
-                case LoadTotalType.WithUndergrounFloor:
-                case LoadTotalType.Atirum:
-                case LoadTotalType.NightPurge:
+                case LoadTotalType.合計:
+                case LoadTotalType.内部_外気:
+                case LoadTotalType.外皮_内部:
+                case LoadTotalType.内部:
                     return category.LoadValue.OtherLoad;
             }
             return null;
@@ -874,17 +874,17 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
             if (ldef != null)
             {
                 var lva = ldef.LoadValue;
-                sheet.SetValue((int)xlCell.すきま_窓_夏_LH_9, lva.Value(HeatType.SummerLH, CalcTimeType.At09).GetValueOrDefault(0));
-                sheet.SetValue((int)xlCell.すきま_窓_夏_LH_12, lva.Value(HeatType.SummerLH, CalcTimeType.At12).GetValueOrDefault(0));
-                sheet.SetValue((int)xlCell.すきま_窓_夏_LH_14, lva.Value(HeatType.SummerLH, CalcTimeType.At14).GetValueOrDefault(0));
-                sheet.SetValue((int)xlCell.すきま_窓_夏_LH_16, lva.Value(HeatType.SummerLH, CalcTimeType.At16).GetValueOrDefault(0));
+                sheet.SetValue((int)xlCell.すきま_窓_夏_LH_9, lva.Value(HeatType.潜熱, CalcTimeType.夏期_9).GetValueOrDefault(0));
+                sheet.SetValue((int)xlCell.すきま_窓_夏_LH_12, lva.Value(HeatType.潜熱, CalcTimeType.夏期_12).GetValueOrDefault(0));
+                sheet.SetValue((int)xlCell.すきま_窓_夏_LH_14, lva.Value(HeatType.潜熱, CalcTimeType.夏期_14).GetValueOrDefault(0));
+                sheet.SetValue((int)xlCell.すきま_窓_夏_LH_16, lva.Value(HeatType.潜熱, CalcTimeType.夏期_16).GetValueOrDefault(0));
 
-                sheet.SetValue((int)xlCell.すきま_窓_夏_SH_9, lva.Value(HeatType.SummerSH, CalcTimeType.At09).GetValueOrDefault(0));
-                sheet.SetValue((int)xlCell.すきま_窓_夏_SH_12, lva.Value(HeatType.SummerSH, CalcTimeType.At12).GetValueOrDefault(0));
-                sheet.SetValue((int)xlCell.すきま_窓_夏_SH_14, lva.Value(HeatType.SummerSH, CalcTimeType.At14).GetValueOrDefault(0));
-                sheet.SetValue((int)xlCell.すきま_窓_夏_SH_16, lva.Value(HeatType.SummerSH, CalcTimeType.At16).GetValueOrDefault(0));
-                sheet.SetValue((int)xlCell.すきま_窓_冬_LH, lva.Value(HeatType.SummerLH, CalcTimeType.Winter).GetValueOrDefault(0));
-                sheet.SetValue((int)xlCell.すきま_窓_冬_SH, lva.Value(HeatType.SummerSH, CalcTimeType.Winter).GetValueOrDefault(0));
+                sheet.SetValue((int)xlCell.すきま_窓_夏_SH_9, lva.Value(HeatType.顕熱, CalcTimeType.夏期_9).GetValueOrDefault(0));
+                sheet.SetValue((int)xlCell.すきま_窓_夏_SH_12, lva.Value(HeatType.顕熱, CalcTimeType.夏期_12).GetValueOrDefault(0));
+                sheet.SetValue((int)xlCell.すきま_窓_夏_SH_14, lva.Value(HeatType.顕熱, CalcTimeType.夏期_14).GetValueOrDefault(0));
+                sheet.SetValue((int)xlCell.すきま_窓_夏_SH_16, lva.Value(HeatType.顕熱, CalcTimeType.夏期_16).GetValueOrDefault(0));
+                sheet.SetValue((int)xlCell.すきま_窓_冬_LH, lva.Value(HeatType.潜熱, CalcTimeType.冬期).GetValueOrDefault(0));
+                sheet.SetValue((int)xlCell.すきま_窓_冬_SH, lva.Value(HeatType.顕熱, CalcTimeType.冬期).GetValueOrDefault(0));
 
                 // The total-infiltration rows are filled from a copy of the sash values only, so
                 // they equal the sash rows.
@@ -904,16 +904,16 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
             }
             if (lba != null)
             {
-                sheet.SetValue((int)xlCell.すきま_夏_LH_9, lba.Value(HeatType.SummerLH, CalcTimeType.At09).GetValueOrDefault(0));
-                sheet.SetValue((int)xlCell.すきま_夏_LH_12, lba.Value(HeatType.SummerLH, CalcTimeType.At12).GetValueOrDefault(0));
-                sheet.SetValue((int)xlCell.すきま_夏_LH_14, lba.Value(HeatType.SummerLH, CalcTimeType.At14).GetValueOrDefault(0));
-                sheet.SetValue((int)xlCell.すきま_夏_LH_16, lba.Value(HeatType.SummerLH, CalcTimeType.At16).GetValueOrDefault(0));
-                sheet.SetValue((int)xlCell.すきま_夏_SH_9, lba.Value(HeatType.SummerSH, CalcTimeType.At09).GetValueOrDefault(0));
-                sheet.SetValue((int)xlCell.すきま_夏_SH_12, lba.Value(HeatType.SummerSH, CalcTimeType.At12).GetValueOrDefault(0));
-                sheet.SetValue((int)xlCell.すきま_夏_SH_14, lba.Value(HeatType.SummerSH, CalcTimeType.At14).GetValueOrDefault(0));
-                sheet.SetValue((int)xlCell.すきま_夏_SH_16, lba.Value(HeatType.SummerSH, CalcTimeType.At16).GetValueOrDefault(0));
-                sheet.SetValue((int)xlCell.すきま_冬_LH, lba.Value(HeatType.SummerLH, CalcTimeType.Winter).GetValueOrDefault(0));
-                sheet.SetValue((int)xlCell.すきま_冬_SH, lba.Value(HeatType.SummerSH, CalcTimeType.Winter).GetValueOrDefault(0));
+                sheet.SetValue((int)xlCell.すきま_夏_LH_9, lba.Value(HeatType.潜熱, CalcTimeType.夏期_9).GetValueOrDefault(0));
+                sheet.SetValue((int)xlCell.すきま_夏_LH_12, lba.Value(HeatType.潜熱, CalcTimeType.夏期_12).GetValueOrDefault(0));
+                sheet.SetValue((int)xlCell.すきま_夏_LH_14, lba.Value(HeatType.潜熱, CalcTimeType.夏期_14).GetValueOrDefault(0));
+                sheet.SetValue((int)xlCell.すきま_夏_LH_16, lba.Value(HeatType.潜熱, CalcTimeType.夏期_16).GetValueOrDefault(0));
+                sheet.SetValue((int)xlCell.すきま_夏_SH_9, lba.Value(HeatType.顕熱, CalcTimeType.夏期_9).GetValueOrDefault(0));
+                sheet.SetValue((int)xlCell.すきま_夏_SH_12, lba.Value(HeatType.顕熱, CalcTimeType.夏期_12).GetValueOrDefault(0));
+                sheet.SetValue((int)xlCell.すきま_夏_SH_14, lba.Value(HeatType.顕熱, CalcTimeType.夏期_14).GetValueOrDefault(0));
+                sheet.SetValue((int)xlCell.すきま_夏_SH_16, lba.Value(HeatType.顕熱, CalcTimeType.夏期_16).GetValueOrDefault(0));
+                sheet.SetValue((int)xlCell.すきま_冬_LH, lba.Value(HeatType.潜熱, CalcTimeType.冬期).GetValueOrDefault(0));
+                sheet.SetValue((int)xlCell.すきま_冬_SH, lba.Value(HeatType.顕熱, CalcTimeType.冬期).GetValueOrDefault(0));
             }
         }
         /// <summary>
@@ -926,58 +926,58 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
         {
             var co = category.LoadValue.Coefficient;
             //補正係数：余裕
-            sheet.SetValue((int)xlCell.補正係数_余裕_夏_9, room.SHLoadCorrectionCoefMargin(AirconType.Summer));
-            sheet.SetValue((int)xlCell.補正係数_余裕_夏_12, room.SHLoadCorrectionCoefMargin(AirconType.Summer));
-            sheet.SetValue((int)xlCell.補正係数_余裕_夏_14, room.SHLoadCorrectionCoefMargin(AirconType.Summer));
-            sheet.SetValue((int)xlCell.補正係数_余裕_夏_16, room.SHLoadCorrectionCoefMargin(AirconType.Summer));
-            sheet.SetValue((int)xlCell.補正係数_余裕_冬, room.SHLoadCorrectionCoefMargin(AirconType.Winter));
+            sheet.SetValue((int)xlCell.補正係数_余裕_夏_9, room.SHLoadCorrectionCoefMargin(AirconType.冷房));
+            sheet.SetValue((int)xlCell.補正係数_余裕_夏_12, room.SHLoadCorrectionCoefMargin(AirconType.冷房));
+            sheet.SetValue((int)xlCell.補正係数_余裕_夏_14, room.SHLoadCorrectionCoefMargin(AirconType.冷房));
+            sheet.SetValue((int)xlCell.補正係数_余裕_夏_16, room.SHLoadCorrectionCoefMargin(AirconType.冷房));
+            sheet.SetValue((int)xlCell.補正係数_余裕_冬, room.SHLoadCorrectionCoefMargin(AirconType.暖房));
 
             //補正係数：送風
             sheet.SetValue((int)xlCell.補正係数_送風_夏_9, room.SHLoadCorrectionCoefSummerFun);
             sheet.SetValue((int)xlCell.補正係数_送風_夏_12, room.SHLoadCorrectionCoefSummerFun);
             sheet.SetValue((int)xlCell.補正係数_送風_夏_14, room.SHLoadCorrectionCoefSummerFun);
             sheet.SetValue((int)xlCell.補正係数_送風_夏_16, room.SHLoadCorrectionCoefSummerFun);
-            sheet.SetValue((int)xlCell.補正係数_間欠_冬, room.SHLoadCorrectionCoefIntermittent(AirconType.Winter));
+            sheet.SetValue((int)xlCell.補正係数_間欠_冬, room.SHLoadCorrectionCoefIntermittent(AirconType.暖房));
             //補正係数：結果
-            sheet.SetValue((int)xlCell.補正係数_結果_夏_9, co.Value(HeatType.SummerSH, CalcTimeType.At09));
-            sheet.SetValue((int)xlCell.補正係数_結果_夏_12, co.Value(HeatType.SummerSH, CalcTimeType.At12));
-            sheet.SetValue((int)xlCell.補正係数_結果_夏_14, co.Value(HeatType.SummerSH, CalcTimeType.At14));
-            sheet.SetValue((int)xlCell.補正係数_結果_夏_16, co.Value(HeatType.SummerSH, CalcTimeType.At16));
-            sheet.SetValue((int)xlCell.補正係数_結果_冬, co.Value(HeatType.SummerSH, CalcTimeType.Winter));
+            sheet.SetValue((int)xlCell.補正係数_結果_夏_9, co.Value(HeatType.顕熱, CalcTimeType.夏期_9));
+            sheet.SetValue((int)xlCell.補正係数_結果_夏_12, co.Value(HeatType.顕熱, CalcTimeType.夏期_12));
+            sheet.SetValue((int)xlCell.補正係数_結果_夏_14, co.Value(HeatType.顕熱, CalcTimeType.夏期_14));
+            sheet.SetValue((int)xlCell.補正係数_結果_夏_16, co.Value(HeatType.顕熱, CalcTimeType.夏期_16));
+            sheet.SetValue((int)xlCell.補正係数_結果_冬, co.Value(HeatType.顕熱, CalcTimeType.冬期));
             //小計 補正前
             var sub = category.LoadValue.IndoorLoadSubtotal;
-            sheet.SetValue((int)xlCell.補正前_夏_LH_9, sub.Value(HeatType.SummerLH, CalcTimeType.At09).GetValueOrDefault(0));
-            sheet.SetValue((int)xlCell.補正前_夏_LH_12, sub.Value(HeatType.SummerLH, CalcTimeType.At12).GetValueOrDefault(0));
-            sheet.SetValue((int)xlCell.補正前_夏_LH_14, sub.Value(HeatType.SummerLH, CalcTimeType.At14).GetValueOrDefault(0));
-            sheet.SetValue((int)xlCell.補正前_夏_LH_16, sub.Value(HeatType.SummerLH, CalcTimeType.At16).GetValueOrDefault(0));
+            sheet.SetValue((int)xlCell.補正前_夏_LH_9, sub.Value(HeatType.潜熱, CalcTimeType.夏期_9).GetValueOrDefault(0));
+            sheet.SetValue((int)xlCell.補正前_夏_LH_12, sub.Value(HeatType.潜熱, CalcTimeType.夏期_12).GetValueOrDefault(0));
+            sheet.SetValue((int)xlCell.補正前_夏_LH_14, sub.Value(HeatType.潜熱, CalcTimeType.夏期_14).GetValueOrDefault(0));
+            sheet.SetValue((int)xlCell.補正前_夏_LH_16, sub.Value(HeatType.潜熱, CalcTimeType.夏期_16).GetValueOrDefault(0));
 
-            sheet.SetValue((int)xlCell.補正前_夏_SH_9, sub.Value(HeatType.SummerSH, CalcTimeType.At09).GetValueOrDefault(0));
-            sheet.SetValue((int)xlCell.補正前_夏_SH_12, sub.Value(HeatType.SummerSH, CalcTimeType.At12).GetValueOrDefault(0));
-            sheet.SetValue((int)xlCell.補正前_夏_SH_14, sub.Value(HeatType.SummerSH, CalcTimeType.At14).GetValueOrDefault(0));
-            sheet.SetValue((int)xlCell.補正前_夏_SH_16, sub.Value(HeatType.SummerSH, CalcTimeType.At16).GetValueOrDefault(0));
-            sheet.SetValue((int)xlCell.補正前_冬_LH, sub.Value(HeatType.SummerLH, CalcTimeType.Winter).GetValueOrDefault(0));
-            sheet.SetValue((int)xlCell.補正前_冬_SH, sub.Value(HeatType.SummerSH, CalcTimeType.Winter).GetValueOrDefault(0));
+            sheet.SetValue((int)xlCell.補正前_夏_SH_9, sub.Value(HeatType.顕熱, CalcTimeType.夏期_9).GetValueOrDefault(0));
+            sheet.SetValue((int)xlCell.補正前_夏_SH_12, sub.Value(HeatType.顕熱, CalcTimeType.夏期_12).GetValueOrDefault(0));
+            sheet.SetValue((int)xlCell.補正前_夏_SH_14, sub.Value(HeatType.顕熱, CalcTimeType.夏期_14).GetValueOrDefault(0));
+            sheet.SetValue((int)xlCell.補正前_夏_SH_16, sub.Value(HeatType.顕熱, CalcTimeType.夏期_16).GetValueOrDefault(0));
+            sheet.SetValue((int)xlCell.補正前_冬_LH, sub.Value(HeatType.潜熱, CalcTimeType.冬期).GetValueOrDefault(0));
+            sheet.SetValue((int)xlCell.補正前_冬_SH, sub.Value(HeatType.顕熱, CalcTimeType.冬期).GetValueOrDefault(0));
             //室内負荷計 補正後
             var lv = category.LoadValue.IndoorLoadTotal;
-            sheet.SetValue((int)xlCell.補正後_夏_SH_9, lv.Value(HeatType.SummerSH, CalcTimeType.At09).GetValueOrDefault(0));
-            sheet.SetValue((int)xlCell.補正後_夏_SH_12, lv.Value(HeatType.SummerSH, CalcTimeType.At12).GetValueOrDefault(0));
-            sheet.SetValue((int)xlCell.補正後_夏_SH_14, lv.Value(HeatType.SummerSH, CalcTimeType.At14).GetValueOrDefault(0));
-            sheet.SetValue((int)xlCell.補正後_夏_SH_16, lv.Value(HeatType.SummerSH, CalcTimeType.At16).GetValueOrDefault(0));
-            sheet.SetValue((int)xlCell.補正後_冬_LH, lv.Value(HeatType.SummerLH, CalcTimeType.Winter).GetValueOrDefault(0));
-            sheet.SetValue((int)xlCell.補正後_冬_SH, lv.Value(HeatType.SummerSH, CalcTimeType.Winter).GetValueOrDefault(0));
+            sheet.SetValue((int)xlCell.補正後_夏_SH_9, lv.Value(HeatType.顕熱, CalcTimeType.夏期_9).GetValueOrDefault(0));
+            sheet.SetValue((int)xlCell.補正後_夏_SH_12, lv.Value(HeatType.顕熱, CalcTimeType.夏期_12).GetValueOrDefault(0));
+            sheet.SetValue((int)xlCell.補正後_夏_SH_14, lv.Value(HeatType.顕熱, CalcTimeType.夏期_14).GetValueOrDefault(0));
+            sheet.SetValue((int)xlCell.補正後_夏_SH_16, lv.Value(HeatType.顕熱, CalcTimeType.夏期_16).GetValueOrDefault(0));
+            sheet.SetValue((int)xlCell.補正後_冬_LH, lv.Value(HeatType.潜熱, CalcTimeType.冬期).GetValueOrDefault(0));
+            sheet.SetValue((int)xlCell.補正後_冬_SH, lv.Value(HeatType.顕熱, CalcTimeType.冬期).GetValueOrDefault(0));
 
             //室内全熱
-            sheet.SetValue((int)xlCell.室内全熱_夏_9, lv.Value(HeatType.Heat, CalcTimeType.At09).GetValueOrDefault(0));
-            sheet.SetValue((int)xlCell.室内全熱_夏_12, lv.Value(HeatType.Heat, CalcTimeType.At12).GetValueOrDefault(0));
-            sheet.SetValue((int)xlCell.室内全熱_夏_14, lv.Value(HeatType.Heat, CalcTimeType.At14).GetValueOrDefault(0));
-            sheet.SetValue((int)xlCell.室内全熱_夏_16, lv.Value(HeatType.Heat, CalcTimeType.At16).GetValueOrDefault(0));
-            sheet.SetValue((int)xlCell.室内全熱_冬, lv.Value(HeatType.Heat, CalcTimeType.Winter).GetValueOrDefault(0));
+            sheet.SetValue((int)xlCell.室内全熱_夏_9, lv.Value(HeatType.全熱, CalcTimeType.夏期_9).GetValueOrDefault(0));
+            sheet.SetValue((int)xlCell.室内全熱_夏_12, lv.Value(HeatType.全熱, CalcTimeType.夏期_12).GetValueOrDefault(0));
+            sheet.SetValue((int)xlCell.室内全熱_夏_14, lv.Value(HeatType.全熱, CalcTimeType.夏期_14).GetValueOrDefault(0));
+            sheet.SetValue((int)xlCell.室内全熱_夏_16, lv.Value(HeatType.全熱, CalcTimeType.夏期_16).GetValueOrDefault(0));
+            sheet.SetValue((int)xlCell.室内全熱_冬, lv.Value(HeatType.全熱, CalcTimeType.冬期).GetValueOrDefault(0));
             //単位負荷
-            sheet.SetValue((int)xlCell.単位負荷_夏_9, category.LoadValue.IndoorUnit(HeatType.Heat, CalcTimeType.At09).GetValueOrDefault(0));
-            sheet.SetValue((int)xlCell.単位負荷_夏_12, category.LoadValue.IndoorUnit(HeatType.Heat, CalcTimeType.At12).GetValueOrDefault(0));
-            sheet.SetValue((int)xlCell.単位負荷_夏_14, category.LoadValue.IndoorUnit(HeatType.Heat, CalcTimeType.At14).GetValueOrDefault(0));
-            sheet.SetValue((int)xlCell.単位負荷_夏_16, category.LoadValue.IndoorUnit(HeatType.Heat, CalcTimeType.At16).GetValueOrDefault(0));
-            sheet.SetValue((int)xlCell.単位負荷_冬, category.LoadValue.IndoorUnit(HeatType.Heat, CalcTimeType.Winter).GetValueOrDefault(0));
+            sheet.SetValue((int)xlCell.単位負荷_夏_9, category.LoadValue.IndoorUnit(HeatType.全熱, CalcTimeType.夏期_9).GetValueOrDefault(0));
+            sheet.SetValue((int)xlCell.単位負荷_夏_12, category.LoadValue.IndoorUnit(HeatType.全熱, CalcTimeType.夏期_12).GetValueOrDefault(0));
+            sheet.SetValue((int)xlCell.単位負荷_夏_14, category.LoadValue.IndoorUnit(HeatType.全熱, CalcTimeType.夏期_14).GetValueOrDefault(0));
+            sheet.SetValue((int)xlCell.単位負荷_夏_16, category.LoadValue.IndoorUnit(HeatType.全熱, CalcTimeType.夏期_16).GetValueOrDefault(0));
+            sheet.SetValue((int)xlCell.単位負荷_冬, category.LoadValue.IndoorUnit(HeatType.全熱, CalcTimeType.冬期).GetValueOrDefault(0));
             //外気負荷
             var cat = Constant.LoadTotals[category.LoadTotalCategory];
             // Outdoor-air rows are written only for load categories whose definition has no
@@ -987,23 +987,23 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                 // The outdoor-air load cells stay empty for night purge, atrium, or when outdoor
                 // air is not printed. The design outdoor-air volume, humidification rate and
                 // humidification amount are still written.
-                var flag = category.LoadTotalCategory == LoadTotalType.NightPurge || category.LoadTotalCategory == LoadTotalType.Atirum || !isPrintOutdoorAirLoad;
+                var flag = category.LoadTotalCategory == LoadTotalType.内部 || category.LoadTotalCategory == LoadTotalType.外皮_内部 || !isPrintOutdoorAirLoad;
 
                 sheet.SetValue((int)xlCell.外気_設計外気量, room.OutdoorAirDesign);
                 if (room.OutdoorAirIsCalc)
                 {
-                    sheet.SetValue((int)xlCell.外気_全熱交効率_夏, room.OutdoorAirRate(SeasonType.Summer));
-                    sheet.SetValue((int)xlCell.外気_全熱交効率_冬, room.OutdoorAirRate(SeasonType.Winter));
+                    sheet.SetValue((int)xlCell.外気_全熱交効率_夏, room.OutdoorAirRate(SeasonType.夏期));
+                    sheet.SetValue((int)xlCell.外気_全熱交効率_冬, room.OutdoorAirRate(SeasonType.冬期));
                     sheet.SetValue((int)xlCell.外気_全熱交効率_通過率, room.OutdoorAirPassingRate);
                 }
                 if (!flag)
                 {
                     var lv5 = category.LoadValue.OutdoorAirLoad;
-                    sheet.SetValue((int)xlCell.外気_夏_SH_9, lv5.Value(HeatType.Heat, CalcTimeType.At09).GetValueOrDefault(0));
-                    sheet.SetValue((int)xlCell.外気_夏_SH_12, lv5.Value(HeatType.Heat, CalcTimeType.At12).GetValueOrDefault(0));
-                    sheet.SetValue((int)xlCell.外気_夏_SH_14, lv5.Value(HeatType.Heat, CalcTimeType.At14).GetValueOrDefault(0));
-                    sheet.SetValue((int)xlCell.外気_夏_SH_16, lv5.Value(HeatType.Heat, CalcTimeType.At16).GetValueOrDefault(0));
-                    sheet.SetValue((int)xlCell.外気_冬_SH, lv5.Value(HeatType.Heat, CalcTimeType.Winter).GetValueOrDefault(0));
+                    sheet.SetValue((int)xlCell.外気_夏_SH_9, lv5.Value(HeatType.全熱, CalcTimeType.夏期_9).GetValueOrDefault(0));
+                    sheet.SetValue((int)xlCell.外気_夏_SH_12, lv5.Value(HeatType.全熱, CalcTimeType.夏期_12).GetValueOrDefault(0));
+                    sheet.SetValue((int)xlCell.外気_夏_SH_14, lv5.Value(HeatType.全熱, CalcTimeType.夏期_14).GetValueOrDefault(0));
+                    sheet.SetValue((int)xlCell.外気_夏_SH_16, lv5.Value(HeatType.全熱, CalcTimeType.夏期_16).GetValueOrDefault(0));
+                    sheet.SetValue((int)xlCell.外気_冬_SH, lv5.Value(HeatType.全熱, CalcTimeType.冬期).GetValueOrDefault(0));
                 }
                 sheet.SetValue((int)xlCell.顕熱交換効率, room.HumidificationShRate);
                 sheet.SetValue((int)xlCell.加湿量, room.Humidification);
@@ -1013,7 +1013,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
             // air.
             var total = isPrintOutdoorAirLoad ? category.LoadValue.LoadTotal : lv;
             //合計
-            var funcs = new CalcTimeType[] { CalcTimeType.At09, CalcTimeType.At12, CalcTimeType.At14, CalcTimeType.At16 };
+            var funcs = new CalcTimeType[] { CalcTimeType.夏期_9, CalcTimeType.夏期_12, CalcTimeType.夏期_14, CalcTimeType.夏期_16 };
             var ids = new[]
             {
                 (int)xlCell.合計_夏_9,
@@ -1032,13 +1032,13 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
             {
                 // The unit value is the hour's total spread over the room area by UnitValue. Area
                 // is passed as given, and a missing result is written as 0.
-                var value1 = total.Value(HeatType.Heat, funcs[i]).GetValueOrDefault(0);
+                var value1 = total.Value(HeatType.全熱, funcs[i]).GetValueOrDefault(0);
                 var value2 = total.UnitValue(value1, room.Area).GetValueOrDefault(0);
                 sheet.SetValue(ids[i], value1);
                 sheet.SetValue(ids2[i], value2);
             }
 
-            var xVal = total.Value(HeatType.Heat, CalcTimeType.Winter).GetValueOrDefault(0);
+            var xVal = total.Value(HeatType.全熱, CalcTimeType.冬期).GetValueOrDefault(0);
             var sVal = total.UnitValue(xVal, room.Area).GetValueOrDefault(0);
             sheet.SetValue((int)xlCell.合計_冬, xVal);
             sheet.SetValue((int)xlCell.単位負荷合計_冬, sVal);

@@ -1,6 +1,6 @@
 using Aspose.Cells;
 using Belnedex.ExBook.AS;
-using Belnedex.ExBook.AS.ExSheet;
+using static Belnedex.ExBook.AS.ExSheet;
 using AlriDex.Common;
 using AlriDex.Common.Logging;
 using AlriDex.Common.Logging.Microsoft.Extensions.Logging;
@@ -49,7 +49,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
         public ReportSheetMaterialList(PageNumber pageNumber) : base(pageNumber)
         {
             // シート名
-            _sheetName = Constant.ExcelSheetName(ExcelSheet.MaterialList);
+            _sheetName = Constant.ExcelSheetName(ExcelSheet.構造体材料一覧);
         }
 
         /// <summary>

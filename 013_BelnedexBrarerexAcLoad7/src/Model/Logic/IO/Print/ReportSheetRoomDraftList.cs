@@ -4,9 +4,10 @@ using System.Linq;
 using System.Reflection;
 using AlriDex.Common;
 using Belnedex.CommonEntity;
-using Belnedex.CommonEntity.Building;
+using static Belnedex.CommonEntity.Building;
 using Belnedex.ExBook.AS;
 using AlriDex.Common.Logging;
+using AlriDex.Common.Logging.Microsoft.Extensions.Logging;
 using Belnedex.Brarerex.AcLoad7.Common;
 using Belnedex.Brarerex.AcLoad7.Model.Entity;
 using Belnedex.Brarerex.AcLoad7.Model.Logic.Calc;
@@ -100,7 +101,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
 
         public ReportSheetRoomDraftList(PageNumber pageNumber, List<int> outputRooms = null) : base(pageNumber)
         {
-            _sheetName = Constant.ExcelSheetName(ExcelSheet.RoomDraft);
+            _sheetName = Constant.ExcelSheetName(ExcelSheet.各室設計条件_すきま風);
             this.outputRooms = outputRooms;
         }
 
@@ -158,7 +159,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                         // positive stored load, so rooms on other calculation types are not listed
                         // by this sheet.
                         targetSeason isPrintSash = 0;
-                        if (room.DraftLoadSashCalcCategory == SashDraftCalcType.Manual)
+                        if (room.DraftLoadSashCalcCategory == SashDraftCalcType.計算する)
                         {
                             targetSeason draftSashManualCalcSeason = 0;
                             foreach (RoomLoadByCategory category in BM.DocData.ReadRoomLoad(room.ID).LoadCategory)
@@ -168,20 +169,20 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                                     // Any positive sensible or latent load at 9, 12, 14 or 16
                                     // o'clock marks the summer season; zero, negative or missing
                                     // (null treated as 0) values do not.
-                                    if (draftLoadSash.LoadValue.Value(HeatType.顕熱, CalcTimeType.d9時).GetValueOrDefault(0) > 0
-                                        || draftLoadSash.LoadValue.Value(HeatType.顕熱, CalcTimeType.d12時).GetValueOrDefault(0) > 0
-                                        || draftLoadSash.LoadValue.Value(HeatType.顕熱, CalcTimeType.d14時).GetValueOrDefault(0) > 0
-                                        || draftLoadSash.LoadValue.Value(HeatType.顕熱, CalcTimeType.d16時).GetValueOrDefault(0) > 0
-                                        || draftLoadSash.LoadValue.Value(HeatType.潜熱, CalcTimeType.d9時).GetValueOrDefault(0) > 0
-                                        || draftLoadSash.LoadValue.Value(HeatType.潜熱, CalcTimeType.d12時).GetValueOrDefault(0) > 0
-                                        || draftLoadSash.LoadValue.Value(HeatType.潜熱, CalcTimeType.d14時).GetValueOrDefault(0) > 0
-                                        || draftLoadSash.LoadValue.Value(HeatType.潜熱, CalcTimeType.d16時).GetValueOrDefault(0) > 0)
+                                    if (draftLoadSash.LoadValue.Value(HeatType.顕熱, CalcTimeType.夏期_9).GetValueOrDefault(0) > 0
+                                        || draftLoadSash.LoadValue.Value(HeatType.顕熱, CalcTimeType.夏期_12).GetValueOrDefault(0) > 0
+                                        || draftLoadSash.LoadValue.Value(HeatType.顕熱, CalcTimeType.夏期_14).GetValueOrDefault(0) > 0
+                                        || draftLoadSash.LoadValue.Value(HeatType.顕熱, CalcTimeType.夏期_16).GetValueOrDefault(0) > 0
+                                        || draftLoadSash.LoadValue.Value(HeatType.潜熱, CalcTimeType.夏期_9).GetValueOrDefault(0) > 0
+                                        || draftLoadSash.LoadValue.Value(HeatType.潜熱, CalcTimeType.夏期_12).GetValueOrDefault(0) > 0
+                                        || draftLoadSash.LoadValue.Value(HeatType.潜熱, CalcTimeType.夏期_14).GetValueOrDefault(0) > 0
+                                        || draftLoadSash.LoadValue.Value(HeatType.潜熱, CalcTimeType.夏期_16).GetValueOrDefault(0) > 0)
                                     {
                                         draftSashManualCalcSeason |= targetSeason.夏期;
                                     }
                                     // Winter is stored only under the 通期 time slot.
-                                    if (draftLoadSash.LoadValue.Value(HeatType.顕熱, CalcTimeType.通期).GetValueOrDefault(0) > 0
-                                        || draftLoadSash.LoadValue.Value(HeatType.潜熱, CalcTimeType.通期).GetValueOrDefault(0) > 0)
+                                    if (draftLoadSash.LoadValue.Value(HeatType.顕熱, CalcTimeType.冬期).GetValueOrDefault(0) > 0
+                                        || draftLoadSash.LoadValue.Value(HeatType.潜熱, CalcTimeType.冬期).GetValueOrDefault(0) > 0)
                                     {
                                         draftSashManualCalcSeason |= targetSeason.冬期;
                                     }
@@ -241,12 +242,12 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
             bool isPrintRoomInfo = true;
 
             Zone zone = BM.DocData.ReadZone(room.ZoneID);
-            if ((room.DraftLoadSashCalcCategory == SashDraftCalcType.Manual && zone.RoomLoadTotalCategory == RoomLoadTotalType.System)
+            if ((room.DraftLoadSashCalcCategory == SashDraftCalcType.計算する && zone.RoomLoadTotalCategory == RoomLoadTotalType.外皮内部_外気)
                 || isPrintSash.HasFlag(targetSeason.夏期) || isPrintSash.HasFlag(targetSeason.冬期))
             {
                 // 室の窓
                 foreach (RoomStructure structure in (from x in BM.DocData.RoomStructures
-                                                where (x.RoomID == room.ID && x.StructureType == ComponentTypes.Window && x.IsEnabled)
+                                                where (x.RoomID == room.ID && x.StructureType == ComponentTypes.窓ガラス && x.IsEnabled)
                                                 orderby x.ViewOrder
                                                 select x).ToList())
                 {
@@ -254,8 +255,8 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                     bool otherDirection = false;
                     // Only these two zone totalling types can place a window's direction under
                     // "other"; for all others the window is always reported as 内部.
-                    if (zone.RoomLoadTotalCategory == RoomLoadTotalType.OrientationManually
-                        || zone.RoomLoadTotalCategory == RoomLoadTotalType.SystemAndOrientationManually)
+                    if (zone.RoomLoadTotalCategory == RoomLoadTotalType.外皮_内部外気
+                        || zone.RoomLoadTotalCategory == RoomLoadTotalType.外皮_内部_外気)
                     {
                         otherDirection = zone.OtherTotalDirection(structure.Direction);
                     }
@@ -280,7 +281,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                         }
                     }
                     // 通過風量の方位別合計には空調期間全てに記載する
-                    if (zone.RoomLoadTotalCategory == RoomLoadTotalType.System)
+                    if (zone.RoomLoadTotalCategory == RoomLoadTotalType.外皮内部_外気)
                     {
                         if (structure.CalcCategory(SeasonType.夏期))
                         {
@@ -392,7 +393,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
             sheet.SetValue((int)xlCell.窓_外壁方位, cellOffsetRow, 0, Constant.DirectionTypeName(roomStructure.Direction));
             sheet.SetValue((int)xlCell.窓_サッシ種類, cellOffsetRow, 0, Constant.SashDefaultTypeName(roomStructure.DraftSash));
             // Tightness has no meaning without a sash, so "-" is written instead.
-            if (roomStructure.DraftSash != SashDefaultType.無)
+            if (roomStructure.DraftSash != SashDefaultType.直接入力)
             {
                 sheet.SetValue((int)xlCell.窓_気密性, cellOffsetRow, 0, Constant.AirTightnessTypeName(roomStructure.AirTightness));
             }
@@ -422,7 +423,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
             if (season == SeasonType.夏期)
             {
                 decimal dt, dx;
-                for (CalcTimeType time = CalcTimeType.d9時; time <= CalcTimeType.d16時; time++)
+                for (CalcTimeType time = CalcTimeType.夏期_9; time <= CalcTimeType.夏期_16; time++)
                 {
                     dt = BM.DocData.GetRoomDt(room, season, (int)time);
                     dx = BM.DocData.GetRoomDx(room, season, (int)time);
@@ -432,19 +433,19 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                     int intXlCellLH = 0;
                     switch (time)
                     {
-                        case CalcTimeType.d9時:
+                        case CalcTimeType.夏期_9:
                             intXlCellSH = (int)xlCell.窓_顕熱負荷_9時;
                             intXlCellLH = (int)xlCell.窓_潜熱負荷_9時;
                             break;
-                        case CalcTimeType.d12時:
+                        case CalcTimeType.夏期_12:
                             intXlCellSH = (int)xlCell.窓_顕熱負荷_12時;
                             intXlCellLH = (int)xlCell.窓_潜熱負荷_12時;
                             break;
-                        case CalcTimeType.d14時:
+                        case CalcTimeType.夏期_14:
                             intXlCellSH = (int)xlCell.窓_顕熱負荷_14時;
                             intXlCellLH = (int)xlCell.窓_潜熱負荷_14時;
                             break;
-                        case CalcTimeType.d16時:
+                        case CalcTimeType.夏期_16:
                             intXlCellSH = (int)xlCell.窓_顕熱負荷_16時;
                             intXlCellLH = (int)xlCell.窓_潜熱負荷_16時;
                             break;
@@ -516,19 +517,19 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                     int intXlCellDx = 0;
                     switch ((CalcTimeType)i)
                     {
-                        case CalcTimeType.d9時:
+                        case CalcTimeType.夏期_9:
                             intXlCellDt = (int)xlCell.温度差_9時;
                             intXlCellDx = (int)xlCell.湿度差_9時;
                             break;
-                        case CalcTimeType.d12時:
+                        case CalcTimeType.夏期_12:
                             intXlCellDt = (int)xlCell.温度差_12時;
                             intXlCellDx = (int)xlCell.湿度差_12時;
                             break;
-                        case CalcTimeType.d14時:
+                        case CalcTimeType.夏期_14:
                             intXlCellDt = (int)xlCell.温度差_14時;
                             intXlCellDx = (int)xlCell.湿度差_14時;
                             break;
-                        case CalcTimeType.d16時:
+                        case CalcTimeType.夏期_16:
                             intXlCellDt = (int)xlCell.温度差_16時;
                             intXlCellDx = (int)xlCell.湿度差_16時;
                             break;

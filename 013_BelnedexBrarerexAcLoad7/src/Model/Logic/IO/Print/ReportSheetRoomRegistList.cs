@@ -8,7 +8,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Belnedex.ExBook.AS;
-using Belnedex.CommonEntity.Building;
+using static Belnedex.CommonEntity.Building;
 using Belnedex.CommonEntity;
 
 namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
@@ -34,44 +34,44 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                 case RoomPrintFormType.寸法_設計用屋内条件:
                     if (roomAirConditionFlag)
                     {
-                        this._sheetName = Constant.ExcelSheetName(ExcelSheet.RoomSunpoACFlag);
+                        this._sheetName = Constant.ExcelSheetName(ExcelSheet.室登録一覧_寸法_設計用屋内条件_空調室有り);
                     }
                     else
                     {
-                        this._sheetName = Constant.ExcelSheetName(ExcelSheet.RoomSunpo);
+                        this._sheetName = Constant.ExcelSheetName(ExcelSheet.室登録一覧_寸法_設計用屋内条件_空調室無し);
 
                     }
                     break;
                 case RoomPrintFormType.照明_人体:
                     if (roomAirConditionFlag)
                     {
-                        this._sheetName = Constant.ExcelSheetName(ExcelSheet.RoomShotaiACFlag);
+                        this._sheetName = Constant.ExcelSheetName(ExcelSheet.室登録一覧_照明_人体_空調室有り);
                     }
                     else
                     {
-                        this._sheetName = Constant.ExcelSheetName(ExcelSheet.RoomShotai);
+                        this._sheetName = Constant.ExcelSheetName(ExcelSheet.室登録一覧_照明_人体_空調室無し);
 
                     }
                     break;
                 case RoomPrintFormType.その他内部発熱_すきま風_外気:
                     if (roomAirConditionFlag)
                     {
-                        this._sheetName = Constant.ExcelSheetName(ExcelSheet.RoomToushiACFlag);
+                        this._sheetName = Constant.ExcelSheetName(ExcelSheet.室登録一覧_その他内部発熱_すきま風_外気_空調室有り);
                     }
                     else
                     {
-                        this._sheetName = Constant.ExcelSheetName(ExcelSheet.RoomToushi);
+                        this._sheetName = Constant.ExcelSheetName(ExcelSheet.室登録一覧_その他内部発熱_すきま風_外気_空調室無し);
 
                     }
                     break;
                 case RoomPrintFormType.計算条件:
                     if (roomAirConditionFlag)
                     {
-                        this._sheetName = Constant.ExcelSheetName(ExcelSheet.RoomKeisanACFlag);
+                        this._sheetName = Constant.ExcelSheetName(ExcelSheet.室登録一覧_計算条件_空調室有り);
                     }
                     else
                     {
-                        this._sheetName = Constant.ExcelSheetName(ExcelSheet.RoomKeisan);
+                        this._sheetName = Constant.ExcelSheetName(ExcelSheet.室登録一覧_計算条件_空調室無し);
 
                     }
                     break;
@@ -139,11 +139,11 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                     // single page shows the bare sheet name.
                     if (retsuNumber > 1)
                     {
-                        wkSheet.SetValue(xlCell.タイトル, sheetName + string.Format(" [{0}/{1}]", wkSheet.PageCount, retsuNumber));
+                        wkSheet.SetValue((int)xlCell.タイトル, sheetName + string.Format(" [{0}/{1}]", wkSheet.PageCount, retsuNumber));
                     }
                     else
                     {
-                        wkSheet.SetValue(xlCell.タイトル, sheetName);
+                        wkSheet.SetValue((int)xlCell.タイトル, sheetName);
                     }
                 }
                 this.setDataRoomName(wkSheet, room, num); // 室名称
@@ -191,9 +191,9 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
         {
             // The column offset is always 0. Each room takes one row, at cellOffsetRow from the
             // template position of the key.
-            sheet.SetValue(xlCell.階, cellOffsetRow, 0, room.FloorName);
-            sheet.SetValue(xlCell.室番号, cellOffsetRow, 0, room.Number);
-            sheet.SetValue(xlCell.室名, cellOffsetRow, 0, room.Name);
+            sheet.SetValue((int)xlCell.階, cellOffsetRow, 0, room.FloorName);
+            sheet.SetValue((int)xlCell.室番号, cellOffsetRow, 0, room.Number);
+            sheet.SetValue((int)xlCell.室名, cellOffsetRow, 0, room.Name);
             // The 空調室 cell exists only on the air-conditioning templates, so it is written only
             // when the flag is on.
             if (roomAirConditionFlag)
@@ -202,11 +202,11 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                 // explicitly rather than left at the template value.
                 if (room.C_IsAirCondition ?? false)
                 {
-                    sheet.SetValue(xlCell.空調室, cellOffsetRow, 0, "○");
+                    sheet.SetValue((int)xlCell.空調室, cellOffsetRow, 0, "○");
                 }
                 else
                 {
-                    sheet.SetValue(xlCell.空調室, cellOffsetRow, 0, "");
+                    sheet.SetValue((int)xlCell.空調室, cellOffsetRow, 0, "");
                 }
             }
 
@@ -219,12 +219,12 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
         /// <param name="cellOffsetRow"></param>
         private void setDataRoomSize(ExSheet sheet, Room room, int cellOffsetRow)
         {
-            sheet.SetValue(xlCell.床面積式, cellOffsetRow, 0, room.AreaExpression);
-            sheet.SetValue(xlCell.床面積, cellOffsetRow, 0, room.Area);
-            sheet.SetValue(xlCell.階高, cellOffsetRow, 0, room.FloorHeight);
-            sheet.SetValue(xlCell.天井高, cellOffsetRow, 0, room.CeilingHeight);
-            sheet.SetValue(xlCell.室容積, cellOffsetRow, 0, room.Volume);
-            sheet.SetValue(xlCell.室数, cellOffsetRow, 0, room.RoomCount);
+            sheet.SetValue((int)xlCell.床面積式, cellOffsetRow, 0, room.AreaExpression);
+            sheet.SetValue((int)xlCell.床面積, cellOffsetRow, 0, room.Area);
+            sheet.SetValue((int)xlCell.階高, cellOffsetRow, 0, room.FloorHeight);
+            sheet.SetValue((int)xlCell.天井高, cellOffsetRow, 0, room.CeilingHeight);
+            sheet.SetValue((int)xlCell.室容積, cellOffsetRow, 0, room.Volume);
+            sheet.SetValue((int)xlCell.室数, cellOffsetRow, 0, room.RoomCount);
         }
         /// <summary>
         /// 設計用屋内条件
@@ -243,16 +243,16 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
             }
             else
             {
-                sheet.SetValue(xlCell.温湿度_参照室名, cellOffsetRow, 0, Constant.DirectInput);
+                sheet.SetValue((int)xlCell.温湿度_参照室名, cellOffsetRow, 0, Constant.DirectInput);
             }
-            sheet.SetValue(xlCell.温湿度_夏_DB, cellOffsetRow, 0, room.IndoorConditionDB(SeasonType.Summer));
-            sheet.SetValue(xlCell.温湿度_夏_RH, cellOffsetRow, 0, room.IndoorConditionTempRH(SeasonType.Summer));
-            sheet.SetValue(xlCell.温湿度_夏_h, cellOffsetRow, 0, room.IndoorConditionTempH(SeasonType.Summer));
-            sheet.SetValue(xlCell.温湿度_夏_x, cellOffsetRow, 0, room.IndoorConditionTempX(SeasonType.Summer));
-            sheet.SetValue(xlCell.温湿度_冬_DB, cellOffsetRow, 0, room.IndoorConditionDB(SeasonType.Winter));
-            sheet.SetValue(xlCell.温湿度_冬_RH, cellOffsetRow, 0, room.IndoorConditionTempRH(SeasonType.Winter));
-            sheet.SetValue(xlCell.温湿度_冬_h, cellOffsetRow, 0, room.IndoorConditionTempH(SeasonType.Winter));
-            sheet.SetValue(xlCell.温湿度_冬_x, cellOffsetRow, 0, room.IndoorConditionTempX(SeasonType.Winter));
+            sheet.SetValue((int)xlCell.温湿度_夏_DB, cellOffsetRow, 0, room.IndoorConditionDB(SeasonType.夏期));
+            sheet.SetValue((int)xlCell.温湿度_夏_RH, cellOffsetRow, 0, room.IndoorConditionTempRH(SeasonType.夏期));
+            sheet.SetValue((int)xlCell.温湿度_夏_h, cellOffsetRow, 0, room.IndoorConditionTempH(SeasonType.夏期));
+            sheet.SetValue((int)xlCell.温湿度_夏_x, cellOffsetRow, 0, room.IndoorConditionTempX(SeasonType.夏期));
+            sheet.SetValue((int)xlCell.温湿度_冬_DB, cellOffsetRow, 0, room.IndoorConditionDB(SeasonType.冬期));
+            sheet.SetValue((int)xlCell.温湿度_冬_RH, cellOffsetRow, 0, room.IndoorConditionTempRH(SeasonType.冬期));
+            sheet.SetValue((int)xlCell.温湿度_冬_h, cellOffsetRow, 0, room.IndoorConditionTempH(SeasonType.冬期));
+            sheet.SetValue((int)xlCell.温湿度_冬_x, cellOffsetRow, 0, room.IndoorConditionTempX(SeasonType.冬期));
         }
         /// <summary>
         /// 系統
@@ -270,7 +270,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
             }
             else
             {
-                sheet.SetValue(xlCell.系統, cellOffsetRow, 0, "");
+                sheet.SetValue((int)xlCell.系統, cellOffsetRow, 0, "");
             }
         }
         /// <summary>
@@ -281,7 +281,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
         /// <param name="cellOffsetRow"></param>
         private void setDataNote(ExSheet sheet, Room room, int cellOffsetRow)
         {
-            sheet.SetValue(xlCell.備考, cellOffsetRow, 0, room.Note);
+            sheet.SetValue((int)xlCell.備考, cellOffsetRow, 0, room.Note);
         }
         /// <summary>
         /// 照明負荷
@@ -295,14 +295,14 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
             // reference-room fixture details.
             if (room.LightingLoadRoomID == Constant.RoomLightShohi)
             {
-                sheet.SetValue(xlCell.照明_参照室名, cellOffsetRow, 0, Constant.PowerConsumptionInput);
-                sheet.SetValue(xlCell.照明_照明器具_台消費電力, cellOffsetRow, 0, room.LightingLoadPowerConsumptionPerUnit);
+                sheet.SetValue((int)xlCell.照明_参照室名, cellOffsetRow, 0, Constant.PowerConsumptionInput);
+                sheet.SetValue((int)xlCell.照明_照明器具_台消費電力, cellOffsetRow, 0, room.LightingLoadPowerConsumptionPerUnit);
                 // The unit count is written only when per-unit power is set or the count is
                 // non-zero, so an unused entry leaves the cell blank instead of showing an empty
                 // count.
                 if (room.LightingLoadPowerConsumptionPerUnit != null || (room.LightingLoadUnitCount ?? 0) != 0)
                 {
-                    sheet.SetValue(xlCell.照明_照明器具_台数, cellOffsetRow, 0, room.LightingLoadUnitCount);
+                    sheet.SetValue((int)xlCell.照明_照明器具_台数, cellOffsetRow, 0, room.LightingLoadUnitCount);
                 }
             }
             else
@@ -317,24 +317,24 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                     {
                         sheet.SetValue(xlCell.照明_照明器具_形式, cellOffsetRow, 0, Constant.LightFormTypeName((LightFormType)room.LightingLoadType));
                     }
-                    sheet.SetValue(xlCell.照明_照明器具_設計照度, cellOffsetRow, 0, room.LightingLoadStandardIllumination);
+                    sheet.SetValue((int)xlCell.照明_照明器具_設計照度, cellOffsetRow, 0, room.LightingLoadStandardIllumination);
 
-                    sheet.SetValue(xlCell.照明_照明器具_消費電力, cellOffsetRow, 0, room.LightingLoadPowerConsumption);
-                    sheet.SetValue(xlCell.照明_照明器具_補正照度, cellOffsetRow, 0, room.LightingLoadCorrectedIllumination);
-                    sheet.SetValue(xlCell.照明_照明器具_蛍光灯器具による補正, cellOffsetRow, 0, room.LightingLoadcorrectionCoef);
+                    sheet.SetValue((int)xlCell.照明_照明器具_消費電力, cellOffsetRow, 0, room.LightingLoadPowerConsumption);
+                    sheet.SetValue((int)xlCell.照明_照明器具_補正照度, cellOffsetRow, 0, room.LightingLoadCorrectedIllumination);
+                    sheet.SetValue((int)xlCell.照明_照明器具_蛍光灯器具による補正, cellOffsetRow, 0, room.LightingLoadcorrectionCoef);
                 }
                 else
                 {
-                    sheet.SetValue(xlCell.照明_参照室名, cellOffsetRow, 0, Constant.DirectInput);
+                    sheet.SetValue((int)xlCell.照明_参照室名, cellOffsetRow, 0, Constant.DirectInput);
                 }
             }
             // Per-square-metre consumption is left blank in power-consumption input mode. Only the
             // per-room total is printed for every room.
             if (room.LightingLoadRoomID != Constant.RoomLightShohi)
             {
-                sheet.SetValue(xlCell.照明_電力消費量, cellOffsetRow, 0, room.LightingLoadPowerConsumptionPerSquareMeter);
+                sheet.SetValue((int)xlCell.照明_電力消費量, cellOffsetRow, 0, room.LightingLoadPowerConsumptionPerSquareMeter);
             }
-            sheet.SetValue(xlCell.照明_電力消費量合計, cellOffsetRow, 0, room.LightingLoadPowerConsumptionPerRoom);
+            sheet.SetValue((int)xlCell.照明_電力消費量合計, cellOffsetRow, 0, room.LightingLoadPowerConsumptionPerRoom);
         }
 
         /// <summary>
@@ -352,12 +352,12 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
             }
             else
             {
-                sheet.SetValue(xlCell.人体_参照室名, cellOffsetRow, 0, Constant.DirectInput);
+                sheet.SetValue((int)xlCell.人体_参照室名, cellOffsetRow, 0, Constant.DirectInput);
             }
-            sheet.SetValue(xlCell.人体_密度, cellOffsetRow, 0, room.HumanLoadPeopleDensity);
-            sheet.SetValue(xlCell.人体_人数, cellOffsetRow, 0, room.HumanLoadPeopleCount);
-            sheet.SetValue(xlCell.人体_発熱量_SH, cellOffsetRow, 0, room.HumanLoad(HeatType.Sh));
-            sheet.SetValue(xlCell.人体_発熱量_LH, cellOffsetRow, 0, room.HumanLoad(HeatType.Lh));
+            sheet.SetValue((int)xlCell.人体_密度, cellOffsetRow, 0, room.HumanLoadPeopleDensity);
+            sheet.SetValue((int)xlCell.人体_人数, cellOffsetRow, 0, room.HumanLoadPeopleCount);
+            sheet.SetValue((int)xlCell.人体_発熱量_SH, cellOffsetRow, 0, room.HumanLoad(HeatType.顕熱));
+            sheet.SetValue((int)xlCell.人体_発熱量_LH, cellOffsetRow, 0, room.HumanLoad(HeatType.潜熱));
         }
         /// <summary>
         /// その他の内部発熱負荷
@@ -374,14 +374,14 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
             }
             else
             {
-                sheet.SetValue(xlCell.機器_事務機器_参照室名, cellOffsetRow, 0, Constant.DirectInput);
+                sheet.SetValue((int)xlCell.機器_事務機器_参照室名, cellOffsetRow, 0, Constant.DirectInput);
             }
-            sheet.SetValue(xlCell.機器_事務機器_消費電力, cellOffsetRow, 0, room.OtherLoadOAPowerConsumption);
-            sheet.SetValue(xlCell.機器_事務機器_負荷率, cellOffsetRow, 0, room.OtherLoadOALoadRate);
-            sheet.SetValue(xlCell.機器_複写機_消費電力, cellOffsetRow, 0, room.OtherLoadLargePowerConsumption);
-            sheet.SetValue(xlCell.機器_複写機_負荷率, cellOffsetRow, 0, room.OtherLoadLargeLoadRate);
-            sheet.SetValue(xlCell.その他_SH, cellOffsetRow, 0, room.OtherLoad(HeatType.Sh));
-            sheet.SetValue(xlCell.その他_LH, cellOffsetRow, 0, room.OtherLoad(HeatType.Lh));
+            sheet.SetValue((int)xlCell.機器_事務機器_消費電力, cellOffsetRow, 0, room.OtherLoadOAPowerConsumption);
+            sheet.SetValue((int)xlCell.機器_事務機器_負荷率, cellOffsetRow, 0, room.OtherLoadOALoadRate);
+            sheet.SetValue((int)xlCell.機器_複写機_消費電力, cellOffsetRow, 0, room.OtherLoadLargePowerConsumption);
+            sheet.SetValue((int)xlCell.機器_複写機_負荷率, cellOffsetRow, 0, room.OtherLoadLargeLoadRate);
+            sheet.SetValue((int)xlCell.その他_SH, cellOffsetRow, 0, room.OtherLoad(HeatType.顕熱));
+            sheet.SetValue((int)xlCell.その他_LH, cellOffsetRow, 0, room.OtherLoad(HeatType.潜熱));
         }
         /// <summary>
         /// すきま風負荷
@@ -391,13 +391,13 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
         /// <param name="cellOffsetRow"></param>
         private void setDataDraftLoad(ExSheet sheet, Room room, int cellOffsetRow)
         {
-            sheet.SetValue(xlCell.すきま_窓サッシ_計算条件, cellOffsetRow, 0, Constant.SashDraftCalcTypeName(room.DraftLoadSashCalcCategory));
+            sheet.SetValue((int)xlCell.すきま_窓サッシ_計算条件, cellOffsetRow, 0, Constant.SashDraftCalcTypeName(room.DraftLoadSashCalcCategory));
             // Sash draft air volumes are printed only for the MyCalc category. Other categories
             // show only the category name.
-            if (room.DraftLoadSashCalcCategory == SashDraftCalcType.MyCalc)
+            if (room.DraftLoadSashCalcCategory == SashDraftCalcType.計算する)
             {
-                sheet.SetValue(xlCell.すきま_窓サッシ_風量_夏, cellOffsetRow, 0, Model.BM.DocData.GetDraftSashWindVolume(room.ID, SeasonType.Summer, null, false));
-                sheet.SetValue(xlCell.すきま_窓サッシ_風量_冬, cellOffsetRow, 0, Model.BM.DocData.GetDraftSashWindVolume(room.ID, SeasonType.Winter, null, false));
+                sheet.SetValue(xlCell.すきま_窓サッシ_風量_夏, cellOffsetRow, 0, Model.BM.DocData.GetDraftSashWindVolume(room.ID, SeasonType.夏期, null, false));
+                sheet.SetValue(xlCell.すきま_窓サッシ_風量_冬, cellOffsetRow, 0, Model.BM.DocData.GetDraftSashWindVolume(room.ID, SeasonType.冬期, null, false));
             }
         }
 
@@ -409,25 +409,25 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
         /// <param name="cellOffsetRow"></param>
         private void setDataOutdoorAir(ExSheet sheet, Room room, int cellOffsetRow)
         {
-            sheet.SetValue(xlCell.外気_外気量_1人当り, cellOffsetRow, 0, room.OutdoorAirPerPpeople);
-            sheet.SetValue(xlCell.外気_外気量_室当り, cellOffsetRow, 0, room.OutdoorAirPerRoom);
-            sheet.SetValue(xlCell.外気_換気外気量_換気回数, cellOffsetRow, 0, room.OutdoorAirTimes);
-            sheet.SetValue(xlCell.外気_換気外気量_室当り, cellOffsetRow, 0, room.OutdoorAirPerRoomVentilation);
-            sheet.SetValue(xlCell.外気_必要外気量, cellOffsetRow, 0, room.OutdoorAirRequired);
-            sheet.SetValue(xlCell.外気_設計外気量, cellOffsetRow, 0, room.OutdoorAirDesign);
+            sheet.SetValue((int)xlCell.外気_外気量_1人当り, cellOffsetRow, 0, room.OutdoorAirPerPpeople);
+            sheet.SetValue((int)xlCell.外気_外気量_室当り, cellOffsetRow, 0, room.OutdoorAirPerRoom);
+            sheet.SetValue((int)xlCell.外気_換気外気量_換気回数, cellOffsetRow, 0, room.OutdoorAirTimes);
+            sheet.SetValue((int)xlCell.外気_換気外気量_室当り, cellOffsetRow, 0, room.OutdoorAirPerRoomVentilation);
+            sheet.SetValue((int)xlCell.外気_必要外気量, cellOffsetRow, 0, room.OutdoorAirRequired);
+            sheet.SetValue((int)xlCell.外気_設計外気量, cellOffsetRow, 0, room.OutdoorAirDesign);
 
             // Heat-exchanger efficiencies and passing rate are printed only when the exchanger
             // calculation is on. Otherwise only "しない" is written.
             if (room.OutdoorAirIsCalc)
             {
-                sheet.SetValue(xlCell.外気_全熱交換器_計算, cellOffsetRow, 0, "する");
-                sheet.SetValue(xlCell.外気_全熱交換効率_夏, cellOffsetRow, 0, room.OutdoorAirRate(SeasonType.Summer));
-                sheet.SetValue(xlCell.外気_全熱交換効率_冬, cellOffsetRow, 0, room.OutdoorAirRate(SeasonType.Winter));
-                sheet.SetValue(xlCell.外気_全熱交換器_通過率, cellOffsetRow, 0, room.OutdoorAirPassingRate);
+                sheet.SetValue((int)xlCell.外気_全熱交換器_計算, cellOffsetRow, 0, "する");
+                sheet.SetValue((int)xlCell.外気_全熱交換効率_夏, cellOffsetRow, 0, room.OutdoorAirRate(SeasonType.夏期));
+                sheet.SetValue((int)xlCell.外気_全熱交換効率_冬, cellOffsetRow, 0, room.OutdoorAirRate(SeasonType.冬期));
+                sheet.SetValue((int)xlCell.外気_全熱交換器_通過率, cellOffsetRow, 0, room.OutdoorAirPassingRate);
             }
             else
             {
-                sheet.SetValue(xlCell.外気_全熱交換器_計算, cellOffsetRow, 0, "しない");
+                sheet.SetValue((int)xlCell.外気_全熱交換器_計算, cellOffsetRow, 0, "しない");
             }
         }
         /// <summary>
@@ -438,67 +438,67 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
         /// <param name="cellOffsetRow"></param>
         private void setDataCalcCondition(ExSheet sheet, Room room, int cellOffsetRow)
         {
-            sheet.SetValue(xlCell.計算条件_空調区分, cellOffsetRow, 0, Constant.AirconCalcTypeName(room.AirconCalcType));
-            sheet.SetValue(xlCell.計算条件_天井高暖房設計用屋内温度補正_条件, cellOffsetRow, 0, Constant.CeilingTempCorrectionConditionTypeName(room.CeilingTempCorrectionCondition));
+            sheet.SetValue((int)xlCell.計算条件_空調区分, cellOffsetRow, 0, Constant.AirconCalcTypeName(room.AirconCalcType));
+            sheet.SetValue((int)xlCell.計算条件_天井高暖房設計用屋内温度補正_条件, cellOffsetRow, 0, Constant.CeilingTempCorrectionConditionTypeName(room.CeilingTempCorrectionCondition));
             // The coefficient comes from the direct-input value or the looked-up value depending
             // on the condition. With Never, the cell is left blank.
-            if (room.CeilingTempCorrectionCondition == CeilingTempCorrectionConditionType.DirectInput)
+            if (room.CeilingTempCorrectionCondition == CeilingTempCorrectionConditionType.補正値直接入力)
             {
-                sheet.SetValue(xlCell.計算条件_天井高暖房設計用屋内温度補正_係数, cellOffsetRow, 0, room.CeilingTempCorrectionCoefDirectInput);
+                sheet.SetValue((int)xlCell.計算条件_天井高暖房設計用屋内温度補正_係数, cellOffsetRow, 0, room.CeilingTempCorrectionCoefDirectInput);
             }
-            else if (room.CeilingTempCorrectionCondition != CeilingTempCorrectionConditionType.Never)
+            else if (room.CeilingTempCorrectionCondition != CeilingTempCorrectionConditionType.補正しない)
             {
-                sheet.SetValue(xlCell.計算条件_天井高暖房設計用屋内温度補正_係数, cellOffsetRow, 0, room.CeilingTempCorrectionCoefSearch);
+                sheet.SetValue((int)xlCell.計算条件_天井高暖房設計用屋内温度補正_係数, cellOffsetRow, 0, room.CeilingTempCorrectionCoefSearch);
             }
-            sheet.SetValue(xlCell.計算条件_顕熱負荷補正係数_冷房_余裕, cellOffsetRow, 0, room.SHLoadCorrectionCoefMargin(AirconType.Hiryuryo));
-            sheet.SetValue(xlCell.計算条件_顕熱負荷補正係数_冷房_間欠運転, cellOffsetRow, 0, room.SHLoadCorrectionCoefIntermittent(AirconType.Hiryuryo));
-            sheet.SetValue(xlCell.計算条件_顕熱負荷補正係数_冷房_送風機負荷, cellOffsetRow, 0, room.SHLoadCorrectionCoefSummerFun);
-            sheet.SetValue(xlCell.計算条件_顕熱負荷補正係数_暖房_余裕, cellOffsetRow, 0, room.SHLoadCorrectionCoefMargin(AirconType.Lyryo));
-            sheet.SetValue(xlCell.計算条件_顕熱負荷補正係数_暖房_間欠運転, cellOffsetRow, 0, room.SHLoadCorrectionCoefIntermittent(AirconType.Lyryo));
+            sheet.SetValue((int)xlCell.計算条件_顕熱負荷補正係数_冷房_余裕, cellOffsetRow, 0, room.SHLoadCorrectionCoefMargin(AirconType.冷房));
+            sheet.SetValue((int)xlCell.計算条件_顕熱負荷補正係数_冷房_間欠運転, cellOffsetRow, 0, room.SHLoadCorrectionCoefIntermittent(AirconType.冷房));
+            sheet.SetValue((int)xlCell.計算条件_顕熱負荷補正係数_冷房_送風機負荷, cellOffsetRow, 0, room.SHLoadCorrectionCoefSummerFun);
+            sheet.SetValue((int)xlCell.計算条件_顕熱負荷補正係数_暖房_余裕, cellOffsetRow, 0, room.SHLoadCorrectionCoefMargin(AirconType.暖房));
+            sheet.SetValue((int)xlCell.計算条件_顕熱負荷補正係数_暖房_間欠運転, cellOffsetRow, 0, room.SHLoadCorrectionCoefIntermittent(AirconType.暖房));
             int num = 0;
             foreach (DirectionTypes position in Enum.GetValues(typeof(DirectionTypes)))
             {
                 // The column offset advances by one per direction, so coefficients fill 方位係数1
                 // onward in the order Enum.GetValues returns, which is ascending underlying value.
                 // The template reserves 18 consecutive slots for them.
-                sheet.SetValue(xlCell.計算条件_方位係数1, cellOffsetRow, num++, room.DirectionCoef(position));
+                sheet.SetValue((int)xlCell.計算条件_方位係数1, cellOffsetRow, num++, room.DirectionCoef(position));
             }
-            sheet.SetValue(xlCell.計算条件_ブラインド条件_9時の開閉条件, cellOffsetRow, 0, Constant.AirconCalcTypeName(room.BlindAt9OpenCloseType));
-            sheet.SetValue(xlCell.計算条件_ブラインド条件_12_14_16時の開閉条件, cellOffsetRow, 0, Constant.AirconCalcTypeName(room.BlindOtherAt9OpenCloseType));
-            sheet.SetValue(xlCell.計算条件_ブラインド条件_開いている上限の日射熱取得量, cellOffsetRow, 0, room.BlindSolarHeatValue);
+            sheet.SetValue((int)xlCell.計算条件_ブラインド条件_9時の開閉条件, cellOffsetRow, 0, Constant.AirconCalcTypeName(room.BlindAt9OpenCloseType));
+            sheet.SetValue((int)xlCell.計算条件_ブラインド条件_12_14_16時の開閉条件, cellOffsetRow, 0, Constant.AirconCalcTypeName(room.BlindOtherAt9OpenCloseType));
+            sheet.SetValue((int)xlCell.計算条件_ブラインド条件_開いている上限の日射熱取得量, cellOffsetRow, 0, room.BlindSolarHeatValue);
             // Winter internal-load rates are printed only when that calculation is on.
             if (room.WinterInnerIsCalc)
             {
-                sheet.SetValue(xlCell.計算条件_冬期の内部発熱負荷計算_計算, cellOffsetRow, 0, "する");
-                sheet.SetValue(xlCell.計算条件_冬期の内部発熱負荷計算_照明負荷率, cellOffsetRow, 0, room.WinterInnerLoad(InnerLoadType.Shomei));
-                sheet.SetValue(xlCell.計算条件_冬期の内部発熱負荷計算_人体負荷率, cellOffsetRow, 0, room.WinterInnerLoad(InnerLoadType.Jinntai));
-                sheet.SetValue(xlCell.計算条件_冬期の内部発熱負荷計算_機器負荷率, cellOffsetRow, 0, room.WinterInnerLoad(InnerLoadType.Kiki));
-                sheet.SetValue(xlCell.計算条件_冬期の内部発熱負荷計算_その他負荷率, cellOffsetRow, 0, room.WinterInnerLoad(InnerLoadType.Other));
+                sheet.SetValue((int)xlCell.計算条件_冬期の内部発熱負荷計算_計算, cellOffsetRow, 0, "する");
+                sheet.SetValue((int)xlCell.計算条件_冬期の内部発熱負荷計算_照明負荷率, cellOffsetRow, 0, room.WinterInnerLoad(InnerLoadType.照明負荷));
+                sheet.SetValue((int)xlCell.計算条件_冬期の内部発熱負荷計算_人体負荷率, cellOffsetRow, 0, room.WinterInnerLoad(InnerLoadType.人体負荷));
+                sheet.SetValue((int)xlCell.計算条件_冬期の内部発熱負荷計算_機器負荷率, cellOffsetRow, 0, room.WinterInnerLoad(InnerLoadType.機器負荷));
+                sheet.SetValue((int)xlCell.計算条件_冬期の内部発熱負荷計算_その他負荷率, cellOffsetRow, 0, room.WinterInnerLoad(InnerLoadType.その他負荷));
             }
             else
             {
-                sheet.SetValue(xlCell.計算条件_冬期の内部発熱負荷計算_計算, cellOffsetRow, 0, "しない");
+                sheet.SetValue((int)xlCell.計算条件_冬期の内部発熱負荷計算_計算, cellOffsetRow, 0, "しない");
             }
-            sheet.SetValue(xlCell.計算条件_熱負荷値負数条件_冷房, cellOffsetRow, 0, Constant.LoadValueMinusTypeName(room.MinusType(AirconType.Hiryuryo)));
-            sheet.SetValue(xlCell.計算条件_熱負荷値負数条件_暖房, cellOffsetRow, 0, Constant.LoadValueMinusTypeName(room.MinusType(AirconType.Lyryo)));
+            sheet.SetValue((int)xlCell.計算条件_熱負荷値負数条件_冷房, cellOffsetRow, 0, Constant.LoadValueMinusTypeName(room.MinusType(AirconType.冷房)));
+            sheet.SetValue((int)xlCell.計算条件_熱負荷値負数条件_暖房, cellOffsetRow, 0, Constant.LoadValueMinusTypeName(room.MinusType(AirconType.暖房)));
             if (room.AllTimeAirconIsCalc)
             {
-                sheet.SetValue(xlCell.計算条件_24時間空調, cellOffsetRow, 0, "する");
+                sheet.SetValue((int)xlCell.計算条件_24時間空調, cellOffsetRow, 0, "する");
             }
             else
             {
-                sheet.SetValue(xlCell.計算条件_24時間空調, cellOffsetRow, 0, "しない");
+                sheet.SetValue((int)xlCell.計算条件_24時間空調, cellOffsetRow, 0, "しない");
             }
             // The humidification sensible-exchange efficiency is printed only when humidification
             // is calculated.
             if (room.HumidificationIsCalc)
             {
-                sheet.SetValue(xlCell.計算条件_加湿量_計算, cellOffsetRow, 0, "する");
-                sheet.SetValue(xlCell.計算条件_加湿量_顕熱交換効率, cellOffsetRow, 0, room.HumidificationShRate);
+                sheet.SetValue((int)xlCell.計算条件_加湿量_計算, cellOffsetRow, 0, "する");
+                sheet.SetValue((int)xlCell.計算条件_加湿量_顕熱交換効率, cellOffsetRow, 0, room.HumidificationShRate);
             }
             else
             {
-                sheet.SetValue(xlCell.計算条件_加湿量_計算, cellOffsetRow, 0, "しない");
+                sheet.SetValue((int)xlCell.計算条件_加湿量_計算, cellOffsetRow, 0, "しない");
             }
         }
         #endregion

@@ -78,11 +78,11 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
 
             if (roomAirConditionCalcFlag)
             {
-                this._sheetName = Common.Constant.ExcelSheetName(ExcelSheet.室構造一覧表_空調計算);
+                this._sheetName = Common.Constant.ExcelSheetName(ExcelSheet.室登録一覧_構造体_空調室有り);
             }
             else
             {
-                this._sheetName = Common.Constant.ExcelSheetName(ExcelSheet.室構造一覧表);
+                this._sheetName = Common.Constant.ExcelSheetName(ExcelSheet.室登録一覧_構造体_空調室無し);
             }
             outputSheetName = Common.Constant.OutputExcelSheetName(this._sheetName);
 

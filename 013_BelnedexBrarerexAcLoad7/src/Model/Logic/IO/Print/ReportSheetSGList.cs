@@ -10,7 +10,7 @@ using Belnedex.ExBook.AS;
 using Belnedex.Brarerex.AcLoad7.Common;
 using Belnedex.Brarerex.AcLoad7.Model.Entity;
 using Belnedex.Brarerex.AcLoad7.Model.Logic;
-using Belnedex.CommonEntity.Building;
+using static Belnedex.CommonEntity.Building;
 
 namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
 {
@@ -96,7 +96,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
         public ReportSheetSGList(PageNumber pageNumber, List<int> outputRooms = null)
             : base(pageNumber)
         {
-            _sheetName = Constant.ExcelSheetName(ExcelSheet.RoomRoofOMGlasSys);
+            _sheetName = Constant.ExcelSheetName(ExcelSheet.ガラス面日射面積率_SG_の算定_ひさし);
             this.outputRooms = outputRooms;
         }
 
@@ -179,25 +179,25 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                                 string templateFileName = Constant.PrintWindowRoof1FileTitle;
                                 switch (windowRoof.RoofType)
                                 {
-                                    case WindowRoofType.Window:
+                                    case WindowRoofType.ひさし_左袖壁_右袖壁:
                                         templateFileName = Constant.PrintWindowRoof1FileTitle;
                                         break;
-                                    case WindowRoofType.Eave:
+                                    case WindowRoofType.ひさし_左袖壁:
                                         templateFileName = Constant.PrintWindowRoof2FileTitle;
                                         break;
-                                    case WindowRoofType.Fin:
+                                    case WindowRoofType.ひさし_右袖壁:
                                         templateFileName = Constant.PrintWindowRoof3FileTitle;
                                         break;
-                                    case WindowRoofType.Roof1:
+                                    case WindowRoofType.ひさし:
                                         templateFileName = Constant.PrintWindowRoof4FileTitle;
                                         break;
-                                    case WindowRoofType.Roof2:
+                                    case WindowRoofType.左袖壁_右袖壁:
                                         templateFileName = Constant.PrintWindowRoof5FileTitle;
                                         break;
-                                    case WindowRoofType.Roof3:
+                                    case WindowRoofType.左袖壁:
                                         templateFileName = Constant.PrintWindowRoof6FileTitle;
                                         break;
-                                    case WindowRoofType.Roof4:
+                                    case WindowRoofType.右袖壁:
                                         templateFileName = Constant.PrintWindowRoof7FileTitle;
                                         break;
                                     default:
@@ -256,27 +256,27 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
             // Each size cell shows "-" when its size type does not apply to the device. A derived
             // cell shares the applicability test of the base size it is computed from, so the pair
             // always shows or hides together.
-            if (windowRoof.IsSize(WindowRoofSizeType.Lw))
+            if (windowRoof.IsSize(WindowRoofSizeType.b))
                 sheet.SetValue((int)xlCell.寸法_LB, windowRoof.SizeOfB);
             else
                 sheet.SetValue((int)xlCell.寸法_LB, "-");
 
-            if (windowRoof.IsSize(WindowRoofSizeType.B_bd1))
-                sheet.SetValue((int)xlCell.寸法_bd1, windowRoof.Size(WindowRoofSizeType.B_bd1));
+            if (windowRoof.IsSize(WindowRoofSizeType.bd1))
+                sheet.SetValue((int)xlCell.寸法_bd1, windowRoof.Size(WindowRoofSizeType.bd1));
             else
                 sheet.SetValue((int)xlCell.寸法_bd1, "-");
 
-            if (windowRoof.IsSize(WindowRoofSizeType.B_bd2))
-                sheet.SetValue((int)xlCell.寸法_bd2, windowRoof.Size(WindowRoofSizeType.B_bd2));
+            if (windowRoof.IsSize(WindowRoofSizeType.bd2))
+                sheet.SetValue((int)xlCell.寸法_bd2, windowRoof.Size(WindowRoofSizeType.bd2));
             else
                 sheet.SetValue((int)xlCell.寸法_bd2, "-");
 
-            if (windowRoof.IsSize(WindowRoofSizeType.B_bd1))
+            if (windowRoof.IsSize(WindowRoofSizeType.bd1))
                 sheet.SetValue((int)xlCell.寸法_LB_bd1, windowRoof.SizeOfB_bd1);
             else
                 sheet.SetValue((int)xlCell.寸法_LB_bd1, "-");
 
-            if (windowRoof.IsSize(WindowRoofSizeType.B_bd2))
+            if (windowRoof.IsSize(WindowRoofSizeType.bd2))
                 sheet.SetValue((int)xlCell.寸法_LB_bd2, windowRoof.SizeOfB_bd2);
             else
                 sheet.SetValue((int)xlCell.寸法_LB_bd2, "-");
@@ -286,38 +286,38 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
             else
                 sheet.SetValue((int)xlCell.寸法_H, "-");
 
-            if (windowRoof.IsSize(WindowRoofSizeType.H_hd))
-                sheet.SetValue((int)xlCell.寸法_hd, windowRoof.Size(WindowRoofSizeType.H_hd));
+            if (windowRoof.IsSize(WindowRoofSizeType.hd))
+                sheet.SetValue((int)xlCell.寸法_hd, windowRoof.Size(WindowRoofSizeType.hd));
             else
                 sheet.SetValue((int)xlCell.寸法_hd, "-");
 
-            if (windowRoof.IsSize(WindowRoofSizeType.H_hd))
+            if (windowRoof.IsSize(WindowRoofSizeType.hd))
                 sheet.SetValue((int)xlCell.寸法_H_hd, windowRoof.SizeOfH_hd);
             else
                 sheet.SetValue((int)xlCell.寸法_H_hd, "-");
 
-            if (windowRoof.IsSize(WindowRoofSizeType.Lw))
-                sheet.SetValue((int)xlCell.寸法_b, windowRoof.Size(WindowRoofSizeType.Lw));
+            if (windowRoof.IsSize(WindowRoofSizeType.b))
+                sheet.SetValue((int)xlCell.寸法_b, windowRoof.Size(WindowRoofSizeType.b));
             else
                 sheet.SetValue((int)xlCell.寸法_b, "-");
 
-            if (windowRoof.IsSize(WindowRoofSizeType.Lw_h2))
-                sheet.SetValue((int)xlCell.寸法_h2, windowRoof.Size(WindowRoofSizeType.Lw_h2));
+            if (windowRoof.IsSize(WindowRoofSizeType.h2))
+                sheet.SetValue((int)xlCell.寸法_h2, windowRoof.Size(WindowRoofSizeType.h2));
             else
                 sheet.SetValue((int)xlCell.寸法_h2, "-");
 
-            if (windowRoof.IsSize(WindowRoofSizeType.Lw_v1))
-                sheet.SetValue((int)xlCell.寸法_v1, windowRoof.Size(WindowRoofSizeType.Lw_v1));
+            if (windowRoof.IsSize(WindowRoofSizeType.v1))
+                sheet.SetValue((int)xlCell.寸法_v1, windowRoof.Size(WindowRoofSizeType.v1));
             else
                 sheet.SetValue((int)xlCell.寸法_v1, "-");
 
-            if (windowRoof.IsSize(WindowRoofSizeType.Lw_v2))
-                sheet.SetValue((int)xlCell.寸法_v2, windowRoof.Size(WindowRoofSizeType.Lw_v2));
+            if (windowRoof.IsSize(WindowRoofSizeType.v2))
+                sheet.SetValue((int)xlCell.寸法_v2, windowRoof.Size(WindowRoofSizeType.v2));
             else
                 sheet.SetValue((int)xlCell.寸法_v2, "-");
 
-            if (windowRoof.IsSize(WindowRoofSizeType.W))
-                sheet.SetValue((int)xlCell.寸法_w, windowRoof.Size(WindowRoofSizeType.W));
+            if (windowRoof.IsSize(WindowRoofSizeType.w))
+                sheet.SetValue((int)xlCell.寸法_w, windowRoof.Size(WindowRoofSizeType.w));
             else
                 sheet.SetValue((int)xlCell.寸法_w, "-");
         }
@@ -427,14 +427,14 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                     {
                         // Only structures that have a real facade direction are kept. Direction
                         // None and Horizontal are skipped because they have no facade to shade.
-                        if (!(roomStructure.Direction != DirectionTypes.None && roomStructure.Direction != DirectionTypes.Horizontal))
+                        if (!(roomStructure.Direction != DirectionTypes.なし && roomStructure.Direction != DirectionTypes.水平))
                         {
                             continue;
                         }
 
                         // Only walls that point to an existing shading device are kept. A dangling
                         // WindowRoofID is ignored instead of producing a block.
-                        if (roomStructure.StructureType == ComponentTypes.Wall && BM.DocData.WindowRoofs.Exists(x => x.ID == roomStructure.WindowRoofID))
+                        if (roomStructure.StructureType == ComponentTypes.外壁 && BM.DocData.WindowRoofs.Exists(x => x.ID == roomStructure.WindowRoofID))
                         {
                             var _key = getWindowRoofKey(roomStructure.WindowRoofID, roomStructure.Direction);
                             // Several walls can share a device and direction. The check keeps a
@@ -511,7 +511,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
 
         public ReportSheetRoomConditionList(PageNumber pageNumber, List<int> outputRooms = null) : base(pageNumber)
         {
-            _sheetName = Constant.ExcelSheetName(ExcelSheet.RoomConditionList);
+            _sheetName = Constant.ExcelSheetName(ExcelSheet.各室設計条件);
             this.outputRooms = outputRooms;
         }
 
@@ -540,11 +540,11 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                     {
                         switch (rlc.LoadTotalCategory)
                         {
-                            case LoadTotalType.B23:
-                            case LoadTotalType.Off23:
-                            case LoadTotalType.Non23:
-                            case LoadTotalType.Med23:
-                            case LoadTotalType.High23:
+                            case LoadTotalType.合計:
+                            case LoadTotalType.内部_外気:
+                            case LoadTotalType.外皮_内部:
+                            case LoadTotalType.内部:
+                            case LoadTotalType.外気:
                                 // A page holds maxRow - minRow + 1 rows. With rows 10 and 19, for
                                 // example, curRow 0 to 9 fit on one page, and the break happens
                                 // when curRow reaches 10.
@@ -587,11 +587,11 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                         // skipped in both passes.
                         switch (cateLoad.LoadTotalCategory)
                         {
-                            case LoadTotalType.B23:
-                            case LoadTotalType.Off23:
-                            case LoadTotalType.Non23:
-                            case LoadTotalType.Med23:
-                            case LoadTotalType.High23:
+                            case LoadTotalType.合計:
+                            case LoadTotalType.内部_外気:
+                            case LoadTotalType.外皮_内部:
+                            case LoadTotalType.内部:
+                            case LoadTotalType.外気:
                                 //改ページの判定
                                 if (minRow + curRow > maxRow)
                                 {
@@ -641,7 +641,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
 
                                 // Exhaust_Room categories leave the occupant, lighting and
                                 // equipment columns blank.
-                                if (cateLoad.LoadTotalCategory != LoadTotalType.Exhaust_Room)
+                                if (cateLoad.LoadTotalCategory != LoadTotalType.外気)
                                 {
                                     var loadValue = cateLoad.LoadValue.HumanLoad;
                                     if (loadValue != null)
@@ -651,11 +651,11 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                                         //人員：人員
                                         sheet.SetValue((int)xlCell.人員, curRow, 0, room.HumanLoadPeopleCount);
                                         //人員：発熱量LH計
-                                        sheet.SetValue((int)xlCell.人員_発熱量_LH, curRow, 0, room.HumanLoad(HeatType.LH));
+                                        sheet.SetValue((int)xlCell.人員_発熱量_LH, curRow, 0, room.HumanLoad(HeatType.潜熱));
                                         //人員：発熱量SH計
-                                        sheet.SetValue((int)xlCell.人員_発熱量_SH, curRow, 0, room.HumanLoad(HeatType.SH));
+                                        sheet.SetValue((int)xlCell.人員_発熱量_SH, curRow, 0, room.HumanLoad(HeatType.顕熱));
                                         //人員：負荷計LH
-                                        var lh_load = loadValue.Value(HeatType.LH, CalcTimeType.Max).GetValueOrDefault(0.0m);
+                                        var lh_load = loadValue.Value(HeatType.潜熱, CalcTimeType.最大).GetValueOrDefault(0.0m);
                                         // Zero loads are left blank instead of printing 0, as in
                                         // the other load totals below.
                                         if (lh_load != 0.0m)
@@ -663,7 +663,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                                             sheet.SetValue((int)xlCell.人員_負荷_LH, curRow, 0, lh_load);
                                         }
                                         //人員：負荷計SH
-                                        var sh_load = loadValue.Value(HeatType.SH, CalcTimeType.Max).GetValueOrDefault(0.0m);
+                                        var sh_load = loadValue.Value(HeatType.顕熱, CalcTimeType.最大).GetValueOrDefault(0.0m);
                                         if (sh_load != 0.0m)
                                         {
                                             sheet.SetValue((int)xlCell.人員_負荷_SH, curRow, 0, sh_load);
@@ -681,7 +681,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                                     sheet.SetValue((int)xlCell.外気量_外気, curRow, 0, room.OutdoorAirPerRoom);
                                 }
 
-                                if (cateLoad.LoadTotalCategory != LoadTotalType.Exhaust_Room)
+                                if (cateLoad.LoadTotalCategory != LoadTotalType.外気)
                                 {
                                     var loadValue = cateLoad.LoadValue.LightingLoad;
                                     if (loadValue != null)
@@ -727,11 +727,11 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                                         }
 
                                         //照明：照明負荷
-                                        sheet.SetValue((int)xlCell.照明_照明負荷, curRow, 0, loadValue.Value(HeatType.SH, CalcTimeType.Max).GetValueOrDefault(0.0m));
+                                        sheet.SetValue((int)xlCell.照明_照明負荷, curRow, 0, loadValue.Value(HeatType.顕熱, CalcTimeType.最大).GetValueOrDefault(0.0m));
                                     }
                                 }
 
-                                if (cateLoad.LoadTotalCategory != LoadTotalType.Exhaust_Room)
+                                if (cateLoad.LoadTotalCategory != LoadTotalType.外気)
                                 {
                                     var loadValue = cateLoad.LoadValue.OtherLoad;
                                     if (loadValue != null)
@@ -747,7 +747,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                                             sheet.SetValue((int)xlCell.機器_事務機器_負荷率, curRow, 0, room.OtherLoadOALoadRate);
 
                                             //機器：事務機器：負荷計SH
-                                            sheet.SetValue((int)xlCell.機器_事務機器_負荷, curRow, 0, loadValue.OfficeMachineSH(SeasonType.Summer).GetValueOrDefault(0.0m));
+                                            sheet.SetValue((int)xlCell.機器_事務機器_負荷, curRow, 0, loadValue.OfficeMachineSH(SeasonType.夏期).GetValueOrDefault(0.0m));
                                         }
                                         if (room.OtherLoadLargePowerConsumption.GetValueOrDefault(0.0m) != 0.0m)
                                         {
@@ -758,24 +758,24 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                                             sheet.SetValue((int)xlCell.機器_大形_負荷率, curRow, 0, room.OtherLoadLargeLoadRate);
 
                                             //機器：大型：負荷計SH
-                                            sheet.SetValue((int)xlCell.機器_大形_負荷, curRow, 0, loadValue.LargeEquipmentSH(SeasonType.Summer).GetValueOrDefault(0.0m));
+                                            sheet.SetValue((int)xlCell.機器_大形_負荷, curRow, 0, loadValue.LargeEquipmentSH(SeasonType.夏期).GetValueOrDefault(0.0m));
                                         }
 
                                         //その他：LH計
-                                        var lo_lh_load = loadValue.OtherLoadValue.Value(HeatType.LH, CalcTimeType.Max).GetValueOrDefault(0.0m);
+                                        var lo_lh_load = loadValue.OtherLoadValue.Value(HeatType.潜熱, CalcTimeType.最大).GetValueOrDefault(0.0m);
                                         if (lo_lh_load != 0.0m)
                                         {
                                             sheet.SetValue((int)xlCell.その他_LH, curRow, 0, lo_lh_load);
                                         }
                                         //その他：SH計
-                                        var lo_sh_load = loadValue.OtherLoadValue.Value(HeatType.SH, CalcTimeType.Max).GetValueOrDefault(0.0m);
+                                        var lo_sh_load = loadValue.OtherLoadValue.Value(HeatType.顕熱, CalcTimeType.最大).GetValueOrDefault(0.0m);
                                         if (lo_sh_load != 0.0m)
                                         {
                                             sheet.SetValue((int)xlCell.その他_SH, curRow, 0, lo_sh_load);
                                         }
 
                                         //機器：負荷計
-                                        var ot_total_load = loadValue.LoadValue.Value(HeatType.SH, CalcTimeType.Max).GetValueOrDefault(0.0m);
+                                        var ot_total_load = loadValue.LoadValue.Value(HeatType.顕熱, CalcTimeType.最大).GetValueOrDefault(0.0m);
                                         if (ot_total_load != 0.0m)
                                         {
                                             sheet.SetValue((int)xlCell.機器_負荷_計, curRow, 0, ot_total_load);

@@ -2,7 +2,7 @@ using AlriDex.Common;
 using AlriDex.Common.Logging;
 using AlriDex.Common.Logging.Microsoft.Extensions.Logging;
 using Belnedex.CommonEntity;
-using Belnedex.CommonEntity.Building;
+using static Belnedex.CommonEntity.Building;
 using Belnedex.ExBook.AS;
 using Belnedex.Brarerex.AcLoad7.Common;
 using Belnedex.Brarerex.AcLoad7.Model.Entity;
@@ -64,7 +64,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
         public ReportSheetSGLouverList(PageNumber pageNumber, List<int> outputRooms = null)
             : base(pageNumber)
         {
-            _sheetName = Constant.ExcelSheetName(ExcelSheet.日射遮蔽物率計算報告書公比リスト);
+            _sheetName = Constant.ExcelSheetName(ExcelSheet.ガラス面日射面積率_SG_の算定_ルーバー);
             this.outputRooms = outputRooms;
         }
 
@@ -148,7 +148,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
 
                                 string templateDir = Path.GetDirectoryName(base.ReportBook.TemplateFileName);
                                 var imagePartPath = Constant.PrintWindowLouverSunFileTitle;
-                                if (wr.RoofType == WindowRoofType.屋根)
+                                if (wr.RoofType == WindowRoofType.ルーバー)
                                 {
                                     imagePartPath = Constant.PrintWindowLouverSunFileTitle;
                                 }
@@ -196,27 +196,27 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
         internal void setDataSizes(ExSheet sheet, WindowRoof windowRoof)
         {
             // A size that does not apply to this louver prints "-" instead of a number.
-            if (windowRoof.IsSize(WindowRoofSizeType.W))
+            if (windowRoof.IsSize(WindowRoofSizeType.wLouver))
             {
-                sheet.SetValue(11, windowRoof.Size(WindowRoofSizeType.W));
+                sheet.SetValue(11, windowRoof.Size(WindowRoofSizeType.wLouver));
             }
             else
             {
                 sheet.SetValue(11, "-");
             }
 
-            if (windowRoof.IsSize(WindowRoofSizeType.D))
+            if (windowRoof.IsSize(WindowRoofSizeType.dLouver))
             {
-                sheet.SetValue(12, windowRoof.Size(WindowRoofSizeType.D));
+                sheet.SetValue(12, windowRoof.Size(WindowRoofSizeType.dLouver));
             }
             else
             {
                 sheet.SetValue(12, "-");
             }
 
-            if (windowRoof.IsSize(WindowRoofSizeType.L))
+            if (windowRoof.IsSize(WindowRoofSizeType.lLouver))
             {
-                sheet.SetValue(13, windowRoof.Size(WindowRoofSizeType.L));
+                sheet.SetValue(13, windowRoof.Size(WindowRoofSizeType.lLouver));
             }
             else
             {
@@ -302,11 +302,11 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                     // Up and down are skipped, so only side walls get blocks.
                     switch (roomStructure.Direction)
                     {
-                        case DirectionTypes.上:
-                        case DirectionTypes.下:
+                        case DirectionTypes.水平:
+                        case DirectionTypes.なし:
                             continue;
                     }
-                    if (roomStructure.StructureType != ComponentTypes.窓)
+                    if (roomStructure.StructureType != ComponentTypes.窓ガラス)
                         continue;
                     // A louver ID with no matching window-roof entry is left out.
                     if (!BM.DocData.WindowRoofs.Exists(x=>x.ID == roomStructure.LouverID))

@@ -12,7 +12,7 @@ using AlriDex.Common.Logging;
 using AlriDex.Common.Logging.Microsoft.Extensions.Logging;
 
 using Belnedex.ExBook.AS;
-using Belnedex.CommonEntity.Building;
+using static Belnedex.CommonEntity.Building;
 using Belnedex.Brarerex.AcLoad7.Model.Entity;
 using Belnedex.Brarerex.AcLoad7.Presentation;
 
@@ -80,7 +80,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
       public ReportSheetStructureList(PageNumber pageNumber)
       :base(pageNumber)
     {
-      _sheetName = Constant.ExcelSheetName(ExcelSheet.STRUCTURE_LIST);
+      _sheetName = Constant.ExcelSheetName(ExcelSheet.構造体一覧);
 
     }
 
@@ -115,7 +115,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
       // never printed.
       foreach (ComponentTypes structureType in Enum.GetValues(typeof(ComponentTypes)))
       {
-        if (structureType == ComponentTypes.UNKNOWN)
+        if (structureType == ComponentTypes.None)
           continue;
 
         foreach (StructureInfo structure in BM.DocData.Structures.FindAll(x => x.StructureKind == structureType))
@@ -139,14 +139,14 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
           if (rowOffset == 0)
           {
               var unit = "[ｍ]";
-              if( BM.DocData.DocumentProperty.PrintStructureListUnit == PrintUnitType.MM)
+              if( BM.DocData.DocumentProperty.PrintStructureListUnit == PrintUnitType.mm)
               {
                   unit = "[ｍｍ]";
               }
               sheet.SetValue((int)xlCell.材料_厚さ_単位, rowOffset, 0, unit);
           }
 
-          if (structureType == ComponentTypes.WINDOW)
+          if (structureType == ComponentTypes.窓ガラス)
           {
             string sc;
             string sc_close;
@@ -160,7 +160,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
             // SCの設定(ブラインドなし)
             sc = structure.BlindSC(false) == null ? "-" : structure.BlindSC(false).Value.ToString("0.00");
             //ブラインドありの場合、開閉で値を設定する
-            if (structure.BlindType == BlindType.NONE)
+            if (structure.BlindType == BlindType.なし)
             {
                 sheet.SetValue((int)xlCell.SC, rowOffset, 0, $"SC: {sc}");
             }
@@ -173,11 +173,11 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                 sheet.SetValue((int)xlCell.SC, rowOffset, 0, $"SC: [開] {sc} [閉] {sc_close}");
             }
 
-            k_summer = structure.K(SeasonType.SUMMER) == null ? "-" : structure.K(SeasonType.SUMMER).Value.ToString("#,0.0");
-            k_winter = structure.K(SeasonType.WINTER) == null ? "-" : structure.K(SeasonType.WINTER).Value.ToString("#,0.0");
+            k_summer = structure.K(SeasonType.夏期) == null ? "-" : structure.K(SeasonType.夏期).Value.ToString("#,0.0");
+            k_winter = structure.K(SeasonType.冬期) == null ? "-" : structure.K(SeasonType.冬期).Value.ToString("#,0.0");
 
             //ガラス種類を種類で印刷判断
-            if (structure.BlindType != BlindType.NONE && (!string.IsNullOrWhiteSpace(structure.GlassID)) && structure.GlassID != "0")
+            if (structure.BlindType != BlindType.なし && (!string.IsNullOrWhiteSpace(structure.GlassID)) && structure.GlassID != "0")
             {
                 defOfSummerGlassKType = Environment.NewLine + $"({Enum.GetName(typeof(BlindExistType), structure.SummerGlassKType)})" + Environment.NewLine;
                 defOfWinterGlassKType = Environment.NewLine + $"({Enum.GetName(typeof(BlindExistType), structure.WinterGlassKType)})";
@@ -196,7 +196,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
 
             // Only set for components with an ETD wall type. Other components leave this cell
             // empty.
-            if (structure.ETDWallType != ETDWallType.NONE)
+            if (structure.ETDWallType != ETDWallType.Null)
             {
                 sheet.SetValue((int)xlCell.壁タイプ, rowOffset, 0, $" ETD壁タイプ: {Constant.ETDWallTypeName(structure.ETDWallType)}");
             }
@@ -209,8 +209,8 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                 case Belnedex.CommonEntity.Building.ComponentTypes.UNDERGROUND_WALL:
                 case Belnedex.CommonEntity.Building.ComponentTypes.UPPER_WALL:
                 case Belnedex.CommonEntity.Building.ComponentTypes.BOTTOM_FLOOR:
-                    aoSummerCalcValue = structure.AlphaO(SeasonType.SUMMER) ?? decimal.Zero;
-                    aoWinterCalcValue = structure.AlphaO(SeasonType.WINTER) ?? decimal.Zero;
+                    aoSummerCalcValue = structure.AlphaO(SeasonType.夏期) ?? decimal.Zero;
+                    aoWinterCalcValue = structure.AlphaO(SeasonType.冬期) ?? decimal.Zero;
                     alphaListChecker = ",";
                     alphaListChecker = alphaListChecker + aoSummerCalcValue.ToString() + ",";
                     alphaListChecker = alphaListChecker + aoWinterCalcValue.ToString() + ",";
@@ -218,28 +218,28 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                     // printing zero.
                     if (aoSummerCalcValue != decimal.Zero)
                     {
-                        sheet.SetValue((int)xlCell.材料_α1_γa_夏, rowOffset, 0, structure.AlphaOGamma(SeasonType.SUMMER));
+                        sheet.SetValue((int)xlCell.材料_α1_γa_夏, rowOffset, 0, structure.AlphaOGamma(SeasonType.夏期));
                     }
                     if (aoWinterCalcValue != decimal.Zero)
                     {
-                        sheet.SetValue((int)xlCell.材料_α1_γa_冬, rowOffset, 0, structure.AlphaOGamma(SeasonType.WINTER));
+                        sheet.SetValue((int)xlCell.材料_α1_γa_冬, rowOffset, 0, structure.AlphaOGamma(SeasonType.冬期));
                     }                    
                     break;
                 case Belnedex.CommonEntity.Building.ComponentTypes.PARTITION_WALL:
                 case Belnedex.CommonEntity.Building.ComponentTypes.SLAB:                    
                     // These kinds have no outside summer value, so the key uses "-" there and only
                     // the winter value tells symbols apart.
-                    aoWinterCalcValue = structure.AlphaOGamma(SeasonType.WINTER) ?? decimal.Zero;
+                    aoWinterCalcValue = structure.AlphaOGamma(SeasonType.冬期) ?? decimal.Zero;
                     alphaListChecker = ",";
                     alphaListChecker += "-,";
                     alphaListChecker = alphaListChecker + aoWinterCalcValue.ToString() + ",";
                     sheet.SetValue((int)xlCell.材料_α1_γa_夏, rowOffset, 0, "-" + " ");
                     if (aoWinterCalcValue != decimal.Zero)
                     {
-                        sheet.SetValue((int)xlCell.材料_α1_γa_冬, rowOffset, 0, structure.AlphaOGamma(SeasonType.WINTER));
+                        sheet.SetValue((int)xlCell.材料_α1_γa_冬, rowOffset, 0, structure.AlphaOGamma(SeasonType.冬期));
                     }
                     break;
-                case Belnedex.CommonEntity.Building.ComponentTypes.WINDOW:
+                case Belnedex.CommonEntity.Building.ComponentTypes.窓ガラス:
                 default:
                     break;
             }
@@ -280,8 +280,8 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                         if (aoListWinter.Count <= (int)xlCell.外表面_αo_最終行 - (int)xlCell.外表面_記号 + 1)
                         {
                             sheet.SetValue((int)xlCell.外表面_記号, rowOffset, 0, preText);
-                            sheet.SetValue((int)xlCell.外表面_αo_夏, rowOffset, 0, structure.AlphaO(SeasonType.SUMMER));
-                            sheet.SetValue((int)xlCell.外表面_αo_冬, rowOffset, 0, structure.AlphaO(SeasonType.WINTER));
+                            sheet.SetValue((int)xlCell.外表面_αo_夏, rowOffset, 0, structure.AlphaO(SeasonType.夏期));
+                            sheet.SetValue((int)xlCell.外表面_αo_冬, rowOffset, 0, structure.AlphaO(SeasonType.冬期));
                         }
                         rowOffset = paramOffsetRow;
                     }
@@ -318,12 +318,12 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                             {
                                 case Belnedex.CommonEntity.Building.ComponentTypes.UPPER_WALL:
                                 case Belnedex.CommonEntity.Building.ComponentTypes.BOTTOM_FLOOR:
-                                    sheet.SetValue((int)xlCell.内表面_αi_夏, rowOffset, 0, structure.AlphaO(SeasonType.SUMMER));
-                                    sheet.SetValue((int)xlCell.内表面_αi_冬, rowOffset, 0, structure.AlphaO(SeasonType.WINTER));
+                                    sheet.SetValue((int)xlCell.内表面_αi_夏, rowOffset, 0, structure.AlphaO(SeasonType.夏期));
+                                    sheet.SetValue((int)xlCell.内表面_αi_冬, rowOffset, 0, structure.AlphaO(SeasonType.冬期));
                                     break;
                                 default:
                                     sheet.SetValue((int)xlCell.内表面_αi_夏, rowOffset, 0, "-" + " ");
-                                    sheet.SetValue((int)xlCell.内表面_αi_冬, rowOffset, 0, structure.AlphaO(SeasonType.WINTER));
+                                    sheet.SetValue((int)xlCell.内表面_αi_冬, rowOffset, 0, structure.AlphaO(SeasonType.冬期));
                                     break;
                             }
                         }
@@ -348,7 +348,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                   // with four decimals. For example, 150 gives "0.1500"; in MM mode it gives
                   // "150.0". A null thickness next to a set λ prints as zero.
                   string value = ((wallMaterial.Thickness ?? 0) / 1000).ToString("#,0." + new string('0', Convert.ToInt16(4))); 
-                  if( BM.DocData.DocumentProperty.PrintStructureListUnit == PrintUnitType.MM )
+                  if( BM.DocData.DocumentProperty.PrintStructureListUnit == PrintUnitType.mm )
                   {
                       if( wallMaterial.Thickness == null )
                       {
@@ -381,18 +381,18 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                 case Belnedex.CommonEntity.Building.ComponentTypes.SLAB:
                     break;
                 default:
-                    aoSummerCalcValue = structure.AlphaI(SeasonType.SUMMER) ?? decimal.Zero;
-                    aoWinterCalcValue = structure.AlphaI(SeasonType.WINTER) ?? decimal.Zero;
+                    aoSummerCalcValue = structure.AlphaI(SeasonType.夏期) ?? decimal.Zero;
+                    aoWinterCalcValue = structure.AlphaI(SeasonType.冬期) ?? decimal.Zero;
                     alphaListChecker = ",";
                     alphaListChecker = alphaListChecker + aoSummerCalcValue.ToString() + ",";
                     alphaListChecker = alphaListChecker + aoWinterCalcValue.ToString() + ",";
                     if (aoSummerCalcValue != decimal.Zero)
                     {
-                        sheet.SetValue((int)xlCell.材料_α2_γa_夏, rowOffset, 0, structure.AlphaIGamma(SeasonType.SUMMER));
+                        sheet.SetValue((int)xlCell.材料_α2_γa_夏, rowOffset, 0, structure.AlphaIGamma(SeasonType.夏期));
                     }
                     if (aoWinterCalcValue != decimal.Zero)
                     {
-                        sheet.SetValue((int)xlCell.材料_α2_γa_冬, rowOffset, 0, structure.AlphaIGamma(SeasonType.WINTER));
+                        sheet.SetValue((int)xlCell.材料_α2_γa_冬, rowOffset, 0, structure.AlphaIGamma(SeasonType.冬期));
                     }
 
                     // The αi dictionaries are shared with the outside-coefficient block above, so
@@ -415,8 +415,8 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                         if (aiListWinter.Count <= (int)xlCell.内表面_αi_最終行 - (int)xlCell.内表面_記号 + 1)
                         {
                             sheet.SetValue((int)xlCell.内表面_記号, rowOffset, 0, preText);
-                            sheet.SetValue((int)xlCell.内表面_αi_夏, rowOffset, 0, structure.AlphaI(SeasonType.SUMMER));
-                            sheet.SetValue((int)xlCell.内表面_αi_冬, rowOffset, 0, structure.AlphaI(SeasonType.WINTER));
+                            sheet.SetValue((int)xlCell.内表面_αi_夏, rowOffset, 0, structure.AlphaI(SeasonType.夏期));
+                            sheet.SetValue((int)xlCell.内表面_αi_冬, rowOffset, 0, structure.AlphaI(SeasonType.冬期));
                         }
                         rowOffset = paramOffsetRow;
                     }
@@ -427,8 +427,8 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
             }
 
             // 合計
-            sheet.SetValue((int)xlCell.計_夏, rowOffset, 0, structure.GammaTotal(SeasonType.SUMMER));
-            sheet.SetValue((int)xlCell.計_冬, rowOffset, 0, structure.GammaTotal(SeasonType.WINTER));
+            sheet.SetValue((int)xlCell.計_夏, rowOffset, 0, structure.GammaTotal(SeasonType.夏期));
+            sheet.SetValue((int)xlCell.計_冬, rowOffset, 0, structure.GammaTotal(SeasonType.冬期));
 
             // K
             Belnedex.CommonEntity.Building.ComponentTypes structureKind = structure.StructureKind;
@@ -438,12 +438,12 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
             {
                 case Belnedex.CommonEntity.Building.ComponentTypes.PARTITION_WALL:
                 case Belnedex.CommonEntity.Building.ComponentTypes.SLAB:
-                    k_winter = structure.K(SeasonType.WINTER) == null ? "-" : structure.K(SeasonType.WINTER).Value.ToString("#,0.0");
+                    k_winter = structure.K(SeasonType.冬期) == null ? "-" : structure.K(SeasonType.冬期).Value.ToString("#,0.0");
                     sheet.SetValue((int)xlCell.K, rowOffset, 0, $"冬: {k_winter}");
                     break;
                 default:
-                    k_summer = structure.K(SeasonType.SUMMER) == null ? "-" : structure.K(SeasonType.SUMMER).Value.ToString("#,0.0");
-                    k_winter = structure.K(SeasonType.WINTER) == null ? "-" : structure.K(SeasonType.WINTER).Value.ToString("#,0.0");
+                    k_summer = structure.K(SeasonType.夏期) == null ? "-" : structure.K(SeasonType.夏期).Value.ToString("#,0.0");
+                    k_winter = structure.K(SeasonType.冬期) == null ? "-" : structure.K(SeasonType.冬期).Value.ToString("#,0.0");
                     sheet.SetValue((int)xlCell.K, rowOffset, 0, $"夏: {k_summer}" + Environment.NewLine + $"冬: {k_winter}");
                     break;
             }

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Belnedex.CommonEntity.Building;
+using static Belnedex.CommonEntity.Building;
 
 using Belnedex.ExBook.AS;
 
@@ -25,7 +25,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
 
         /// <summary>
         /// 出力帳票対象区分
-        /// PrintRoomStructureType.階床別外壁窓＝室負荷計算書「外壁・屋根」集計
+        /// PrintRoomStructureType.外壁_屋根＝室負荷計算書「外壁・屋根」集計
         /// PrintRoomStructureType.窓ガラス_内壁＝室負荷計算書「窓ガラス・内壁」集計
         /// </summary>
         protected PrintRoomStructureType type;
@@ -133,16 +133,16 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                 // winter (K, RoomTempDB) or by blind off and on (SC). WinterDt and DirectionCoef
                 // start at zero rather than null.
                 FloorName = floorName;
-                Direction = DirectionTypes.北;
+                Direction = DirectionTypes.N;
                 Structure = default(ComponentTypes);
-                ETDWallType = ETDWallType.None;
+                ETDWallType = ETDWallType.Null;
                 StructureName = "";
                 GlassName = "";
                 K = new decimal[2];
                 SC = new decimal[2];
                 RoomTempDB = new decimal[2];
                 NonAirconNextRoomID = 0;
-                UndergroundDepthID = UndergroundDepthType.None;
+                UndergroundDepthID = default(UndergroundDepthType);
                 WinterDt = new decimal?(0);
                 DirectionCoef = new decimal?(0);
                 RoomStructureID = 0;
@@ -261,15 +261,15 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
             // getStructureETDInfos collects. Anything other than the outer-wall type is treated as
             // the glass and inner-wall sheet.
             this.type = type;
-            if (this.type == PrintRoomStructureType.階床別外壁窓)
+            if (this.type == PrintRoomStructureType.外壁_屋根)
             {
                 //外壁・屋根_集計
-                _sheetName = Belnedex.Brarerex.AcLoad7.Common.Constant.ExcelSheetName( ExcelSheet.外壁__屋根_集計 );
+                _sheetName = Belnedex.Brarerex.AcLoad7.Common.Constant.ExcelSheetName( ExcelSheet.構造体負荷_外壁_屋根 );
             }
             else
             {
                 //窓ガラス・内壁_集計
-                _sheetName = Belnedex.Brarerex.AcLoad7.Common.Constant.ExcelSheetName( ExcelSheet.窓ガラス__内壁_集計 );
+                _sheetName = Belnedex.Brarerex.AcLoad7.Common.Constant.ExcelSheetName( ExcelSheet.構造体負荷_ガラス_内壁 );
             }
             // The list is stored as given, not copied, so changes made by the caller afterwards
             // affect which rooms are printed.
@@ -286,7 +286,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
         /// </summary>
         public override bool UpdateSheet(ExSheet sheet)
         {
-            if (this.type == PrintRoomStructureType.階床別外壁窓)
+            if (this.type == PrintRoomStructureType.外壁_屋根)
             {
                 return this.updateOuterSheet(sheet).Count > 0;
             }
@@ -322,8 +322,8 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                 // The offset is still 0 at this point, so baseRow is simply the template's first
                 // data row. The page check compares baseRow plus the running offset against row
                 // 100.
-                int baseRow = sheet.GetRow(outerXlCell.階) + sheetRoomKindOuterRow;
-                int lastRow = sheet.GetRow(outerXlCell.最終行);
+                int baseRow = sheet.GetRow((int)outerXlCell.階) + sheetRoomKindOuterRow;
+                int lastRow = sheet.GetRow((int)outerXlCell.最終行);
                 foreach (RoomStructureInfoType roomStructureInfo in structureInfos)
                 {
                     //改ページ
@@ -342,61 +342,61 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                     //外壁・屋根
                     //'雛形：外壁・屋根_集計-KLMNOPQRSUVWXY
                     //階
-                    sheet.SetValue(outerXlCell.階, sheetRoomKindOuterRow, 0, roomStructureInfo.FloorName);
+                    sheet.SetValue((int)outerXlCell.階, sheetRoomKindOuterRow, 0, roomStructureInfo.FloorName);
 
                     //方位
-                    sheet.SetValue(outerXlCell.方位, sheetRoomKindOuterRow, 0, Belnedex.Brarerex.AcLoad7.Common.Constant.DirectionTypeName(roomStructureInfo.Direction));
+                    sheet.SetValue((int)outerXlCell.方位, sheetRoomKindOuterRow, 0, Belnedex.Brarerex.AcLoad7.Common.Constant.DirectionTypeName(roomStructureInfo.Direction));
 
                     //種類
-                    sheet.SetValue(outerXlCell.種類, sheetRoomKindOuterRow, 0, Belnedex.Brarerex.AcLoad7.Common.Constant.WallTypeName(roomStructureInfo.Structure));
+                    sheet.SetValue((int)outerXlCell.種類, sheetRoomKindOuterRow, 0, Belnedex.Brarerex.AcLoad7.Common.Constant.WallTypeName(roomStructureInfo.Structure));
 
                     //記号
-                    sheet.SetValue(outerXlCell.記号, sheetRoomKindOuterRow, 0, roomStructureInfo.StructureName);
+                    sheet.SetValue((int)outerXlCell.記号, sheetRoomKindOuterRow, 0, roomStructureInfo.StructureName);
 
                     //壁タイプ
-                    if (roomStructureInfo.ETDWallType != ETDWallType.None)
+                    if (roomStructureInfo.ETDWallType != ETDWallType.Null)
                     {
-                        sheet.SetValue(outerXlCell.壁タイプ, sheetRoomKindOuterRow, 0, Belnedex.Brarerex.AcLoad7.Common.Constant.ETDWallTypeName(roomStructureInfo.ETDWallType));
+                        sheet.SetValue((int)outerXlCell.壁タイプ, sheetRoomKindOuterRow, 0, Belnedex.Brarerex.AcLoad7.Common.Constant.ETDWallTypeName(roomStructureInfo.ETDWallType));
                     }
                     else
                     {
-                        sheet.SetValue(outerXlCell.壁タイプ, sheetRoomKindOuterRow, 0, "");
+                        sheet.SetValue((int)outerXlCell.壁タイプ, sheetRoomKindOuterRow, 0, "");
                     }
 
                     //夏ＫValue_0
-                    sheet.SetValue(outerXlCell.夏_K, sheetRoomKindOuterRow, 0, roomStructureInfo.K[(int)SeasonType.夏]);
+                    sheet.SetValue((int)outerXlCell.夏_K, sheetRoomKindOuterRow, 0, roomStructureInfo.K[(int)SeasonType.夏期]);
 
                     //冬ＫValue_1
-                    sheet.SetValue(outerXlCell.冬_K, sheetRoomKindOuterRow, 0, roomStructureInfo.K[(int)SeasonType.冬]);
+                    sheet.SetValue((int)outerXlCell.冬_K, sheetRoomKindOuterRow, 0, roomStructureInfo.K[(int)SeasonType.冬期]);
 
                     //StructureLoad
                     Belnedex.Brarerex.AcLoad7.Model.Entity.StructureLoad structureLoad = this.BM.DocData.ReadRoomLoad(roomStructureInfo.RoomID).LoadTotal.StructureLoad.Find(x => x.RoomStructureID == roomStructureInfo.RoomStructureID && x.Direction == roomStructureInfo.Direction);
 
                     //夏室内温度valueStrings_0
-                    sheet.SetValue(outerXlCell.夏_室内温度, sheetRoomKindOuterRow, 0, room.IndoorConditionDB( SeasonType.夏 ).GetValueOrDefault(decimal.Zero) );
+                    sheet.SetValue((int)outerXlCell.夏_室内温度, sheetRoomKindOuterRow, 0, room.IndoorConditionDB( SeasonType.夏期 ).GetValueOrDefault(decimal.Zero) );
 
                     //夏ＥＴＤ９valueStrings_1
-                    sheet.SetValue(outerXlCell.夏_ETD_9, sheetRoomKindOuterRow, 0, structureLoad.Dt( CalcTimeType.t9_).GetValueOrDefault(decimal.Zero) );
+                    sheet.SetValue((int)outerXlCell.夏_ETD_9, sheetRoomKindOuterRow, 0, structureLoad.Dt( CalcTimeType.夏期_9).GetValueOrDefault(decimal.Zero) );
 
                     //夏ＥＴＤ１２valueStrings_2
-                    sheet.SetValue(outerXlCell.夏_ETD_12, sheetRoomKindOuterRow, 0, structureLoad.Dt(CalcTimeType.t12_).GetValueOrDefault(decimal.Zero) );
+                    sheet.SetValue((int)outerXlCell.夏_ETD_12, sheetRoomKindOuterRow, 0, structureLoad.Dt(CalcTimeType.夏期_12).GetValueOrDefault(decimal.Zero) );
 
                     //夏ＥＴＤ１４valueStrings_3
-                    sheet.SetValue(outerXlCell.夏_ETD_14, sheetRoomKindOuterRow, 0, structureLoad.Dt(CalcTimeType.t14_).GetValueOrDefault(decimal.Zero) );
+                    sheet.SetValue((int)outerXlCell.夏_ETD_14, sheetRoomKindOuterRow, 0, structureLoad.Dt(CalcTimeType.夏期_14).GetValueOrDefault(decimal.Zero) );
 
                     //夏ＥＴＤ１６valueStrings_4
-                    sheet.SetValue(outerXlCell.夏_ETD_16, sheetRoomKindOuterRow, 0, structureLoad.Dt(CalcTimeType.t16_).GetValueOrDefault(decimal.Zero) );
+                    sheet.SetValue((int)outerXlCell.夏_ETD_16, sheetRoomKindOuterRow, 0, structureLoad.Dt(CalcTimeType.夏期_16).GetValueOrDefault(decimal.Zero) );
                     //冬室内温度 valueStrings_5
-                    sheet.SetValue(outerXlCell.冬_室内温度, sheetRoomKindOuterRow, 0, room.IndoorConditionDB( SeasonType.冬 ).GetValueOrDefault(decimal.Zero) );
+                    sheet.SetValue((int)outerXlCell.冬_室内温度, sheetRoomKindOuterRow, 0, room.IndoorConditionDB( SeasonType.冬期 ).GetValueOrDefault(decimal.Zero) );
 
                     //冬方位係数
                     if (structureLoad.WinterDirectionCoef != null)
                     {
-                        sheet.SetValue(outerXlCell.冬_方位係数, sheetRoomKindOuterRow, 0, structureLoad.WinterDirectionCoef.Value);
+                        sheet.SetValue((int)outerXlCell.冬_方位係数, sheetRoomKindOuterRow, 0, structureLoad.WinterDirectionCoef.Value);
                     }
 
                     //冬ＥＴＤ  valueStrings_7
-                    sheet.SetValue(outerXlCell.冬_Δt, sheetRoomKindOuterRow, 0, structureLoad.Dt( CalcTimeType.winter).GetValueOrDefault(decimal.Zero) );
+                    sheet.SetValue((int)outerXlCell.冬_Δt, sheetRoomKindOuterRow, 0, structureLoad.Dt( CalcTimeType.冬期).GetValueOrDefault(decimal.Zero) );
 
                     // The offset moves one row per merged entry, starting again from the first
                     // data row after each page break.
@@ -432,8 +432,8 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
             {
                 // As on the outer sheet, the offset is still 0 here, so baseRow is the first
                 // template data row.
-                int baseRow = sheet.GetRow(glassInnerXlCell.階) + sheetRow;
-                int lastRow = sheet.GetRow(glassInnerXlCell.最終行);
+                int baseRow = sheet.GetRow((int)glassInnerXlCell.階) + sheetRow;
+                int lastRow = sheet.GetRow((int)glassInnerXlCell.最終行);
 
                 foreach (RoomStructureInfoType roomStructureInfo in structureInfos)
                 {
@@ -453,19 +453,19 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                     //窓ガラス・内壁
                     //'雛形：窓ガラス・内壁_集計-KLMNOPQRSUVWXY
                     //階
-                    sheet.SetValue(glassInnerXlCell.階, sheetRow, 0, roomStructureInfo.FloorName);
+                    sheet.SetValue((int)glassInnerXlCell.階, sheetRow, 0, roomStructureInfo.FloorName);
 
                     //方位
-                    if (roomStructureInfo.Direction > DirectionTypes.なし_垂直下向き)
+                    if (roomStructureInfo.Direction > DirectionTypes.なし)
                     {
-                        sheet.SetValue(glassInnerXlCell.方位, sheetRow, 0, Belnedex.Brarerex.AcLoad7.Common.Constant.DirectionTypeName(roomStructureInfo.Direction));
+                        sheet.SetValue((int)glassInnerXlCell.方位, sheetRow, 0, Belnedex.Brarerex.AcLoad7.Common.Constant.DirectionTypeName(roomStructureInfo.Direction));
                     }
 
                     //種類
-                    sheet.SetValue(glassInnerXlCell.種類, sheetRow, 0, Belnedex.Brarerex.AcLoad7.Common.Constant.WallTypeName(roomStructureInfo.Structure));
+                    sheet.SetValue((int)glassInnerXlCell.種類, sheetRow, 0, Belnedex.Brarerex.AcLoad7.Common.Constant.WallTypeName(roomStructureInfo.Structure));
 
                     //記号
-                    sheet.SetValue(glassInnerXlCell.記号, sheetRow, 0, roomStructureInfo.StructureName);
+                    sheet.SetValue((int)glassInnerXlCell.記号, sheetRow, 0, roomStructureInfo.StructureName);
 
                     //条件
                     bool bFlg = false;
@@ -474,22 +474,22 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                     // condition cell empty and skips the summer block.
                     switch (roomStructureInfo.Structure)
                     {
-                        case ComponentTypes.ガラス_窓:
-                            sheet.SetValue(glassInnerXlCell.条件, sheetRow, 0, roomStructureInfo.GlassName);
+                        case ComponentTypes.窓ガラス:
+                            sheet.SetValue((int)glassInnerXlCell.条件, sheetRow, 0, roomStructureInfo.GlassName);
                             bFlg = true;    //夏期出力あり
                             break;
                         case ComponentTypes.内壁:
-                        case ComponentTypes.その他:
+                        case ComponentTypes.天井_床:
                             // The condition shows the name of the non-air-conditioned neighbour
                             // room. The ?. operator writes null when no such record is found.
-                            sheet.SetValue(glassInnerXlCell.条件, sheetRow, 0, this.BM.DocData.ReadNonAirconNextRoomTemp(roomStructureInfo.NonAirconNextRoomID)?.Name );
+                            sheet.SetValue((int)glassInnerXlCell.条件, sheetRow, 0, this.BM.DocData.ReadNonAirconNextRoomTemp(roomStructureInfo.NonAirconNextRoomID)?.Name );
                             bFlg = true;    //夏期出力あり
                             break;
-                        case ComponentTypes.地中1:
-                        case ComponentTypes.地中2:
+                        case ComponentTypes.地中壁:
+                        case ComponentTypes.土間床:
                             // For underground parts, the condition is the depth name with a fixed
                             // prefix in front of it.
-                            sheet.SetValue(glassInnerXlCell.条件, sheetRow, 0, ("地中深さ " + Belnedex.Brarerex.AcLoad7.Common.Constant.GroundDepthName(roomStructureInfo.UndergroundDepthID)));
+                            sheet.SetValue((int)glassInnerXlCell.条件, sheetRow, 0, ("地中深さ " + Belnedex.Brarerex.AcLoad7.Common.Constant.GroundDepthName(roomStructureInfo.UndergroundDepthID)));
                             bFlg = false;    //夏期出力なし
                             break;
                     }
@@ -500,38 +500,38 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                     if (bFlg)
                     {
                         //夏K
-                        sheet.SetValue(glassInnerXlCell.夏_K, sheetRow, 0, roomStructureInfo.K[(int)SeasonType.夏]);
+                        sheet.SetValue((int)glassInnerXlCell.夏_K, sheetRow, 0, roomStructureInfo.K[(int)SeasonType.夏期]);
 
                         //夏室内温度
-                        sheet.SetValue(glassInnerXlCell.夏_室内温度, sheetRow, 0, room.IndoorConditionDB( SeasonType.夏 ).GetValueOrDefault(decimal.Zero) );
+                        sheet.SetValue((int)glassInnerXlCell.夏_室内温度, sheetRow, 0, room.IndoorConditionDB( SeasonType.夏期 ).GetValueOrDefault(decimal.Zero) );
 
                         //夏Δt_9
-                        sheet.SetValue(glassInnerXlCell.夏_Δt_9, sheetRow, 0, structureLoad.Dt( CalcTimeType.t9_).GetValueOrDefault(decimal.Zero) );
+                        sheet.SetValue((int)glassInnerXlCell.夏_Δt_9, sheetRow, 0, structureLoad.Dt( CalcTimeType.夏期_9).GetValueOrDefault(decimal.Zero) );
 
 
                         //夏Δt_12
-                        sheet.SetValue(glassInnerXlCell.夏_Δt_12, sheetRow, 0, structureLoad.Dt( CalcTimeType.t12_).GetValueOrDefault(decimal.Zero) );
+                        sheet.SetValue((int)glassInnerXlCell.夏_Δt_12, sheetRow, 0, structureLoad.Dt( CalcTimeType.夏期_12).GetValueOrDefault(decimal.Zero) );
                         
                         //夏Δt_14
-                        sheet.SetValue(glassInnerXlCell.夏_Δt_14, sheetRow, 0, structureLoad.Dt(CalcTimeType.t14_ ).GetValueOrDefault(decimal.Zero) );
+                        sheet.SetValue((int)glassInnerXlCell.夏_Δt_14, sheetRow, 0, structureLoad.Dt(CalcTimeType.夏期_14 ).GetValueOrDefault(decimal.Zero) );
 
                         //夏Δt_16
-                        sheet.SetValue(glassInnerXlCell.夏_Δt_16, sheetRow, 0, structureLoad.Dt( CalcTimeType.t16_).GetValueOrDefault(decimal.Zero) );
+                        sheet.SetValue((int)glassInnerXlCell.夏_Δt_16, sheetRow, 0, structureLoad.Dt( CalcTimeType.夏期_16).GetValueOrDefault(decimal.Zero) );
                     }
 
                     //冬K
-                    sheet.SetValue(glassInnerXlCell.冬_K, sheetRow, 0, roomStructureInfo.K[(int)SeasonType.冬]);
+                    sheet.SetValue((int)glassInnerXlCell.冬_K, sheetRow, 0, roomStructureInfo.K[(int)SeasonType.冬期]);
 
                     //冬室内温度
-                    sheet.SetValue(glassInnerXlCell.冬_室内温度, sheetRow, 0, room.IndoorConditionDB( SeasonType.冬 ).GetValueOrDefault(decimal.Zero) );
+                    sheet.SetValue((int)glassInnerXlCell.冬_室内温度, sheetRow, 0, room.IndoorConditionDB( SeasonType.冬期 ).GetValueOrDefault(decimal.Zero) );
 
                     //冬Δt
-                    sheet.SetValue(glassInnerXlCell.冬_Δt, sheetRow, 0, structureLoad.Dt(CalcTimeType.winter ).GetValueOrDefault(decimal.Zero) );
+                    sheet.SetValue((int)glassInnerXlCell.冬_Δt, sheetRow, 0, structureLoad.Dt(CalcTimeType.冬期 ).GetValueOrDefault(decimal.Zero) );
 
                     //冬方位係数
                     if (structureLoad.WinterDirectionCoef != null)
                     {
-                        sheet.SetValue(glassInnerXlCell.冬_方位係数, sheetRow, 0, structureLoad.WinterDirectionCoef.Value );
+                        sheet.SetValue((int)glassInnerXlCell.冬_方位係数, sheetRow, 0, structureLoad.WinterDirectionCoef.Value );
                     }
 
                     // The offset moves one row per merged entry, starting again from the first
@@ -572,20 +572,20 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                         // listed here are never printed on either sheet.
                         switch (roomStructure.StructureType)
                         {
-                            case ComponentTypes.ガラス_窓:
+                            case ComponentTypes.窓ガラス:
                             case ComponentTypes.内壁:
-                            case ComponentTypes.その他:
-                            case ComponentTypes.地中1:
-                            case ComponentTypes.地中2:
+                            case ComponentTypes.天井_床:
+                            case ComponentTypes.地中壁:
+                            case ComponentTypes.土間床:
                                 if (this.type == PrintRoomStructureType.窓ガラス_内壁)
                                 {
                                     bPrintTarget = true;
                                 }
                                 break;
                             case ComponentTypes.外壁:
-                            case ComponentTypes.直_外気に接する:
-                            case ComponentTypes.直_非空調に接する:
-                                if (this.type == PrintRoomStructureType.階床別外壁窓)
+                            case ComponentTypes.屋根:
+                            case ComponentTypes.ピロティ床:
+                                if (this.type == PrintRoomStructureType.外壁_屋根)
                                 {
                                     bPrintTarget = true;
                                 }
@@ -615,17 +615,17 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                             // if the structure is not a WallEntity.
                             structureInfo1.StructureName = ((Belnedex.CommonEntity.WallEntity)structureInfo).Name;
                             structureInfo1.GlassName = structureInfo.GlassName;
-                            structureInfo1.K[(int)SeasonType.夏] = structureInfo.K( SeasonType.夏 ).GetValueOrDefault(decimal.Zero);
-                            structureInfo1.K[(int)SeasonType.冬] = structureInfo.K(SeasonType.冬 ).GetValueOrDefault(decimal.Zero);
+                            structureInfo1.K[(int)SeasonType.夏期] = structureInfo.K( SeasonType.夏期 ).GetValueOrDefault(decimal.Zero);
+                            structureInfo1.K[(int)SeasonType.冬期] = structureInfo.K(SeasonType.冬期 ).GetValueOrDefault(decimal.Zero);
                             structureInfo1.SC[0] = structureInfo.BlindSC(false ).GetValueOrDefault(decimal.Zero);
                             structureInfo1.SC[1] = structureInfo.BlindSC(true).GetValueOrDefault(decimal.Zero);
                             structureInfo1.NonAirconNextRoomID = roomStructure.NonAirconNextRoomID;
                             structureInfo1.UndergroundDepthID = roomStructure.UndergroundDepth;
-                            structureInfo1.RoomTempDB[(int)SeasonType.夏] = room.IndoorConditionDB( SeasonType.夏 ).GetValueOrDefault(decimal.Zero);
-                            structureInfo1.RoomTempDB[(int)SeasonType.冬] = room.IndoorConditionDB( SeasonType.冬 ).GetValueOrDefault(decimal.Zero);
+                            structureInfo1.RoomTempDB[(int)SeasonType.夏期] = room.IndoorConditionDB( SeasonType.夏期 ).GetValueOrDefault(decimal.Zero);
+                            structureInfo1.RoomTempDB[(int)SeasonType.冬期] = room.IndoorConditionDB( SeasonType.冬期 ).GetValueOrDefault(decimal.Zero);
                             // Null values become zero, so the merge key always gets a number for
                             // these two fields.
-                            structureInfo1.WinterDt = new decimal?(structureLoad.Dt(CalcTimeType.winter).GetValueOrDefault(decimal.Zero) );
+                            structureInfo1.WinterDt = new decimal?(structureLoad.Dt(CalcTimeType.冬期).GetValueOrDefault(decimal.Zero) );
                             structureInfo1.DirectionCoef = new decimal?(structureLoad.WinterDirectionCoef.GetValueOrDefault(decimal.Zero));
                             structureInfo1.RoomStructureID = roomStructure.ViewOrder;
                             structureInfo1.RoomID = room.ID;
@@ -639,14 +639,14 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                                 + structureInfo1.Structure.ToString() + "," 
                                 + structureInfo1.ETDWallType.ToString() + "," 
                                 + structureInfo.ID.ToString() + "," 
-                                + structureInfo1.K[(int)SeasonType.夏].ToString () + "," 
-                                + structureInfo1.K[(int)SeasonType.冬].ToString () + "," 
+                                + structureInfo1.K[(int)SeasonType.夏期].ToString () + "," 
+                                + structureInfo1.K[(int)SeasonType.冬期].ToString () + "," 
                                 + structureInfo1.SC[0].ToString () + "," 
                                 + structureInfo1.SC[1].ToString () + "," 
                                 + structureInfo1.NonAirconNextRoomID.ToString () + "," 
                                 + structureInfo1.UndergroundDepthID.ToString () + "," 
-                                + structureInfo1.RoomTempDB[(int)SeasonType.夏].ToString () + "," 
-                                + structureInfo1.RoomTempDB[(int)SeasonType.冬].ToString () + "," 
+                                + structureInfo1.RoomTempDB[(int)SeasonType.夏期].ToString () + "," 
+                                + structureInfo1.RoomTempDB[(int)SeasonType.冬期].ToString () + "," 
                                 + structureInfo1.WinterDt.ToString () + "," 
                                 + structureInfo1.DirectionCoef.ToString () + "]" 
                                 ;

@@ -1,17 +1,14 @@
 using Belnedex.CommonEntity;
-using Belnedex.CommonEntity.Building;
+using static Belnedex.CommonEntity.Building;
 using Belnedex.ExBook.AS;
 using Belnedex.Brarerex.AcLoad7.Common;
-using Belnedex.Brarerex.AcLoad7.Model.ComponentCondition;
 using Belnedex.Brarerex.AcLoad7.Model.Entity;
-using Belnedex.Brarerex.AcLoad7.Model.Enum;
 using Belnedex.Brarerex.AcLoad7.Model.Logic;
 using Belnedex.Brarerex.AcLoad7.Model.Logic.IO;
 using Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print;
 using AlriDex.Common;
 using AlriDex.Common.Logging;
 using AlriDex.Common.Logging.Microsoft.Extensions.Logging;
-using AlriDex.Common.BrarerexAL;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -104,7 +101,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
 
         public ReportSheetTempList(PageNumber pageNumber) : base(pageNumber)
         {
-            _sheetName = Constant.ExcelSheetName(ExcelSheet.温度条件);
+            _sheetName = Constant.ExcelSheetName(ExcelSheet.温湿度条件_ETD_地中温度);
         }
 
         /// <summary>
@@ -129,14 +126,14 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
             OutdoorCondition outdoorCondition = BM.DocData.OutdoorCondition;
 
             // 「⑮気象(夏) ･･･DBmax」
-            sheet.SetValue((int)xlCell.夏_DB_最高, outdoorCondition.DBMaxOfDay(SeasonType.夏) ?? 0);
+            sheet.SetValue((int)xlCell.夏_DB_最高, outdoorCondition.DBMaxOfDay(SeasonType.夏期) ?? 0);
 
             // 「⑮気象(夏) ･･･9、12、14、16時DB/RH/h/x」
             for (int i = 0; i < 4; i++)
             {
                 // Index 0 to 3 maps to 9, 12, 14 and 16 o'clock, placed on successive rows below
                 // each 9 o'clock anchor.
-                OutdoorConditionByTime row = BM.DocData.ReadOutdoorConditionByTime(SeasonType.夏, i);
+                OutdoorConditionByTime row = BM.DocData.ReadOutdoorConditionByTime(SeasonType.夏期, i);
                 sheet.SetValue((int)xlCell.夏_DB_9, i, 0, row.DB);
                 sheet.SetValue((int)xlCell.夏_RH_9, i, 0, row.RH);
                 sheet.SetValue((int)xlCell.夏_h_9, i, 0, row.H);
@@ -144,16 +141,16 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
             }
 
             // 「⑮気象(冬) ･･･DB/RH/x/h、DB(夜間)/RH(夜間)/x(夜間)/h(夜間)、DBmax)」
-            sheet.SetValue((int)xlCell.冬_DB_9, outdoorCondition.DB(SeasonType.冬, 0) ?? 0);
-            sheet.SetValue((int)xlCell.冬_RH_9, outdoorCondition.RH(SeasonType.冬, 0) ?? 0);
-            sheet.SetValue((int)xlCell.冬_h_9, outdoorCondition.H(SeasonType.冬, 0) ?? 0);
-            sheet.SetValue((int)xlCell.冬_x_9, outdoorCondition.X(SeasonType.冬, 0) ?? 0);
+            sheet.SetValue((int)xlCell.冬_DB_9, outdoorCondition.DB(SeasonType.冬期, 0) ?? 0);
+            sheet.SetValue((int)xlCell.冬_RH_9, outdoorCondition.RH(SeasonType.冬期, 0) ?? 0);
+            sheet.SetValue((int)xlCell.冬_h_9, outdoorCondition.H(SeasonType.冬期, 0) ?? 0);
+            sheet.SetValue((int)xlCell.冬_x_9, outdoorCondition.X(SeasonType.冬期, 0) ?? 0);
             // Winter index 0 is the 9 o'clock value and index 1 is the night value.
-            sheet.SetValue((int)xlCell.冬_DB_夜間, outdoorCondition.DB(SeasonType.冬, 1) ?? 0);
-            sheet.SetValue((int)xlCell.冬_RH_夜間, outdoorCondition.RH(SeasonType.冬, 1) ?? 0);
-            sheet.SetValue((int)xlCell.冬_x_夜間, outdoorCondition.X(SeasonType.冬, 1) ?? 0);
-            sheet.SetValue((int)xlCell.冬_h_夜間, outdoorCondition.H(SeasonType.冬, 1) ?? 0);
-            sheet.SetValue((int)xlCell.冬_DB_最高, outdoorCondition.DBMaxOfDay(SeasonType.冬) ?? 0);
+            sheet.SetValue((int)xlCell.冬_DB_夜間, outdoorCondition.DB(SeasonType.冬期, 1) ?? 0);
+            sheet.SetValue((int)xlCell.冬_RH_夜間, outdoorCondition.RH(SeasonType.冬期, 1) ?? 0);
+            sheet.SetValue((int)xlCell.冬_x_夜間, outdoorCondition.X(SeasonType.冬期, 1) ?? 0);
+            sheet.SetValue((int)xlCell.冬_h_夜間, outdoorCondition.H(SeasonType.冬期, 1) ?? 0);
+            sheet.SetValue((int)xlCell.冬_DB_最高, outdoorCondition.DBMaxOfDay(SeasonType.冬期) ?? 0);
 
             // 「⑮気象(夏/冬) ･･･最多風向」
             outdoorCondition = BM.DocData.OutdoorCondition;
@@ -166,12 +163,12 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
             int etdCount = 0;
             foreach (ETDWallType wallType in Enum.GetValues(typeof(ETDWallType)))
             {
-                if (wallType == ETDWallType.EMPTY || wallType == ETDWallType.屋根) continue;
+                if (wallType == ETDWallType.Null || wallType == ETDWallType.屋根) continue;
 
                 int directionIdx = 0;
                 foreach (DirectionTypes direction in Enum.GetValues(typeof(DirectionTypes)))
                 {
-                    Etd etdData = BM.DocData.ReadEtd(SeasonType.夏, wallType, direction);
+                    Etd etdData = BM.DocData.ReadEtd(SeasonType.夏期, wallType, direction);
                     if (etdData != null)
                     {
                         for (int i = 0; i < 4; i++)
@@ -192,7 +189,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
             }
 
             // 「ETDデータリスト 筆頭行下 室温基準」
-            string roomTempDescription = BM.DocData.ReadETDRoomTempType() == ETDRoomTempType.COOLING_LOAD_28 ? "(室温28℃)" : "(室温26℃)";
+            string roomTempDescription = BM.DocData.ReadETDRoomTempType() == ETDRoomTempType.室温28 ? "(室温28℃)" : "(室温26℃)";
             sheet.SetValue((int)xlCell.ETD_室温, roomTempDescription);
 
             // 「地中温度データ」
@@ -254,15 +251,15 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                 sheet.SetValue((int)xlCell.室内_NO, count, 0, (decimal)indoorCondition.Key);
                 sheet.SetValue((int)xlCell.室内_参照室名, count, 0, indoorCondition.Value.Name);
 
-                sheet.SetValue((int)xlCell.室内_夏_DB, count, 0, indoorCondition.Value.DB(SeasonType.夏) ?? 0);
-                sheet.SetValue((int)xlCell.室内_夏_RH, count, 0, indoorCondition.Value.RH(SeasonType.夏) ?? 0);
-                sheet.SetValue((int)xlCell.室内_夏_h, count, 0, indoorCondition.Value.H(SeasonType.夏) ?? 0);
-                sheet.SetValue((int)xlCell.室内_夏_x, count, 0, indoorCondition.Value.X(SeasonType.夏) ?? 0);
+                sheet.SetValue((int)xlCell.室内_夏_DB, count, 0, indoorCondition.Value.DB(SeasonType.夏期) ?? 0);
+                sheet.SetValue((int)xlCell.室内_夏_RH, count, 0, indoorCondition.Value.RH(SeasonType.夏期) ?? 0);
+                sheet.SetValue((int)xlCell.室内_夏_h, count, 0, indoorCondition.Value.H(SeasonType.夏期) ?? 0);
+                sheet.SetValue((int)xlCell.室内_夏_x, count, 0, indoorCondition.Value.X(SeasonType.夏期) ?? 0);
 
-                sheet.SetValue((int)xlCell.室内_冬_DB, count, 0, indoorCondition.Value.DB(SeasonType.冬) ?? 0);
-                sheet.SetValue((int)xlCell.室内_冬_RH, count, 0, indoorCondition.Value.RH(SeasonType.冬) ?? 0);
-                sheet.SetValue((int)xlCell.室内_冬_h, count, 0, indoorCondition.Value.H(SeasonType.冬) ?? 0);
-                sheet.SetValue((int)xlCell.室内_冬_x, count, 0, indoorCondition.Value.X(SeasonType.冬) ?? 0);
+                sheet.SetValue((int)xlCell.室内_冬_DB, count, 0, indoorCondition.Value.DB(SeasonType.冬期) ?? 0);
+                sheet.SetValue((int)xlCell.室内_冬_RH, count, 0, indoorCondition.Value.RH(SeasonType.冬期) ?? 0);
+                sheet.SetValue((int)xlCell.室内_冬_h, count, 0, indoorCondition.Value.H(SeasonType.冬期) ?? 0);
+                sheet.SetValue((int)xlCell.室内_冬_x, count, 0, indoorCondition.Value.X(SeasonType.冬期) ?? 0);
                 count++;
             }
         }

@@ -136,7 +136,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.TSV
 					// Category breakdown is used only when at least one category is something
 					// other than the plain Load total. A zone whose only category is Load falls
 					// through to the simple per-room listing below.
-					if (zoneLoad.LoadCategory.Count >= 1 && zoneLoad.LoadCategory.Exists(x => x.LoadTotalCategory != LoadTotalType.Load)) {
+					if (zoneLoad.LoadCategory.Count >= 1 && zoneLoad.LoadCategory.Exists(x => x.LoadTotalCategory != LoadTotalType.合計)) {
 						foreach (var cate in zoneLoad.LoadCategory) {
 							strs.Add(getZoneLoadRow(zone.Name, cate.LoadValue, cate.LoadTotalCategory));
 							isValEE = true;
@@ -204,7 +204,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.TSV
 								strs.Add(
 									getRoomLoadRow(
 										zone.Name,
-										LoadTotalType.Load,
+										LoadTotalType.合計,
 										room,
 										load)
 								);
@@ -286,7 +286,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.TSV
 			strs[(int)Items.系統] = zoneName;
             if (loadtotalType == null)
 			{
-                strs[(int)Items.集計区分] = Constant.LoadTotals[LoadTotalType.Load].Name;
+                strs[(int)Items.集計区分] = Constant.LoadTotals[LoadTotalType.合計].Name;
                 strs[(int)Items.室番号] = "系統";
                 strs[(int)Items.名称] = zoneName;
 			} else {
@@ -303,37 +303,37 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.TSV
 			strs[(int)Items.外気量] = laod.OutdoorAirVolume.HasValue ? laod.OutdoorAirVolume.GetValueOrDefault().ToString() : "";
 
             var isl = laod.IndoorLoad;
-            strs[(int)Items.冷_室内SH_9] = isl.Value(HeatType.Sensible, CalcTimeType.Harf9).GetValueOrDefault(decimal.Zero).ToString();
-            strs[(int)Items.冷_室内SH_12] = isl.Value(HeatType.Sensible, CalcTimeType.Harf12).GetValueOrDefault(decimal.Zero).ToString();
-            strs[(int)Items.冷_室内SH_14] = isl.Value(HeatType.Sensible, CalcTimeType.Harf14).GetValueOrDefault(decimal.Zero).ToString();
-            strs[(int)Items.冷_室内SH_16] = isl.Value(HeatType.Sensible, CalcTimeType.Harf16).GetValueOrDefault(decimal.Zero).ToString();
-            strs[(int)Items.冷_室内LH_9] = isl.Value(HeatType.Latent, CalcTimeType.Harf9).GetValueOrDefault(decimal.Zero).ToString();
-            strs[(int)Items.冷_室内LH_12] = isl.Value(HeatType.Latent, CalcTimeType.Harf12).GetValueOrDefault(decimal.Zero).ToString();
-            strs[(int)Items.冷_室内LH_14] = isl.Value(HeatType.Latent, CalcTimeType.Harf14).GetValueOrDefault(decimal.Zero).ToString();
-            strs[(int)Items.冷_室内LH_16] = isl.Value(HeatType.Latent, CalcTimeType.Harf16).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.冷_室内SH_9] = isl.Value(HeatType.顕熱, CalcTimeType.夏期_9).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.冷_室内SH_12] = isl.Value(HeatType.顕熱, CalcTimeType.夏期_12).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.冷_室内SH_14] = isl.Value(HeatType.顕熱, CalcTimeType.夏期_14).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.冷_室内SH_16] = isl.Value(HeatType.顕熱, CalcTimeType.夏期_16).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.冷_室内LH_9] = isl.Value(HeatType.潜熱, CalcTimeType.夏期_9).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.冷_室内LH_12] = isl.Value(HeatType.潜熱, CalcTimeType.夏期_12).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.冷_室内LH_14] = isl.Value(HeatType.潜熱, CalcTimeType.夏期_14).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.冷_室内LH_16] = isl.Value(HeatType.潜熱, CalcTimeType.夏期_16).GetValueOrDefault(decimal.Zero).ToString();
 
             var ool = laod.OutdoorAirLoad;
-            strs[(int)Items.冷_外気TH_9] = ool.Value(HeatType.Total, CalcTimeType.Harf9).GetValueOrDefault(decimal.Zero).ToString();
-            strs[(int)Items.冷_外気TH_12] = ool.Value(HeatType.Total, CalcTimeType.Harf12).GetValueOrDefault(decimal.Zero).ToString();
-            strs[(int)Items.冷_外気TH_14] = ool.Value(HeatType.Total, CalcTimeType.Harf14).GetValueOrDefault(decimal.Zero).ToString();
-            strs[(int)Items.冷_外気TH_16] = ool.Value(HeatType.Total, CalcTimeType.Harf16).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.冷_外気TH_9] = ool.Value(HeatType.全熱, CalcTimeType.夏期_9).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.冷_外気TH_12] = ool.Value(HeatType.全熱, CalcTimeType.夏期_12).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.冷_外気TH_14] = ool.Value(HeatType.全熱, CalcTimeType.夏期_14).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.冷_外気TH_16] = ool.Value(HeatType.全熱, CalcTimeType.夏期_16).GetValueOrDefault(decimal.Zero).ToString();
 
             var l = laod.Total;
-            strs[(int)Items.冷_合計TH_9] = l.Value(HeatType.Total, CalcTimeType.Harf9).GetValueOrDefault(decimal.Zero).ToString();
-            strs[(int)Items.冷_合計TH_12] = l.Value(HeatType.Total, CalcTimeType.Harf12).GetValueOrDefault(decimal.Zero).ToString();
-            strs[(int)Items.冷_合計TH_14] = l.Value(HeatType.Total, CalcTimeType.Harf14).GetValueOrDefault(decimal.Zero).ToString();
-            strs[(int)Items.冷_合計TH_16] = l.Value(HeatType.Total, CalcTimeType.Harf16).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.冷_合計TH_9] = l.Value(HeatType.全熱, CalcTimeType.夏期_9).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.冷_合計TH_12] = l.Value(HeatType.全熱, CalcTimeType.夏期_12).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.冷_合計TH_14] = l.Value(HeatType.全熱, CalcTimeType.夏期_14).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.冷_合計TH_16] = l.Value(HeatType.全熱, CalcTimeType.夏期_16).GetValueOrDefault(decimal.Zero).ToString();
             // The cooling unit load is taken at whichever hour SummerTHMaxTime reports for the
             // total. This makes it the maximum-hour value named in the header, not a value at a
             // fixed hour.
-            strs[(int)Items.冷_単位負荷] = laod.TotalUnit(HeatType.Total, l.SummerTHMaxTime()).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.冷_単位負荷] = laod.TotalUnit(HeatType.全熱, l.SummerTHMaxTime()).GetValueOrDefault(decimal.Zero).ToString();
 
-            // CalcTimeType.None selects the heating value. Heating has a single figure, not one
+            // CalcTimeType.冬期 selects the heating value. Heating has a single figure, not one
             // per hour.
-            strs[(int)Items.暖_室内TH] = isl.Value(HeatType.Total, CalcTimeType.None).GetValueOrDefault(decimal.Zero).ToString();
-            strs[(int)Items.暖_外気TH] = ool.Value(HeatType.Total, CalcTimeType.None).GetValueOrDefault(decimal.Zero).ToString();
-            strs[(int)Items.暖_合計TH] = l.Value(HeatType.Total, CalcTimeType.None).GetValueOrDefault(decimal.Zero).ToString();
-            strs[(int)Items.暖_単位負荷] = laod.TotalUnit(HeatType.Total, CalcTimeType.None).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.暖_室内TH] = isl.Value(HeatType.全熱, CalcTimeType.冬期).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.暖_外気TH] = ool.Value(HeatType.全熱, CalcTimeType.冬期).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.暖_合計TH] = l.Value(HeatType.全熱, CalcTimeType.冬期).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.暖_単位負荷] = laod.TotalUnit(HeatType.全熱, CalcTimeType.冬期).GetValueOrDefault(decimal.Zero).ToString();
             
 			return string.Join(joinChr, strs);
 		}
@@ -347,7 +347,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.TSV
 		{
 			var strs = new string[Enum.GetValues(typeof(Items)).Length];
 			strs[(int)Items.系統] = zoneName;
-            strs[(int)Items.集計区分] = Constant.LoadTotals[LoadTotalType.Load].Name;
+            strs[(int)Items.集計区分] = Constant.LoadTotals[LoadTotalType.合計].Name;
             strs[(int)Items.名称] = "（合計）";
 
 			var load = laod.LoadTotal;
@@ -359,32 +359,32 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.TSV
 			strs[(int)Items.外気量] = load.OutdoorAirVolume.HasValue ? load.OutdoorAirVolume.GetValueOrDefault().ToString() : "";
 
             var isl = load.IndoorLoad;
-            strs[(int)Items.冷_室内SH_9] = isl.Value(HeatType.Sensible, CalcTimeType.Harf9).GetValueOrDefault(decimal.Zero).ToString();
-            strs[(int)Items.冷_室内SH_12] = isl.Value(HeatType.Sensible, CalcTimeType.Harf12).GetValueOrDefault(decimal.Zero).ToString();
-            strs[(int)Items.冷_室内SH_14] = isl.Value(HeatType.Sensible, CalcTimeType.Harf14).GetValueOrDefault(decimal.Zero).ToString();
-            strs[(int)Items.冷_室内SH_16] = isl.Value(HeatType.Sensible, CalcTimeType.Harf16).GetValueOrDefault(decimal.Zero).ToString();
-            strs[(int)Items.冷_室内LH_9] = isl.Value(HeatType.Latent, CalcTimeType.Harf9).GetValueOrDefault(decimal.Zero).ToString();
-            strs[(int)Items.冷_室内LH_12] = isl.Value(HeatType.Latent, CalcTimeType.Harf12).GetValueOrDefault(decimal.Zero).ToString();
-            strs[(int)Items.冷_室内LH_14] = isl.Value(HeatType.Latent, CalcTimeType.Harf14).GetValueOrDefault(decimal.Zero).ToString();
-            strs[(int)Items.冷_室内LH_16] = isl.Value(HeatType.Latent, CalcTimeType.Harf16).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.冷_室内SH_9] = isl.Value(HeatType.顕熱, CalcTimeType.夏期_9).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.冷_室内SH_12] = isl.Value(HeatType.顕熱, CalcTimeType.夏期_12).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.冷_室内SH_14] = isl.Value(HeatType.顕熱, CalcTimeType.夏期_14).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.冷_室内SH_16] = isl.Value(HeatType.顕熱, CalcTimeType.夏期_16).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.冷_室内LH_9] = isl.Value(HeatType.潜熱, CalcTimeType.夏期_9).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.冷_室内LH_12] = isl.Value(HeatType.潜熱, CalcTimeType.夏期_12).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.冷_室内LH_14] = isl.Value(HeatType.潜熱, CalcTimeType.夏期_14).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.冷_室内LH_16] = isl.Value(HeatType.潜熱, CalcTimeType.夏期_16).GetValueOrDefault(decimal.Zero).ToString();
 
 			var ool = load.OutdoorAirLoad;
-			strs[(int)Items.冷_外気TH_9] = ool.Value(HeatType.Total, CalcTimeType.Harf9).GetValueOrDefault(decimal.Zero).ToString();
-			strs[(int)Items.冷_外気TH_12] = ool.Value(HeatType.Total, CalcTimeType.Harf12).GetValueOrDefault(decimal.Zero).ToString();
-			strs[(int)Items.冷_外気TH_14] = ool.Value(HeatType.Total, CalcTimeType.Harf14).GetValueOrDefault(decimal.Zero).ToString();
-			strs[(int)Items.冷_外気TH_16] = ool.Value(HeatType.Total, CalcTimeType.Harf16).GetValueOrDefault(decimal.Zero).ToString();
+			strs[(int)Items.冷_外気TH_9] = ool.Value(HeatType.全熱, CalcTimeType.夏期_9).GetValueOrDefault(decimal.Zero).ToString();
+			strs[(int)Items.冷_外気TH_12] = ool.Value(HeatType.全熱, CalcTimeType.夏期_12).GetValueOrDefault(decimal.Zero).ToString();
+			strs[(int)Items.冷_外気TH_14] = ool.Value(HeatType.全熱, CalcTimeType.夏期_14).GetValueOrDefault(decimal.Zero).ToString();
+			strs[(int)Items.冷_外気TH_16] = ool.Value(HeatType.全熱, CalcTimeType.夏期_16).GetValueOrDefault(decimal.Zero).ToString();
 
 			var l = load.Total;
-            strs[(int)Items.冷_合計TH_9] = l.Value(HeatType.Total, CalcTimeType.Harf9).GetValueOrDefault(decimal.Zero).ToString();
-            strs[(int)Items.冷_合計TH_12] = l.Value(HeatType.Total, CalcTimeType.Harf12).GetValueOrDefault(decimal.Zero).ToString();
-            strs[(int)Items.冷_合計TH_14] = l.Value(HeatType.Total, CalcTimeType.Harf14).GetValueOrDefault(decimal.Zero).ToString();
-            strs[(int)Items.冷_合計TH_16] = l.Value(HeatType.Total, CalcTimeType.Harf16).GetValueOrDefault(decimal.Zero).ToString();
-            strs[(int)Items.冷_単位負荷] = load.TotalUnit(HeatType.Total, l.SummerTHMaxTime()).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.冷_合計TH_9] = l.Value(HeatType.全熱, CalcTimeType.夏期_9).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.冷_合計TH_12] = l.Value(HeatType.全熱, CalcTimeType.夏期_12).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.冷_合計TH_14] = l.Value(HeatType.全熱, CalcTimeType.夏期_14).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.冷_合計TH_16] = l.Value(HeatType.全熱, CalcTimeType.夏期_16).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.冷_単位負荷] = load.TotalUnit(HeatType.全熱, l.SummerTHMaxTime()).GetValueOrDefault(decimal.Zero).ToString();
 
-            strs[(int)Items.暖_室内TH] = isl.Value(HeatType.Total, CalcTimeType.None).GetValueOrDefault(decimal.Zero).ToString();
-            strs[(int)Items.暖_外気TH] = ool.Value(HeatType.Total, CalcTimeType.None).GetValueOrDefault(decimal.Zero).ToString();
-            strs[(int)Items.暖_合計TH] = l.Value(HeatType.Total, CalcTimeType.None).GetValueOrDefault(decimal.Zero).ToString();
-            strs[(int)Items.暖_単位負荷] = load.TotalUnit(HeatType.Total, CalcTimeType.None).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.暖_室内TH] = isl.Value(HeatType.全熱, CalcTimeType.冬期).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.暖_外気TH] = ool.Value(HeatType.全熱, CalcTimeType.冬期).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.暖_合計TH] = l.Value(HeatType.全熱, CalcTimeType.冬期).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.暖_単位負荷] = load.TotalUnit(HeatType.全熱, CalcTimeType.冬期).GetValueOrDefault(decimal.Zero).ToString();
 
             return string.Join(joinChr, strs);
 		}
@@ -408,32 +408,32 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.TSV
 			strs[(int)Items.人員] = (room.HumanLoadPeopleCount.HasValue) ? room.HumanLoadPeopleCount.GetValueOrDefault().ToString() : "";
 			strs[(int)Items.外気量] = (room.OutdoorAirDesign.HasValue) ? room.OutdoorAirDesign.GetValueOrDefault().ToString() : "";
             var isl = laod.IndoorLoadTotal;
-            strs[(int)Items.冷_室内SH_9] = isl.Value(HeatType.Sensible, CalcTimeType.Harf9).GetValueOrDefault(decimal.Zero).ToString();
-            strs[(int)Items.冷_室内SH_12] = isl.Value(HeatType.Sensible, CalcTimeType.Harf12).GetValueOrDefault(decimal.Zero).ToString();
-            strs[(int)Items.冷_室内SH_14] = isl.Value(HeatType.Sensible, CalcTimeType.Harf14).GetValueOrDefault(decimal.Zero).ToString();
-            strs[(int)Items.冷_室内SH_16] = isl.Value(HeatType.Sensible, CalcTimeType.Harf16).GetValueOrDefault(decimal.Zero).ToString();
-            strs[(int)Items.冷_室内LH_9] = isl.Value(HeatType.Latent, CalcTimeType.Harf9).GetValueOrDefault(decimal.Zero).ToString();
-            strs[(int)Items.冷_室内LH_12] = isl.Value(HeatType.Latent, CalcTimeType.Harf12).GetValueOrDefault(decimal.Zero).ToString();
-            strs[(int)Items.冷_室内LH_14] = isl.Value(HeatType.Latent, CalcTimeType.Harf14).GetValueOrDefault(decimal.Zero).ToString();
-            strs[(int)Items.冷_室内LH_16] = isl.Value(HeatType.Latent, CalcTimeType.Harf16).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.冷_室内SH_9] = isl.Value(HeatType.顕熱, CalcTimeType.夏期_9).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.冷_室内SH_12] = isl.Value(HeatType.顕熱, CalcTimeType.夏期_12).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.冷_室内SH_14] = isl.Value(HeatType.顕熱, CalcTimeType.夏期_14).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.冷_室内SH_16] = isl.Value(HeatType.顕熱, CalcTimeType.夏期_16).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.冷_室内LH_9] = isl.Value(HeatType.潜熱, CalcTimeType.夏期_9).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.冷_室内LH_12] = isl.Value(HeatType.潜熱, CalcTimeType.夏期_12).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.冷_室内LH_14] = isl.Value(HeatType.潜熱, CalcTimeType.夏期_14).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.冷_室内LH_16] = isl.Value(HeatType.潜熱, CalcTimeType.夏期_16).GetValueOrDefault(decimal.Zero).ToString();
 
             var ool = laod.OutdoorAirLoad;
-			strs[(int)Items.冷_外気TH_9] = ool.Value(HeatType.Total, CalcTimeType.Harf9).GetValueOrDefault(decimal.Zero).ToString();
-			strs[(int)Items.冷_外気TH_12] = ool.Value(HeatType.Total, CalcTimeType.Harf12).GetValueOrDefault(decimal.Zero).ToString();
-			strs[(int)Items.冷_外気TH_14] = ool.Value(HeatType.Total, CalcTimeType.Harf14).GetValueOrDefault(decimal.Zero).ToString();
-			strs[(int)Items.冷_外気TH_16] = ool.Value(HeatType.Total, CalcTimeType.Harf16).GetValueOrDefault(decimal.Zero).ToString();
+			strs[(int)Items.冷_外気TH_9] = ool.Value(HeatType.全熱, CalcTimeType.夏期_9).GetValueOrDefault(decimal.Zero).ToString();
+			strs[(int)Items.冷_外気TH_12] = ool.Value(HeatType.全熱, CalcTimeType.夏期_12).GetValueOrDefault(decimal.Zero).ToString();
+			strs[(int)Items.冷_外気TH_14] = ool.Value(HeatType.全熱, CalcTimeType.夏期_14).GetValueOrDefault(decimal.Zero).ToString();
+			strs[(int)Items.冷_外気TH_16] = ool.Value(HeatType.全熱, CalcTimeType.夏期_16).GetValueOrDefault(decimal.Zero).ToString();
 
 			var l = laod.LoadTotal;
-            strs[(int)Items.冷_合計TH_9] = l.Value(HeatType.Total, CalcTimeType.Harf9).GetValueOrDefault(decimal.Zero).ToString();
-            strs[(int)Items.冷_合計TH_12] = l.Value(HeatType.Total, CalcTimeType.Harf12).GetValueOrDefault(decimal.Zero).ToString();
-            strs[(int)Items.冷_合計TH_14] = l.Value(HeatType.Total, CalcTimeType.Harf14).GetValueOrDefault(decimal.Zero).ToString();
-            strs[(int)Items.冷_合計TH_16] = l.Value(HeatType.Total, CalcTimeType.Harf16).GetValueOrDefault(decimal.Zero).ToString();
-            strs[(int)Items.冷_単位負荷] = laod.TotalUnit(HeatType.Total, l.SummerTHMaxTime()).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.冷_合計TH_9] = l.Value(HeatType.全熱, CalcTimeType.夏期_9).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.冷_合計TH_12] = l.Value(HeatType.全熱, CalcTimeType.夏期_12).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.冷_合計TH_14] = l.Value(HeatType.全熱, CalcTimeType.夏期_14).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.冷_合計TH_16] = l.Value(HeatType.全熱, CalcTimeType.夏期_16).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.冷_単位負荷] = laod.TotalUnit(HeatType.全熱, l.SummerTHMaxTime()).GetValueOrDefault(decimal.Zero).ToString();
 
-            strs[(int)Items.暖_室内TH] = isl.Value(HeatType.Total, CalcTimeType.None).GetValueOrDefault(decimal.Zero).ToString();
-            strs[(int)Items.暖_外気TH] = ool.Value(HeatType.Total, CalcTimeType.None).GetValueOrDefault(decimal.Zero).ToString();
-            strs[(int)Items.暖_合計TH] = l.Value(HeatType.Total, CalcTimeType.None).GetValueOrDefault(decimal.Zero).ToString();
-            strs[(int)Items.暖_単位負荷] = laod.TotalUnit(HeatType.Total, CalcTimeType.None).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.暖_室内TH] = isl.Value(HeatType.全熱, CalcTimeType.冬期).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.暖_外気TH] = ool.Value(HeatType.全熱, CalcTimeType.冬期).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.暖_合計TH] = l.Value(HeatType.全熱, CalcTimeType.冬期).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.暖_単位負荷] = laod.TotalUnit(HeatType.全熱, CalcTimeType.冬期).GetValueOrDefault(decimal.Zero).ToString();
 
             return string.Join(joinChr, strs);
 		}
@@ -455,32 +455,32 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.TSV
 			strs[(int)Items.外気量] = laod.OutdoorAirVolume.HasValue ? laod.OutdoorAirVolume.GetValueOrDefault().ToString() : "";
 
             var isl = laod.IndoorLoad;
-            strs[(int)Items.冷_室内SH_9] = isl.Value(HeatType.Sensible, CalcTimeType.Harf9).GetValueOrDefault(decimal.Zero).ToString();
-            strs[(int)Items.冷_室内SH_12] = isl.Value(HeatType.Sensible, CalcTimeType.Harf12).GetValueOrDefault(decimal.Zero).ToString();
-            strs[(int)Items.冷_室内SH_14] = isl.Value(HeatType.Sensible, CalcTimeType.Harf14).GetValueOrDefault(decimal.Zero).ToString();
-            strs[(int)Items.冷_室内SH_16] = isl.Value(HeatType.Sensible, CalcTimeType.Harf16).GetValueOrDefault(decimal.Zero).ToString();
-            strs[(int)Items.冷_室内LH_9] = isl.Value(HeatType.Latent, CalcTimeType.Harf9).GetValueOrDefault(decimal.Zero).ToString();
-            strs[(int)Items.冷_室内LH_12] = isl.Value(HeatType.Latent, CalcTimeType.Harf12).GetValueOrDefault(decimal.Zero).ToString();
-            strs[(int)Items.冷_室内LH_14] = isl.Value(HeatType.Latent, CalcTimeType.Harf14).GetValueOrDefault(decimal.Zero).ToString();
-            strs[(int)Items.冷_室内LH_16] = isl.Value(HeatType.Latent, CalcTimeType.Harf16).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.冷_室内SH_9] = isl.Value(HeatType.顕熱, CalcTimeType.夏期_9).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.冷_室内SH_12] = isl.Value(HeatType.顕熱, CalcTimeType.夏期_12).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.冷_室内SH_14] = isl.Value(HeatType.顕熱, CalcTimeType.夏期_14).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.冷_室内SH_16] = isl.Value(HeatType.顕熱, CalcTimeType.夏期_16).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.冷_室内LH_9] = isl.Value(HeatType.潜熱, CalcTimeType.夏期_9).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.冷_室内LH_12] = isl.Value(HeatType.潜熱, CalcTimeType.夏期_12).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.冷_室内LH_14] = isl.Value(HeatType.潜熱, CalcTimeType.夏期_14).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.冷_室内LH_16] = isl.Value(HeatType.潜熱, CalcTimeType.夏期_16).GetValueOrDefault(decimal.Zero).ToString();
 
             var ool = laod.OutdoorAirLoad;
-			strs[(int)Items.冷_外気TH_9] = ool.Value(HeatType.Total, CalcTimeType.Harf9).GetValueOrDefault(decimal.Zero).ToString();
-			strs[(int)Items.冷_外気TH_12] = ool.Value(HeatType.Total, CalcTimeType.Harf12).GetValueOrDefault(decimal.Zero).ToString();
-			strs[(int)Items.冷_外気TH_14] = ool.Value(HeatType.Total, CalcTimeType.Harf14).GetValueOrDefault(decimal.Zero).ToString();
-			strs[(int)Items.冷_外気TH_16] = ool.Value(HeatType.Total, CalcTimeType.Harf16).GetValueOrDefault(decimal.Zero).ToString();
+			strs[(int)Items.冷_外気TH_9] = ool.Value(HeatType.全熱, CalcTimeType.夏期_9).GetValueOrDefault(decimal.Zero).ToString();
+			strs[(int)Items.冷_外気TH_12] = ool.Value(HeatType.全熱, CalcTimeType.夏期_12).GetValueOrDefault(decimal.Zero).ToString();
+			strs[(int)Items.冷_外気TH_14] = ool.Value(HeatType.全熱, CalcTimeType.夏期_14).GetValueOrDefault(decimal.Zero).ToString();
+			strs[(int)Items.冷_外気TH_16] = ool.Value(HeatType.全熱, CalcTimeType.夏期_16).GetValueOrDefault(decimal.Zero).ToString();
 
 			var l = laod.Total;
-            strs[(int)Items.冷_合計TH_9] = l.Value(HeatType.Total, CalcTimeType.Harf9).GetValueOrDefault(decimal.Zero).ToString();
-            strs[(int)Items.冷_合計TH_12] = l.Value(HeatType.Total, CalcTimeType.Harf12).GetValueOrDefault(decimal.Zero).ToString();
-            strs[(int)Items.冷_合計TH_14] = l.Value(HeatType.Total, CalcTimeType.Harf14).GetValueOrDefault(decimal.Zero).ToString();
-            strs[(int)Items.冷_合計TH_16] = l.Value(HeatType.Total, CalcTimeType.Harf16).GetValueOrDefault(decimal.Zero).ToString();
-            strs[(int)Items.冷_単位負荷] = laod.TotalUnit(HeatType.Total, l.SummerTHMaxTime()).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.冷_合計TH_9] = l.Value(HeatType.全熱, CalcTimeType.夏期_9).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.冷_合計TH_12] = l.Value(HeatType.全熱, CalcTimeType.夏期_12).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.冷_合計TH_14] = l.Value(HeatType.全熱, CalcTimeType.夏期_14).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.冷_合計TH_16] = l.Value(HeatType.全熱, CalcTimeType.夏期_16).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.冷_単位負荷] = laod.TotalUnit(HeatType.全熱, l.SummerTHMaxTime()).GetValueOrDefault(decimal.Zero).ToString();
 
-            strs[(int)Items.暖_室内TH] = isl.Value(HeatType.Total, CalcTimeType.None).GetValueOrDefault(decimal.Zero).ToString();
-            strs[(int)Items.暖_外気TH] = ool.Value(HeatType.Total, CalcTimeType.None).GetValueOrDefault(decimal.Zero).ToString();
-            strs[(int)Items.暖_合計TH] = l.Value(HeatType.Total, CalcTimeType.None).GetValueOrDefault(decimal.Zero).ToString();
-            strs[(int)Items.暖_単位負荷] = laod.TotalUnit(HeatType.Total, CalcTimeType.None).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.暖_室内TH] = isl.Value(HeatType.全熱, CalcTimeType.冬期).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.暖_外気TH] = ool.Value(HeatType.全熱, CalcTimeType.冬期).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.暖_合計TH] = l.Value(HeatType.全熱, CalcTimeType.冬期).GetValueOrDefault(decimal.Zero).ToString();
+            strs[(int)Items.暖_単位負荷] = laod.TotalUnit(HeatType.全熱, CalcTimeType.冬期).GetValueOrDefault(decimal.Zero).ToString();
 
             return string.Join(joinChr, strs);
 		}

@@ -5,7 +5,6 @@ using System.IO;
 using System.ComponentModel;
 
 using Belnedex.Brarerex.AcLoad7.Common;
-using Belnedex.Brarerex.AcLoad7.Model.Entity.Table;
 using Belnedex.Brarerex.AcLoad7.Presentation.Content;
 using Belnedex.Brarerex.AcLoad7.Presentation.Content.Progress;
 
@@ -182,7 +181,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.TSV
                 backgroundWorker.ReportProgress("負荷計算中...", true);
                 // Runs the load calculation to build the report data that TSVAggregateList reads;
                 // skipped when the caller says the calculation has already been done.
-                BindManager.Get("").SetDocData(ProsessMode.OutPut, null);
+                BindManager.Get("").SetDocData(ProsessMode.Export, null);
             }
 
             // 処理を中断したかどうか

@@ -9,7 +9,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.ZoneRegist
     /// <summary>
     /// ゾーン設定（ゾーンツリー）
     /// </summary>
-    public partial class ZoneTreeView
+    public partial class ZoneTreeView : ContentUserControl
     {
         #region コンストラクタ
         /// <summary>

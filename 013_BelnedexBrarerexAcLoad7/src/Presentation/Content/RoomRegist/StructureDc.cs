@@ -1,0 +1,461 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Runtime.Serialization;
+using System.Web.Script.Serialization;
+using Belnedex.Brarerex.AcLoad7.Common;
+using Belnedex.Brarerex.AcLoad7.Model;
+using Belnedex.Brarerex.AcLoad7.Model.Entity;
+using Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure;
+using static Belnedex.CommonEntity.Building;
+
+namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
+{
+    /// <summary>
+    /// 部位（室の構成要素）情報（室登録画面の部位リストの1行）
+    /// </summary>
+    public class StructureDc : RoomStructure, INotifyPropertyChanged
+    {
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        public void NotifyPropertyChanged([CallerMemberName] string propertyName = "")
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+
+        public StructureDc()
+        {
+        }
+
+        /// <summary>
+        /// 室に属する空の部位
+        /// </summary>
+        /// <param name="roomID">室ID</param>
+        public StructureDc(int roomID)
+        {
+            base.RoomID = roomID;
+        }
+
+        #region 表示項目
+
+        /// <summary>
+        /// 並び順（表示上の行番号）
+        /// </summary>
+        [DataMember]
+        public int SortIndex { get; set; }
+
+        /// <summary>
+        /// 構造体区分の並び順
+        /// </summary>
+        [IgnoreDataMember, ScriptIgnore]
+        public int DivisionNumber { get { return (int)StructureType; } }
+
+        /// <summary>
+        /// 方位の並び順
+        /// </summary>
+        [IgnoreDataMember, ScriptIgnore]
+        public int DirectionNumber { get { return (int)Direction; } }
+
+        private string structureName;
+        /// <summary>
+        /// 記号（窓ガラス・構造体の記号名）
+        /// </summary>
+        [DataMember]
+        public string StructureName
+        {
+            get { return structureName; }
+            set
+            {
+                if (structureName == value) return;
+                structureName = value;
+                // 記号の初回入力時にIDを採番する
+                if (!string.IsNullOrWhiteSpace(value) && ID == 0)
+                    ID = RoomRegist.GetNewRoomStructureID();
+                NotifyPropertyChanged();
+            }
+        }
+
+        private string directionName;
+        /// <summary>
+        /// 方位名
+        /// </summary>
+        [DataMember]
+        public string DirectionName
+        {
+            get { return directionName; }
+            set
+            {
+                if (directionName == value) return;
+                directionName = value;
+                NotifyPropertyChanged();
+            }
+        }
+
+        private string windowRoofName;
+        /// <summary>
+        /// 庇の記号
+        /// </summary>
+        [DataMember]
+        public string WindowRoofName
+        {
+            get { return windowRoofName; }
+            set
+            {
+                if (windowRoofName == value) return;
+                windowRoofName = value;
+                NotifyPropertyChanged();
+            }
+        }
+
+        private string louverName;
+        /// <summary>
+        /// ルーバーの記号
+        /// </summary>
+        [DataMember]
+        public string LouverName
+        {
+            get { return louverName; }
+            set
+            {
+                if (louverName == value) return;
+                louverName = value;
+                NotifyPropertyChanged();
+            }
+        }
+
+        #endregion
+
+        #region 基本情報
+
+        [DataMember]
+        public override int ID
+        {
+            get { return base.ID; }
+            set
+            {
+                if (base.ID == value) return;
+                base.ID = value;
+                // 採番の最大値を追従させる
+                if (RoomRegist.MaxRoomStructureID < value) RoomRegist.MaxRoomStructureID = value;
+                NotifyPropertyChanged();
+            }
+        }
+
+        [DataMember]
+        public override DirectionTypes Direction
+        {
+            get { return base.Direction; }
+            set
+            {
+                if (base.Direction == value) return;
+                base.Direction = value;
+                DirectionName = Constant.DirectionTypeName(value);
+                NotifyPropertyChanged();
+            }
+        }
+
+        [DataMember]
+        public override int StructureID
+        {
+            get { return base.StructureID; }
+            set
+            {
+                if (base.StructureID == value) return;
+                base.StructureID = value;
+                NotifyPropertyChanged();
+            }
+        }
+
+        [DataMember]
+        public override int RoomID
+        {
+            get { return base.RoomID; }
+            set
+            {
+                if (Equals(base.RoomID, value)) return;
+                base.RoomID = value;
+                NotifyPropertyChanged();
+            }
+        }
+
+        [DataMember]
+        public override bool IsEnabled
+        {
+            get { return base.IsEnabled; }
+            set
+            {
+                if (Equals(base.IsEnabled, value)) return;
+                base.IsEnabled = value;
+                NotifyPropertyChanged();
+            }
+        }
+
+        [DataMember]
+        public override ComponentTypes StructureType
+        {
+            get { return base.StructureType; }
+            set
+            {
+                if (Equals(base.StructureType, value)) return;
+                base.StructureType = value;
+                NotifyPropertyChanged();
+            }
+        }
+
+        [DataMember]
+        public override decimal? Width
+        {
+            get { return base.Width; }
+            set
+            {
+                if (Equals(base.Width, value)) return;
+                base.Width = value;
+                NotifyPropertyChanged();
+            }
+        }
+
+        [DataMember]
+        public override decimal? Height
+        {
+            get { return base.Height; }
+            set
+            {
+                if (Equals(base.Height, value)) return;
+                base.Height = value;
+                NotifyPropertyChanged();
+            }
+        }
+
+        [DataMember]
+        public override decimal? Area
+        {
+            get { return base.Area; }
+            set
+            {
+                if (Equals(base.Area, value)) return;
+                base.Area = value;
+                NotifyPropertyChanged();
+            }
+        }
+
+        [DataMember]
+        public override decimal? GlassArea
+        {
+            get { return base.GlassArea; }
+            set
+            {
+                if (Equals(base.GlassArea, value)) return;
+                base.GlassArea = value;
+                NotifyPropertyChanged();
+            }
+        }
+
+        [DataMember]
+        public override decimal? Total
+        {
+            get { return base.Total; }
+            set
+            {
+                if (Equals(base.Total, value)) return;
+                base.Total = value;
+                NotifyPropertyChanged();
+            }
+        }
+
+        [DataMember]
+        public override int WindowRoofID
+        {
+            get { return base.WindowRoofID; }
+            set
+            {
+                if (Equals(base.WindowRoofID, value)) return;
+                base.WindowRoofID = value;
+                NotifyPropertyChanged();
+            }
+        }
+
+        [DataMember]
+        public override int LouverID
+        {
+            get { return base.LouverID; }
+            set
+            {
+                if (Equals(base.LouverID, value)) return;
+                base.LouverID = value;
+                NotifyPropertyChanged();
+            }
+        }
+
+        [DataMember]
+        public override int NonAirconNextRoomID
+        {
+            get { return base.NonAirconNextRoomID; }
+            set
+            {
+                if (Equals(base.NonAirconNextRoomID, value)) return;
+                base.NonAirconNextRoomID = value;
+                NotifyPropertyChanged();
+            }
+        }
+
+        [DataMember]
+        public override UndergroundDepthType UndergroundDepth
+        {
+            get { return base.UndergroundDepth; }
+            set
+            {
+                if (Equals(base.UndergroundDepth, value)) return;
+                base.UndergroundDepth = value;
+                NotifyPropertyChanged();
+            }
+        }
+
+        [DataMember]
+        public override string Note
+        {
+            get { return base.Note; }
+            set
+            {
+                if (Equals(base.Note, value)) return;
+                base.Note = value;
+                NotifyPropertyChanged();
+            }
+        }
+
+        [DataMember]
+        public override SashDefaultType DraftSash
+        {
+            get { return base.DraftSash; }
+            set
+            {
+                if (Equals(base.DraftSash, value)) return;
+                base.DraftSash = value;
+                NotifyPropertyChanged();
+            }
+        }
+
+        [DataMember]
+        public override AirTightnessType AirTightness
+        {
+            get { return base.AirTightness; }
+            set
+            {
+                if (Equals(base.AirTightness, value)) return;
+                base.AirTightness = value;
+                NotifyPropertyChanged();
+            }
+        }
+
+        [DataMember]
+        public override bool SummerCalcCategory
+        {
+            get { return base.SummerCalcCategory; }
+            set
+            {
+                if (Equals(base.SummerCalcCategory, value)) return;
+                base.SummerCalcCategory = value;
+                NotifyPropertyChanged();
+            }
+        }
+
+        [DataMember]
+        public override decimal? SummerAirVolumePerArea
+        {
+            get { return base.SummerAirVolumePerArea; }
+            set
+            {
+                if (Equals(base.SummerAirVolumePerArea, value)) return;
+                base.SummerAirVolumePerArea = value;
+                NotifyPropertyChanged();
+            }
+        }
+
+        [DataMember]
+        public override decimal? SummerAirVolume
+        {
+            get { return base.SummerAirVolume; }
+            set
+            {
+                if (Equals(base.SummerAirVolume, value)) return;
+                base.SummerAirVolume = value;
+                NotifyPropertyChanged();
+            }
+        }
+
+        [DataMember]
+        public override bool WinterCalcCategory
+        {
+            get { return base.WinterCalcCategory; }
+            set
+            {
+                if (Equals(base.WinterCalcCategory, value)) return;
+                base.WinterCalcCategory = value;
+                NotifyPropertyChanged();
+            }
+        }
+
+        [DataMember]
+        public override decimal? WinterAirVolumePerArea
+        {
+            get { return base.WinterAirVolumePerArea; }
+            set
+            {
+                if (Equals(base.WinterAirVolumePerArea, value)) return;
+                base.WinterAirVolumePerArea = value;
+                NotifyPropertyChanged();
+            }
+        }
+
+        [DataMember]
+        public override decimal? WinterAirVolume
+        {
+            get { return base.WinterAirVolume; }
+            set
+            {
+                if (Equals(base.WinterAirVolume, value)) return;
+                base.WinterAirVolume = value;
+                NotifyPropertyChanged();
+            }
+        }
+
+        #endregion
+
+        #region 窓ガラス・構造体の反映
+
+        /// <summary>
+        /// 窓ガラスの記号と、庇（isWindowRoof=true）またはルーバー（false）の記号を反映する
+        /// </summary>
+        /// <param name="glass">窓ガラス記号</param>
+        /// <param name="windowRoofID">庇またはルーバーのID</param>
+        /// <param name="isWindowRoof">庇ならtrue、ルーバーならfalse</param>
+        public void CopyGlass(GlassSymbolNameDc glass, int windowRoofID, bool isWindowRoof)
+        {
+            if (glass == null) return;
+            StructureName = glass.Name;
+
+            string name = null;
+            if (windowRoofID != 0)
+            {
+                name = BindManager.Get("").PageData?.GlassStructure?.WindowRoof?.NameListItemSource?
+                    .Find(x => x.ID == windowRoofID)?.Name;
+            }
+            if (isWindowRoof)
+                WindowRoofName = name;
+            else
+                LouverName = name;
+        }
+
+        /// <summary>
+        /// 構造体の記号を反映する
+        /// </summary>
+        public void CopyStructure(SymbolNameDc symbol)
+        {
+            if (symbol == null) return;
+            StructureName = symbol.Name;
+        }
+
+        #endregion
+    }
+}
