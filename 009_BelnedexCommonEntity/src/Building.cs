@@ -87,8 +87,8 @@ namespace Belnedex.CommonEntity
         public enum DirectionTypes
         {
             /// <summary>
-            /// Values start at 1. Zero is no named member, so default(DirectionTypes) matches none
-            /// of them.
+            /// Directions start at 1. Zero is なし (no direction), so default(DirectionTypes) means
+            /// that no direction is set.
             /// </summary>
             日影 = 1,
 
@@ -180,9 +180,9 @@ namespace Belnedex.CommonEntity
             日平均 = 36,
 
             /// <summary>
-            /// 方位なし
+            /// 方位なし (the default value: no direction set)
             /// </summary>
-            なし = 37,
+            なし = 0,
 
             /// <summary>
             /// 表面積最大

@@ -123,8 +123,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model
         夏期_12 = 1,
         夏期_14 = 2,
         夏期_16 = 3,
-        冬期 = 4,
-        最大 = 5
+        冬期 = 4
     }
 
     /// <summary>
@@ -248,9 +247,6 @@ namespace Belnedex.Brarerex.AcLoad7.Model
         /// 内部に面する戸,（夏期）熱負荷0としないときに使う
         /// </summary>
         Ⅵ = 6,
-        有孔ブロック = 7,
-        コンクリート = 8,
-        屋根 = 9,
     }
 
     /// <summary>
@@ -328,7 +324,6 @@ namespace Belnedex.Brarerex.AcLoad7.Model
         /// 構造体材料一覧
         /// </summary>
         構造体材料一覧,
-        目次,
     }
 
     /// <summary>

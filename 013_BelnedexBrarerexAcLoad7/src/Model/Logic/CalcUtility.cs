@@ -19,13 +19,24 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic
         }
 
         /// <summary>
-        /// null許容値の乗算（nullの場合はnull）
+        /// null許容値の乗算（どちらかがnullの場合はnull）
         /// </summary>
-        public static decimal? MultValue(this decimal? value, int count)
+        public static decimal? MultValue(this decimal? value, decimal? factor)
         {
-            if (value == null)
+            if (value == null || factor == null)
                 return null;
-            return value.Value * count;
+            return value.Value * factor.Value;
+        }
+
+        /// <summary>
+        /// null許容値の乗算し、指定の桁数に丸める（四捨五入、どちらかがnullの場合はnull）
+        /// </summary>
+        public static decimal? MultValue(this decimal? value, decimal? factor, int decimals)
+        {
+            decimal? result = MultValue(value, factor);
+            if (result == null)
+                return null;
+            return Math.Round(result.Value, decimals, MidpointRounding.AwayFromZero);
         }
 
         /// <summary>

@@ -11,7 +11,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic
         /// <summary>
         /// 名称の末尾側の数字部分を1つ進める（例: "外壁1" → "外壁2"、"A09" → "A10"、"A" → "A1"）
         /// </summary>
-        public static string TextCountUp(string text)
+        public static string TextCountUp(this string text)
         {
             int find = 0, count = 0;
             return TextCountUp(text, ref find, ref count);
@@ -23,7 +23,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic
         /// <param name="text">名称</param>
         /// <param name="find">数字部分の開始位置（戻り値の中の位置）</param>
         /// <param name="count">数字部分の桁数（戻り値の中の桁数）</param>
-        public static string TextCountUp(string text, ref int find, ref int count)
+        public static string TextCountUp(this string text, ref int find, ref int count)
         {
             text = text ?? "";
 

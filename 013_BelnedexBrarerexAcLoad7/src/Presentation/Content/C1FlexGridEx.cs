@@ -517,7 +517,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content
             if (e.Editor == null) { return; }
             // When Enter stops editing, every editor gets the Enter handler; otherwise only the
             // last cell and the first column get it.
-            if (grid.KeyActionEnter == C1.WPF.FlexGrid.KeyAction.StopEditing)
+            if (grid.KeyActionEnter == C1.WPF.FlexGrid.KeyAction.None)
             {
                 e.Editor.PreviewKeyDown += new KeyEventHandler(Editor_PreviewKeyDown);
             }
@@ -550,6 +550,19 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content
                 tmpControl = (tmpControl as System.Windows.Controls.Decorator).Child;
             }
 
+        }
+
+        /// <summary>
+        /// エディタ表示時に全角英数記号を半角にする
+        /// </summary>
+        private void Editor_Loaded(object sender, RoutedEventArgs e)
+        {
+            var textBox = (System.Windows.Controls.TextBox)sender;
+            textBox.Loaded -= new RoutedEventHandler(Editor_Loaded);
+            if (!string.IsNullOrEmpty(textBox.Text))
+            {
+                textBox.Text = Regex.Replace(textBox.Text, "[！-～]+", new MatchEvaluator(myReplacer));
+            }
         }
 
         private static string myReplacer(Match m)

@@ -349,8 +349,8 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
         /// </summary>
         public List<NameValuePair<TextDataImportPreset.CharacterCodes>> CharacterCodeList { get; } = new List<NameValuePair<TextDataImportPreset.CharacterCodes>>
                                                                                                              {
-                                                                                                                new NameValuePair<TextDataImportPreset.CharacterCodes>(TextDataImportPreset.CharacterCodes.ShiftJis.DisplayName(), TextDataImportPreset.CharacterCodes.ShiftJis),
-                                                                                                                new NameValuePair<TextDataImportPreset.CharacterCodes>(TextDataImportPreset.CharacterCodes.Utf8.DisplayName(), TextDataImportPreset.CharacterCodes.Utf8)
+                                                                                                                new NameValuePair<TextDataImportPreset.CharacterCodes>(TextDataImportPreset.CharacterCodes.シフトJIS.DisplayName(), TextDataImportPreset.CharacterCodes.シフトJIS),
+                                                                                                                new NameValuePair<TextDataImportPreset.CharacterCodes>(TextDataImportPreset.CharacterCodes.UTF8.DisplayName(), TextDataImportPreset.CharacterCodes.UTF8)
                                                                                                              };
 
         /// <summary>
@@ -358,8 +358,8 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
         /// </summary>
         public List<NameValuePair<TextDataImportPreset.Delimiters>> DelimiterList { get; } = new List<NameValuePair<TextDataImportPreset.Delimiters>>
                                                                                                        {
-                                                                                                            new NameValuePair<TextDataImportPreset.Delimiters>(TextDataImportPreset.Delimiters.Comma.DisplayName(), TextDataImportPreset.Delimiters.Comma),
-                                                                                                            new NameValuePair<TextDataImportPreset.Delimiters>(TextDataImportPreset.Delimiters.Tab.DisplayName(), TextDataImportPreset.Delimiters.Tab)
+                                                                                                            new NameValuePair<TextDataImportPreset.Delimiters>(TextDataImportPreset.Delimiters.カンマ.DisplayName(), TextDataImportPreset.Delimiters.カンマ),
+                                                                                                            new NameValuePair<TextDataImportPreset.Delimiters>(TextDataImportPreset.Delimiters.タブ.DisplayName(), TextDataImportPreset.Delimiters.タブ)
                                                                                                        };
 
         /// <summary>
@@ -367,9 +367,9 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
         /// </summary>
         public List<NameValuePair<TextDataImportPreset.NewLineCodes>> NewLineCodeList { get; } = new List<NameValuePair<TextDataImportPreset.NewLineCodes>>
                                                                                                             {
-                                                                                                                new NameValuePair<TextDataImportPreset.NewLineCodes>(TextDataImportPreset.NewLineCodes.Default.DisplayName(), TextDataImportPreset.NewLineCodes.Default),
-                                                                                                                new NameValuePair<TextDataImportPreset.NewLineCodes>(TextDataImportPreset.NewLineCodes.Lf.DisplayName(), TextDataImportPreset.NewLineCodes.Lf),
-                                                                                                                new NameValuePair<TextDataImportPreset.NewLineCodes>(TextDataImportPreset.NewLineCodes.Cr.DisplayName(), TextDataImportPreset.NewLineCodes.Cr)
+                                                                                                                new NameValuePair<TextDataImportPreset.NewLineCodes>(TextDataImportPreset.NewLineCodes.CRLF.DisplayName(), TextDataImportPreset.NewLineCodes.CRLF),
+                                                                                                                new NameValuePair<TextDataImportPreset.NewLineCodes>(TextDataImportPreset.NewLineCodes.LF.DisplayName(), TextDataImportPreset.NewLineCodes.LF),
+                                                                                                                new NameValuePair<TextDataImportPreset.NewLineCodes>(TextDataImportPreset.NewLineCodes.CR.DisplayName(), TextDataImportPreset.NewLineCodes.CR)
                                                                                                             };
 
         /// <summary>
@@ -377,10 +377,10 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
         /// </summary>
         public List<NameValuePair<TextDataImportPreset.ImportTeams>> ImportTeamsList { get; } = new List<NameValuePair<TextDataImportPreset.ImportTeams>>
                                                                                                           {
-                                                                                                             new NameValuePair<TextDataImportPreset.ImportTeams>(TextDataImportPreset.ImportTeams.RoomName.DisplayName(), TextDataImportPreset.ImportTeams.RoomName),
-                                                                                                             new NameValuePair<TextDataImportPreset.ImportTeams>(TextDataImportPreset.ImportTeams.RoomNumberRoomName.DisplayName(), TextDataImportPreset.ImportTeams.RoomNumberRoomName),
-                                                                                                             new NameValuePair<TextDataImportPreset.ImportTeams>(TextDataImportPreset.ImportTeams.RoomNumber.DisplayName(), TextDataImportPreset.ImportTeams.RoomNumber),
-                                                                                                             new NameValuePair<TextDataImportPreset.ImportTeams>(TextDataImportPreset.ImportTeams.AddRoom.DisplayName(), TextDataImportPreset.ImportTeams.AddRoom)
+                                                                                                             new NameValuePair<TextDataImportPreset.ImportTeams>(TextDataImportPreset.ImportTeams.すべて追加.DisplayName(), TextDataImportPreset.ImportTeams.すべて追加),
+                                                                                                             new NameValuePair<TextDataImportPreset.ImportTeams>(TextDataImportPreset.ImportTeams.階_番号_室名_上書き.DisplayName(), TextDataImportPreset.ImportTeams.階_番号_室名_上書き),
+                                                                                                             new NameValuePair<TextDataImportPreset.ImportTeams>(TextDataImportPreset.ImportTeams.階_番号_上書き.DisplayName(), TextDataImportPreset.ImportTeams.階_番号_上書き),
+                                                                                                             new NameValuePair<TextDataImportPreset.ImportTeams>(TextDataImportPreset.ImportTeams.階_室名_上書き.DisplayName(), TextDataImportPreset.ImportTeams.階_室名_上書き)
                                                                                                           };
 
         #region プロパティ変更通知イベント
@@ -642,7 +642,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
 
             // The import target is not part of a preset and starts at RoomName every time the
             // window opens.
-            this.SelectedImportTeams = TextDataImportPreset.ImportTeams.RoomName;
+            this.SelectedImportTeams = TextDataImportPreset.ImportTeams.すべて追加;
 
             this.IncrementCommand = new DelegateCommand(this.HeaderRowCountUpCanExecute, this.HeaderRowCountUpExecute);
             this.DecrementCommand = new DelegateCommand(this.HeaderRowCountDownCanExecute, this.HeaderRowCountDownExecute);
@@ -866,9 +866,9 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
             // edit entry through SetEditPreset nor rereads the file once per setting. Null
             // settings in the preset fall back to ShiftJis, Comma and Default.
             this.isReadFile = false;
-            this.selectedCharacterCode = preset.CharacterCode ?? TextDataImportPreset.CharacterCodes.ShiftJis;
-            this.selectedDelimiter = preset.Delimiter ?? TextDataImportPreset.Delimiters.Comma;
-            this.selectedNewLineCode = preset.NewLineCode ?? TextDataImportPreset.NewLineCodes.Default;
+            this.selectedCharacterCode = preset.CharacterCode ?? TextDataImportPreset.CharacterCodes.シフトJIS;
+            this.selectedDelimiter = preset.Delimiter ?? TextDataImportPreset.Delimiters.カンマ;
+            this.selectedNewLineCode = preset.NewLineCode ?? TextDataImportPreset.NewLineCodes.CRLF;
             this.selectedHeaderRowCount = preset.HeaderRowCount;
             this.selectedRoomColList = preset.RoomColList;
 
@@ -922,9 +922,9 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
                 // Only ShiftJis selects shift_jis; Utf8 and null both give UTF-8. Only Comma gives
                 // ","; anything else is a tab. Default means CRLF, Cr means CR, and everything
                 // else means LF.
-                Encoding encoding = this.SelectedCharacterCode == TextDataImportPreset.CharacterCodes.ShiftJis ? Encoding.GetEncoding(EncodeSJIS) : Encoding.UTF8;
-                string delimiter = this.SelectedDelimiter == TextDataImportPreset.Delimiters.Comma ? "," : "\t";
-                string newLine = this.SelectedNewLineCode == TextDataImportPreset.NewLineCodes.Default ? "\r\n" : this.SelectedNewLineCode == TextDataImportPreset.NewLineCodes.Cr ? "\r" : "\n";
+                Encoding encoding = this.SelectedCharacterCode == TextDataImportPreset.CharacterCodes.シフトJIS ? Encoding.GetEncoding(EncodeSJIS) : Encoding.UTF8;
+                string delimiter = this.SelectedDelimiter == TextDataImportPreset.Delimiters.カンマ ? "," : "\t";
+                string newLine = this.SelectedNewLineCode == TextDataImportPreset.NewLineCodes.CRLF ? "\r\n" : this.SelectedNewLineCode == TextDataImportPreset.NewLineCodes.CR ? "\r" : "\n";
 
                 var temp = new ObservableCollection<TextDataImport.Room>();
 
@@ -1382,7 +1382,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
             // value passes.
             switch (this.selectedImportTeams)
             {
-                case TextDataImportPreset.ImportTeams.RoomName:
+                case TextDataImportPreset.ImportTeams.すべて追加:
                     isBrarerexItemCheck = existName;
 
                     if (!isBrarerexItemCheck)
@@ -1390,7 +1390,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
                         MessageBox.Show("STABRO項目に室名を選択してください。", "諸元CSV・TSVファイルのインポート", MessageBoxButton.OK, MessageBoxImage.Warning);
                     }
                     break;
-                case TextDataImportPreset.ImportTeams.RoomNumberRoomName:
+                case TextDataImportPreset.ImportTeams.階_番号_室名_上書き:
                     isBrarerexItemCheck = existFloorName && existNumber && existName;
 
                     if (!isBrarerexItemCheck)
@@ -1398,7 +1398,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
                         MessageBox.Show("STABRO項目に階、室番号、室名が選択されていません。", "諸元CSV・TSVファイルのインポート", MessageBoxButton.OK, MessageBoxImage.Warning);
                     }
                     break;
-                case TextDataImportPreset.ImportTeams.RoomNumber:
+                case TextDataImportPreset.ImportTeams.階_番号_上書き:
                     isBrarerexItemCheck = existFloorName && existNumber;
 
                     if (!isBrarerexItemCheck)
@@ -1406,7 +1406,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
                         MessageBox.Show("STABRO項目に階、室番号が選択されていません。", "諸元CSV・TSVファイルのインポート", MessageBoxButton.OK, MessageBoxImage.Warning);
                     }
                     break;
-                case TextDataImportPreset.ImportTeams.AddRoom:
+                case TextDataImportPreset.ImportTeams.階_室名_上書き:
                     isBrarerexItemCheck = existFloorName && existName;
 
                     if (!isBrarerexItemCheck)
@@ -2301,7 +2301,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
 
             switch (condition)
             {
-                case TextDataImportPreset.ImportTeams.RoomName:
+                case TextDataImportPreset.ImportTeams.すべて追加:
                     // 「新規」はどの列が存在してもデータ追加しかしない
                     noneRooms.AddRange(ImportRooms);
                     return (existRooms, noneRooms);
@@ -2319,18 +2319,18 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
                     switch (condition)
                     {
                         // 階・室番号・室名がすべて一致
-                        case TextDataImportPreset.ImportTeams.RoomNumberRoomName:
+                        case TextDataImportPreset.ImportTeams.階_番号_室名_上書き:
                             return imp.Room.FloorName == x.FloorName
                                   && imp.Room.Number == x.Number
                                   && imp.Room.Name == x.Name;
 
                         // 階・室番号が一致
-                        case TextDataImportPreset.ImportTeams.RoomNumber:
+                        case TextDataImportPreset.ImportTeams.階_番号_上書き:
                             return imp.Room.FloorName == x.FloorName
                                   && imp.Room.Number == x.Number;
 
                         // 階・室名が一致
-                        case TextDataImportPreset.ImportTeams.AddRoom:
+                        case TextDataImportPreset.ImportTeams.階_室名_上書き:
                             return imp.Room.FloorName == x.FloorName
                                  && imp.Room.Name == x.Name;
                         default:

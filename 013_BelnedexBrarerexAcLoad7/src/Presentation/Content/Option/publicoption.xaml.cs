@@ -30,7 +30,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Option
         {
             // Without an Option as DataContext there is nothing to write the chosen folder to, so
             // the button does nothing.
-            Model.Entity.Option objOption = this.DataContext as Model.Entity.Option;
+            Option objOption = this.DataContext as Option;
             if (objOption == null)
             {
                 return;
@@ -49,7 +49,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Option
 
         private void btnFileHistoryClear_Click(object sender, RoutedEventArgs e)
         {
-            Model.Entity.Option objOption = this.DataContext as Model.Entity.Option;
+            Option objOption = this.DataContext as Option;
             if (objOption == null)
             {
                 return;

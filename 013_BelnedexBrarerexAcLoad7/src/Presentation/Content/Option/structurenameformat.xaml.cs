@@ -63,7 +63,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Option
             {
                 return;
             }
-            if (!(bindingData.DataItem is Model.Entity.Option))
+            if (!(bindingData.DataItem is Option))
             {
                 return;
             }
@@ -73,7 +73,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Option
             {
                 return;
             }
-            var opt = bindingData.DataItem as Model.Entity.Option;
+            var opt = bindingData.DataItem as Option;
             // 正しくは初期値での上書きだが、リセットしたい項目が見つからなかったので、
             // 引数なしで初期化する
             var defaultInfo = new SettingInfo();

@@ -23,6 +23,7 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 using Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print;
+using Belnedex.Brarerex.AcLoad7.Model.Logic.IO.TSV;
 using Belnedex.Brarerex.AcLoad7.Common;
 using System.IO;
 

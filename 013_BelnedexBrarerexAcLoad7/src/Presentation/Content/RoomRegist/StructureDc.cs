@@ -70,9 +70,17 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             {
                 if (structureName == value) return;
                 structureName = value;
-                // 記号の初回入力時にIDを採番する
-                if (!string.IsNullOrWhiteSpace(value) && ID == 0)
-                    ID = RoomRegist.GetNewRoomStructureID();
+                if (RoomRegist.DoCheck && !string.IsNullOrWhiteSpace(value))
+                {
+                    // 記号から構造体種別と記号IDを決める
+                    resolveStructure(value);
+                    // 記号の初回入力時にIDを採番し、計算対象にする
+                    if (ID == 0)
+                    {
+                        ID = RoomRegist.GetNewRoomStructureID();
+                        IsEnabled = true;
+                    }
+                }
                 NotifyPropertyChanged();
             }
         }
@@ -121,6 +129,22 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             {
                 if (louverName == value) return;
                 louverName = value;
+                NotifyPropertyChanged();
+            }
+        }
+
+        private bool isMarked;
+        /// <summary>
+        /// 窓面積の控除対象として印を付けるか（外壁の窓面積控除の表示用）
+        /// </summary>
+        [IgnoreDataMember, ScriptIgnore]
+        public bool IsMarked
+        {
+            get { return isMarked; }
+            set
+            {
+                if (isMarked == value) return;
+                isMarked = value;
                 NotifyPropertyChanged();
             }
         }
@@ -445,6 +469,34 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                 WindowRoofName = name;
             else
                 LouverName = name;
+        }
+
+        /// <summary>
+        /// 記号名から窓ガラス・構造体を探し、構造体種別と記号IDを設定する（記号名は全種別で一意）
+        /// </summary>
+        private void resolveStructure(string name)
+        {
+            var glassStructure = BindManager.Get("").PageData?.GlassStructure;
+            if (glassStructure == null) return;
+
+            var glass = glassStructure.Glass?.NameListItemSource?.Find(x => x.Name == name);
+            if (glass != null)
+            {
+                StructureType = ComponentTypes.窓ガラス;
+                StructureID = glass.ID;
+                return;
+            }
+            foreach (var type in new[] { ComponentTypes.外壁, ComponentTypes.屋根, ComponentTypes.ピロティ床, ComponentTypes.内壁,
+                                         ComponentTypes.天井_床, ComponentTypes.地中壁, ComponentTypes.土間床 })
+            {
+                var symbol = glassStructure.GetNameListItemSource(type)?.Find(x => x.Name == name);
+                if (symbol != null)
+                {
+                    StructureType = type;
+                    StructureID = symbol.ID;
+                    return;
+                }
+            }
         }
 
         /// <summary>

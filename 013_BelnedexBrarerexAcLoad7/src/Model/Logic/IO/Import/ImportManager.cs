@@ -311,14 +311,14 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Import
                             impDoc.EtdDistrict.ID = -1;
                             // ETDの直接入力は、直接入力の有孔ブロック以外
                             impDoc.Etds = new List<Etd>(
-                                    impDoc.Etds.FindAll(x => x.WallType != ETDWallType.有孔ブロック));
+                                    impDoc.Etds.FindAll(x => x.WallType != ETDWallType.Ⅰ));
                             impDoc.Etds.ForEach(x => { x.DistrictID = -1; });
                         }
                     }
                     else
                     { // ETD地区名が「直接入力」の場合は、有孔ブロック以外の直接入力
                         impDoc.Etds = new List<Etd>(
-                                impDoc.Etds.FindAll(x => x.WallType != ETDWallType.有孔ブロック));
+                                impDoc.Etds.FindAll(x => x.WallType != ETDWallType.Ⅰ));
                     }
 
                     //地中温度地区の変換
@@ -415,9 +415,9 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Import
                     // Blowker is no longer accepted as a wall ETD type on imported structures, so
                     // each one becomes Concrete. This matches the Blowker filter applied to the
                     // ETD rows above.
-                    foreach (var structure in impDoc.WallContainer.Items.Where(structure => structure.ETDWallType == ETDWallType.有孔ブロック))
+                    foreach (var structure in impDoc.WallContainer.Items.Where(structure => structure.ETDWallType == ETDWallType.Ⅰ))
                     {
-                        structure.ETDWallType = ETDWallType.コンクリート;
+                        structure.ETDWallType = ETDWallType.Ⅱ;
                     }
 
                     // 加湿の設定を初期化する

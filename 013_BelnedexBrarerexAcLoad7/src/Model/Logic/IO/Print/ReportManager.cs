@@ -343,7 +343,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                     dynamic Sheet1 = obj.Sheet(Sheet, Count);
                     string aSheetName = Sheet1.Name;
                     // 目次シートまたは表紙シートを見つけたらその位置をコピー先とする
-                    if (aSheetName.Contains(Constant.ExcelSheetName(ExcelSheet.目次))
+                    if (aSheetName.Contains(Constant.ExcelSheetName(ExcelSheet.表紙))
                         || aSheetName.Contains(Constant.ExcelSheetName(ExcelSheet.表紙)))
                     {
                         SrcIdx = Count;

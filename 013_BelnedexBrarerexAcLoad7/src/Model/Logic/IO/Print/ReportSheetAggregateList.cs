@@ -470,12 +470,12 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                         xlCell[] cells = kvpair.Value;
                         for (int i = 0; i < cells.Length; i += 1)
                         {
-                            var value = loadOutdoorAir.Value(heatType, xlCalcTime[i]);
+                            var oaValue = loadOutdoorAir.Value(heatType, xlCalcTime[i]);
                             if (!isNotRate)
                             {
-                                value = value.ToDecimal();
+                                oaValue = oaValue.ToDecimal();
                             }
-                            sheet.SetValue((int)cells[i], cellOffsetRow, 0, value);
+                            sheet.SetValue((int)cells[i], cellOffsetRow, 0, oaValue);
                         }
                     }
                     // The total cooling columns are written as they are, without ToDecimal, unlike
@@ -485,12 +485,12 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                     sheet.SetValue((int)xlCell.冷_合計TH_14, cellOffsetRow, 0, loadTotal.Value(HeatType.全熱, CalcTimeType.夏期_14));
                     sheet.SetValue((int)xlCell.冷_合計TH_16, cellOffsetRow, 0, loadTotal.Value(HeatType.全熱, CalcTimeType.夏期_16));
                     {
-                        var value = loadOutdoorAir.Value(HeatType.全熱, CalcTimeType.冬期);
+                        var oaValue = loadOutdoorAir.Value(HeatType.全熱, CalcTimeType.冬期);
                         if (!isNotRate)
                         {
-                            value = value.ToDecimal();
+                            oaValue = oaValue.ToDecimal();
                         }
-                        sheet.SetValue((int)xlCell.暖_外気TH, cellOffsetRow, 0, value);
+                        sheet.SetValue((int)xlCell.暖_外気TH, cellOffsetRow, 0, oaValue);
                     }
                     {
                         // The summer peak hour decides which of the four total columns gets the
@@ -702,12 +702,12 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                         xlCell[] cells = kvpair.Value;
                         for (int i = 0; i < cells.Length; i += 1)
                         {
-                            var value = loadOutdoorAir.Value(heatType, xlCalcTime[i]);
+                            var oaValue = loadOutdoorAir.Value(heatType, xlCalcTime[i]);
                             if (!isNotRate)
                             {
-                                value = value.ToDecimal();
+                                oaValue = oaValue.ToDecimal();
                             }
-                            sheet.SetValue((int)cells[i], cellOffsetRow, 0, value);
+                            sheet.SetValue((int)cells[i], cellOffsetRow, 0, oaValue);
                         }
                     }
                     sheet.SetValue((int)xlCell.冷_合計TH_9, cellOffsetRow, 0, loadTotal.Value(HeatType.全熱, CalcTimeType.夏期_9));
@@ -715,12 +715,12 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                     sheet.SetValue((int)xlCell.冷_合計TH_14, cellOffsetRow, 0, loadTotal.Value(HeatType.全熱, CalcTimeType.夏期_14));
                     sheet.SetValue((int)xlCell.冷_合計TH_16, cellOffsetRow, 0, loadTotal.Value(HeatType.全熱, CalcTimeType.夏期_16));
                     {
-                        var value = loadOutdoorAir.Value(HeatType.全熱, CalcTimeType.冬期);
+                        var oaValue = loadOutdoorAir.Value(HeatType.全熱, CalcTimeType.冬期);
                         if (!isNotRate)
                         {
-                            value = value.ToDecimal();
+                            oaValue = oaValue.ToDecimal();
                         }
-                        sheet.SetValue((int)xlCell.暖_外気TH, cellOffsetRow, 0, value);
+                        sheet.SetValue((int)xlCell.暖_外気TH, cellOffsetRow, 0, oaValue);
                     }
                     {
                         var timeType = loadTotal.SummerTHMaxTime();

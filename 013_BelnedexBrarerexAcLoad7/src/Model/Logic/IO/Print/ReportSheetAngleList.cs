@@ -78,7 +78,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
         public ReportSheetAngleList(PageNumber pageNumber)
             : base(pageNumber)
         {
-            _sheetName = Common.Constant.ExcelSheetName(Common.Constant.ExcelSheet.建物方位_太陽位置図);
+            _sheetName = Common.Constant.ExcelSheetName(ExcelSheet.建物方位_太陽位置図);
         }
 
         /// <summary>

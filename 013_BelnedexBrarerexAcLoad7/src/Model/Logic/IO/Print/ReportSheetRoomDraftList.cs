@@ -114,7 +114,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
             ExSheet baseSheet = CopySheetAfter(sheet, _sheetName + "_Base");
             sheetNames.Add(_sheetName);
 
-            sheet.PageOrientation = ExSheet.PageOrientations.xlLandscape;
+            sheet.PageOrientation = ExSheet.PageOrientations.Landscape;
 
             // データ範囲を取得
             this.startRow = sheet.GetRow((int)xlCell.階);

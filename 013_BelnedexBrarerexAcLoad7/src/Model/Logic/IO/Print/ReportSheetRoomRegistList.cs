@@ -234,12 +234,12 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
         /// <param name="cellOffsetRow"></param>
         private void setDataIndoorCondition(ExSheet sheet, Room room, int cellOffsetRow)
         {
-            var reffernceData = Model.BM.DocData.IndoorConditions.Find(x => x.ID == room.IndoorConditionRoomID);
+            var reffernceData = BM.DocData.IndoorConditions.Find(x => x.ID == room.IndoorConditionRoomID);
             // When no matching reference entry is found, the reference name shows the direct-input
             // label. The values below are printed either way.
             if (reffernceData != null)
             {
-                sheet.SetValue(xlCell.温湿度_参照室名, cellOffsetRow, 0, reffernceData.Name);
+                sheet.SetValue((int)xlCell.温湿度_参照室名, cellOffsetRow, 0, reffernceData.Name);
             }
             else
             {
@@ -262,11 +262,11 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
         /// <param name="cellOffsetRow"></param>
         private void setDataZone(ExSheet sheet, Room room, int cellOffsetRow)
         {
-            var zone = Model.BM.DocData.ReadZone(room.ZoneID);
+            var zone = BM.DocData.ReadZone(room.ZoneID);
             // A room with no matching zone gets an explicitly blank cell.
             if (zone != null)
             {
-                sheet.SetValue(xlCell.系統, cellOffsetRow, 0, zone.Name);
+                sheet.SetValue((int)xlCell.系統, cellOffsetRow, 0, zone.Name);
             }
             else
             {
@@ -307,15 +307,15 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
             }
             else
             {
-                var reffernceData = Model.BM.DocData.LightingPowerConsumptions.Find(x => x.ID == room.LightingLoadRoomID);
+                var reffernceData = BM.DocData.LightingPowerConsumptions.Find(x => x.ID == room.LightingLoadRoomID);
                 if (reffernceData != null)
                 {
-                    sheet.SetValue(xlCell.照明_参照室名, cellOffsetRow, 0, reffernceData.Name);
+                    sheet.SetValue((int)xlCell.照明_参照室名, cellOffsetRow, 0, reffernceData.Name);
                     // The fixture form is written only when a type is set, because the cast to
                     // LightFormType needs a value.
                     if (room.LightingLoadType != null)
                     {
-                        sheet.SetValue(xlCell.照明_照明器具_形式, cellOffsetRow, 0, Constant.LightFormTypeName((LightFormType)room.LightingLoadType));
+                        sheet.SetValue((int)xlCell.照明_照明器具_形式, cellOffsetRow, 0, Constant.LightFormTypeName((LightingLoadType)room.LightingLoadType));
                     }
                     sheet.SetValue((int)xlCell.照明_照明器具_設計照度, cellOffsetRow, 0, room.LightingLoadStandardIllumination);
 
@@ -345,10 +345,10 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
         /// <param name="cellOffsetRow"></param>
         private void setDataHumanLoad(ExSheet sheet, Room room, int cellOffsetRow)
         {
-            var reffernceData = Model.BM.DocData.HumanCalorificValues.Find(x => x.ID == room.HumanLoadRoomID);
+            var reffernceData = BM.DocData.HumanCalorificValues.Find(x => x.ID == room.HumanLoadRoomID);
             if (reffernceData != null)
             {
-                sheet.SetValue(xlCell.人体_参照室名, cellOffsetRow, 0, reffernceData.Name);
+                sheet.SetValue((int)xlCell.人体_参照室名, cellOffsetRow, 0, reffernceData.Name);
             }
             else
             {
@@ -367,10 +367,10 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
         /// <param name="cellOffsetRow"></param>
         private void setDataOtherLoad(ExSheet sheet, Room room, int cellOffsetRow)
         {
-            var reffernceData = Model.BM.DocData.OfficeMachinePowerConsumptions.Find(x => x.ID == room.OtherLoadRoomID);
+            var reffernceData = BM.DocData.OfficeMachinePowerConsumptions.Find(x => x.ID == room.OtherLoadRoomID);
             if (reffernceData != null)
             {
-                sheet.SetValue(xlCell.機器_事務機器_参照室名, cellOffsetRow, 0, reffernceData.Name);
+                sheet.SetValue((int)xlCell.機器_事務機器_参照室名, cellOffsetRow, 0, reffernceData.Name);
             }
             else
             {
@@ -396,8 +396,8 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
             // show only the category name.
             if (room.DraftLoadSashCalcCategory == SashDraftCalcType.計算する)
             {
-                sheet.SetValue(xlCell.すきま_窓サッシ_風量_夏, cellOffsetRow, 0, Model.BM.DocData.GetDraftSashWindVolume(room.ID, SeasonType.夏期, null, false));
-                sheet.SetValue(xlCell.すきま_窓サッシ_風量_冬, cellOffsetRow, 0, Model.BM.DocData.GetDraftSashWindVolume(room.ID, SeasonType.冬期, null, false));
+                sheet.SetValue((int)xlCell.すきま_窓サッシ_風量_夏, cellOffsetRow, 0, BM.DocData.GetDraftSashWindVolume(room.ID, SeasonType.夏期, null, false));
+                sheet.SetValue((int)xlCell.すきま_窓サッシ_風量_冬, cellOffsetRow, 0, BM.DocData.GetDraftSashWindVolume(room.ID, SeasonType.冬期, null, false));
             }
         }
 

@@ -241,8 +241,8 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                     // directions write a symbol only when the referenced entry is found.
                     switch (roomStructure.Direction)
                     {
-                        case Belnedex.CommonEntity.Building.DirectionTypes.H:
-                        case Belnedex.CommonEntity.Building.DirectionTypes.Shade:
+                        case Belnedex.CommonEntity.Building.DirectionTypes.水平:
+                        case Belnedex.CommonEntity.Building.DirectionTypes.日影:
                             break;
                         default:
                             {
@@ -270,8 +270,8 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                     // walls. Other types leave both cells empty.
                     switch (roomStructure.StructureType)
                     {
-                        case Belnedex.CommonEntity.Building.ComponentTypes.内壁_間仕切:
-                        case Belnedex.CommonEntity.Building.ComponentTypes.内壁_開口:
+                        case Belnedex.CommonEntity.Building.ComponentTypes.内壁:
+                        case Belnedex.CommonEntity.Building.ComponentTypes.ドア:
                             {
                                 var nonAirCon = BM.DocData.ReadNonAirconNextRoomTemp(roomStructure.NonAirconNextRoomID);
                                 if (nonAirCon != null)
@@ -282,7 +282,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                                 }
                             }
                             break;
-                        case Belnedex.CommonEntity.Building.ComponentTypes.土間:
+                        case Belnedex.CommonEntity.Building.ComponentTypes.土間床:
                         case Belnedex.CommonEntity.Building.ComponentTypes.地中壁:
                             {
                                 // 地中深さ

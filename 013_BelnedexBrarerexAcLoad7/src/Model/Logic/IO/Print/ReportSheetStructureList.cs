@@ -204,11 +204,11 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
             // αo
             switch (structure.StructureKind)
             {
-                case Belnedex.CommonEntity.Building.ComponentTypes.OUT_WALL:
-                case Belnedex.CommonEntity.Building.ComponentTypes.UPPER_FLOOR:
-                case Belnedex.CommonEntity.Building.ComponentTypes.UNDERGROUND_WALL:
-                case Belnedex.CommonEntity.Building.ComponentTypes.UPPER_WALL:
-                case Belnedex.CommonEntity.Building.ComponentTypes.BOTTOM_FLOOR:
+                case Belnedex.CommonEntity.Building.ComponentTypes.外壁:
+                case Belnedex.CommonEntity.Building.ComponentTypes.屋根:
+                case Belnedex.CommonEntity.Building.ComponentTypes.地中壁:
+                case Belnedex.CommonEntity.Building.ComponentTypes.単体天井:
+                case Belnedex.CommonEntity.Building.ComponentTypes.土間床:
                     aoSummerCalcValue = structure.AlphaO(SeasonType.夏期) ?? decimal.Zero;
                     aoWinterCalcValue = structure.AlphaO(SeasonType.冬期) ?? decimal.Zero;
                     alphaListChecker = ",";
@@ -225,8 +225,8 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                         sheet.SetValue((int)xlCell.材料_α1_γa_冬, rowOffset, 0, structure.AlphaOGamma(SeasonType.冬期));
                     }                    
                     break;
-                case Belnedex.CommonEntity.Building.ComponentTypes.PARTITION_WALL:
-                case Belnedex.CommonEntity.Building.ComponentTypes.SLAB:                    
+                case Belnedex.CommonEntity.Building.ComponentTypes.内壁:
+                case Belnedex.CommonEntity.Building.ComponentTypes.天井_床:                    
                     // These kinds have no outside summer value, so the key uses "-" there and only
                     // the winter value tells symbols apart.
                     aoWinterCalcValue = structure.AlphaOGamma(SeasonType.冬期) ?? decimal.Zero;
@@ -248,9 +248,9 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
             string preText = "";
             switch (structure.StructureKind)
             {
-                case Belnedex.CommonEntity.Building.ComponentTypes.OUT_WALL:
-                case Belnedex.CommonEntity.Building.ComponentTypes.UPPER_FLOOR:
-                case Belnedex.CommonEntity.Building.ComponentTypes.UNDERGROUND_WALL:
+                case Belnedex.CommonEntity.Building.ComponentTypes.外壁:
+                case Belnedex.CommonEntity.Building.ComponentTypes.屋根:
+                case Belnedex.CommonEntity.Building.ComponentTypes.地中壁:
                     // Symbols are keyed by the ",summer,winter," text. Two components with the
                     // same pair share one symbol, e.g. ",23,9," maps to "αo1" both times. The
                     // numbering counts every key seen so far on any page.
@@ -262,7 +262,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                     {
                         // The number is the count of distinct keys so far plus one, so "αo1",
                         // "αo2" … in order of first appearance.
-                        preText = "αo" + (Convert.ToInt16(1 + aoListSummer.Count)).ToString();
+                        preText = "αo" + (System.Convert.ToInt16(1 + aoListSummer.Count)).ToString();
                         aoListSummer.Add(alphaListChecker, preText);
                     }
 
@@ -287,17 +287,17 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                     }
 
                     break;
-                case Belnedex.CommonEntity.Building.ComponentTypes.UPPER_WALL:
-                case Belnedex.CommonEntity.Building.ComponentTypes.BOTTOM_FLOOR:
-                case Belnedex.CommonEntity.Building.ComponentTypes.PARTITION_WALL:
-                case Belnedex.CommonEntity.Building.ComponentTypes.SLAB:
+                case Belnedex.CommonEntity.Building.ComponentTypes.単体天井:
+                case Belnedex.CommonEntity.Building.ComponentTypes.土間床:
+                case Belnedex.CommonEntity.Building.ComponentTypes.内壁:
+                case Belnedex.CommonEntity.Building.ComponentTypes.天井_床:
                     if (aiListSummer.ContainsKey(alphaListChecker))
                     {
                         preText = aiListSummer[alphaListChecker];
                     }
                     else
                     {
-                        preText = "αi" + (Convert.ToInt16(1 + aiListSummer.Count)).ToString();
+                        preText = "αi" + (System.Convert.ToInt16(1 + aiListSummer.Count)).ToString();
                         aiListSummer.Add(alphaListChecker, preText);
                     }
 
@@ -316,8 +316,8 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                             // the αi symbol.
                             switch (structure.StructureKind)
                             {
-                                case Belnedex.CommonEntity.Building.ComponentTypes.UPPER_WALL:
-                                case Belnedex.CommonEntity.Building.ComponentTypes.BOTTOM_FLOOR:
+                                case Belnedex.CommonEntity.Building.ComponentTypes.単体天井:
+                                case Belnedex.CommonEntity.Building.ComponentTypes.土間床:
                                     sheet.SetValue((int)xlCell.内表面_αi_夏, rowOffset, 0, structure.AlphaO(SeasonType.夏期));
                                     sheet.SetValue((int)xlCell.内表面_αi_冬, rowOffset, 0, structure.AlphaO(SeasonType.冬期));
                                     break;
@@ -347,14 +347,14 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                   // Thickness is divided by 1000, so it is held in millimetres and shown in metres
                   // with four decimals. For example, 150 gives "0.1500"; in MM mode it gives
                   // "150.0". A null thickness next to a set λ prints as zero.
-                  string value = ((wallMaterial.Thickness ?? 0) / 1000).ToString("#,0." + new string('0', Convert.ToInt16(4))); 
+                  string value = ((wallMaterial.Thickness ?? 0) / 1000).ToString("#,0." + new string('0', System.Convert.ToInt16(4))); 
                   if( BM.DocData.DocumentProperty.PrintStructureListUnit == PrintUnitType.mm )
                   {
                       if( wallMaterial.Thickness == null )
                       {
-                        value = ((decimal)0).ToString("#,0." + new string('0', Convert.ToInt16(1)));
+                        value = ((decimal)0).ToString("#,0." + new string('0', System.Convert.ToInt16(1)));
                       }else{
-                        value = ((decimal)wallMaterial.Thickness).ToString("#,0." + new string('0', Convert.ToInt16(1)));
+                        value = ((decimal)wallMaterial.Thickness).ToString("#,0." + new string('0', System.Convert.ToInt16(1)));
                       }
                   }
                   sheet.SetValue((int)xlCell.材料_厚さ, rowOffset, 0, value);
@@ -377,8 +377,8 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
             //αi
             switch (structure.StructureKind)
             {
-                case Belnedex.CommonEntity.Building.ComponentTypes.PARTITION_WALL :
-                case Belnedex.CommonEntity.Building.ComponentTypes.SLAB:
+                case Belnedex.CommonEntity.Building.ComponentTypes.内壁 :
+                case Belnedex.CommonEntity.Building.ComponentTypes.天井_床:
                     break;
                 default:
                     aoSummerCalcValue = structure.AlphaI(SeasonType.夏期) ?? decimal.Zero;
@@ -403,7 +403,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                     }
                     else
                     {
-                        preText = "αi" + (Convert.ToInt16(1 + aiListSummer.Count)).ToString();
+                        preText = "αi" + (System.Convert.ToInt16(1 + aiListSummer.Count)).ToString();
                         aiListSummer.Add(alphaListChecker, preText);
                     }
 
@@ -436,8 +436,8 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
             // on two lines.
             switch (structureKind)
             {
-                case Belnedex.CommonEntity.Building.ComponentTypes.PARTITION_WALL:
-                case Belnedex.CommonEntity.Building.ComponentTypes.SLAB:
+                case Belnedex.CommonEntity.Building.ComponentTypes.内壁:
+                case Belnedex.CommonEntity.Building.ComponentTypes.天井_床:
                     k_winter = structure.K(SeasonType.冬期) == null ? "-" : structure.K(SeasonType.冬期).Value.ToString("#,0.0");
                     sheet.SetValue((int)xlCell.K, rowOffset, 0, $"冬: {k_winter}");
                     break;

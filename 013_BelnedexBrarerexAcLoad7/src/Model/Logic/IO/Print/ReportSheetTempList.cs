@@ -163,7 +163,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
             int etdCount = 0;
             foreach (ETDWallType wallType in Enum.GetValues(typeof(ETDWallType)))
             {
-                if (wallType == ETDWallType.Null || wallType == ETDWallType.屋根) continue;
+                if (wallType == ETDWallType.Null || wallType == ETDWallType.Ⅰ) continue;
 
                 int directionIdx = 0;
                 foreach (DirectionTypes direction in Enum.GetValues(typeof(DirectionTypes)))
