@@ -253,8 +253,8 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.DistrictData
                 {
                     Season = x.Season,
                     Direction = x.Direction,
-                    HeddSeason = Constant.SeasonTypeName(x.Season),
-                    HeddDirection = Constant.DirectionTypeName(x.Direction),
+                    HeddSeason = x.Season.ToString(),
+                    HeddDirection = x.Direction.ToString(),
                 }).ToList();
             }
         }
@@ -291,8 +291,8 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.DistrictData
                 {
                     Season = x.Season,
                     AngleType = x.AngleType,
-                    HeddSeason = Constant.SeasonTypeName(x.Season),
-                    HeddType = Constant.SunAngleTypeName(x.AngleType),
+                    HeddSeason = x.Season.ToString(),
+                    HeddType = x.AngleType.ToString(),
                 }).ToList();
             }
         }
@@ -331,8 +331,8 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.DistrictData
                     Season = x.Season,
                     Direction = x.Direction,
                     AngleType = x.AngleType,
-                    HeddSeason = Constant.SeasonTypeName(x.Season),
-                    HeddDirection = Constant.DirectionTypeName(x.Direction),
+                    HeddSeason = x.Season.ToString(),
+                    HeddDirection = x.Direction.ToString(),
                     HeddType = x.AngleType.ToString(),
                 }).ToList();
             }
@@ -369,7 +369,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.DistrictData
                     rows.Add(new EtdDc()
                     {
                         Season = SeasonType.夏期,
-                        HeddSeason = Constant.SeasonTypeName(SeasonType.夏期),
+                        HeddSeason = SeasonType.夏期.ToString(),
                         HeddType = wallType.ToString(),
                         HeddDirection = direction.ToString(),
                     });

@@ -15,6 +15,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
     /// <summary>
     /// 室情報（室登録画面の1行）
     /// </summary>
+    [DataContract]
     public class RoomDc : Belnedex.Brarerex.AcLoad7.Model.Entity.Room, INotifyPropertyChanged
     {
         /// <summary>
@@ -27,6 +28,15 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
         public void NotifyPropertyChanged([CallerMemberName] string propertyName = "")
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+
+        /// <summary>
+        /// DataContractシリアライザはコンストラクタを通らないので、既定値をここで作る
+        /// </summary>
+        [OnDeserializing]
+        private void onDeserializing(StreamingContext context)
+        {
+            StructureItemsSource = new List<StructureDc>();
         }
 
         #region 室固有の表示項目
@@ -87,7 +97,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
         /// <summary>
         /// エアコンの使用（未設定の場合は室名のある室を空調室とする）
         /// </summary>
-        [DataMember]
         public override bool? C_IsAirCondition
         {
             get { return base.C_IsAirCondition ?? !string.IsNullOrWhiteSpace(Name); }
@@ -124,7 +133,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
 
         #region 基本情報
 
-        [DataMember]
         public override int ID
         {
             get { return base.ID; }
@@ -144,7 +152,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override string Name
         {
             get { return base.Name; }
@@ -166,7 +173,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override int ZoneID
         {
             get { return base.ZoneID; }
@@ -178,7 +184,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override decimal? LightingLoadPowerConsumptionPerSquareMeter
         {
             get { return base.LightingLoadPowerConsumptionPerSquareMeter; }
@@ -191,7 +196,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override decimal? LightingLoadPowerConsumptionPerRoom
         {
             get { return base.LightingLoadPowerConsumptionPerRoom; }
@@ -208,7 +212,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
 
         #region 室の各値（変更通知付き）
 
-        [DataMember]
         public override string Number
         {
             get { return base.Number; }
@@ -220,7 +223,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override string FloorName
         {
             get { return base.FloorName; }
@@ -232,7 +234,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override string AreaExpression
         {
             get { return base.AreaExpression; }
@@ -241,10 +242,16 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                 if (Equals(base.AreaExpression, value)) return;
                 base.AreaExpression = value;
                 NotifyPropertyChanged();
+                // 面積の式から面積を求め、式の書式を整える
+                if (RoomRegist.DoCheck && !string.IsNullOrWhiteSpace(value))
+                {
+                    string formatted = value;
+                    Area = RecalcRoomRegist.GetArea(value, ref formatted);
+                    base.AreaExpression = formatted;
+                }
             }
         }
 
-        [DataMember]
         public override decimal? FloorHeight
         {
             get { return base.FloorHeight; }
@@ -256,7 +263,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override int? RoomCount
         {
             get { return base.RoomCount; }
@@ -268,7 +274,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override int IndoorConditionGroupID
         {
             get { return base.IndoorConditionGroupID; }
@@ -280,7 +285,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override int IndoorConditionRoomID
         {
             get { return base.IndoorConditionRoomID; }
@@ -292,7 +296,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override decimal? IndoorConditionSummerDB
         {
             get { return base.IndoorConditionSummerDB; }
@@ -301,10 +304,10 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                 if (Equals(base.IndoorConditionSummerDB, value)) return;
                 base.IndoorConditionSummerDB = value;
                 NotifyPropertyChanged();
+                if (RoomRegist.DoCheck) recalcXAndH(SeasonType.夏期);
             }
         }
 
-        [DataMember]
         public override decimal? IndoorConditionSummerRH
         {
             get { return base.IndoorConditionSummerRH; }
@@ -313,10 +316,10 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                 if (Equals(base.IndoorConditionSummerRH, value)) return;
                 base.IndoorConditionSummerRH = value;
                 NotifyPropertyChanged();
+                if (RoomRegist.DoCheck) recalcXAndH(SeasonType.夏期);
             }
         }
 
-        [DataMember]
         public override decimal? IndoorConditionSummerH
         {
             get { return base.IndoorConditionSummerH; }
@@ -328,7 +331,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override decimal? IndoorConditionSummerX
         {
             get { return base.IndoorConditionSummerX; }
@@ -340,7 +342,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override decimal? IndoorConditionWinterDB
         {
             get { return base.IndoorConditionWinterDB; }
@@ -349,10 +350,10 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                 if (Equals(base.IndoorConditionWinterDB, value)) return;
                 base.IndoorConditionWinterDB = value;
                 NotifyPropertyChanged();
+                if (RoomRegist.DoCheck) recalcXAndH(SeasonType.冬期);
             }
         }
 
-        [DataMember]
         public override decimal? IndoorConditionWinterRH
         {
             get { return base.IndoorConditionWinterRH; }
@@ -361,10 +362,10 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                 if (Equals(base.IndoorConditionWinterRH, value)) return;
                 base.IndoorConditionWinterRH = value;
                 NotifyPropertyChanged();
+                if (RoomRegist.DoCheck) recalcXAndH(SeasonType.冬期);
             }
         }
 
-        [DataMember]
         public override decimal? IndoorConditionWinterH
         {
             get { return base.IndoorConditionWinterH; }
@@ -376,7 +377,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override decimal? IndoorConditionWinterX
         {
             get { return base.IndoorConditionWinterX; }
@@ -388,7 +388,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override decimal? IndoorConditionSummerCorrectedDB
         {
             get { return base.IndoorConditionSummerCorrectedDB; }
@@ -400,7 +399,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override decimal? IndoorConditionSummerCorrectedRH
         {
             get { return base.IndoorConditionSummerCorrectedRH; }
@@ -412,7 +410,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override decimal? IndoorConditionSummerCorrectedH
         {
             get { return base.IndoorConditionSummerCorrectedH; }
@@ -424,7 +421,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override decimal? IndoorConditionSummerCorrectedX
         {
             get { return base.IndoorConditionSummerCorrectedX; }
@@ -436,7 +432,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override decimal? IndoorConditionWinterCorrectedDB
         {
             get { return base.IndoorConditionWinterCorrectedDB; }
@@ -448,7 +443,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override decimal? IndoorConditionWinterCorrectedRH
         {
             get { return base.IndoorConditionWinterCorrectedRH; }
@@ -460,7 +454,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override decimal? IndoorConditionWinterCorrectedH
         {
             get { return base.IndoorConditionWinterCorrectedH; }
@@ -472,7 +465,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override decimal? IndoorConditionWinterCorrectedX
         {
             get { return base.IndoorConditionWinterCorrectedX; }
@@ -484,7 +476,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override int LightingLoadRoomID
         {
             get { return base.LightingLoadRoomID; }
@@ -496,7 +487,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override decimal? LightingLoadPowerConsumptionPerUnit
         {
             get { return base.LightingLoadPowerConsumptionPerUnit; }
@@ -508,7 +498,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override int? LightingLoadUnitCount
         {
             get { return base.LightingLoadUnitCount; }
@@ -520,7 +509,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override LightingLoadType? LightingLoadType
         {
             get { return base.LightingLoadType; }
@@ -532,7 +520,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override decimal? LightingLoadStandardIllumination
         {
             get { return base.LightingLoadStandardIllumination; }
@@ -544,7 +531,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override decimal? LightingLoadPowerConsumption
         {
             get { return base.LightingLoadPowerConsumption; }
@@ -556,7 +542,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override decimal? LightingLoadCorrectedIllumination
         {
             get { return base.LightingLoadCorrectedIllumination; }
@@ -568,7 +553,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override decimal? LightingLoadcorrectionCoef
         {
             get { return base.LightingLoadcorrectionCoef; }
@@ -580,7 +564,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override int HumanLoadRoomID
         {
             get { return base.HumanLoadRoomID; }
@@ -592,7 +575,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override decimal? HumanLoadPeopleDensity
         {
             get { return base.HumanLoadPeopleDensity; }
@@ -604,7 +586,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override decimal? HumanLoadPeopleCount
         {
             get { return base.HumanLoadPeopleCount; }
@@ -616,7 +597,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override decimal? HumanLoadSH
         {
             get { return base.HumanLoadSH; }
@@ -628,7 +608,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override decimal? HumanLoadLH
         {
             get { return base.HumanLoadLH; }
@@ -640,7 +619,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override int OtherLoadRoomID
         {
             get { return base.OtherLoadRoomID; }
@@ -652,7 +630,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override decimal? OtherLoadOAPowerConsumption
         {
             get { return base.OtherLoadOAPowerConsumption; }
@@ -664,7 +641,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override decimal? OtherLoadOALoadRate
         {
             get { return base.OtherLoadOALoadRate; }
@@ -676,7 +652,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override decimal? OtherLoadLargePowerConsumption
         {
             get { return base.OtherLoadLargePowerConsumption; }
@@ -688,7 +663,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override decimal? OtherLoadLargeLoadRate
         {
             get { return base.OtherLoadLargeLoadRate; }
@@ -700,7 +674,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override decimal? OtherLoadSH
         {
             get { return base.OtherLoadSH; }
@@ -712,7 +685,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override decimal? OtherLoadLH
         {
             get { return base.OtherLoadLH; }
@@ -724,7 +696,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override SashDraftCalcType DraftLoadSashCalcCategory
         {
             get { return base.DraftLoadSashCalcCategory; }
@@ -736,7 +707,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override SashDraftDirectionType DraftLoadSashDirection
         {
             get { return base.DraftLoadSashDirection; }
@@ -748,7 +718,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override WindSpeedType DraftLoadSashSummerWindSpeed
         {
             get { return base.DraftLoadSashSummerWindSpeed; }
@@ -760,7 +729,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override WindSpeedType DraftLoadSashWinterWindSpeed
         {
             get { return base.DraftLoadSashWinterWindSpeed; }
@@ -772,7 +740,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override decimal? OutdoorAirPerPpeople
         {
             get { return base.OutdoorAirPerPpeople; }
@@ -784,7 +751,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override decimal? OutdoorAirPerRoom
         {
             get { return base.OutdoorAirPerRoom; }
@@ -796,7 +762,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override decimal? OutdoorAirTimes
         {
             get { return base.OutdoorAirTimes; }
@@ -808,7 +773,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override decimal? OutdoorAirPerRoomVentilation
         {
             get { return base.OutdoorAirPerRoomVentilation; }
@@ -820,7 +784,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override decimal? OutdoorAirRequired
         {
             get { return base.OutdoorAirRequired; }
@@ -832,7 +795,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override bool OutdoorAirDesignIsDirect
         {
             get { return base.OutdoorAirDesignIsDirect; }
@@ -844,7 +806,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override decimal? OutdoorAirDesign
         {
             get { return base.OutdoorAirDesign; }
@@ -856,7 +817,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override bool OutdoorAirIsCalc
         {
             get { return base.OutdoorAirIsCalc; }
@@ -868,7 +828,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override decimal? OutdoorAirSummerRate
         {
             get { return base.OutdoorAirSummerRate; }
@@ -880,7 +839,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override decimal? OutdoorAirWinterRate
         {
             get { return base.OutdoorAirWinterRate; }
@@ -892,7 +850,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override decimal? OutdoorAirPassingRate
         {
             get { return base.OutdoorAirPassingRate; }
@@ -904,7 +861,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override decimal? Humidification
         {
             get { return base.Humidification; }
@@ -916,7 +872,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override AirconCalcType AirconCalcType
         {
             get { return base.AirconCalcType; }
@@ -928,7 +883,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override CeilingTempCorrectionConditionType CeilingTempCorrectionCondition
         {
             get { return base.CeilingTempCorrectionCondition; }
@@ -940,7 +894,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override decimal? CeilingTempCorrectionCoefDirectInput
         {
             get { return base.CeilingTempCorrectionCoefDirectInput; }
@@ -952,7 +905,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override decimal? CeilingTempCorrectionCoefSearch
         {
             get { return base.CeilingTempCorrectionCoefSearch; }
@@ -964,7 +916,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override decimal? SHLoadCorrectionCoefSummarMargin
         {
             get { return base.SHLoadCorrectionCoefSummarMargin; }
@@ -976,7 +927,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override decimal? SHLoadCorrectionCoefWinterMargin
         {
             get { return base.SHLoadCorrectionCoefWinterMargin; }
@@ -988,7 +938,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override decimal? SHLoadCorrectionCoefSummarIntermittent
         {
             get { return base.SHLoadCorrectionCoefSummarIntermittent; }
@@ -1000,7 +949,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override decimal? SHLoadCorrectionCoefWinterIntermittent
         {
             get { return base.SHLoadCorrectionCoefWinterIntermittent; }
@@ -1012,7 +960,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override decimal? SHLoadCorrectionCoefSummerFun
         {
             get { return base.SHLoadCorrectionCoefSummerFun; }
@@ -1024,7 +971,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override string DirectionCoefCsv
         {
             get { return base.DirectionCoefCsv; }
@@ -1036,7 +982,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override BlindOpenType BlindAt9OpenCloseType
         {
             get { return base.BlindAt9OpenCloseType; }
@@ -1048,7 +993,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override BlindOpenType BlindOtherAt9OpenCloseType
         {
             get { return base.BlindOtherAt9OpenCloseType; }
@@ -1060,7 +1004,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override decimal? BlindSolarHeatValue
         {
             get { return base.BlindSolarHeatValue; }
@@ -1072,7 +1015,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override bool WinterInnerIsCalc
         {
             get { return base.WinterInnerIsCalc; }
@@ -1084,7 +1026,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override decimal? WinterInnerLightingLoadRate
         {
             get { return base.WinterInnerLightingLoadRate; }
@@ -1096,7 +1037,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override decimal? WinterInnerHumanLoadRate
         {
             get { return base.WinterInnerHumanLoadRate; }
@@ -1108,7 +1048,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override decimal? WinterInnerOtherLoadAppliance
         {
             get { return base.WinterInnerOtherLoadAppliance; }
@@ -1120,7 +1059,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override decimal? WinterInnerOtherLoadOther
         {
             get { return base.WinterInnerOtherLoadOther; }
@@ -1132,7 +1070,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override LoadValueMinusType MinusTypeSummer
         {
             get { return base.MinusTypeSummer; }
@@ -1144,7 +1081,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override LoadValueMinusType MinusTypeWinter
         {
             get { return base.MinusTypeWinter; }
@@ -1156,7 +1092,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override bool AllTimeAirconIsCalc
         {
             get { return base.AllTimeAirconIsCalc; }
@@ -1168,7 +1103,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override bool HumidificationIsCalc
         {
             get { return base.HumidificationIsCalc; }
@@ -1180,7 +1114,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override decimal? HumidificationShRate
         {
             get { return base.HumidificationShRate; }
@@ -1192,7 +1125,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override string Note
         {
             get { return base.Note; }
@@ -1204,7 +1136,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override RoomLoadTotalType RoomLoadTotalCategory
         {
             get { return base.RoomLoadTotalCategory; }
@@ -1216,7 +1147,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override string OtherTotalDirections
         {
             get { return base.OtherTotalDirections; }
@@ -1228,7 +1158,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override Nullable<decimal> Area
         {
             get { return base.Area; }
@@ -1237,10 +1166,10 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                 if (Equals(base.Area, value)) return;
                 base.Area = value;
                 NotifyPropertyChanged();
+                if (RoomRegist.DoCheck) recalcVolume();
             }
         }
 
-        [DataMember]
         public override Nullable<decimal> CeilingHeight
         {
             get { return base.CeilingHeight; }
@@ -1249,10 +1178,10 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                 if (Equals(base.CeilingHeight, value)) return;
                 base.CeilingHeight = value;
                 NotifyPropertyChanged();
+                if (RoomRegist.DoCheck) recalcVolume();
             }
         }
 
-        [DataMember]
         public override Nullable<decimal> Volume
         {
             get { return base.Volume; }
@@ -1261,6 +1190,42 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                 if (Equals(base.Volume, value)) return;
                 base.Volume = value;
                 NotifyPropertyChanged();
+            }
+        }
+
+        #endregion
+
+        #region 再計算
+
+        /// <summary>
+        /// 容積 = 面積 × 天井高（どちらかが未入力なら空）
+        /// </summary>
+        private void recalcVolume()
+        {
+            Volume = (Area.HasValue && CeilingHeight.HasValue) ? Area.Value * CeilingHeight.Value : (decimal?)null;
+        }
+
+        /// <summary>
+        /// 乾球温度と相対湿度から絶対湿度と比エンタルピーを求める（どちらかが未入力なら何もしない）
+        /// </summary>
+        private void recalcXAndH(SeasonType season)
+        {
+            decimal? db = season == SeasonType.夏期 ? IndoorConditionSummerDB : IndoorConditionWinterDB;
+            decimal? rh = season == SeasonType.夏期 ? IndoorConditionSummerRH : IndoorConditionWinterRH;
+            if (!db.HasValue || !rh.HasValue) return;
+
+            decimal? x = null;
+            decimal? h = null;
+            Model.Logic.Calc.HeatCalcClass.CalcAirTempXAndH(db, rh, ref x, ref h);
+            if (season == SeasonType.夏期)
+            {
+                IndoorConditionSummerX = x;
+                IndoorConditionSummerH = h;
+            }
+            else
+            {
+                IndoorConditionWinterX = x;
+                IndoorConditionWinterH = h;
             }
         }
 

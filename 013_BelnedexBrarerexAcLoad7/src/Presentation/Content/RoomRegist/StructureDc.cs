@@ -16,6 +16,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
     /// <summary>
     /// 部位（室の構成要素）情報（室登録画面の部位リストの1行）
     /// </summary>
+    [DataContract]
     public class StructureDc : RoomStructure, INotifyPropertyChanged
     {
         public event PropertyChangedEventHandler PropertyChanged;
@@ -65,7 +66,13 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
         [DataMember]
         public string StructureName
         {
-            get { return structureName; }
+            get
+            {
+                // 文書から読み込んだ部位は記号名を持たないので、記号IDから名前を引く
+                if (structureName == null && StructureID != 0)
+                    structureName = findStructureName();
+                return structureName;
+            }
             set
             {
                 if (structureName == value) return;
@@ -153,7 +160,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
 
         #region 基本情報
 
-        [DataMember]
         public override int ID
         {
             get { return base.ID; }
@@ -167,7 +173,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override DirectionTypes Direction
         {
             get { return base.Direction; }
@@ -180,7 +185,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override int StructureID
         {
             get { return base.StructureID; }
@@ -192,7 +196,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override int RoomID
         {
             get { return base.RoomID; }
@@ -204,7 +207,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override bool IsEnabled
         {
             get { return base.IsEnabled; }
@@ -216,7 +218,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override ComponentTypes StructureType
         {
             get { return base.StructureType; }
@@ -228,7 +229,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override decimal? Width
         {
             get { return base.Width; }
@@ -240,7 +240,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override decimal? Height
         {
             get { return base.Height; }
@@ -252,7 +251,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override decimal? Area
         {
             get { return base.Area; }
@@ -264,7 +262,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override decimal? GlassArea
         {
             get { return base.GlassArea; }
@@ -276,7 +273,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override decimal? Total
         {
             get { return base.Total; }
@@ -288,7 +284,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override int WindowRoofID
         {
             get { return base.WindowRoofID; }
@@ -300,7 +295,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override int LouverID
         {
             get { return base.LouverID; }
@@ -312,7 +306,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override int NonAirconNextRoomID
         {
             get { return base.NonAirconNextRoomID; }
@@ -324,7 +317,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override UndergroundDepthType UndergroundDepth
         {
             get { return base.UndergroundDepth; }
@@ -336,7 +328,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override string Note
         {
             get { return base.Note; }
@@ -348,7 +339,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override SashDefaultType DraftSash
         {
             get { return base.DraftSash; }
@@ -360,7 +350,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override AirTightnessType AirTightness
         {
             get { return base.AirTightness; }
@@ -372,7 +361,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override bool SummerCalcCategory
         {
             get { return base.SummerCalcCategory; }
@@ -384,7 +372,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override decimal? SummerAirVolumePerArea
         {
             get { return base.SummerAirVolumePerArea; }
@@ -396,7 +383,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override decimal? SummerAirVolume
         {
             get { return base.SummerAirVolume; }
@@ -408,7 +394,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override bool WinterCalcCategory
         {
             get { return base.WinterCalcCategory; }
@@ -420,7 +405,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override decimal? WinterAirVolumePerArea
         {
             get { return base.WinterAirVolumePerArea; }
@@ -432,7 +416,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
         }
 
-        [DataMember]
         public override decimal? WinterAirVolume
         {
             get { return base.WinterAirVolume; }
@@ -469,6 +452,18 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                 WindowRoofName = name;
             else
                 LouverName = name;
+        }
+
+        /// <summary>
+        /// 構造体種別と記号IDから記号名を引く（見つからない場合はnull）
+        /// </summary>
+        private string findStructureName()
+        {
+            var glassStructure = BindManager.Get("").PageData?.GlassStructure;
+            if (glassStructure == null) return null;
+            if (StructureType == ComponentTypes.窓ガラス)
+                return glassStructure.Glass?.NameListItemSource?.Find(x => x.ID == StructureID)?.Name;
+            return glassStructure.GetNameListItemSource(StructureType)?.Find(x => x.ID == StructureID)?.Name;
         }
 
         /// <summary>
