@@ -27,7 +27,7 @@ namespace AlriDex.Common
         /// </summary>
         /// <param name="value">対象オブジェクト</param>
         /// <param name="definition">イベント定義</param>
-        public static IDisposable AddEvent(object value, EventDefinition definition)
+        public static IDisposable AddEvent(this object value, EventDefinition definition)
         {
             try
             {

@@ -65,6 +65,14 @@ namespace AlriDex.Common
             }
         }
 
+        /// <summary>
+        /// [ディープコピー]オブジェクトを同じ型でコピー
+        /// </summary>
+        public static T CopyInstance<T>(this T value, bool useJavaScriptSerializer = true)
+        {
+            return CopyInstance<T>((object)value, useJavaScriptSerializer);
+        }
+
         #region プロパティと値のコピー
 
         /// <summary>

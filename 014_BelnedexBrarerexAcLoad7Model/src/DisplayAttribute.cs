@@ -23,6 +23,11 @@ namespace Belnedex.Brarerex.AcLoad7.Model
             return attribute?.Name ?? value.ToString();
         }
 
+        public static string DisplayName(this Enum value)
+        {
+            return GetDisplayName(value);
+        }
+
         public static bool TryParseImportRoomCols(string input, out ImportRoomCols result)
         {
             // The result is reset on every failing path so that callers always see a defined

@@ -74,6 +74,13 @@ namespace Belnedex.Brarerex.AcLoad7.Common
 		public static readonly string LicenseRegKey = @"HKEY_LOCAL_MACHINE\SOFTWARE\" + ProgramCompanyName + @"\" + ProgramName + @"\" + FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location).FileMajorPart + @"\License\";
 		public const string InstallFolderRegValueName = "InstallFolder";
 
+		/// <summary>文書・画面管理のID (MainWindow creates both managers with this id)</summary>
+		public const string BindManager = "";
+		public const string AppWindowManager = "";
+
+		/// <summary>全角スペース</summary>
+		public const string ZenkakuSpace = "　";
+
 		// アプリケーションのアップグレードのためのデータファイル保存先のパス番号
 		public const string AppEnvPathVersion = "7";
 

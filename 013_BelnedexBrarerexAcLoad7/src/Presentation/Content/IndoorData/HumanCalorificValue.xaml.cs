@@ -193,13 +193,13 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.IndoorData
                 {
                     // The source item and the grid row are removed separately so the two lists
                     // stay aligned index for index.
-                    grid.ItemsSource.RemoveAt(row);
+                    ((System.Collections.IList)grid.ItemsSource).RemoveAt(row);
                     grid.Rows.RemoveAt(row);
 
                     // Each removed row is replaced by a blank item of the grid's item type, so the
                     // row count stays fixed and empty rows remain available for input.
                     object data = Activator.CreateInstance(grid.ItemType);
-                    grid.ItemsSource.Add(data);
+                    ((System.Collections.IList)grid.ItemsSource).Add(data);
                     grid.Rows.Add(new C1.WPF.FlexGrid.BoundRow(data));
                 }
             }

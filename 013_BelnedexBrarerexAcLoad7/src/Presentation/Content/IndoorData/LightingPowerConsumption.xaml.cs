@@ -237,13 +237,13 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.IndoorData
 				{
 					// Deleting from bottom to top keeps the lower indices of the selection valid
 					// while rows are removed one by one.
-					grid.ItemsSource.RemoveAt(row);
+					((System.Collections.IList)grid.ItemsSource).RemoveAt(row);
 					grid.Rows.RemoveAt(row);
 
 					// Each deleted row is replaced by a blank item at the end, so the row count
 					// stays the same after a delete.
 					var newLine = Activator.CreateInstance(grid.ItemType);
-					grid.ItemsSource.Add(newLine);
+					((System.Collections.IList)grid.ItemsSource).Add(newLine);
 					grid.Rows.Add(new BoundRow(newLine));
 				}
 			}

@@ -240,11 +240,11 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.IndoorData
 					// Deleting from bottom to top keeps the lower selection indices valid after
 					// each removal. Every deleted row is replaced by a blank item at the end, so
 					// the row count does not change.
-					grid.ItemsSource.RemoveAt(row);
+					((System.Collections.IList)grid.ItemsSource).RemoveAt(row);
 					grid.Rows.RemoveAt(row);
 
 					var newLine = Activator.CreateInstance(grid.ItemType);
-					grid.ItemsSource.Add(newLine);
+					((System.Collections.IList)grid.ItemsSource).Add(newLine);
 					grid.Rows.Add(new BoundRow(newLine));
 				}
 			}

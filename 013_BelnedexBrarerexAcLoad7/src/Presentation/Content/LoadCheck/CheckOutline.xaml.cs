@@ -123,7 +123,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.LoadCheck
                 foreach (var loadTotal in Constant.LoadTotals)
                 {
                     // 季節
-                    p[0, row] = Constant.SeasonTypeName(SeasonType.Unknown);
+                    p[0, row] = Constant.SeasonTypeName((SeasonType)(-1));  // no season: blank caption
                     // 負荷Total
                     string totalName = loadTotal.Key == LoadTotalType.合計 ? "外皮＋内部" + Environment.NewLine + "＋外気"
                         : loadTotal.Key == LoadTotalType.内部_外気 ? "内部＋外気"

@@ -483,7 +483,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
          GridPanel rowHeader = grid.RowHeaders;
          rowHeader.Columns.Clear();
          rowHeader.Columns.Add(new Column());
-         rowHeader.Columns[0].Width = 91;
+         rowHeader.Columns[0].Width = new GridLength(91);
          rowHeader.Columns[0].HorizontalAlignment = System.Windows.HorizontalAlignment.Center;
 
          new C1FlexGridEx(grid)
@@ -542,7 +542,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
          GridPanel rowHeader = grid.RowHeaders;
          rowHeader.Columns.Clear();
          rowHeader.Columns.Add(new Column());
-         rowHeader.Columns[0].Width = 91;
+         rowHeader.Columns[0].Width = new GridLength(91);
          rowHeader.Columns[0].HorizontalAlignment = System.Windows.HorizontalAlignment.Center;
 
          new C1FlexGridEx(grid)
@@ -621,7 +621,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
          GridPanel rowHeader = grid.RowHeaders;
          rowHeader.Columns.Clear();
          rowHeader.Columns.Add(new Column());
-         rowHeader.Columns[0].Width = 91;
+         rowHeader.Columns[0].Width = new GridLength(91);
          rowHeader.Columns[0].HorizontalAlignment = System.Windows.HorizontalAlignment.Center;
 
          new C1FlexGridEx(grid)
@@ -697,7 +697,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
          GridPanel rowHeader = grid.RowHeaders;
          rowHeader.Columns.Clear();
          rowHeader.Columns.Add(new Column());
-         rowHeader.Columns[0].Width = 91;
+         rowHeader.Columns[0].Width = new GridLength(91);
          rowHeader.Columns[0].HorizontalAlignment = System.Windows.HorizontalAlignment.Center;
 
          new C1FlexGridEx(grid)
@@ -763,7 +763,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
          GridPanel rowHeader = grid.RowHeaders;
          rowHeader.Columns.Clear();
          rowHeader.Columns.Add(new Column());
-         rowHeader.Columns[0].Width = 91;
+         rowHeader.Columns[0].Width = new GridLength(91);
          rowHeader.Columns[0].HorizontalAlignment = System.Windows.HorizontalAlignment.Center;
 
          new C1FlexGridEx(grid)
@@ -825,7 +825,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
          GridPanel rowHeader = grid.RowHeaders;
          rowHeader.Columns.Clear();
          rowHeader.Columns.Add(new Column());
-         rowHeader.Columns[0].Width = 91;
+         rowHeader.Columns[0].Width = new GridLength(91);
          rowHeader.Columns[0].HorizontalAlignment = System.Windows.HorizontalAlignment.Center;
 
          new C1FlexGridEx(grid)
@@ -916,7 +916,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
          GridPanel rowHeader = grid.RowHeaders;
          rowHeader.Columns.Clear();
          rowHeader.Columns.Add(new Column());
-         rowHeader.Columns[0].Width = 91;
+         rowHeader.Columns[0].Width = new GridLength(91);
          rowHeader.Columns[0].HorizontalAlignment = System.Windows.HorizontalAlignment.Center;
 
          new C1FlexGridEx(grid)

@@ -848,7 +848,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                     grid.Select(row     //現在行
                                 , (int)ColItem.非空調隣室);
                     break;
-                case ComponentTypes.地中床:
                 case ComponentTypes.土間床:
                     grid.Select(row//現在行
                             , (int)ColItem.地中深さ);

@@ -59,7 +59,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
         /// <param name="cellKey">セルキー</param>
         /// <param name="offsetRow">行オフセット</param>
         /// <param name="offsetCol">列オフセット</param>
-        public void SetULine(ExSheet sheet, int cellKey, int offsetRow, int offsetCol)
+        public void SetULine(ExSheet sheet, int cellKey, int offsetRow, int offsetCol = 0)
         {
             // セルの座標を取得
             var rowIndex = sheet.GetRow(cellKey);
