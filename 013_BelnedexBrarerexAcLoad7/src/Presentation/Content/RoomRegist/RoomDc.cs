@@ -979,6 +979,60 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                 if (Equals(base.DirectionCoefCsv, value)) return;
                 base.DirectionCoefCsv = value;
                 NotifyPropertyChanged();
+                NotifyPropertyChanged(nameof(DirectionCoefs));
+            }
+        }
+
+        /// <summary>
+        /// 方位別補正係数（方位係数グリッドの列順 = DirectionTypes の値順）
+        /// </summary>
+        [ScriptIgnore]
+        public DirectionCoefList DirectionCoefs => new DirectionCoefList(this);
+
+        /// <summary>
+        /// ブラインド開閉条件グリッドの行見出し
+        /// </summary>
+        [ScriptIgnore]
+        public string Hedder => Name;
+
+        /// <summary>
+        /// DirectionCoefCsv を方位の列番号で読み書きする（CSV は最小の方位値からの位置）
+        /// </summary>
+        public class DirectionCoefList
+        {
+            private static readonly DirectionTypes[] directions = (DirectionTypes[])Enum.GetValues(typeof(DirectionTypes));
+            private readonly RoomDc room;
+
+            public DirectionCoefList(RoomDc room)
+            {
+                this.room = room;
+            }
+
+            public decimal? this[int column]
+            {
+                get
+                {
+                    var entries = Entries();
+                    var text = entries[(int)directions[column] - (int)directions[0]];
+                    return text == "" ? null : new decimal?(decimal.Parse(text));
+                }
+                set
+                {
+                    var entries = Entries();
+                    entries[(int)directions[column] - (int)directions[0]] = value?.ToString() ?? "";
+                    room.DirectionCoefCsv = string.Join(",", entries);
+                }
+            }
+
+            private string[] Entries()
+            {
+                var entries = new string[(int)directions[directions.Length - 1] - (int)directions[0] + 1];
+                var stored = (room.DirectionCoefCsv ?? "").Split(',');
+                for (int i = 0; i < entries.Length; i++)
+                {
+                    entries[i] = i < stored.Length ? stored[i] : "";
+                }
+                return entries;
             }
         }
 
