@@ -220,11 +220,10 @@ namespace Belnedex.Brarerex.AcLoad7.Common
 		public static readonly int MaxRoomCount64Bit = 5000;
 
 		/// <summary>
-		/// These are shared brush instances, and every summer or winter title that uses them gets
-		/// the same object.
+		/// Each read makes a new brush of the summer or winter title colour.
 		/// </summary>
-		public static SolidColorBrush SummerTitleBrush = new SolidColorBrush(Color.FromRgb(128, 128, 255));
-		public static SolidColorBrush WinterTitleBrush = new SolidColorBrush(Color.FromRgb(255, 128, 128));
+		public static SolidColorBrush SummerTitleBrush => new SolidColorBrush(Color.FromRgb(128, 128, 255));
+		public static SolidColorBrush WinterTitleBrush => new SolidColorBrush(Color.FromRgb(255, 128, 128));
 
 		/// <summary>
 		/// This offset is added when placing the selection marquee, so that it lines up with the
