@@ -156,28 +156,10 @@ namespace Belnedex.CommonEntity
             /// </summary>
             下屋南 = 19,
 
-            // 外皮（ゾーン集計用の方位）
-            外皮N = 20,
-            外皮NNE = 21,
-            外皮NE = 22,
-            外皮ENE = 23,
-            外皮E = 24,
-            外皮ESE = 25,
-            外皮SE = 26,
-            外皮SSE = 27,
-            外皮S = 28,
-            外皮SSW = 29,
-            外皮SW = 30,
-            外皮WSW = 31,
-            外皮W = 32,
-            外皮WNW = 33,
-            外皮NW = 34,
-            外皮NNW = 35,
-
             /// <summary>
             /// 日平均
             /// </summary>
-            日平均 = 36,
+            日平均 = 20,
 
             /// <summary>
             /// 方位なし (the default value: no direction set)
@@ -187,7 +169,7 @@ namespace Belnedex.CommonEntity
             /// <summary>
             /// 表面積最大
             /// </summary>
-            表面積最大 = 38,
+            表面積最大 = 21,
         }
     }
 }

@@ -149,6 +149,7 @@ namespace AlriDex.WPF
                 {
                     doc = new AlmDocument();
                     doc.InitializeDocument();
+                    doc.InitializeZones();
                 }
                 else
                 {
@@ -257,7 +258,16 @@ namespace AlriDex.WPF
         /// </summary>
         public void LoadUserData()
         {
-            this.UserData = loadDataFile<AlmUserMaster>(UserDataFilePath) ?? new AlmUserMaster();
+            string filePath = UserDataFilePath;
+            if (string.IsNullOrEmpty(filePath) || !File.Exists(filePath))
+            {
+                this.UserData = new AlmUserMaster();
+                return;
+            }
+            using (var stream = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(File.ReadAllText(filePath, System.Text.Encoding.UTF8))))
+            {
+                this.UserData = (AlmUserMaster)UserDataSerializer().ReadObject(stream) ?? new AlmUserMaster();
+            }
         }
 
         /// <summary>
@@ -265,7 +275,15 @@ namespace AlriDex.WPF
         /// </summary>
         public void SaveUserData()
         {
-            saveDataFile(UserDataFilePath, this.UserData);
+            if (this.UserData == null) { return; }
+            writeDataFile(UserDataFilePath, () =>
+            {
+                using (var stream = new MemoryStream())
+                {
+                    UserDataSerializer().WriteObject(stream, this.UserData);
+                    return System.Text.Encoding.UTF8.GetString(stream.ToArray());
+                }
+            });
         }
 
         /// <summary>
@@ -334,12 +352,31 @@ namespace AlriDex.WPF
         /// </summary>
         private static void saveDataFile(string filePath, object data)
         {
-            if (string.IsNullOrEmpty(filePath) || data == null) { return; }
+            if (data == null) { return; }
+            writeDataFile(filePath, () => EntityBase.SerializeJson(data, null));
+        }
+
+        /// <summary>
+        /// ユーザーデータの形式: DataContract の Json で、辞書は Json のオブジェクトとして書く
+        /// (ユーザー設定の取込が JavaScriptSerializer で同じファイルを読むため)
+        /// </summary>
+        private static System.Runtime.Serialization.Json.DataContractJsonSerializer UserDataSerializer()
+        {
+            return new System.Runtime.Serialization.Json.DataContractJsonSerializer(typeof(AlmUserMaster),
+                new System.Runtime.Serialization.Json.DataContractJsonSerializerSettings { UseSimpleDictionaryFormat = true });
+        }
+
+        /// <summary>
+        /// データファイルを書き込む。保存できなかった場合はログに残す。
+        /// </summary>
+        private static void writeDataFile(string filePath, Func<string> json)
+        {
+            if (string.IsNullOrEmpty(filePath)) { return; }
             try
             {
                 string dir = Path.GetDirectoryName(filePath);
                 if (!string.IsNullOrEmpty(dir)) { Directory.CreateDirectory(dir); }
-                File.WriteAllText(filePath, EntityBase.SerializeJson(data, null), System.Text.Encoding.UTF8);
+                File.WriteAllText(filePath, json(), System.Text.Encoding.UTF8);
             }
             catch (Exception ex)
             {

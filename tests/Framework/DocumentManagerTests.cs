@@ -12,6 +12,7 @@ namespace Brarerex.Tests.Framework
     /// DocumentManager keeps the data file paths in static state, so these tests run in one class
     /// (one after another), each with its own folder.
     /// </summary>
+    [Collection("DocumentManager file paths")]
     public class DocumentManagerTests : IDisposable
     {
         private readonly string dir = Path.Combine(Path.GetTempPath(), "dm-" + Path.GetRandomFileName());

@@ -25,9 +25,15 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation
 {
     public static class PresentationUtility
     {
-        private static Dictionary<string, BitmapImage> wallImages = new Dictionary<string, BitmapImage>();
-        private static Dictionary<string, BitmapImage> materialIcons = new Dictionary<string, BitmapImage>();
-        private static Dictionary<string, BitmapImage> size16x16Icons = new Dictionary<string, BitmapImage>();
+        // The image caches sit in a nested class, so this class loads without WPF (its text and
+        // grid-free helpers are used by page data and imports).
+        private static Dictionary<string, BitmapImage> wallImages => ImageCache.WallImages;
+        private static Dictionary<string, BitmapImage> materialIcons => ImageCache.MaterialIcons;
+        private static Dictionary<string, BitmapImage> size16x16Icons => ImageCache.Size16x16Icons;
+        private static class ImageCache
+        {
+            internal static readonly Dictionary<string, BitmapImage> WallImages = new Dictionary<string, BitmapImage>(), MaterialIcons = new Dictionary<string, BitmapImage>(), Size16x16Icons = new Dictionary<string, BitmapImage>();
+        }
 
         public enum ControlState
         {
@@ -36,7 +42,9 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation
             selectUser
         }
 
-        public static System.Windows.Application App { get; set; }
+        // Held as object for the same reason as the image caches.
+        public static System.Windows.Application App { get => (System.Windows.Application)app; set => app = value; }
+        private static object app;
 
         /// <summary>
         /// Existing bindings for the same commands are removed first, so calling this repeatedly
@@ -465,13 +473,17 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation
                     msg += Environment.NewLine + "削除する場合は行削除を行ってください。";
                 }
 
-                MessageBox.Show(msg, Constant.AppTitle, MessageBoxButton.OK, MessageBoxImage.Warning);
+                show(msg);
                 return false;
             }
             else
             {
                 return true;
             }
+
+            // The box is shown from a local function, so the check itself needs no WPF to compile
+            // (names copied into the page data pass through it).
+            void show(string text) => MessageBox.Show(text, Constant.AppTitle, MessageBoxButton.OK, MessageBoxImage.Warning);
         }
 
         /// <summary>

@@ -58,22 +58,22 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Entity
             {
                 switch (direction.GetValueOrDefault())
                 {
-                    case CommonEntity.Building.DirectionTypes.外皮N:
-                    case CommonEntity.Building.DirectionTypes.外皮NNE:
-                    case CommonEntity.Building.DirectionTypes.外皮NE:
-                    case CommonEntity.Building.DirectionTypes.外皮ENE:
-                    case CommonEntity.Building.DirectionTypes.外皮E:
-                    case CommonEntity.Building.DirectionTypes.外皮ESE:
-                    case CommonEntity.Building.DirectionTypes.外皮SE:
-                    case CommonEntity.Building.DirectionTypes.外皮SSE:
-                    case CommonEntity.Building.DirectionTypes.外皮S:
-                    case CommonEntity.Building.DirectionTypes.外皮SSW:
-                    case CommonEntity.Building.DirectionTypes.外皮SW:
-                    case CommonEntity.Building.DirectionTypes.外皮WSW:
-                    case CommonEntity.Building.DirectionTypes.外皮W:
-                    case CommonEntity.Building.DirectionTypes.外皮WNW:
-                    case CommonEntity.Building.DirectionTypes.外皮NW:
-                    case CommonEntity.Building.DirectionTypes.外皮NNW:
+                    case CommonEntity.Building.DirectionTypes.N:
+                    case CommonEntity.Building.DirectionTypes.NNE:
+                    case CommonEntity.Building.DirectionTypes.NE:
+                    case CommonEntity.Building.DirectionTypes.ENE:
+                    case CommonEntity.Building.DirectionTypes.E:
+                    case CommonEntity.Building.DirectionTypes.ESE:
+                    case CommonEntity.Building.DirectionTypes.SE:
+                    case CommonEntity.Building.DirectionTypes.SSE:
+                    case CommonEntity.Building.DirectionTypes.S:
+                    case CommonEntity.Building.DirectionTypes.SSW:
+                    case CommonEntity.Building.DirectionTypes.SW:
+                    case CommonEntity.Building.DirectionTypes.WSW:
+                    case CommonEntity.Building.DirectionTypes.W:
+                    case CommonEntity.Building.DirectionTypes.WNW:
+                    case CommonEntity.Building.DirectionTypes.NW:
+                    case CommonEntity.Building.DirectionTypes.NNW:
                         // OtherTotalDirections is a comma-separated list of direction enum
                         // integers, such as "1,5,9". Entries are compared as exact strings, so a
                         // space or a leading zero stops an entry from matching.

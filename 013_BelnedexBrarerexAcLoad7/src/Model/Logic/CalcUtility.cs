@@ -19,13 +19,14 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic
         }
 
         /// <summary>
-        /// null許容値の乗算（どちらかがnullの場合はnull）
+        /// null許容値の乗算（値がnullの場合はnull、係数がnullの場合は値のまま）
         /// </summary>
         public static decimal? MultValue(this decimal? value, decimal? factor)
         {
-            if (value == null || factor == null)
+            if (value == null)
                 return null;
-            return value.Value * factor.Value;
+            // The room coefficient is set for sensible heat only; latent heat (null factor) passes unscaled.
+            return factor == null ? value : value.Value * factor.Value;
         }
 
         /// <summary>

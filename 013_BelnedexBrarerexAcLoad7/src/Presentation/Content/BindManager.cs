@@ -66,6 +66,14 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content
             var res = base.TryLoad(documentDataPath);
             if (res)
             {
+                // 新規物件はユーザー設定とこのプログラムのバージョンから始める
+                if (string.IsNullOrEmpty(documentDataPath))
+                {
+                    CopyAlmData.CopyUserToDoc(UserData, DocData);
+                    DocData.Information.ProgramVersion = Constant.ProgramVersion;
+                }
+                // マスターデータを物件へ（保存時に除かれたマスター行も戻す）
+                CopyAlmData.CopyConstToDoc(MasterData, DocData);
                 this.SetPageData();
                 OnFileLoaded?.Invoke(documentDataPath , null);
                 // A full collection runs after each load because the page data is rebuilt in full.
@@ -516,6 +524,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content
 
             DocData.DocumentProperty = docProperty;
             DocData.Information = information;
+            DocData.Information.ProgramVersion = Constant.ProgramVersion;
             //Insert入れたら一緒にしちゃダメな箇所
             DocData.Information.Subject = System.IO.Path.GetFileNameWithoutExtension(documentDataPath);
             DocData.Glasses = glasses;

@@ -171,7 +171,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.DistrictData
         /// </summary>
         [ScriptIgnore]
         [IgnoreDataMember]
-        public AppWindowManager WM { get; set; } = AppWindowManager.Get("");
+        public AppWindowManager WM => AppWindowManager.Get("");
 
         #endregion
 

@@ -279,7 +279,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
                                                    "\"しない\""};  // 全角
 
         public BindManager BM { get; set; } = BindManager.Get("");
-        public AppWindowManager WM { get; set; } = AppWindowManager.Get("");
+        public AppWindowManager WM => AppWindowManager.Get("");
         private readonly ILogger logger = CustomLogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name);
         #endregion
 

@@ -10,7 +10,10 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Progress
     /// </summary>
     public class AnotherThreadProgress
     {
-        private ProgressWindow progressWindow;
+        // Held as object so the class loads where the window type cannot (the work and its reports
+        // need no window).
+        private ProgressWindow progressWindow { get => (ProgressWindow)progressWindowObject; set => progressWindowObject = value; }
+        private object progressWindowObject;
         private BackgroundWorker backgroundWorker;
 
         private object runWorkerAsyncArgment;

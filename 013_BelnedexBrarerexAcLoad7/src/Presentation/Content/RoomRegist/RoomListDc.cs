@@ -828,7 +828,10 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
 
             // Only rooms ticked for change are updated. Room IDs that do not exist are ignored.
-            var roomIds = roomDisplayItems.Where(x => x.IsChange).Select(x => x.RoomId).ToList();
+            // A loop, not a lambda over RoomDisplayItem: the type is nested in a window, and a cached
+            // lambda of it would make every lambda of this class need WPF to load.
+            var roomIds = new List<int>();
+            foreach (var x in roomDisplayItems) { if (x.IsChange) roomIds.Add(x.RoomId); }
 
             var rooms = RoomItemSource.Where(r => roomIds.Contains(r.ID)).ToList();
             // 室
@@ -866,7 +869,10 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             }
 
             // Both plain ceilings and concrete ceilings take the room's CeilingHeight.
-            var roomIds = roomDisplayItems.Where(x => x.IsChange).Select(x => x.RoomId).ToList();
+            // A loop, not a lambda over RoomDisplayItem: the type is nested in a window, and a cached
+            // lambda of it would make every lambda of this class need WPF to load.
+            var roomIds = new List<int>();
+            foreach (var x in roomDisplayItems) { if (x.IsChange) roomIds.Add(x.RoomId); }
 
             var rooms = RoomItemSource.Where(r => roomIds.Contains(r.ID)).ToList();
             // 室

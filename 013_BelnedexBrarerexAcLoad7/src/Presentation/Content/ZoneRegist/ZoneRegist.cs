@@ -611,7 +611,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.ZoneRegist
 		public string Note { get; set; }
 		[System.Web.Script.Serialization.ScriptIgnore]
 		[IgnoreDataMember]
-		public AppWindowManager WM { get; set; } = AppWindowManager.Get("");
+		public AppWindowManager WM => AppWindowManager.Get("");
 		/// <summary>
 		/// ゾーンによって、使わないものがある
 		/// </summary>

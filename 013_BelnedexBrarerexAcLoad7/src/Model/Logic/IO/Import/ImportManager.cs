@@ -513,9 +513,8 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Import
             {
                 if (!string.IsNullOrEmpty(errMsg))
                 {
-                    MessageBox.Show("インポート中にエラーが発生しました。処理を中断します。"
-                        + Environment.NewLine + Environment.NewLine + errMsg,
-                        Constant.AppTitle, MessageBoxButton.OK, MessageBoxImage.Error);
+                    showError("インポート中にエラーが発生しました。処理を中断します。"
+                        + Environment.NewLine + Environment.NewLine + errMsg);
                     logger.LogWarning(errMsg + " {0}", ReflectionUtility.GetCurrentMethodName());
                 }
                 else
@@ -523,6 +522,9 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Import
                     logger.LogInformation(LogUtility.GetEndLog("ImportFilePath:{0}", arg.ImportFilePath));
                 }
             }
+
+            // The box is shown from a local function, so the work compiles where WPF is absent.
+            void showError(string text) => MessageBox.Show(text, Constant.AppTitle, MessageBoxButton.OK, MessageBoxImage.Error);
         }
 
         /// <summary>
@@ -1232,10 +1234,9 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Import
                     else
                     {
                         //下位系統のある物件には、最上位系統のみの物件は取り込めない
-                        MessageBox.Show("下位系統の存在する物件に、最上位系統のみの物件を"
+                        showWarning("下位系統の存在する物件に、最上位系統のみの物件を"
                             + Environment.NewLine + "インポートすることはできません。"
-                            + Environment.NewLine + "インポートを中止します。",
-                            Constant.AppTitle, MessageBoxButton.OK, MessageBoxImage.Warning);
+                            + Environment.NewLine + "インポートを中止します。");
 
                         return false;
                     }
@@ -1283,6 +1284,9 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Import
                 }
             }
             return true;
+
+            // The box is shown from a local function, so the check compiles where WPF is absent.
+            void showWarning(string text) => MessageBox.Show(text, Constant.AppTitle, MessageBoxButton.OK, MessageBoxImage.Warning);
         }
 
         /// <summary>
@@ -1351,10 +1355,13 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Import
             // lists all of them.
             if(overItems.Count == 0) return true;
 
-            MessageBox.Show("次のデータは登録可能数をオーバーします。" + Environment.NewLine +
+            showError("次のデータは登録可能数をオーバーします。" + Environment.NewLine +
                 String.Format("{0}", string.Join(Environment.NewLine, overItems)) + Environment.NewLine +
-                "インポートを中止します。", Constant.AppTitle, MessageBoxButton.OK, MessageBoxImage.Error);
+                "インポートを中止します。");
             return false;
+
+            // The box is shown from a local function, so the check compiles where WPF is absent.
+            void showError(string text) => MessageBox.Show(text, Constant.AppTitle, MessageBoxButton.OK, MessageBoxImage.Error);
         }
 
         /// <summary>
@@ -1560,7 +1567,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Import
         {
             if (impZones.Count > 0)
             {
-                ZoneRegist.CopyDocData(impZones);
+                ZoneRegist.CopyDocData(impZones, false);
             }
             impZones = null;
         }
