@@ -9,9 +9,10 @@ using Xunit;
 namespace Brarerex.Tests.Calc
 {
     /// <summary>
-    /// A new document: DocumentManager.TryLoad("") on the shipped master file, then the model's copy
-    /// of the master into the document (CopyAlmData.CopyConstToDoc). DocumentManager keeps the file
-    /// paths in static state; tests that set them must not run alongside each other.
+    /// A new document (File > New): BindManager.TryLoad("") on the shipped master file, which copies
+    /// the master into the document (CopyAlmData.CopyConstToDoc) before it builds the page data.
+    /// DocumentManager keeps the file paths in static state; tests that set them must not run
+    /// alongside each other.
     /// </summary>
     [Collection("DocumentManager file paths")]
     public class NewDocumentTests : IDisposable
@@ -32,14 +33,17 @@ namespace Brarerex.Tests.Calc
             string master = Path.Combine(dir, "AlmConstantData.json");
             File.Copy(LoadCalcTests.MasterPath(), master);
             DocumentManager.SetFilePaths(master, Path.Combine(dir, "AlmVariableData.json"), Path.Combine(dir, "AlmSettings.json"));
-            var dm = new DocumentManager("newdoc");
+            // as App() sets it at start (the page data's icons are found under it)
+            Belnedex.Brarerex.AcLoad7.Common.Constant.AppUri = new Uri(AppDomain.CurrentDomain.BaseDirectory);
+            var dm = new Belnedex.Brarerex.AcLoad7.Presentation.Content.BindManager("");
             Assert.True(dm.TryLoad(""));
             Assert.Null(dm.FilePath);
             AlmMaster m = dm.MasterData;
             AlmDocument doc = dm.DocData;
             Assert.Equal(2, m.DesignDistricts.Count);
-
-            CopyAlmData.CopyConstToDoc(m, doc);
+            Assert.True(doc.IsExistProgramVersion());
+            Assert.Equal(1, doc.DesignDistrict.ID);
+            Assert.Equal("建物集計", doc.Zones[0].Name);
 
             // district tables: those of the first master district (東京, ID 1)
             Assert.Equal("東京", doc.OutdoorCondition.Name);
