@@ -162,15 +162,15 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
 
             // Visibility is recomputed for all twelve columns from RoofType on every call. Columns
             // that do not apply are hidden rather than removed, so the column indexes stay fixed.
-            grd.Columns[(int)colItem.bd1].Visible = Constant.WindowRoofIsSize(this.RoofType, WindowRoofSizeType.bd2);
+            grd.Columns[(int)colItem.bd1].Visible = Constant.WindowRoofIsSize(this.RoofType, WindowRoofSizeType.bd1);
             grd.Columns[(int)colItem.b].Visible = Constant.WindowRoofIsSize(this.RoofType, WindowRoofSizeType.b);
-            grd.Columns[(int)colItem.bd2].Visible = Constant.WindowRoofIsSize(this.RoofType, WindowRoofSizeType.bd1);
+            grd.Columns[(int)colItem.bd2].Visible = Constant.WindowRoofIsSize(this.RoofType, WindowRoofSizeType.bd2);
             grd.Columns[(int)colItem.H].Visible = Constant.WindowRoofIsSize(this.RoofType, WindowRoofSizeType.H);
-            grd.Columns[(int)colItem.hd].Visible = Constant.WindowRoofIsSize(this.RoofType, WindowRoofSizeType.h2);
-            grd.Columns[(int)colItem.h2].Visible = Constant.WindowRoofIsSize(this.RoofType, WindowRoofSizeType.hd);
-            grd.Columns[(int)colItem.v1].Visible = Constant.WindowRoofIsSize(this.RoofType, WindowRoofSizeType.w);
+            grd.Columns[(int)colItem.hd].Visible = Constant.WindowRoofIsSize(this.RoofType, WindowRoofSizeType.hd);
+            grd.Columns[(int)colItem.h2].Visible = Constant.WindowRoofIsSize(this.RoofType, WindowRoofSizeType.h2);
+            grd.Columns[(int)colItem.v1].Visible = Constant.WindowRoofIsSize(this.RoofType, WindowRoofSizeType.v1);
             grd.Columns[(int)colItem.v2].Visible = Constant.WindowRoofIsSize(this.RoofType, WindowRoofSizeType.v2);
-            grd.Columns[(int)colItem.w].Visible = Constant.WindowRoofIsSize(this.RoofType, WindowRoofSizeType.v1);
+            grd.Columns[(int)colItem.w].Visible = Constant.WindowRoofIsSize(this.RoofType, WindowRoofSizeType.w);
             grd.Columns[(int)colItem.wL].Visible = Constant.WindowRoofIsSize(this.RoofType, WindowRoofSizeType.wLouver);
             grd.Columns[(int)colItem.dL].Visible = Constant.WindowRoofIsSize(this.RoofType, WindowRoofSizeType.dLouver);
             grd.Columns[(int)colItem.lL].Visible = Constant.WindowRoofIsSize(this.RoofType, WindowRoofSizeType.lLouver);
