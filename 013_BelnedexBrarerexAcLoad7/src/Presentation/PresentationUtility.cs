@@ -238,7 +238,8 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation
         /// <summary>
         /// A Style in a resource dictionary can be sealed once it is used, so each style is rebuilt
         /// as a new Style that copies the old setters and triggers, and then overrides the
-        /// user-configured colours.
+        /// user-configured colours. A base style that the dictionary does not hold (no page or
+        /// window defines one) is skipped, so the new style carries the user colours alone.
         /// </summary>
         public static void SetC1FlexGridStyle(ResourceDictionary resourceDirectory)
         {
@@ -249,12 +250,12 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation
             // C1FlexGrid
             Style c1FlexGridStyle = new Style(typeof(C1FlexGrid));
 
-            commonStyle.Setters.ToList().ForEach((s) =>
+            commonStyle?.Setters.ToList().ForEach((s) =>
             {
                 c1FlexGridStyle.Setters.Add(s);
             });
 
-            commonStyle.Triggers.ToList().ForEach((s) =>
+            commonStyle?.Triggers.ToList().ForEach((s) =>
             {
                 c1FlexGridStyle.Triggers.Add(s);
             });
@@ -280,12 +281,12 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation
             Style commonStyle2 = resourceDirectory[Constant.StackPanelHeaderAppStyle] as Style;
             Style stackPanelStyle = new Style(typeof(StackPanel));
 
-            commonStyle2.Setters.ToList().ForEach((s) =>
+            commonStyle2?.Setters.ToList().ForEach((s) =>
             {
                 stackPanelStyle.Setters.Add(s);
             });
 
-            commonStyle2.Triggers.ToList().ForEach((s) =>
+            commonStyle2?.Triggers.ToList().ForEach((s) =>
             {
                 stackPanelStyle.Triggers.Add(s);
             });
@@ -299,12 +300,12 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation
             Style commonStyle3 = resourceDirectory[Constant.TextBlockHeaderAppStyle] as Style;
             Style textBlockStyle = new Style(typeof(TextBlock));
 
-            commonStyle3.Setters.ToList().ForEach((s) =>
+            commonStyle3?.Setters.ToList().ForEach((s) =>
             {
                 textBlockStyle.Setters.Add(s);
             });
 
-            commonStyle3.Triggers.ToList().ForEach((s) =>
+            commonStyle3?.Triggers.ToList().ForEach((s) =>
             {
                 textBlockStyle.Triggers.Add(s);
             });
@@ -318,12 +319,12 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation
             Style commonStyle4 = resourceDirectory[Constant.BorderHeaderAppStyle] as Style;
             Style borderStyle = new Style(typeof(Border));
 
-            commonStyle4.Setters.ToList().ForEach((s) =>
+            commonStyle4?.Setters.ToList().ForEach((s) =>
             {
                 borderStyle.Setters.Add(s);
             });
 
-            commonStyle4.Triggers.ToList().ForEach((s) =>
+            commonStyle4?.Triggers.ToList().ForEach((s) =>
             {
                 borderStyle.Triggers.Add(s);
             });
