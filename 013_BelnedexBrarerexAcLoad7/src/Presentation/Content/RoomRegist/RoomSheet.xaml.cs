@@ -128,8 +128,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             方位係数_日影,
             /// <summary>
             /// Explicit value. 方位係数_日影 is 69, so the direction columns without members run from 70
-            /// to 85. The header's direction loop and this range must both span 18 columns, 69 to
-            /// 86.
+            /// to 85. The header's direction loops take 日影 to NNW, 18 columns, 69 to 86.
             /// </summary>
             方位係数_NNW = 86,
             /// <summary>
@@ -1458,9 +1457,8 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
 
             header[row, col++] = "24時間空調";
             cnt = col;
-            // Eighteen direction columns (69 to 86). Rows 2 to 4 fill this span from the
-            // DirectionTypes enum, which must therefore yield 18 values to keep later headers
-            // aligned.
+            // Eighteen direction columns (69 to 86). Rows 2 to 4 fill this span with the
+            // DirectionTypes 日影 to NNW.
             for (; col < cnt + 18; col++) { header[row, col] = "方位係数"; }
             cnt = col;
             for (; col < cnt + 5; col++) { header[row, col] = "内部発熱"; }
@@ -1545,10 +1543,10 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             header[row, col++] = "補正係数" + Environment.NewLine + "Kc";
             header[row, col++] = "計算";
 
-            // The direction names follow the enum order. A change to DirectionTypes shifts every
-            // later header.
+            // The direction names follow the enum order, 日影 to NNW: the 18 direction columns.
             foreach (DirectionTypes dir in Enum.GetValues(typeof(DirectionTypes)))
             {
+                if (dir < DirectionTypes.日影 || dir > DirectionTypes.NNW) continue;
                 header[row, col++] = Constant.DirectionTypeName(dir);
             }
             header[row, col++] = "計算";
@@ -1647,6 +1645,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
 
             foreach (DirectionTypes dir in Enum.GetValues(typeof(DirectionTypes)))
             {
+                if (dir < DirectionTypes.日影 || dir > DirectionTypes.NNW) continue;
                 header[row, col++] = Constant.DirectionTypeName(dir);
             }
             header[row, col++] = "計算";
@@ -1745,6 +1744,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
 
             foreach (DirectionTypes dir in Enum.GetValues(typeof(DirectionTypes)))
             {
+                if (dir < DirectionTypes.日影 || dir > DirectionTypes.NNW) continue;
                 header[row, col++] = Constant.DirectionTypeName(dir);
             }
             header[row, col++] = "計算";
