@@ -237,6 +237,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                 if (Equals(base.Width, value)) return;
                 base.Width = value;
                 NotifyPropertyChanged();
+                if (RoomRegist.DoCheck) recalcArea();
             }
         }
 
@@ -248,6 +249,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                 if (Equals(base.Height, value)) return;
                 base.Height = value;
                 NotifyPropertyChanged();
+                if (RoomRegist.DoCheck) recalcArea();
             }
         }
 
@@ -259,6 +261,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                 if (Equals(base.Area, value)) return;
                 base.Area = value;
                 NotifyPropertyChanged();
+                if (RoomRegist.DoCheck) recalcTotal();
             }
         }
 
@@ -270,6 +273,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                 if (Equals(base.GlassArea, value)) return;
                 base.GlassArea = value;
                 NotifyPropertyChanged();
+                if (RoomRegist.DoCheck) recalcTotal();
             }
         }
 
@@ -425,6 +429,27 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                 base.WinterAirVolume = value;
                 NotifyPropertyChanged();
             }
+        }
+
+        #endregion
+
+        #region 再計算
+
+        /// <summary>
+        /// 面積 = 幅 × 高さ（どちらかが未入力なら面積はそのまま）
+        /// </summary>
+        private void recalcArea()
+        {
+            if (Width.HasValue && Height.HasValue)
+                Area = PresentationUtility.ValidateDecimal(Width.Value * Height.Value, 0.0m, 9999.9m, 1);
+        }
+
+        /// <summary>
+        /// 合計 = 面積 − 差し引く窓面積（マイナスなら0）
+        /// </summary>
+        private void recalcTotal()
+        {
+            Total = Math.Max((Area ?? 0.0m) - (GlassArea ?? 0.0m), 0.0m);
         }
 
         #endregion
