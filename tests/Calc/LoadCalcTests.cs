@@ -6,6 +6,7 @@ using Belnedex.Brarerex.AcLoad7.Model;
 using Belnedex.Brarerex.AcLoad7.Model.Entity;
 using Belnedex.Brarerex.AcLoad7.Model.Logic.Calc;
 using Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue;
+using StructureDc = Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist.StructureDc;
 using Belnedex.CommonEntity;
 using Xunit;
 using static Belnedex.CommonEntity.Building;
@@ -112,6 +113,23 @@ namespace Brarerex.Tests.Calc
 
         private static decimal?[] summer(KeepDecimalValueByTime v) => new[] { v.At09, v.At12, v.At14, v.At16 };
 
+        /// <summary>
+        /// Puts in place of row <paramref name="id"/> a structure row entered as the room page enters one
+        /// (direction, symbol, width, height); BindManager.SetDocData hands such rows to the calculation.
+        /// </summary>
+        private static StructureDc entered(AlmDocument doc, int id, decimal width, decimal height)
+        {
+            var old = doc.RoomStructures.Single(x => x.ID == id);
+            var row = new StructureDc(old.RoomID) { ID = id, ViewOrder = old.ViewOrder, IsEnabled = true, Direction = old.Direction,
+                StructureType = old.StructureType, StructureID = old.StructureID, WindowRoofID = old.WindowRoofID, Structure = old.Structure };
+            row.Width = width;
+            row.Height = height;
+            doc.RoomStructures[doc.RoomStructures.IndexOf(old)] = row;
+            var parts = doc.Rooms.Single().RoomStructures;
+            parts[parts.IndexOf(old)] = row;
+            return row;
+        }
+
         [Fact]
         public void RoomAndZoneLoadsMatchTheHandCalculation()
         {
@@ -187,6 +205,32 @@ namespace Brarerex.Tests.Calc
                 Assert.Equal(13398.2m, z.LoadTotal.Total.WinterTH);
             }
             Assert.Equal(new[] { 1, 2 }, doc.ZoneLoads.Select(x => x.ID));
+        }
+
+        /// <summary>
+        /// Areas entered on the room page: width × height is the area, the area less the deducted glass
+        /// area is the total that the load is computed from.
+        /// </summary>
+        [Fact]
+        public void StructureAreasEnteredOnTheRoomPageReachTheLoad()
+        {
+            var doc = document();
+            // S wall 4 × 7 less the S window's 8 m² = 20, S glass 2 × 4 = 8: the rows of the hand calculation
+            var wall = entered(doc, 1, 4, 7);
+            wall.GlassArea = 8;
+            var glass = entered(doc, 2, 2, 4);
+            Assert.Equal(new decimal?[] { 28, 20, 8, 8 }, new[] { wall.Area, wall.Total, glass.Area, glass.Total });
+            calc(doc);
+            Assert.Equal(new decimal?[] { 275, 406, 671, 806 }, summer(doc.RoomLoads.Single().LoadTotal.StructureLoad[0].LoadValue.SummerSH));
+            Assert.Equal(new decimal?[] { 247, 291, 309, 291 }, summer(doc.RoomLoads.Single().LoadTotal.StructureLoad[1].LoadValue.SummerSH));
+
+            // the glass area changed to 16: KA 4.6 × 16 = 73.6 → 494.592, 581.44, 618.24, 581.44; the solar load doubles
+            glass.Area = 16;
+            Assert.Equal(16m, glass.Total);
+            calc(doc);
+            var t = doc.RoomLoads.Single().LoadTotal;
+            Assert.Equal(new decimal?[] { 495, 581, 618, 581 }, summer(t.StructureLoad[1].LoadValue.SummerSH));
+            Assert.Equal(new decimal?[] { 1376, 1472, 1152, 1072 }, summer(t.GlassSurfaceLoad[0].LoadValue.SummerSH));
         }
 
         /// <summary>South glass at 12時 (IG 231 above the 150 threshold, IGs 95), 8 m².</summary>
