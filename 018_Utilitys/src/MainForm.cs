@@ -115,6 +115,7 @@ public class MainForm : Form
         _closeButton.Text = "閉じる";
         _closeButton.TabIndex = 6;
         _closeButton.DialogResult = DialogResult.Cancel;
+        _closeButton.Click += new EventHandler(closeButton_Click);
 
         AcceptButton = _registButton;
         CancelButton = _closeButton;
@@ -242,6 +243,12 @@ public class MainForm : Form
         {
             Close();
         }
+    }
+
+    // 閉じる (Esc も): the form runs modeless, so DialogResult alone does not close it
+    private void closeButton_Click(object sender, EventArgs e)
+    {
+        Close();
     }
 
     private void unregistButton_Click(object sender, EventArgs e)

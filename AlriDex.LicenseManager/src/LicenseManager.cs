@@ -54,11 +54,6 @@ namespace AlriDex.Common
 
         private const string softwareRegistryName = "Software";
         private const string licenseRegistryKeyName = "License";
-
-        // 前回認証の記録 (HKCU): the contract end the server last answered, and for which key.
-        private const string contractProductKeyRegistryName = "ContractProductKey";
-        private const string contractEndDateRegistryName = "ContractEndDate";
-        private const string contractEndDateFormat = "yyyyMMdd";
         #endregion
 
         #region メンバ
@@ -151,7 +146,7 @@ namespace AlriDex.Common
         }
 
         /// <summary>
-        /// 認証済みか (by the server, or provisionally while it cannot be reached)
+        /// 認証済みか (by the server, in this run)
         /// </summary>
         public bool IsLicense
         {
@@ -159,7 +154,8 @@ namespace AlriDex.Common
         }
 
         /// <summary>
-        /// 認証サーバー接続障害による仮認証中か
+        /// 認証サーバー接続障害による仮認証中か. This client grants no provisional licence, so it
+        /// stays false.
         /// </summary>
         public bool IsServerConnectionDisorderMode
         {
@@ -214,9 +210,9 @@ namespace AlriDex.Common
         }
 
         /// <summary>
-        /// ライセンス認証. The server decides. Only when it cannot be reached (network trouble or
-        /// server down) does the contract end it last confirmed for this key keep the licence
-        /// provisionally, until that end. Start-up and after-save activation work alike.
+        /// ライセンス認証. The server decides: when it refuses or cannot be reached (network
+        /// trouble or server down), there is no licence. Start-up and after-save activation work
+        /// alike.
         /// </summary>
         public void TryActivate(ActivatePointTypes activatePoint)
         {
@@ -228,37 +224,13 @@ namespace AlriDex.Common
             {
                 activateCode = args.ActivateCode;
                 isLicense = true;
-                isServerConnectionDisorderMode = false;
                 contractRemainderDays = productManage.DaysLeftOfContract;
-                saveContractEnd(contractRemainderDays >= 0 ? DateTime.Today.AddDays(contractRemainderDays) : (DateTime?)null);
                 return;
             }
 
             activateCode = "";
-            DateTime? contractEnd = null;
-            if (productManage.JustCauseType == ProductManage.JustCauseTypes.NetworkTrouble
-                || productManage.JustCauseType == ProductManage.JustCauseTypes.ServerDown)
-            {
-                contractEnd = loadContractEnd();
-            }
-            else
-            {
-                // The server (or the key check) refused: no provisional licence afterwards.
-                saveContractEnd(null);
-            }
-
-            if (contractEnd.HasValue && contractEnd.Value >= DateTime.Today)
-            {
-                isLicense = true;
-                isServerConnectionDisorderMode = true;
-                contractRemainderDays = (contractEnd.Value - DateTime.Today).Days;
-            }
-            else
-            {
-                isLicense = false;
-                isServerConnectionDisorderMode = false;
-                contractRemainderDays = -1;
-            }
+            isLicense = false;
+            contractRemainderDays = -1;
         }
 
         /// <summary>
@@ -340,41 +312,6 @@ namespace AlriDex.Common
         {
             object value = Registry.GetValue(licenseRegKey, valueName, 0);
             return value is int ? (int)value : 0;
-        }
-
-        private DateTime? loadContractEnd()
-        {
-            string key = GetAppRegistryKeyName(Registry.CurrentUser);
-            string endText = Registry.GetValue(key, contractEndDateRegistryName, null) as string;
-            string endKey = Registry.GetValue(key, contractProductKeyRegistryName, null) as string;
-            DateTime end;
-            if (endKey != productKey || endText == null
-                || !DateTime.TryParseExact(endText, contractEndDateFormat, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out end))
-            {
-                return null;
-            }
-            return end;
-        }
-
-        /// <summary>
-        /// Records (or, with null, forgets) the contract end the server confirmed for this key.
-        /// </summary>
-        private void saveContractEnd(DateTime? end)
-        {
-            if (!end.HasValue && loadContractEnd() == null)
-            {
-                return;
-            }
-            string key = GetAppRegistryKeyName(Registry.CurrentUser);
-            try
-            {
-                Registry.SetValue(key, contractProductKeyRegistryName, end.HasValue ? productKey : "");
-                Registry.SetValue(key, contractEndDateRegistryName, end.HasValue ? end.Value.ToString(contractEndDateFormat, System.Globalization.CultureInfo.InvariantCulture) : "");
-            }
-            catch (Exception)
-            {
-                // ユーザーアクセスが無い場合は更新に失敗する
-            }
         }
 
         private static string GetSetting(string name)

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Windows;
 using AlriDex.Common.Logging;
 using AlriDex.Common.Logging.Microsoft.Extensions.Logging;
 using Belnedex.Brarerex.AcLoad7.Model;
@@ -64,6 +65,16 @@ namespace AlriDex.WPF
         {
             this.Id = id;
             documentManagers[id ?? ""] = this;
+            // 設定は物件の読込より前から使う(読込前にウィンドウを閉じる時の保存など)
+            try
+            {
+                this.Settings = loadDataFile<AlmSettings>(SettingsFilePath);
+            }
+            catch (Exception ex)
+            {
+                logger.LogError(ex, "Settings:{0}", SettingsFilePath);
+            }
+            this.Settings = this.Settings ?? new AlmSettings();
         }
 
         /// <summary>
@@ -139,10 +150,6 @@ namespace AlriDex.WPF
                 {
                     this.LoadUserData();
                 }
-                if (this.Settings == null)
-                {
-                    this.Settings = loadDataFile<AlmSettings>(SettingsFilePath) ?? new AlmSettings();
-                }
 
                 AlmDocument doc;
                 if (string.IsNullOrEmpty(documentDataPath))
@@ -165,6 +172,7 @@ namespace AlriDex.WPF
             catch (Exception ex)
             {
                 logger.LogError(ex, "TryLoad:{0}", documentDataPath);
+                showFileError(string.IsNullOrEmpty(documentDataPath) ? "データを読み込めませんでした。" : "'" + documentDataPath + "' を開けませんでした。", ex);
                 return false;
             }
         }
@@ -211,6 +219,7 @@ namespace AlriDex.WPF
             catch (Exception ex)
             {
                 logger.LogError(ex, "TrySave:{0}", path);
+                showFileError("'" + path + "' に保存できませんでした。", ex);
                 return false;
             }
             finally
@@ -336,6 +345,14 @@ namespace AlriDex.WPF
                 this.LockResult = DocumentModel.LockFileResult.Busy;
                 this.IsReadonly = true;
             }
+        }
+
+        /// <summary>
+        /// 物件ファイルの読込・保存の失敗を、ファイルと原因とともに表示する
+        /// </summary>
+        private static void showFileError(string message, Exception ex)
+        {
+            MessageBox.Show(message + "\r\n" + ex.Message, Assembly.GetEntryAssembly()?.GetCustomAttribute<AssemblyProductAttribute>()?.Product, MessageBoxButton.OK, MessageBoxImage.Hand);
         }
 
         /// <summary>

@@ -40,7 +40,7 @@ namespace SupportInfo
 
             IWin32Window owner = info.WindowHandle == IntPtr.Zero ? null : new OwnerWindow(info.WindowHandle);
             DialogResult result = MessageBox.Show(owner,
-                "エラーが発生しました。サポート用の情報を次のファイルに保存しました。" + Environment.NewLine + zipPath + Environment.NewLine + Environment.NewLine +
+                (info.Exception == null ? "" : "エラーが発生しました。") + "サポート用の情報を次のファイルに保存しました。" + Environment.NewLine + zipPath + Environment.NewLine + Environment.NewLine +
                 "このファイルをサポート窓口へお送りください。保存先のフォルダを開きますか？",
                 info.Name, MessageBoxButtons.YesNo, MessageBoxIcon.Information);
             if (result == DialogResult.Yes)

@@ -87,11 +87,24 @@ namespace Brarerex.Tests.Framework
             Assert.Equal(DocumentModel.LockFileResult.Busy, other.LockResult);
         }
 
+        /// <summary>
+        /// A failed save or load tells the user (a WPF message box with the file and the cause); Mono
+        /// has no WPF, so here reaching that box fails to load PresentationFramework.
+        /// </summary>
         [Fact]
-        public void LoadFailsWithoutMasterFile()
+        public void FailedSaveAndLoadReachTheMessageBox()
         {
+            saveNewDocument("物件C");
+            string held = Path.Combine(dir, "held.issal7");
+            using (new FileStream(held, FileMode.Create, FileAccess.ReadWrite, FileShare.None))
+            {
+                var save = Assert.Throws<FileNotFoundException>(() => DocumentManager.Get("a").TrySave(held));
+                Assert.StartsWith("PresentationFramework", save.FileName);
+            }
+
             File.Delete(DocumentManager.MasterFilePath);
-            Assert.False(new DocumentManager("a").TryLoad(""));
+            var load = Assert.Throws<FileNotFoundException>(() => new DocumentManager("b").TryLoad(""));
+            Assert.StartsWith("PresentationFramework", load.FileName);
         }
     }
 }

@@ -10,8 +10,7 @@ namespace Brarerex.Tests.Licensing
     public class LicenseManagerTests : IDisposable
     {
         private const string Company = "BrarerexLicensingTests";
-        // The licence values, here in HKCU; LicenseManager records the contract end the server
-        // last confirmed under the same path in HKCU.
+        // The licence values, here in HKCU.
         private const string LicenseRegKey = @"HKEY_CURRENT_USER\Software\" + Company + @"\BrarerexAL\7\License";
 
         public void Dispose()
@@ -39,12 +38,9 @@ namespace Brarerex.Tests.Licensing
         [Fact]
         public void StartupActivationAgainstTheLicenceServerStandInIsRefused()
         {
-            // No valid key can be had, so the one registered is not one; an earlier recorded
-            // contract end must not turn the refusal into a provisional licence.
+            // No valid key can be had, so the one registered is not one.
             Registry.SetValue(LicenseRegKey, "ProductKey", "NOT-A-PRODUCT-KEY");
             Registry.SetValue(LicenseRegKey, "LicenseType", "Online");
-            Registry.SetValue(LicenseRegKey, "ContractProductKey", "NOT-A-PRODUCT-KEY");
-            Registry.SetValue(LicenseRegKey, "ContractEndDate", DateTime.Today.AddDays(30).ToString("yyyyMMdd"));
 
             string prefix = "http://127.0.0.1:" + FreePort() + "/";
             using (var server = new Stubs.LicenseServer(prefix))
@@ -58,6 +54,24 @@ namespace Brarerex.Tests.Licensing
                 Assert.False(manager.IsServerConnectionDisorderMode);
                 Assert.Equal(-1, manager.ContractRemainderDays);
             }
+        }
+
+        [Fact]
+        public void RecordedFarOffContractEndWithTheServerUnreachableGivesNoLicence()
+        {
+            // Registry values a user can write (a contract end and its key, where an earlier client
+            // recorded them) are no activation; nothing listens on the server's port.
+            Registry.SetValue(LicenseRegKey, "ProductKey", "NOT-A-PRODUCT-KEY");
+            Registry.SetValue(LicenseRegKey, "LicenseType", "Online");
+            Registry.SetValue(LicenseRegKey, "ContractProductKey", "NOT-A-PRODUCT-KEY");
+            Registry.SetValue(LicenseRegKey, "ContractEndDate", DateTime.Today.AddYears(10).ToString("yyyyMMdd"));
+            LicenseManager manager = CreateAsTheProgramDoes("http://127.0.0.1:" + FreePort() + "/activation/type3/");
+
+            manager.TryActivate(LicenseManager.ActivatePointTypes.起動時);
+
+            Assert.False(manager.IsLicense);
+            Assert.False(manager.IsServerConnectionDisorderMode);
+            Assert.Equal(-1, manager.ContractRemainderDays);
         }
 
         [Fact]

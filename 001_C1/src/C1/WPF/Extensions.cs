@@ -20,7 +20,7 @@ namespace C1.WPF
     /// <summary>
     /// Extension methods.
     /// </summary>
-    public static class Extensions
+    public static partial class Extensions
     {
         /// <summary>
         /// Finds the parent of the specified type.

@@ -22,11 +22,12 @@ namespace Belnedex.Brarerex.AcLoad7.Main
     /// </summary>
     private void RibbonMenu_Loaded(object sender, RoutedEventArgs e)
     {
-      // The settings are loaded by FileLoad in the MainWindow constructor, before the window loads.
+      // The settings are loaded when the MainWindow creates its BindManager, before the window loads.
       var bm = BindManager.Get("");
       if (bm != null && bm.Settings != null)
       {
         this.chkBulkChange.IsChecked = bm.Settings.SettingInfo.IsBulkChangeStructure;
+        this.chkCheckVersion.IsChecked = bm.Settings.SettingInfo.IsStartingUpdateCheck;
       }
     }
 
