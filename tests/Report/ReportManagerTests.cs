@@ -33,6 +33,9 @@ namespace Brarerex.Tests.Report
     {
         private readonly string _dir = Path.Combine(Path.GetTempPath(), "treport-" + Path.GetRandomFileName());
         private readonly string _template = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Alm PrintBook.xlsx");
+        // each written sheet's template sheet and the page orientation its sheet class laid it out in
+        private readonly Dictionary<string, string> _templateSheet = new Dictionary<string, string>();
+        private readonly Dictionary<string, ExSheet.PageOrientations> _orientation = new Dictionary<string, ExSheet.PageOrientations>();
 
         public ReportManagerTests()
         {
@@ -124,6 +127,7 @@ namespace Brarerex.Tests.Report
                 foreach (string name in sheet.sheetNames)
                 {
                     pageCounts[name] = book.ExBook.Sheets.First(x => x.Text == name).PageCount;
+                    _templateSheet[name] = sheet.SheetName;
                 }
                 if (sheet.sheetNames.Count == 0)
                 {
@@ -139,6 +143,7 @@ namespace Brarerex.Tests.Report
                     continue;
                 }
                 headerAndMargin.Invoke(null, new object[] { book.ExBook.Sheets[i] });
+                _orientation[book.ExBook.Sheets[i].Text] = book.ExBook.Sheets[i].PageOrientation;
             }
             book.SetActiveSheetNo(0);
             string path = Path.Combine(_dir, book.GetOutputFileName());
@@ -248,6 +253,46 @@ namespace Brarerex.Tests.Report
                 Assert.Equal("101", cell(first, "熱負荷計算書", 2).GetString());
                 Assert.Equal("110", first.Cell(cell(first, "熱負荷計算書", 2).Address.RowNumber + 9 * pageRows, cell(first, "熱負荷計算書", 2).Address.ColumnNumber).GetString());
                 Assert.Equal("111", cell(report.Worksheet("熱負荷計算書 11"), "熱負荷計算書", 2).GetString());
+            }
+        }
+
+        [Fact]
+        public void EachSheetIsOnThePaperItsClassLaysOutAndNoValueCoversACaption()
+        {
+            calculatedDocument(2);
+            var pageNumber = new PageNumber();
+            var rooms = new List<int> { 1, 2 };
+            var book = new ReportBook(_template, "負荷計算書.xlsx");
+            book.AddRange(new List<ReportSheet>
+            {
+                new ReportSheetLoadCalcList(pageNumber, false, rooms),
+                new ReportSheetAggregateList(pageNumber, false, new List<int> { 1 }),
+                new ReportSheetAngleList(pageNumber),
+                new ReportSheetTempList(pageNumber),
+                new ReportSheetRoomConditionList(pageNumber, rooms),
+                new ReportSheetRoomDraftList(pageNumber, rooms),
+                new ReportSheetRoomRegistList(pageNumber, RoomPrintFormType.計算条件, rooms),
+                new ReportSheetRoomStructureList(pageNumber, rooms),
+            });
+
+            string saved = write(book);
+
+            Assert.Contains(ExSheet.PageOrientations.Landscape, _orientation.Values);
+            Assert.Contains(ExSheet.PageOrientations.Portrait, _orientation.Values);
+            using (var template = new XLWorkbook(_template))
+            using (var report = new XLWorkbook(saved))
+            {
+                foreach (IXLWorksheet sheet in report.Worksheets)
+                {
+                    // landscape paper exactly where the sheet class rotates the margins for landscape
+                    Assert.True((sheet.PageSetup.PageOrientation == XLPageOrientation.Landscape) == (_orientation[sheet.Name] == ExSheet.PageOrientations.Landscape), sheet.Name);
+                    // the captions and labels under the title are still there on the first page
+                    foreach (IXLCell caption in template.Worksheet(_templateSheet[sheet.Name]).CellsUsed().Where(c => c.Address.RowNumber > 1 && !c.GetString().StartsWith("#")))
+                    {
+                        IXLCell written = sheet.Cell(caption.Address.RowNumber, caption.Address.ColumnNumber);
+                        Assert.True(written.GetString() == caption.GetString(), sheet.Name + "!" + caption.Address + " " + caption.GetString() + ": " + written.GetString());
+                    }
+                }
             }
         }
     }
