@@ -28,8 +28,8 @@ namespace AlriDex.WPF
         HasLoaded = 1L << 6,
         /// <summary>終了処理(起動完了)</summary>
         Finalize = 1L << 7,
-        /// <summary>メニュー処理中</summary>
-        BusyMenu = 1L << 8,
+        /// <summary>メニュー処理中(Idleと同じ)</summary>
+        BusyMenu = Idle,
         /// <summary>履歴(バックアップ)作成中</summary>
         Backuping = 1L << 9,
         /// <summary>元に戻す処理中</summary>
@@ -50,24 +50,24 @@ namespace AlriDex.WPF
         EDIT = Edit,
         /// <summary>基本設定の編集中</summary>
         BaseSetEdit = 1L << 17,
-        /// <summary>データ選択中</summary>
-        SelectData = 1L << 18,
+        /// <summary>データ選択中(Idleと同じ)</summary>
+        SelectData = Idle,
         /// <summary>選択中</summary>
         Selecting = 1L << 19,
         /// <summary>変更中</summary>
         Changing = 1L << 20,
         /// <summary>履歴の復元中</summary>
         RestoreHistory = 1L << 21,
-        /// <summary>ドキュメントファイルの追加</summary>
-        AddDocFile = 1L << 22,
-        /// <summary>入力可能</summary>
-        Inputable = 1L << 23,
+        /// <summary>ドキュメントファイルの追加(Idleと同じ)</summary>
+        AddDocFile = Idle,
+        /// <summary>入力可能(Idleと同じ)</summary>
+        Inputable = Idle,
         /// <summary>追加処理中</summary>
         Addon = 1L << 24,
         /// <summary>補助データ読込中</summary>
         SupportLoading = 1L << 25,
-        /// <summary>設計中</summary>
-        design = 1L << 26,
+        /// <summary>設計中(Idleと同じ)</summary>
+        design = Idle,
         /// <summary>一時停止</summary>
         pause = 1L << 27,
         /// <summary>メインウィンドウを開いている</summary>

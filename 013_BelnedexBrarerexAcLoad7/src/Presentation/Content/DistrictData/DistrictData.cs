@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Linq;
 using System.Runtime.Serialization;
 using Belnedex.Brarerex.AcLoad7.Common;
@@ -112,8 +113,10 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.DistrictData
     /// <summary>
     /// 設計用屋外条件の表（地域の値1行と時刻別の値）
     /// </summary>
-    public class OutdoorConditionDc
+    public class OutdoorConditionDc : INotifyPropertyChanged
     {
+        public event PropertyChangedEventHandler PropertyChanged;
+
         /// <summary>全地域の屋外条件（マスタ＋ユーザー）</summary>
         [IgnoreDataMember]
         public List<OutdoorCondition> OutdoorConditionList { get; set; } = new List<OutdoorCondition>();
@@ -126,9 +129,19 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.DistrictData
         [DataMember]
         public List<OutdoorConditionGridDc> OutdoorConditionItemsSource { get; set; } = new List<OutdoorConditionGridDc>();
 
-        /// <summary>表示中の地域の時刻別屋外条件（乾球温度・絶対湿度・相対湿度・比エンタルピー・湿球温度の5行）</summary>
+        private List<OutdoorConditionByTimeDc> outdoorConditionByTimeDcItemsSource = new List<OutdoorConditionByTimeDc>();
+
+        /// <summary>表示中の地域の時刻別屋外条件（乾球温度・絶対湿度・相対湿度・比エンタルピー・湿球温度の5行）。地域を選ぶと置き換わるので、時刻別のグリッドへ通知する</summary>
         [DataMember]
-        public List<OutdoorConditionByTimeDc> OutdoorConditionByTimeDcItemsSource { get; set; } = new List<OutdoorConditionByTimeDc>();
+        public List<OutdoorConditionByTimeDc> OutdoorConditionByTimeDcItemsSource
+        {
+            get { return outdoorConditionByTimeDcItemsSource; }
+            set
+            {
+                outdoorConditionByTimeDcItemsSource = value;
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(OutdoorConditionByTimeDcItemsSource)));
+            }
+        }
 
         /// <summary>
         /// 時刻別の値の書き込み先（表示中の地域の屋外条件）
