@@ -281,7 +281,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content
             }
 
             //足らない部分を設定
-            for (int i = intCount; i < Enum.GetNames(typeof(DirectionTypes)).Length * (Enum.GetNames(typeof(ETDWallType)).Length - 2); i++)
+            for (int i = intCount; i < PageData.DistrictData.ETDDc.EtdDcItemsSource.Count; i++)
             {
                 // Rows added beyond the document's rows inherit the district ID of the last loaded
                 // row, so the whole grid belongs to one district.

@@ -366,7 +366,8 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.DistrictData
         public List<Etd> EtdItemsSource { get; set; } = new List<Etd>();
 
         /// <summary>
-        /// 表示中の地域の値（壁タイプⅡ～Ⅵ × 方位の行。見出しは列挙子名）
+        /// 表示中の地域の値（壁タイプⅠ～Ⅵ × 方位 日影～NNW の行。見出しは列挙子名）。
+        /// 地域のETDは位置の順に写されるので、マスタの並び（壁タイプごとに方位順）と同じ行にする
         /// </summary>
         [DataMember]
         public List<EtdDc> EtdDcItemsSource { get; set; } = createRows();
@@ -376,8 +377,8 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.DistrictData
             var rows = new List<EtdDc>();
             foreach (ETDWallType wallType in Enum.GetValues(typeof(ETDWallType)))
             {
-                if (wallType == ETDWallType.Null || wallType == ETDWallType.Ⅰ) continue;
-                foreach (DirectionTypes direction in Enum.GetValues(typeof(DirectionTypes)))
+                if (wallType == ETDWallType.Null) continue;
+                for (var direction = DirectionTypes.日影; direction <= DirectionTypes.NNW; direction++)
                 {
                     rows.Add(new EtdDc()
                     {
