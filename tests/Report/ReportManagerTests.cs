@@ -57,8 +57,10 @@ namespace Brarerex.Tests.Report
         /// in zone "1F 系統", each with a south RC wall of 10 × 3.5 m holding an 8 × 1.5 m glass, lighting 20 W/m²,
         /// 0.15 people/m² and 25 m³/h of outdoor air a person; then the load calculation as
         /// BindManager.SetDocData runs it. The BindManager the sheets read holds this document.
+        /// Shaded, room 101 has that wall and glass facing N, NE, E, SE and S, each wall under eaves
+        /// "庇1" and each glass behind louver "ルーバー1".
         /// </summary>
-        private AlmDocument calculatedDocument(int roomCount = 1)
+        private AlmDocument calculatedDocument(int roomCount = 1, bool shaded = false)
         {
             DocumentManager.SetFilePaths(masterPath(), Path.Combine(_dir, "AlmVariableData.json"), Path.Combine(_dir, "AlmSettings.json"));
             var dm = new DocumentManager("treport");
@@ -71,6 +73,11 @@ namespace Brarerex.Tests.Report
             doc.BuildingInfo.Writer = "設計 太郎";
             doc.Structures.AddRange(dm.MasterData.Structures.Where(x => x.ID == 1 || x.ID == 11));
             doc.Zones.Add(new Zone { ID = 1, ViewOrder = 1, Name = "1F 系統" });
+            if (shaded)
+            {
+                doc.WindowRoofs.Add(new WindowRoof { ID = 1, ViewOrder = 1, Name = "庇1", RoofType = WindowRoofType.ひさし_左袖壁_右袖壁, Bd1 = 300, BOfSmall = 2000, Bd2 = 300, HofLarge = 1500, Hd = 200, HofSmall = 300, V1 = 500, V2 = 500, W = 600 });
+                doc.WindowRoofs.Add(new WindowRoof { ID = 2, ViewOrder = 2, Name = "ルーバー1", RoofType = WindowRoofType.ルーバー, WLouver = 100, DLouver = 300, LLouver = 200 });
+            }
             for (int id = 1; id <= roomCount; id++)
             {
                 var room = new Room
@@ -85,16 +92,16 @@ namespace Brarerex.Tests.Report
                     DirectionCoefCsv = new string(',', 38),
                 };
                 doc.Rooms.Add(room);
-                var parts = new[]
+                DirectionTypes[] directions = shaded && id == 1 ? new[] { DirectionTypes.N, DirectionTypes.NE, DirectionTypes.E, DirectionTypes.SE, DirectionTypes.S } : new[] { DirectionTypes.S };
+                var parts = directions.SelectMany((direction, i) => new[]
                 {
-                    new RoomStructure { ID = 1, ViewOrder = 1, StructureID = 11, StructureType = ComponentTypes.外壁, Width = 10, Height = 3.5m, Area = 35, GlassArea = 12, Total = 23 },
-                    new RoomStructure { ID = 2, ViewOrder = 2, StructureID = 1, StructureType = ComponentTypes.窓ガラス, Width = 8, Height = 1.5m, Area = 12, Total = 12 },
-                };
+                    new RoomStructure { ID = 2 * i + 1, ViewOrder = 2 * i + 1, StructureID = 11, StructureType = ComponentTypes.外壁, Width = 10, Height = 3.5m, Area = 35, GlassArea = 12, Total = 23, Direction = direction, WindowRoofID = shaded ? 1 : 0 },
+                    new RoomStructure { ID = 2 * i + 2, ViewOrder = 2 * i + 2, StructureID = 1, StructureType = ComponentTypes.窓ガラス, Width = 8, Height = 1.5m, Area = 12, Total = 12, Direction = direction, LouverID = shaded ? 2 : 0 },
+                });
                 foreach (RoomStructure part in parts)
                 {
                     part.RoomID = id;
                     part.IsEnabled = true;
-                    part.Direction = DirectionTypes.S;
                     part.Structure = doc.Structures.Single(x => x.ID == part.StructureID);
                     doc.RoomStructures.Add(part);
                     room.RoomStructures.Add(part);
@@ -259,12 +266,25 @@ namespace Brarerex.Tests.Report
         [Fact]
         public void EachSheetIsOnThePaperItsClassLaysOutAndNoValueCoversACaption()
         {
-            calculatedDocument(2);
+            calculatedDocument(2, true);
             var pageNumber = new PageNumber();
             var rooms = new List<int> { 1, 2 };
-            var book = new ReportBook(_template, "負荷計算書.xlsx");
+            // the shading sheets read their diagrams beside the template and SetRangeImage saves
+            // them again, which Mono's System.Drawing cannot do for a metafile: bitmaps stand in
+            string bookTemplate = Path.Combine(_dir, Path.GetFileName(_template));
+            File.Copy(_template, bookTemplate);
+            foreach (string diagram in Directory.GetFiles(Path.GetDirectoryName(_template), "*.emf"))
+            {
+                using (var bitmap = new System.Drawing.Bitmap(8, 8))
+                {
+                    bitmap.Save(Path.Combine(_dir, Path.GetFileName(diagram)), System.Drawing.Imaging.ImageFormat.Png);
+                }
+            }
+            var book = new ReportBook(bookTemplate, "負荷計算書.xlsx");
             book.AddRange(new List<ReportSheet>
             {
+                new ReportSheetSGList(pageNumber, rooms),
+                new ReportSheetSGLouverList(pageNumber, rooms),
                 new ReportSheetLoadCalcList(pageNumber, false, rooms),
                 new ReportSheetAggregateList(pageNumber, false, new List<int> { 1 }),
                 new ReportSheetAngleList(pageNumber),
@@ -282,6 +302,11 @@ namespace Brarerex.Tests.Report
             using (var template = new XLWorkbook(_template))
             using (var report = new XLWorkbook(saved))
             {
+                // the fifth direction's shading block opens the second row of blocks, one block height lower
+                foreach (var sg in new[] { ("ガラス面日射面積率(SG)の算定(ひさし)", 13), ("ガラス面日射面積率(SG)の算定(ルーバー)", 5) })
+                {
+                    Assert.Equal("S", cell(report.Worksheet(sg.Item1), sg.Item1, 2).CellBelow(sg.Item2).GetString());
+                }
                 foreach (IXLWorksheet sheet in report.Worksheets)
                 {
                     // landscape paper exactly where the sheet class rotates the margins for landscape
