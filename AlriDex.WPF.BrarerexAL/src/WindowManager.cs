@@ -48,20 +48,24 @@ namespace AlriDex.WPF
         /// </summary>
         public WindowStatus Status { get; set; } = WindowStatus.Idle;
 
+        // The window, frame and application are held as object, so the manager and its Status
+        // load where WPF is absent (the tests under Mono).
+        private object mainWindow, mainFrame, app;
+
         /// <summary>
         /// メインウィンドウ
         /// </summary>
-        public Window MainWindow { get; set; }
+        public Window MainWindow { get { return (Window)mainWindow; } set { mainWindow = value; } }
 
         /// <summary>
         /// ページを表示するフレーム
         /// </summary>
-        public Frame MainFrame { get; set; }
+        public Frame MainFrame { get { return (Frame)mainFrame; } set { mainFrame = value; } }
 
         /// <summary>
         /// アプリケーション
         /// </summary>
-        public Application App { get; set; }
+        public Application App { get { return (Application)app; } set { app = value; } }
 
         /// <summary>
         /// 通知の表示先(ステータスバー等)

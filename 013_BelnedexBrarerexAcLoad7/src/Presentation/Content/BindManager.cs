@@ -112,6 +112,9 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content
         public void SetPageData()
         {
             logger.LogInformation(LogUtility.GetStartLog());
+            // 物件データを画面データへ写す間は読込中（入力時の初期化を止める）
+            var windowManager = WindowManager.Get();
+            if (windowManager != null) windowManager.Status |= WindowStatus.DataLoadingCore;
 
             // 設計条件
             PageData.DesignCondition = new DesignCondition.DesignCondition();
@@ -490,6 +493,8 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content
             for (int i = 0; i < docRooms.Count; i ++)
             {
                 PageData.RoomRegist.Room.RoomItemSource[i].ZoneID = docRooms[i].ZoneID;
+                // 系統欄には室の系統の名称（インポートした室と同じく登録された系統から）
+                PageData.RoomRegist.Room.RoomItemSource[i].Zone = ZoneRegist.ZoneRegist.GetZone(docRooms[i].ZoneID)?.Name;
             }
 
             // 負荷計算書
@@ -497,6 +502,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content
 
             RoomListDc.CopyIndoorData();
 
+            if (windowManager != null) windowManager.Status &= ~WindowStatus.DataLoadingCore;
             logger.LogInformation(LogUtility.GetEndLog());
         }
 

@@ -319,9 +319,13 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
                     ret |= structure.GroundFloor.NameListItemSource.Exists(x => x.Name == value);
                 }
                 if (message && ret)
-                    MessageBox.Show("指定した記号は既に存在します。", Constant.AppTitle, MessageBoxButton.OK, MessageBoxImage.Warning);
+                    show("指定した記号は既に存在します。");
             }
             return ret;
+
+            // The box is shown from a local function, so the check itself needs no WPF to compile
+            // (eave symbols copied into the page data pass through it).
+            void show(string text) => MessageBox.Show(text, Constant.AppTitle, MessageBoxButton.OK, MessageBoxImage.Warning);
         }
 
         public void CopyDocData(List<StructureInfo> structures, List<StructureMaterial> materials, bool addNew = true)

@@ -765,12 +765,12 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
         #endregion
         #region methods
         /// <summary>
-        /// Skipped while the app status has DataLoadingCore, so loading a file does not reset the
-        /// loaded type and flags. Otherwise the type goes back to None with direct input off.
+        /// Skipped while the main window manager's status has DataLoadingCore (set while a document
+        /// is copied into the page data), so loading a file does not reset the loaded type and flags. Otherwise the type goes back to None with direct input off.
         /// </summary>
         private void initializeAfterNameInput()
         {
-            if (AppWindowManager.Get().Status.HasFlag(WindowStatus.DataLoadingCore))
+            if (WindowManager.Get().Status.HasFlag(WindowStatus.DataLoadingCore))
             {
                 return;
             }

@@ -938,6 +938,9 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Import
             impWindowRoofs = new List<WindowRoofSymbolNameDc>();
 
             var wrs = BM.PageData.GlassStructure.WindowRoof.NameListItemSource;
+            // 他の物件のひさしを写す間は読込中（記号の入力による形式の初期化を止める）
+            var windowManager = AlriDex.WPF.WindowManager.Get();
+            if (windowManager != null) windowManager.Status |= AlriDex.WPF.WindowStatus.DataLoadingCore;
             foreach (var impWR in impDoc.WindowRoofs)
             {
                 var newID = wrs.Find(x => x.Name == impWR.Name)?.ID;
@@ -951,6 +954,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Import
                     impWindowRoofs.Add(ReflectionUtility.CopyInstance<WindowRoofSymbolNameDc>(impWR));
                 }
             }
+            if (windowManager != null) windowManager.Status &= ~AlriDex.WPF.WindowStatus.DataLoadingCore;
 
             if (wrs.FindAll(x => x.ID > 0).Count() + impWindowRoofs.Count > Constant.MaxStructureCount)
                 overItems.Add("【ひさし】");
