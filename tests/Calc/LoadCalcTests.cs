@@ -101,7 +101,7 @@ namespace Brarerex.Tests.Calc
         }
 
         /// <summary>the calculation as BindManager.SetDocData runs it</summary>
-        private static AlmDocument calc(AlmDocument doc, AlmMaster master = null)
+        internal static AlmDocument calc(AlmDocument doc, AlmMaster master = null)
         {
             new RefreshValueClass(doc, master ?? LoadMaster()).RoomRefreshValue();
             new WindowRoofSGClass(doc).Calc();

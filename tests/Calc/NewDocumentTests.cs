@@ -3,8 +3,12 @@ using System.IO;
 using System.Linq;
 using AlriDex.WPF;
 using Belnedex.Brarerex.AcLoad7.Model;
+using Belnedex.Brarerex.AcLoad7.Model.Entity;
 using Belnedex.Brarerex.AcLoad7.Model.Logic.Calc;
+using Belnedex.Brarerex.AcLoad7.Presentation.Content;
+using AlriDex.Common;
 using Xunit;
+using static Belnedex.CommonEntity.Building;
 
 namespace Brarerex.Tests.Calc
 {
@@ -24,8 +28,7 @@ namespace Brarerex.Tests.Calc
             if (Directory.Exists(dir)) Directory.Delete(dir, true);
         }
 
-        [Fact]
-        public void NewDocumentHoldsTheFirstMasterDistrictAndTheMasterLists()
+        private BindManager newDocument()
         {
             // a copy of the shipped master file: DocumentManagerTests writes and deletes whatever
             // DocumentManager.MasterFilePath points at
@@ -35,8 +38,15 @@ namespace Brarerex.Tests.Calc
             DocumentManager.SetFilePaths(master, Path.Combine(dir, "AlmVariableData.json"), Path.Combine(dir, "AlmSettings.json"));
             // as App() sets it at start (the page data's icons are found under it)
             Belnedex.Brarerex.AcLoad7.Common.Constant.AppUri = new Uri(AppDomain.CurrentDomain.BaseDirectory);
-            var dm = new Belnedex.Brarerex.AcLoad7.Presentation.Content.BindManager("");
+            var dm = new BindManager("");
             Assert.True(dm.TryLoad(""));
+            return dm;
+        }
+
+        [Fact]
+        public void NewDocumentHoldsTheFirstMasterDistrictAndTheMasterLists()
+        {
+            var dm = newDocument();
             Assert.Null(dm.FilePath);
             AlmMaster m = dm.MasterData;
             AlmDocument doc = dm.DocData;
@@ -70,6 +80,51 @@ namespace Brarerex.Tests.Calc
             Assert.Equal(m.Glasses.Count + m.GlassesArepo.Count, doc.Glasses.Count);
             Assert.Equal(m.GlassesArepo.Last().ID, doc.Glasses.Last().ID);
             Assert.Equal(m.Materials.Count + m.MaterialsArepo.Count, doc.Materials.Count);
+        }
+
+        /// <summary>
+        /// A room typed into a blank row of the room grid gets the master's direction coefficients
+        /// with its ID, so its outer wall and glass calculate (winter Δt 22 − 1.4 = 20.6).
+        /// </summary>
+        [Fact]
+        public void RoomTypedIntoTheGridTakesTheMastersDirectionCoefficients()
+        {
+            var dm = newDocument();
+            var room = dm.PageData.RoomRegist.Room.RoomItemSource.First(x => x.ID == 0);
+            room.Name = "事務室";
+            room.ZoneID = dm.DocData.Zones.Last().ID;
+            room.Area = 50;
+            room.RoomCount = 1;
+            room.CopyIndoorCondition(dm.PageData.IndoorData.IndoorConditionItemsSource.Single(x => x.ID == 1));
+            // master structures 11 = RC150 wall (K 2.6), 4 = glass 3mm (K 6.0): S wall 20 m², N glass 4 m²
+            dm.DocData.Structures.AddRange(dm.MasterData.Structures.Where(x => x.ID == 11 || x.ID == 4));
+            var parts = room.StructureItemsSource;
+            parts[0].StructureType = ComponentTypes.外壁; parts[0].StructureID = 11; parts[0].Direction = DirectionTypes.S; parts[0].Total = 20;
+            parts[1].StructureType = ComponentTypes.窓ガラス; parts[1].StructureID = 4; parts[1].Direction = DirectionTypes.N; parts[1].Total = 4;
+
+            // the room and its parts as BindManager.SetDocData hands them to the calculation and the save
+            var saved = new Room();
+            room.OverrideProperty(saved);
+            dm.DocData.Rooms.Add(saved);
+            foreach (var part in parts.Take(2))
+            {
+                part.IsEnabled = true;
+                var savedPart = new RoomStructure();
+                part.OverrideDifferentValueProperty(savedPart);
+                savedPart.Structure = dm.DocData.Structures.Single(x => x.ID == part.StructureID);
+                dm.DocData.RoomStructures.Add(savedPart);
+                saved.RoomStructures.Add(savedPart);
+            }
+            LoadCalcTests.calc(dm.DocData, dm.MasterData);
+
+            // S wall 52 × 20.6 × 1.0 (南向外壁), N glass 24 × 20.6 × 1.1 (北・北東・北西・東・西向外壁)
+            var loads = dm.DocData.RoomLoads.Single().LoadTotal.StructureLoad;
+            Assert.Equal(new decimal?[] { 1.0m, 1.1m }, loads.Select(x => x.WinterDirectionCoef));
+            Assert.Equal(new decimal?[] { 1071, 544 }, loads.Select(x => x.LoadValue.WinterSH));
+            Assert.Equal(1.2m, saved.DirectionCoef(DirectionTypes.水平));
+            Assert.Equal(1.05m, saved.DirectionCoef(DirectionTypes.SSE));
+            Assert.Null(saved.DirectionCoef(DirectionTypes.日影));
+            dm.DocData.SaveFileForApp(Path.Combine(dir, "room.issal7"));
         }
     }
 }

@@ -165,9 +165,14 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                     if (!PresentationUtility.CheckNullName("室名", base.Name, value, true)) return;
                 }
                 base.Name = value;
-                // 室名の初回入力時にIDを採番する
+                // 室名の初回入力時にIDを採番し、方位係数をマスターから設定する
                 if (!string.IsNullOrWhiteSpace(value) && ID == 0)
+                {
                     ID = RoomRegist.GetNewRoomID();
+                    var directions = (DirectionTypes[])Enum.GetValues(typeof(DirectionTypes));
+                    for (int column = 0; column < directions.Length; column++)
+                        DirectionCoefs[column] = masterDirectionCoef(directions[column]);
+                }
                 NotifyPropertyChanged();
                 NotifyPropertyChanged(nameof(IsAirCondition));
             }
@@ -994,6 +999,28 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
         /// </summary>
         [ScriptIgnore]
         public string Hedder => Name;
+
+        /// <summary>
+        /// マスターの方位係数（区分ごと）のうち、方位に当たるもの。水平は陸屋根・最下階の床・ピロティ、
+        /// S は南向、東と西の間の南側の方位は南東・南西向、そのほかの16方位は北・北東・北西・東・西向。
+        /// 16方位でない方位（日影など）には係数なし。
+        /// </summary>
+        private static decimal? masterDirectionCoef(DirectionTypes direction)
+        {
+            DirectionCoefType type;
+            switch (direction)
+            {
+                case DirectionTypes.水平: type = DirectionCoefType.陸屋根_最下階の床_ピロティ; break;
+                case DirectionTypes.S: type = DirectionCoefType.南向外壁; break;
+                case DirectionTypes.ESE: case DirectionTypes.SE: case DirectionTypes.SSE:
+                case DirectionTypes.SSW: case DirectionTypes.SW: case DirectionTypes.WSW:
+                    type = DirectionCoefType.南東_南西向外壁; break;
+                default:
+                    if (direction < DirectionTypes.N || direction > DirectionTypes.NNW) return null;
+                    type = DirectionCoefType.北_北東_北西_東_西向外壁; break;
+            }
+            return BindManager.Get("").MasterData.DirectionCoefs.Find(x => x.ID == type)?.Value;
+        }
 
         /// <summary>
         /// DirectionCoefCsv を方位の列番号で読み書きする（CSV は最小の方位値からの位置）
