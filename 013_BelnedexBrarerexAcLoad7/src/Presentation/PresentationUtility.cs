@@ -1344,12 +1344,14 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation
         }
 
         /// <summary>
-        /// The grids in parent's visual tree named name, or, when that name belongs to another
-        /// element (a container), the grids inside it.
+        /// The grids in parent named name, or, when that name belongs to another element (a
+        /// container), the grids inside it. The logical tree, which XAML builds with the page, is
+        /// searched besides the visual tree, so a page never shown (no visual tree yet) or a tab
+        /// not selected is searched too.
         /// </summary>
         public static IEnumerable<C1FlexGrid> GetFlexGridControl(DependencyObject parent, string name)
         {
-            foreach (FrameworkElement element in FindVisualChildren<FrameworkElement>(parent).Where(x => x.Name == name).ToList())
+            foreach (FrameworkElement element in findChildren<FrameworkElement>(parent).Where(x => x.Name == name).ToList())
             {
                 if (element is C1FlexGrid grid)
                 {
@@ -1357,11 +1359,21 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation
                     continue;
                 }
 
-                foreach (C1FlexGrid inner in FindVisualChildren<C1FlexGrid>(element))
+                foreach (C1FlexGrid inner in findChildren<C1FlexGrid>(element))
                 {
                     yield return inner;
                 }
             }
+        }
+
+        /// <summary>
+        /// The visual descendants of parent that are a T, then its logical descendants not among them.
+        /// </summary>
+        private static List<T> findChildren<T>(DependencyObject parent) where T : DependencyObject
+        {
+            var found = FindVisualChildren<T>(parent).ToList();
+            parent.OperateLogicalChildren(x => { if (x is T t && !found.Contains(t)) found.Add(t); });
+            return found;
         }
     }
 }
