@@ -13,6 +13,7 @@ using Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue;
 using Belnedex.Brarerex.AcLoad7.Model.Logic.IO.CSV;
 using Belnedex.Brarerex.AcLoad7.Model.Logic.IO.TSV;
 using Belnedex.Brarerex.AcLoad7.Presentation.Content;
+using RoomDc = Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist.RoomDc;
 using Xunit;
 using static Belnedex.CommonEntity.Building;
 
@@ -56,6 +57,8 @@ namespace Brarerex.Tests.Export
             var dm = new DocumentManager("texport");
             Assert.True(dm.TryLoad(""));
             master = dm.MasterData;
+            // the master data a room typed into the room grid takes its direction coefficients from
+            new BindManager("") { MasterData = master };
             CopyAlmData.CopyConstToDoc(master, dm.DocData);
             dm.DocData.Zones.Clear();
             dm.DocData.BuildingInfo.Name = "新庁舎";
@@ -78,7 +81,7 @@ namespace Brarerex.Tests.Export
                 OutdoorAirDesignIsDirect = true, OutdoorAirDesign = 300,
                 SHLoadCorrectionCoefSummarMargin = 1.1m, SHLoadCorrectionCoefSummerFun = 1.0m, SHLoadCorrectionCoefSummarIntermittent = 1.0m,
                 SHLoadCorrectionCoefWinterMargin = 1.1m, SHLoadCorrectionCoefWinterIntermittent = 1.0m,
-                DirectionCoefCsv = new string(',', 38),
+                DirectionCoefCsv = new RoomDc { Name = name }.DirectionCoefCsv,
                 ZoneInfo = doc.ReadZone(zoneID),
             };
             doc.Rooms.Add(room);

@@ -16,6 +16,7 @@ using ClosedXML.Excel;
 using Xunit;
 using static Belnedex.CommonEntity.Building;
 using RoomRegistData = Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist.RoomRegist;
+using RoomDc = Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist.RoomDc;
 
 namespace Brarerex.Tests.Report
 {
@@ -68,6 +69,7 @@ namespace Brarerex.Tests.Report
             doc.BuildingInfo.Writer = "設計 太郎";
             doc.Structures.AddRange(dm.MasterData.Structures.Where(x => x.ID == 1 || x.ID == 11));
             doc.Zones.Add(new Zone { ID = 1, ViewOrder = 1, Name = "1F 系統" });
+            var bm = new BindManager("") { DocData = doc, MasterData = dm.MasterData, UserData = dm.UserData, Settings = dm.Settings };
             for (int id = 1; id <= roomCount; id++)
             {
                 var room = new Room
@@ -79,7 +81,8 @@ namespace Brarerex.Tests.Report
                     LightingLoadPowerConsumptionPerSquareMeter = 20, HumanLoadPeopleDensity = 0.15m, HumanLoadSH = 62, HumanLoadLH = 57, OutdoorAirPerPpeople = 25,
                     SHLoadCorrectionCoefSummarMargin = 1.1m, SHLoadCorrectionCoefSummerFun = 1.0m, SHLoadCorrectionCoefSummarIntermittent = 1.0m,
                     SHLoadCorrectionCoefWinterMargin = 1.1m, SHLoadCorrectionCoefWinterIntermittent = 1.0m,
-                    DirectionCoefCsv = new string(',', 38),
+                    // as the room grid gives a room whose name is entered: the master's direction coefficients
+                    DirectionCoefCsv = new RoomDc { Name = "事務室" }.DirectionCoefCsv,
                 };
                 doc.Rooms.Add(room);
                 var parts = new[]
@@ -103,7 +106,6 @@ namespace Brarerex.Tests.Report
             new LoadValuesAtRoomClass(doc, ETDRoomTempType.室温26).Calc();
             new LoadValuesAtZoneClass(doc).Calc();
 
-            var bm = new BindManager("") { DocData = doc, MasterData = dm.MasterData, UserData = dm.UserData, Settings = dm.Settings };
             bm.PageData.RoomRegist = new RoomRegistData();
             return doc;
         }
