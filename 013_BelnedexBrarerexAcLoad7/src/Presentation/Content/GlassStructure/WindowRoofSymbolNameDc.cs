@@ -766,7 +766,8 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
         #region methods
         /// <summary>
         /// Skipped while the main window manager's status has DataLoadingCore (set while a document
-        /// is copied into the page data), so loading a file does not reset the loaded type and flags. Otherwise the type goes back to None with direct input off.
+        /// is copied into the page data), so loading a file does not reset the loaded type and
+        /// flags. Otherwise the type goes back to None with direct input off.
         /// </summary>
         private void initializeAfterNameInput()
         {
