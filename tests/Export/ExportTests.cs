@@ -81,6 +81,7 @@ namespace Brarerex.Tests.Export
                 OutdoorAirDesignIsDirect = true, OutdoorAirDesign = 300,
                 SHLoadCorrectionCoefSummarMargin = 1.1m, SHLoadCorrectionCoefSummerFun = 1.0m, SHLoadCorrectionCoefSummarIntermittent = 1.0m,
                 SHLoadCorrectionCoefWinterMargin = 1.1m, SHLoadCorrectionCoefWinterIntermittent = 1.0m,
+                // as the room grid gives a room whose name is entered: the master's direction coefficients
                 DirectionCoefCsv = new RoomDc { Name = name }.DirectionCoefCsv,
                 ZoneInfo = doc.ReadZone(zoneID),
             };
