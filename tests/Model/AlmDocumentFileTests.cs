@@ -7,6 +7,9 @@ using Xunit;
 using ComponentTypes = Belnedex.CommonEntity.Building.ComponentTypes;
 using DirectionTypes = Belnedex.CommonEntity.Building.DirectionTypes;
 
+// Mono's configuration reading (DataContract serializers, settings) is not safe when test classes start at once.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Brarerex.Tests.Model
 {
     public class AlmDocumentFileTests

@@ -16,6 +16,7 @@ using ClosedXML.Excel;
 using Xunit;
 using static Belnedex.CommonEntity.Building;
 using RoomRegistData = Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist.RoomRegist;
+using RoomDc = Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist.RoomDc;
 
 namespace Brarerex.Tests.Report
 {
@@ -78,6 +79,7 @@ namespace Brarerex.Tests.Report
                 doc.WindowRoofs.Add(new WindowRoof { ID = 1, ViewOrder = 1, Name = "庇1", RoofType = WindowRoofType.ひさし_左袖壁_右袖壁, Bd1 = 300, BOfSmall = 2000, Bd2 = 300, HofLarge = 1500, Hd = 200, HofSmall = 300, V1 = 500, V2 = 500, W = 600 });
                 doc.WindowRoofs.Add(new WindowRoof { ID = 2, ViewOrder = 2, Name = "ルーバー1", RoofType = WindowRoofType.ルーバー, WLouver = 100, DLouver = 300, LLouver = 200 });
             }
+            var bm = new BindManager("") { DocData = doc, MasterData = dm.MasterData, UserData = dm.UserData, Settings = dm.Settings };
             for (int id = 1; id <= roomCount; id++)
             {
                 var room = new Room
@@ -89,7 +91,8 @@ namespace Brarerex.Tests.Report
                     LightingLoadPowerConsumptionPerSquareMeter = 20, HumanLoadPeopleDensity = 0.15m, HumanLoadSH = 62, HumanLoadLH = 57, OutdoorAirPerPpeople = 25,
                     SHLoadCorrectionCoefSummarMargin = 1.1m, SHLoadCorrectionCoefSummerFun = 1.0m, SHLoadCorrectionCoefSummarIntermittent = 1.0m,
                     SHLoadCorrectionCoefWinterMargin = 1.1m, SHLoadCorrectionCoefWinterIntermittent = 1.0m,
-                    DirectionCoefCsv = new string(',', 38),
+                    // as the room grid gives a room whose name is entered: the master's direction coefficients
+                    DirectionCoefCsv = new RoomDc { Name = "事務室" }.DirectionCoefCsv,
                 };
                 doc.Rooms.Add(room);
                 DirectionTypes[] directions = shaded && id == 1 ? new[] { DirectionTypes.N, DirectionTypes.NE, DirectionTypes.E, DirectionTypes.SE, DirectionTypes.S } : new[] { DirectionTypes.S };
@@ -113,7 +116,6 @@ namespace Brarerex.Tests.Report
             new LoadValuesAtRoomClass(doc, ETDRoomTempType.室温26).Calc();
             new LoadValuesAtZoneClass(doc).Calc();
 
-            var bm = new BindManager("") { DocData = doc, MasterData = dm.MasterData, UserData = dm.UserData, Settings = dm.Settings };
             bm.PageData.RoomRegist = new RoomRegistData();
             return doc;
         }
