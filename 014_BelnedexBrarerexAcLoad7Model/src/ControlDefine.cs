@@ -108,8 +108,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model
         /// <summary>
         /// その他
         /// </summary>
-        その他 = 16,
-        Unknown = 32,
+        その他 = 16
     }
 
     /// <summary>

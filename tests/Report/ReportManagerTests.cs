@@ -54,12 +54,14 @@ namespace Brarerex.Tests.Report
         }
 
         /// <summary>
-        /// A new document from the master data (district 東京) with office rooms of 100 m² (101, 102, …)
-        /// in zone "1F 系統", each with a south RC wall of 10 × 3.5 m holding an 8 × 1.5 m glass, lighting 20 W/m²,
-        /// 0.15 people/m² and 25 m³/h of outdoor air a person; then the load calculation as
-        /// BindManager.SetDocData runs it. The BindManager the sheets read holds this document.
-        /// Shaded, room 101 has that wall and glass facing N, NE, E, SE and S, each wall under eaves
-        /// "庇1" and each glass behind louver "ルーバー1".
+        /// A new document from the master data (district 東京, building of reinforced concrete) with
+        /// office rooms of 100 m² (101, 102, …) in zone "1F 系統", each with a south RC wall of 10 × 3.5 m
+        /// holding an 8 × 1.5 m glass, lighting 20 W/m², 0.15 people/m², office machines 10 W/m² at
+        /// 0.5, a large machine of 1000 W at 0.8, other loads of 300 W SH and 100 W LH and 25 m³/h of
+        /// outdoor air a person; then the load calculation as BindManager.SetDocData runs it. The
+        /// BindManager the sheets read holds this document.
+        /// Shaded, room 101 has that wall and glass facing N, NE, E, SE and S, each glass under eaves
+        /// "庇1" and behind louver "ルーバー1" (the room page opens the eaves cell on window rows only).
         /// </summary>
         private AlmDocument calculatedDocument(int roomCount = 1, bool shaded = false)
         {
@@ -72,6 +74,7 @@ namespace Brarerex.Tests.Report
             doc.BuildingInfo.Subject = "新庁舎";
             doc.BuildingInfo.Location = "東京都";
             doc.BuildingInfo.Writer = "設計 太郎";
+            doc.BuildingInfo.BuildingStructureType = BuildingStructureTypes.鉄筋コンクリート造;
             doc.Structures.AddRange(dm.MasterData.Structures.Where(x => x.ID == 1 || x.ID == 11));
             doc.Zones.Add(new Zone { ID = 1, ViewOrder = 1, Name = "1F 系統" });
             if (shaded)
@@ -89,6 +92,7 @@ namespace Brarerex.Tests.Report
                     IndoorConditionRoomID = 1, IndoorConditionSummerDB = 26, IndoorConditionSummerRH = 50, IndoorConditionSummerH = 52.7m, IndoorConditionSummerX = 0.0104m,
                     IndoorConditionWinterDB = 22, IndoorConditionWinterRH = 40, IndoorConditionWinterH = 38.7m, IndoorConditionWinterX = 0.0065m,
                     LightingLoadPowerConsumptionPerSquareMeter = 20, HumanLoadPeopleDensity = 0.15m, HumanLoadSH = 62, HumanLoadLH = 57, OutdoorAirPerPpeople = 25,
+                    OtherLoadOAPowerConsumption = 10, OtherLoadOALoadRate = 0.5m, OtherLoadLargePowerConsumption = 1000, OtherLoadLargeLoadRate = 0.8m, OtherLoadSH = 300, OtherLoadLH = 100,
                     SHLoadCorrectionCoefSummarMargin = 1.1m, SHLoadCorrectionCoefSummerFun = 1.0m, SHLoadCorrectionCoefSummarIntermittent = 1.0m,
                     SHLoadCorrectionCoefWinterMargin = 1.1m, SHLoadCorrectionCoefWinterIntermittent = 1.0m,
                     // as the room grid gives a room whose name is entered: the master's direction coefficients
@@ -98,8 +102,8 @@ namespace Brarerex.Tests.Report
                 DirectionTypes[] directions = shaded && id == 1 ? new[] { DirectionTypes.N, DirectionTypes.NE, DirectionTypes.E, DirectionTypes.SE, DirectionTypes.S } : new[] { DirectionTypes.S };
                 var parts = directions.SelectMany((direction, i) => new[]
                 {
-                    new RoomStructure { ID = 2 * i + 1, ViewOrder = 2 * i + 1, StructureID = 11, StructureType = ComponentTypes.外壁, Width = 10, Height = 3.5m, Area = 35, GlassArea = 12, Total = 23, Direction = direction, WindowRoofID = shaded ? 1 : 0 },
-                    new RoomStructure { ID = 2 * i + 2, ViewOrder = 2 * i + 2, StructureID = 1, StructureType = ComponentTypes.窓ガラス, Width = 8, Height = 1.5m, Area = 12, Total = 12, Direction = direction, LouverID = shaded ? 2 : 0 },
+                    new RoomStructure { ID = 2 * i + 1, ViewOrder = 2 * i + 1, StructureID = 11, StructureType = ComponentTypes.外壁, Width = 10, Height = 3.5m, Area = 35, GlassArea = 12, Total = 23, Direction = direction },
+                    new RoomStructure { ID = 2 * i + 2, ViewOrder = 2 * i + 2, StructureID = 1, StructureType = ComponentTypes.窓ガラス, Width = 8, Height = 1.5m, Area = 12, Total = 12, Direction = direction, WindowRoofID = shaded ? 1 : 0, LouverID = shaded ? 2 : 0 },
                 });
                 foreach (RoomStructure part in parts)
                 {
@@ -160,6 +164,25 @@ namespace Brarerex.Tests.Report
             Assert.Empty(book.ExBook.Errors);
             book.Close();
             return path;
+        }
+
+        /// <summary>
+        /// A book on a copy of the template: the shading and orientation sheets read their diagrams
+        /// beside the template and SetRangeImage saves them again, which Mono's System.Drawing cannot
+        /// do for a metafile, so bitmaps stand in.
+        /// </summary>
+        private ReportBook bookWithDiagrams(string outputName)
+        {
+            string bookTemplate = Path.Combine(_dir, Path.GetFileName(_template));
+            File.Copy(_template, bookTemplate);
+            foreach (string diagram in Directory.GetFiles(Path.GetDirectoryName(_template), "*.emf"))
+            {
+                using (var bitmap = new System.Drawing.Bitmap(8, 8))
+                {
+                    bitmap.Save(Path.Combine(_dir, Path.GetFileName(diagram)), System.Drawing.Imaging.ImageFormat.Png);
+                }
+            }
+            return new ReportBook(bookTemplate, outputName);
         }
 
         /// <summary>
@@ -266,23 +289,59 @@ namespace Brarerex.Tests.Report
         }
 
         [Fact]
+        public void TheDesignConditionsShowTheLoadSheetsLoadsTheEavesOfTheWindowsHaveTheirBlocksAndTheStructureIsNamed()
+        {
+            AlmDocument doc = calculatedDocument(1, true);
+            var pageNumber = new PageNumber();
+            var rooms = new List<int> { 1 };
+            var book = bookWithDiagrams("負荷計算書.xlsx");
+            book.AddRange(new List<ReportSheet>
+            {
+                new ReportSheetAngleList(pageNumber),
+                new ReportSheetSGList(pageNumber, rooms),
+                new ReportSheetLoadCalcList(pageNumber, false, rooms),
+                new ReportSheetRoomConditionList(pageNumber, rooms),
+            });
+
+            string saved = write(book);
+
+            using (var report = new XLWorkbook(saved))
+            {
+                // 各室設計条件: room 101's loads at their maximum are those its 熱負荷計算書 shows:
+                // lighting 2000 W, people 15 × 57 = 855 W LH and 15 × 62 = 930 W SH, other loads
+                // 100 W LH and 300 W SH, machines 500 + 800 + 300 = 1600 W SH
+                IXLWorksheet load = report.Worksheet("熱負荷計算書 1");
+                IXLWorksheet condition = report.Worksheet("各室設計条件");
+                Assert.Equal("101", cell(condition, "各室設計条件", 12).GetString());
+                foreach (var (shown, onLoadSheet, value) in new[] { (38, 171, 2000), (25, 181, 855), (26, 182, 930), (57, 212, 100), (58, 213, 300) })
+                {
+                    Assert.Equal(value, cell(load, "熱負荷計算書", onLoadSheet).GetDouble());
+                    Assert.True(cell(condition, "各室設計条件", shown).GetDouble() == value, "各室設計条件 #" + shown + ": " + cell(condition, "各室設計条件", shown).GetString());
+                }
+                Assert.Equal(cell(load, "熱負荷計算書", 202).GetDouble() + cell(load, "熱負荷計算書", 207).GetDouble() + cell(load, "熱負荷計算書", 213).GetDouble(), cell(condition, "各室設計条件", 59).GetDouble());
+                Assert.Equal(1600, cell(condition, "各室設計条件", 59).GetDouble());
+
+                // SG(ひさし): the eaves of the windows get a block for each direction, with the SG the
+                // glass calculation reads
+                const string eaves = "ガラス面日射面積率(SG)の算定(ひさし)";
+                IXLWorksheet sg = report.Worksheet(eaves);
+                Assert.Equal("庇1", cell(sg, eaves, 1).GetString());
+                Assert.Equal("N", cell(sg, eaves, 2).GetString());
+                Assert.Equal((double)doc.GetSG(1, DirectionTypes.N, 0).Value, cell(sg, eaves, 131).GetDouble());
+                Assert.Equal("S", cell(sg, eaves, 2).CellBelow(13).GetString());
+
+                // 構造: the building's structure alone
+                Assert.Equal("鉄筋コンクリート造", cell(report.Worksheet("建物方位・太陽位置図"), "建物方位・太陽位置図", 5).GetString());
+            }
+        }
+
+        [Fact]
         public void EachSheetIsOnThePaperItsClassLaysOutAndNoValueCoversACaption()
         {
             calculatedDocument(2, true);
             var pageNumber = new PageNumber();
             var rooms = new List<int> { 1, 2 };
-            // the shading sheets read their diagrams beside the template and SetRangeImage saves
-            // them again, which Mono's System.Drawing cannot do for a metafile: bitmaps stand in
-            string bookTemplate = Path.Combine(_dir, Path.GetFileName(_template));
-            File.Copy(_template, bookTemplate);
-            foreach (string diagram in Directory.GetFiles(Path.GetDirectoryName(_template), "*.emf"))
-            {
-                using (var bitmap = new System.Drawing.Bitmap(8, 8))
-                {
-                    bitmap.Save(Path.Combine(_dir, Path.GetFileName(diagram)), System.Drawing.Imaging.ImageFormat.Png);
-                }
-            }
-            var book = new ReportBook(bookTemplate, "負荷計算書.xlsx");
+            var book = bookWithDiagrams("負荷計算書.xlsx");
             book.AddRange(new List<ReportSheet>
             {
                 new ReportSheetSGList(pageNumber, rooms),

@@ -57,9 +57,9 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Entity
             var buffer = new List<string>();
             foreach (BuildingStructureTypes item in Enum.GetValues(typeof(BuildingStructureTypes)))
             {
-                // Unknown is excluded so it never appears in the joined text, even when its bits
-                // match the stored value.
-                if (item == BuildingStructureTypes.Unknown)
+                // None is excluded: it has no bits, so it would pass the bit test below for every
+                // stored value.
+                if (item == BuildingStructureTypes.None)
                     continue; // スキップ
                 // BuildingStructureType is tested as a bit set, so several structure types can be
                 // listed together. Output follows the declaration order of the enum values.

@@ -107,7 +107,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
             var windowRoofKeys = new Dictionary<string, string>();
             sheetNames.Add(_sheetName);
             // The keys are the device and direction pairs that actually occur on an output room's
-            // wall. Only those directions get a block.
+            // window. Only those directions get a block.
             windowRoofKeys = getWindowRoofKeys();
 
             // blockRow doubles as a page-break flag. A value of -1 means the next block must start
@@ -115,7 +115,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
             // instead of adding one.
             var blockRow = 0;
             var blockCol = 0;
-            // Only entries with IsWindowRoof are printed. Devices with no matching wall produce no
+            // Only entries with IsWindowRoof are printed. Devices with no matching window produce no
             // block and no page.
             var windowRoofs = BM.DocData.WindowRoofs.Where(x => x.IsWindowRoof);
             foreach (var windowRoof in windowRoofs)
@@ -432,12 +432,12 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                             continue;
                         }
 
-                        // Only walls that point to an existing shading device are kept. A dangling
+                        // Only windows that point to an existing shading device are kept. A dangling
                         // WindowRoofID is ignored instead of producing a block.
-                        if (roomStructure.StructureType == ComponentTypes.外壁 && BM.DocData.WindowRoofs.Exists(x => x.ID == roomStructure.WindowRoofID))
+                        if (roomStructure.StructureType == ComponentTypes.窓ガラス && BM.DocData.WindowRoofs.Exists(x => x.ID == roomStructure.WindowRoofID))
                         {
                             var _key = getWindowRoofKey(roomStructure.WindowRoofID, roomStructure.Direction);
-                            // Several walls can share a device and direction. The check keeps a
+                            // Several windows can share a device and direction. The check keeps a
                             // single key so each pair gets only one block.
                             if (!_rslt.ContainsKey(_key))
                             {
@@ -655,7 +655,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                                         //人員：発熱量SH計
                                         sheet.SetValue((int)xlCell.人員_発熱量_SH, curRow, 0, room.HumanLoad(HeatType.顕熱));
                                         //人員：負荷計LH
-                                        var lh_load = loadValue.Value(HeatType.潜熱, CalcTimeType.Null).GetValueOrDefault(0.0m);
+                                        var lh_load = loadValue.Value(HeatType.潜熱, loadValue.SummerTHMaxTime()).GetValueOrDefault(0.0m);
                                         // Zero loads are left blank instead of printing 0, as in
                                         // the other load totals below.
                                         if (lh_load != 0.0m)
@@ -663,7 +663,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                                             sheet.SetValue((int)xlCell.人員_負荷_LH, curRow, 0, lh_load);
                                         }
                                         //人員：負荷計SH
-                                        var sh_load = loadValue.Value(HeatType.顕熱, CalcTimeType.Null).GetValueOrDefault(0.0m);
+                                        var sh_load = loadValue.Value(HeatType.顕熱, loadValue.SummerTHMaxTime()).GetValueOrDefault(0.0m);
                                         if (sh_load != 0.0m)
                                         {
                                             sheet.SetValue((int)xlCell.人員_負荷_SH, curRow, 0, sh_load);
@@ -727,7 +727,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                                         }
 
                                         //照明：照明負荷
-                                        sheet.SetValue((int)xlCell.照明_照明負荷, curRow, 0, loadValue.Value(HeatType.顕熱, CalcTimeType.Null).GetValueOrDefault(0.0m));
+                                        sheet.SetValue((int)xlCell.照明_照明負荷, curRow, 0, loadValue.Value(HeatType.顕熱, loadValue.SummerTHMaxTime()).GetValueOrDefault(0.0m));
                                     }
                                 }
 
@@ -762,20 +762,20 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                                         }
 
                                         //その他：LH計
-                                        var lo_lh_load = loadValue.OtherLoadValue.Value(HeatType.潜熱, CalcTimeType.Null).GetValueOrDefault(0.0m);
+                                        var lo_lh_load = loadValue.OtherLoadValue.Value(HeatType.潜熱, loadValue.OtherLoadValue.SummerTHMaxTime()).GetValueOrDefault(0.0m);
                                         if (lo_lh_load != 0.0m)
                                         {
                                             sheet.SetValue((int)xlCell.その他_LH, curRow, 0, lo_lh_load);
                                         }
                                         //その他：SH計
-                                        var lo_sh_load = loadValue.OtherLoadValue.Value(HeatType.顕熱, CalcTimeType.Null).GetValueOrDefault(0.0m);
+                                        var lo_sh_load = loadValue.OtherLoadValue.Value(HeatType.顕熱, loadValue.OtherLoadValue.SummerTHMaxTime()).GetValueOrDefault(0.0m);
                                         if (lo_sh_load != 0.0m)
                                         {
                                             sheet.SetValue((int)xlCell.その他_SH, curRow, 0, lo_sh_load);
                                         }
 
                                         //機器：負荷計
-                                        var ot_total_load = loadValue.LoadValue.Value(HeatType.顕熱, CalcTimeType.Null).GetValueOrDefault(0.0m);
+                                        var ot_total_load = loadValue.LoadValue.Value(HeatType.顕熱, loadValue.LoadValue.SummerTHMaxTime()).GetValueOrDefault(0.0m);
                                         if (ot_total_load != 0.0m)
                                         {
                                             sheet.SetValue((int)xlCell.機器_負荷_計, curRow, 0, ot_total_load);
