@@ -460,7 +460,8 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
             {
                 // The column offset advances by one per direction, so coefficients fill 方位係数1
                 // onward in the order Enum.GetValues returns, which is ascending underlying value.
-                // The template reserves 18 consecutive slots for them.
+                // The template reserves 18 consecutive slots for them: 日影 to NNW, as the room grid.
+                if (position < DirectionTypes.日影 || position > DirectionTypes.NNW) continue;
                 sheet.SetValue((int)xlCell.計算条件_方位係数1, cellOffsetRow, num++, room.DirectionCoef(position));
             }
             sheet.SetValue((int)xlCell.計算条件_ブラインド条件_9時の開閉条件, cellOffsetRow, 0, Constant.AirconCalcTypeName(room.BlindAt9OpenCloseType));
