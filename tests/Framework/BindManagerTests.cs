@@ -6,6 +6,7 @@ using Belnedex.Brarerex.AcLoad7.Model;
 using Belnedex.Brarerex.AcLoad7.Model.Entity;
 using Brarerex.Tests.Import;
 using Xunit;
+using static Belnedex.CommonEntity.Building;
 
 namespace Brarerex.Tests.Framework
 {
@@ -47,6 +48,32 @@ namespace Brarerex.Tests.Framework
             Assert.False(windowManager.Status.HasFlag(WindowStatus.DataLoadingCore));
 
             Assert.Equal("系統 1", bm.PageData.RoomRegist.Room.RoomItemSource[0].Zone);
+        }
+
+        /// <summary>
+        /// A structure row's typed area and its total are kept as saved (width × height and area
+        /// less glass area are recomputed on the user's edits, not while the document is copied into
+        /// the page data); an edit after opening recomputes them.
+        /// </summary>
+        [Fact]
+        public void OpenedDocumentKeepsTypedStructureAreas()
+        {
+            var windowManager = new WindowManager("");
+            var bm = ImportDocument.Open(dir, doc =>
+            {
+                var room = new Room { ID = 1, ViewOrder = 1, FloorName = "1F", Number = "101", Name = "事務室", ZoneID = 2, Area = 50 };
+                doc.Rooms.Add(room);
+                var wall = new RoomStructure { ID = 1, ViewOrder = 1, RoomID = 1, IsEnabled = true, StructureType = ComponentTypes.外壁, Direction = DirectionTypes.S, Width = 4, Height = 7, Area = 30, GlassArea = 2, Total = 28 };
+                doc.RoomStructures.Add(wall);
+                room.RoomStructures.Add(wall);
+            });
+
+            var row = bm.PageData.RoomRegist.Room.RoomItemSource[0].StructureItemsSource[0];
+            Assert.Equal(new decimal?[] { 4, 7, 30, 2, 28 }, new[] { row.Width, row.Height, row.Area, row.GlassArea, row.Total });
+            Assert.False(windowManager.Status.HasFlag(WindowStatus.DataLoadingCore));
+
+            row.Width = 5;
+            Assert.Equal(new decimal?[] { 35, 33 }, new[] { row.Area, row.Total });
         }
     }
 }

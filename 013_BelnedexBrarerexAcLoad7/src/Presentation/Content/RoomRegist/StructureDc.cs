@@ -5,6 +5,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Runtime.Serialization;
 using System.Web.Script.Serialization;
+using AlriDex.WPF;
 using Belnedex.Brarerex.AcLoad7.Common;
 using Belnedex.Brarerex.AcLoad7.Model;
 using Belnedex.Brarerex.AcLoad7.Model.Entity;
@@ -433,13 +434,14 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
 
         #endregion
 
-        #region 再計算
+        #region 再計算（利用者の入力時のみ。物件データを画面データへ写す間（DataLoadingCore）は保存された値のまま）
 
         /// <summary>
         /// 面積 = 幅 × 高さ（どちらかが未入力なら面積はそのまま）
         /// </summary>
         private void recalcArea()
         {
+            if (WindowManager.Get()?.Status.HasFlag(WindowStatus.DataLoadingCore) == true) return;
             if (Width.HasValue && Height.HasValue)
                 Area = PresentationUtility.ValidateDecimal(Width.Value * Height.Value, 0.0m, 9999.9m, 1);
         }
@@ -449,6 +451,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
         /// </summary>
         private void recalcTotal()
         {
+            if (WindowManager.Get()?.Status.HasFlag(WindowStatus.DataLoadingCore) == true) return;
             Total = Math.Max((Area ?? 0.0m) - (GlassArea ?? 0.0m), 0.0m);
         }
 
