@@ -434,7 +434,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
 
         #endregion
 
-        #region 再計算（利用者の入力時のみ。物件データを画面データへ写す間（DataLoadingCore）は保存された値のまま）
+        #region 再計算
 
         /// <summary>
         /// 面積 = 幅 × 高さ（どちらかが未入力なら面積はそのまま）
