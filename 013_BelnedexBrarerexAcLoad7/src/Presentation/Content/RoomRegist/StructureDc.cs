@@ -5,6 +5,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Runtime.Serialization;
 using System.Web.Script.Serialization;
+using AlriDex.WPF;
 using Belnedex.Brarerex.AcLoad7.Common;
 using Belnedex.Brarerex.AcLoad7.Model;
 using Belnedex.Brarerex.AcLoad7.Model.Entity;
@@ -440,6 +441,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
         /// </summary>
         private void recalcArea()
         {
+            if (WindowManager.Get()?.Status.HasFlag(WindowStatus.DataLoadingCore) == true) return;
             if (Width.HasValue && Height.HasValue)
                 Area = PresentationUtility.ValidateDecimal(Width.Value * Height.Value, 0.0m, 9999.9m, 1);
         }
@@ -449,6 +451,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
         /// </summary>
         private void recalcTotal()
         {
+            if (WindowManager.Get()?.Status.HasFlag(WindowStatus.DataLoadingCore) == true) return;
             Total = Math.Max((Area ?? 0.0m) - (GlassArea ?? 0.0m), 0.0m);
         }
 
