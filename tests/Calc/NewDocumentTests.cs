@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using AlriDex.WPF;
@@ -6,9 +7,12 @@ using Belnedex.Brarerex.AcLoad7.Model;
 using Belnedex.Brarerex.AcLoad7.Model.Entity;
 using Belnedex.Brarerex.AcLoad7.Model.Logic.Calc;
 using Belnedex.Brarerex.AcLoad7.Presentation.Content;
+using RoomDc = Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist.RoomDc;
+using RoomListDc = Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist.RoomListDc;
 using AlriDex.Common;
 using Xunit;
 using static Belnedex.CommonEntity.Building;
+using ZoneRegist = Belnedex.Brarerex.AcLoad7.Presentation.Content.ZoneRegist.ZoneRegist;
 
 namespace Brarerex.Tests.Calc
 {
@@ -125,6 +129,132 @@ namespace Brarerex.Tests.Calc
             Assert.Equal(1.05m, saved.DirectionCoef(DirectionTypes.SSE));
             Assert.Null(saved.DirectionCoef(DirectionTypes.日影));
             dm.DocData.SaveFileForApp(Path.Combine(dir, "room.issal7"));
+        }
+
+        /// <summary>
+        /// A room typed into the next blank row of the room grid: its name, then the 系統 column
+        /// (one of the zone names the column offers, a new name, or left blank). A zone given a name
+        /// checks it against the tree's names (ZoneRegist.DoCheck) with a message box, which is WPF;
+        /// the tests add only names not in the tree, with the check off.
+        /// </summary>
+        private static RoomDc typeRoom(BindManager dm, string name, string zone)
+        {
+            var room = dm.PageData.RoomRegist.Room.RoomItemSource.First(x => x.ID == 0);
+            room.Name = name;
+            room.Zone = zone;
+            room.Area = 50;
+            room.RoomCount = 1;
+            room.CopyIndoorCondition(dm.PageData.IndoorData.IndoorConditionItemsSource.Single(x => x.ID == 1));
+            return room;
+        }
+
+        /// <summary>the zone tree's zones in tree order, each with the names of the rooms in it</summary>
+        private static IEnumerable<string> zoneTree(BindManager dm)
+        {
+            return ZoneRegist.GetDocData(dm.PageData.ZoneRegist.ZoneTree.ZtItemSource)
+                .Select(z => z.Name + ":" + string.Join(",", ZoneRegist.GetZone(z.ID).Rooms.Select(r => r.Name)));
+        }
+
+        /// <summary>
+        /// The 系統 column offers the zones' names; choosing one puts the typed room in that zone,
+        /// so leaving the page (RoomRegistPage.OnUnNavigating → ZoneRegist.CopyRoomRegist) adds no
+        /// zone of the same name. A new name still makes a zone (one, for every room that names it),
+        /// and a room left without one is in the first zone's lowest first child.
+        /// </summary>
+        [Fact]
+        public void RoomTypedWithAZoneChosenIsInThatZoneAfterLeavingThePage()
+        {
+            var dm = newDocument();
+            int zone2;
+            RoomDc office, meeting, store, guest, board;
+            ZoneRegist.DoCheck = false;
+            try
+            {
+                // a second zone under the building, as the zone page adds one
+                zone2 = ZoneRegist.AddZone("系統 2").Value;
+                Assert.Equal(new[] { "系統 1", "系統 2" }, dm.PageData.RoomRegist.Room.GetValueConverterZone());
+
+                office = typeRoom(dm, "事務室", "系統 2");
+                meeting = typeRoom(dm, "会議室", "系統 1");
+                store = typeRoom(dm, "倉庫", null);
+                guest = typeRoom(dm, "応接室", "系統 3");
+                board = typeRoom(dm, "役員室", "系統 3");
+            }
+            finally
+            {
+                ZoneRegist.DoCheck = true;
+            }
+            var typed = new[] { office, meeting, store, guest, board };
+            var zoneIDs = typed.Select(x => x.ZoneID).ToArray();
+
+            ZoneRegist.CopyRoomRegist();
+            Assert.Equal(new[] { "建物集計:", "系統 1:会議室,倉庫", "系統 2:事務室", "系統 3:応接室,役員室" }, zoneTree(dm));
+            // in their zones from the start (系統 1 is ID 2), and so still after leaving the page
+            Assert.Equal(new[] { zone2, 2, 2, zone2 + 1, zone2 + 1 }, zoneIDs);
+            Assert.Equal(zoneIDs, typed.Select(x => x.ZoneID));
+        }
+
+        /// <summary>
+        /// Save (or Save As, or Print) while the room page is shown, before it is left: BindManager.TrySave
+        /// runs SetDocData(Save), which writes the zones and the named rooms into the document and
+        /// calculates them (LoadValuesAtRoomClass.IsLoadZone reads each room's zone), then
+        /// DocumentManager writes the file. SetDocData's first step (ZoneRegist.SetRoomRegistZone)
+        /// asks the window manager which page is shown, which is WPF (it does nothing off the zone
+        /// page), so its other steps are taken here as it takes them. The file opens with each room
+        /// in its zone.
+        /// </summary>
+        [Fact]
+        public void DocumentSavedFromTheRoomPageOpensWithEachRoomInItsZone()
+        {
+            var dm = newDocument();
+            int zone2;
+            ZoneRegist.DoCheck = false;
+            try
+            {
+                zone2 = ZoneRegist.AddZone("系統 2").Value;
+                typeRoom(dm, "事務室", "系統 2");
+                typeRoom(dm, "倉庫", null);
+                typeRoom(dm, "応接室", "系統 3");
+            }
+            finally
+            {
+                ZoneRegist.DoCheck = true;
+            }
+
+            // BindManager.SetDocData(ProsessMode.Save) past SetRoomRegistZone
+            var doc = dm.DocData;
+            doc.Zones = ZoneRegist.GetDocData(dm.PageData.ZoneRegist.ZoneTree.ZtItemSource, 0);
+            doc.Rooms = new List<Room>();
+            doc.RoomStructures = new List<RoomStructure>();
+            var rooms = dm.PageData.RoomRegist.Room.RoomItemSource.FindAll(x => x.Name != null);
+            RoomListDc.SetViewOrder(rooms, false);
+            foreach (var roomDc in rooms)
+            {
+                var room = new Room();
+                roomDc.OverrideProperty(room);
+                room.ZoneInfo = doc.ReadZone(roomDc.ZoneID);
+                doc.Rooms.Add(room);
+            }
+            LoadCalcTests.calc(doc, dm.MasterData);
+            int viewOrder = 0;
+            foreach (var zone in doc.Zones) zone.ViewOrder = ++viewOrder;
+            // each room is counted in its zone, and the building zone counts the three
+            Assert.Equal(3, doc.RoomLoads.Count);
+            Assert.Equal(new[] { 3, 1, 1, 1 }, doc.Zones.Select(z => Convert.ToInt32(doc.ReadZoneLoad(z.ID).LoadTotal.RoomCount)));
+
+            // DocumentManager.TrySave, as BindManager.TrySave goes on after SetDocData
+            string path = Path.Combine(dir, "rooms.issal7");
+            var writer = new DocumentManager("save") { DocData = doc };
+            Assert.True(writer.TrySave(path));
+            writer.UnlockFile();
+
+            var opened = new BindManager("");
+            Assert.True(opened.TryLoad(path));
+            var openedRooms = opened.PageData.RoomRegist.Room.RoomItemSource.Where(x => x.ID > 0);
+            Assert.Equal(new[] { "事務室:系統 2", "倉庫:系統 1", "応接室:系統 3" }, openedRooms.Select(x => x.Name + ":" + x.Zone));
+            Assert.Equal(new[] { zone2, 2, zone2 + 1 }, openedRooms.Select(x => x.ZoneID));
+            Assert.Equal(new[] { "建物集計:", "系統 1:倉庫", "系統 2:事務室", "系統 3:応接室" }, zoneTree(opened));
+            opened.UnlockFile();
         }
     }
 }

@@ -66,7 +66,21 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                 if (zone == value) return;
                 zone = value;
                 NotifyPropertyChanged();
+                joinZone();
             }
+        }
+
+        /// <summary>
+        /// 入力された室を系統欄の名前の系統に入れる：登録済みの名前はその系統、新しい名前は追加した系統
+        /// （ZoneRegist.CopyRoomRegist と同じ AddZone）、名前がなければ CopyRoomRegist が系統のない室に
+        /// 与える最初の系統の最下層。読込中・貼り付け中（DoCheck なし）、名前のない行、系統名を写すだけ
+        /// （室の系統の名前と同じ）のときは変えない
+        /// </summary>
+        private void joinZone()
+        {
+            if (!RoomRegist.DoCheck || ID == 0 || BindManager.Get("")?.PageData.ZoneRegist == null) return;
+            if (ZoneRegist.ZoneRegist.GetZone(ZoneID) is ZoneRegist.ZoneTreeItemDc current && current.Name == Zone) return;
+            ZoneID = ZoneRegist.ZoneRegist.GetZone(Zone ?? "")?.ID ?? ZoneRegist.ZoneRegist.AddZone(Zone) ?? ZoneRegist.ZoneRegist.GetDefaultZone().ID;
         }
 
         private string draftLoadSashAirVolume;
@@ -172,6 +186,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                     var directions = (DirectionTypes[])Enum.GetValues(typeof(DirectionTypes));
                     for (int column = 0; column < directions.Length; column++)
                         DirectionCoefs[column] = masterDirectionCoef(directions[column]);
+                    joinZone();
                 }
                 NotifyPropertyChanged();
                 NotifyPropertyChanged(nameof(IsAirCondition));
