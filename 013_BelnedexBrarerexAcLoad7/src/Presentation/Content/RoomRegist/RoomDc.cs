@@ -78,7 +78,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
         /// </summary>
         private void joinZone()
         {
-            if (!RoomRegist.DoCheck || ID == 0 || BindManager.Get("")?.PageData.ZoneRegist == null) return;
+            if (!RoomRegist.DoCheck || ID == 0 || BindManager.Get("")?.PageData.ZoneRegist?.ZoneTree?.ZtItemSource == null) return;
             if (ZoneRegist.ZoneRegist.GetZone(ZoneID) is ZoneRegist.ZoneTreeItemDc current && current.Name == Zone) return;
             ZoneID = ZoneRegist.ZoneRegist.GetZone(Zone ?? "")?.ID ?? ZoneRegist.ZoneRegist.AddZone(Zone) ?? ZoneRegist.ZoneRegist.GetDefaultZone().ID;
         }
