@@ -201,7 +201,7 @@ namespace Brarerex.Tests.Calc
         /// DocumentManager writes the file. SetDocData's first step (ZoneRegist.SetRoomRegistZone)
         /// asks the window manager which page is shown, which is WPF (it does nothing off the zone
         /// page), so its other steps are taken here as it takes them. The file opens with each room
-        /// in its zone.
+        /// in its zone; a room given a parent zone's name is in that zone's lowest first child.
         /// </summary>
         [Fact]
         public void DocumentSavedFromTheRoomPageOpensWithEachRoomInItsZone()
@@ -215,6 +215,8 @@ namespace Brarerex.Tests.Calc
                 typeRoom(dm, "事務室", "系統 2");
                 typeRoom(dm, "倉庫", null);
                 typeRoom(dm, "応接室", "系統 3");
+                // the building zone's name: rooms are in the lowest zones, here its first child 系統 1
+                typeRoom(dm, "役員室", "建物集計");
             }
             finally
             {
@@ -222,25 +224,31 @@ namespace Brarerex.Tests.Calc
             }
 
             // BindManager.SetDocData(ProsessMode.Save) past SetRoomRegistZone
-            var doc = dm.DocData;
-            doc.Zones = ZoneRegist.GetDocData(dm.PageData.ZoneRegist.ZoneTree.ZtItemSource, 0);
-            doc.Rooms = new List<Room>();
-            doc.RoomStructures = new List<RoomStructure>();
-            var rooms = dm.PageData.RoomRegist.Room.RoomItemSource.FindAll(x => x.Name != null);
-            RoomListDc.SetViewOrder(rooms, false);
-            foreach (var roomDc in rooms)
+            AlmDocument setDocData(BindManager bm)
             {
-                var room = new Room();
-                roomDc.OverrideProperty(room);
-                room.ZoneInfo = doc.ReadZone(roomDc.ZoneID);
-                doc.Rooms.Add(room);
+                var data = bm.DocData;
+                data.Zones = ZoneRegist.GetDocData(bm.PageData.ZoneRegist.ZoneTree.ZtItemSource, 0);
+                data.Rooms = new List<Room>();
+                data.RoomStructures = new List<RoomStructure>();
+                var rooms = bm.PageData.RoomRegist.Room.RoomItemSource.FindAll(x => x.Name != null);
+                RoomListDc.SetViewOrder(rooms, false);
+                foreach (var roomDc in rooms)
+                {
+                    var room = new Room();
+                    roomDc.OverrideProperty(room);
+                    room.ZoneInfo = data.ReadZone(roomDc.ZoneID);
+                    room.RoomStructures = new List<RoomStructure>();
+                    data.Rooms.Add(room);
+                }
+                LoadCalcTests.calc(data, bm.MasterData);
+                int viewOrder = 0;
+                foreach (var zone in data.Zones) zone.ViewOrder = ++viewOrder;
+                return data;
             }
-            LoadCalcTests.calc(doc, dm.MasterData);
-            int viewOrder = 0;
-            foreach (var zone in doc.Zones) zone.ViewOrder = ++viewOrder;
-            // each room is counted in its zone, and the building zone counts the three
-            Assert.Equal(3, doc.RoomLoads.Count);
-            Assert.Equal(new[] { 3, 1, 1, 1 }, doc.Zones.Select(z => Convert.ToInt32(doc.ReadZoneLoad(z.ID).LoadTotal.RoomCount)));
+            var doc = setDocData(dm);
+            // each room is counted in its zone, and the building zone counts the four
+            Assert.Equal(4, doc.RoomLoads.Count);
+            Assert.Equal(new[] { 4, 2, 1, 1 }, doc.Zones.Select(z => Convert.ToInt32(doc.ReadZoneLoad(z.ID).LoadTotal.RoomCount)));
 
             // DocumentManager.TrySave, as BindManager.TrySave goes on after SetDocData
             string path = Path.Combine(dir, "rooms.issal7");
@@ -251,9 +259,12 @@ namespace Brarerex.Tests.Calc
             var opened = new BindManager("");
             Assert.True(opened.TryLoad(path));
             var openedRooms = opened.PageData.RoomRegist.Room.RoomItemSource.Where(x => x.ID > 0);
-            Assert.Equal(new[] { "事務室:系統 2", "倉庫:系統 1", "応接室:系統 3" }, openedRooms.Select(x => x.Name + ":" + x.Zone));
-            Assert.Equal(new[] { zone2, 2, zone2 + 1 }, openedRooms.Select(x => x.ZoneID));
-            Assert.Equal(new[] { "建物集計:", "系統 1:倉庫", "系統 2:事務室", "系統 3:応接室" }, zoneTree(opened));
+            Assert.Equal(new[] { "事務室:系統 2", "倉庫:系統 1", "応接室:系統 3", "役員室:系統 1" }, openedRooms.Select(x => x.Name + ":" + x.Zone));
+            Assert.Equal(new[] { zone2, 2, zone2 + 1, 2 }, openedRooms.Select(x => x.ZoneID));
+            Assert.Equal(new[] { "建物集計:", "系統 1:倉庫,役員室", "系統 2:事務室", "系統 3:応接室" }, zoneTree(opened));
+            // loads are not saved: calculated again from the opened pages, the building counts the four
+            var reopened = setDocData(opened);
+            Assert.Equal(4, Convert.ToInt32(reopened.ReadZoneLoad(reopened.Zones[0].ID).LoadTotal.RoomCount));
             opened.UnlockFile();
         }
     }

@@ -71,7 +71,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
         }
 
         /// <summary>
-        /// 入力された室を系統欄の名前の系統に入れる：登録済みの名前はその系統、新しい名前は追加した系統
+        /// 入力された室を系統欄の名前の系統に入れる：登録済みの名前はその系統（子があればその最下層）、新しい名前は追加した系統
         /// （ZoneRegist.CopyRoomRegist と同じ AddZone）、名前がなければ CopyRoomRegist が系統のない室に
         /// 与える最初の系統の最下層。読込中・貼り付け中（DoCheck なし）、名前のない行、系統名を写すだけ
         /// （室の系統の名前と同じ）のときは変えない
@@ -80,7 +80,9 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
         {
             if (!RoomRegist.DoCheck || ID == 0 || BindManager.Get("")?.PageData.ZoneRegist?.ZoneTree?.ZtItemSource == null) return;
             if (ZoneRegist.ZoneRegist.GetZone(ZoneID) is ZoneRegist.ZoneTreeItemDc current && current.Name == Zone) return;
-            ZoneID = ZoneRegist.ZoneRegist.GetZone(Zone ?? "")?.ID ?? ZoneRegist.ZoneRegist.AddZone(Zone) ?? ZoneRegist.ZoneRegist.GetDefaultZone().ID;
+            var named = ZoneRegist.ZoneRegist.GetZone(Zone ?? "");
+            while (named?.Children?.Count > 0) named = named.Children[0];
+            ZoneID = named?.ID ?? ZoneRegist.ZoneRegist.AddZone(Zone) ?? ZoneRegist.ZoneRegist.GetDefaultZone().ID;
         }
 
         private string draftLoadSashAirVolume;
