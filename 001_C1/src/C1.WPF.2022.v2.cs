@@ -41,7 +41,7 @@ internal abstract class StringConverterBase : TypeConverter
     {
         if (destinationType != typeof(string))
         {
-            return new ArgumentNullException("Only supports string ");
+            throw new ArgumentNullException("Only supports string ");
         }
         return ConvertToString2(context, culture, value);
     }
