@@ -454,10 +454,12 @@ namespace C1.WPF
             double height = itemHeight;
             if (IsExpanded)
             {
-                for (int i = Items.Count - 1; i > 0; i--)
+                for (int i = Items.Count - 1; i >= 0; i--)
                 {
                     if (Panel == null)
                         Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
+                    if (Panel == null)
+                        break;
                     C1TreeViewItem child = Panel.GetItemContainer(i);
                     height += child.MeasureChildrenHeight(availableHeight, itemHeight, ref isOverflow);
                     availableHeight -= height;
@@ -1280,8 +1282,9 @@ namespace C1.WPF
             }
 
             previous = (C1TreeViewItem)ParentPresenter.GetContainer(ParentCollection[index - 1]);
-            if (!visibleOnly || previous != null && previous.IsExpanded)
+            while (previous != null && (!visibleOnly || previous.IsExpanded))
             {
+                C1TreeViewItem parent = previous;
                 if (previous.Items.Count > 0)
                 {
                     for (int i = previous.Items.Count - 1; i >= 0; i--)
@@ -1294,6 +1297,8 @@ namespace C1.WPF
                         }
                     }
                 }
+                if (previous == parent)
+                    break;
             }
 
             if (previous == null || !IsSkipped(previous, visibleOnly))
