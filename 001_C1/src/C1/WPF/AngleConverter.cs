@@ -31,7 +31,7 @@ namespace C1.WPF
           converter = (double)parameter;
         }
         else if (parameter is string && !string.IsNullOrEmpty((string)parameter) &&
-          !double.TryParse((string)parameter, NumberStyles.Any, CultureInfo.InvariantCulture, out converter))
+          !double.TryParse((string)parameter, NumberStyles.Any & ~NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out converter))
         {
           // Falls back to the current culture when invariant parsing fails, so "0,5" can still be
           // read under a comma-decimal culture; if this also fails the factor is 0, not NaN, and
