@@ -704,9 +704,10 @@ namespace C1.WPF
 				}
 				adorner = null;
 			}
-			// The effect and the scroll viewer are left as they are; the next drag overwrites the
-			// effect and replaces the viewer through DragStart.
+			// The effect is left as it is; the next drag overwrites it. The scroll viewer is
+			// cleared, so a listener can set it again through DragStart.
 			dragSource = (dropTarget = null);
+			scrollViewer = null;
 			lastMouseArgs = null;
 			canvas.Cursor = null;
 			keyboardSink.KeyDown -= OnKey;
