@@ -151,7 +151,10 @@ namespace C1.WPF
 		{
 			// The text box only shows the selection. Users change it through browsing, or clear it
 			// with Delete.
-			_elementText.IsReadOnly = true;
+			if (_elementText != null)
+			{
+				_elementText.IsReadOnly = true;
+			}
 		}
 
 		/// <summary>
@@ -274,7 +277,10 @@ namespace C1.WPF
 			// The text is emptied last because the property callbacks above call UpdateText, which
 			// could write SafeFileName back in. Once Reset has run, that name is expected to be
 			// empty.
-			_elementText.Text = string.Empty;
+			if (_elementText != null)
+			{
+				_elementText.Text = string.Empty;
+			}
 			OnSelectedFilesChanged(new EventArgs());
 		}
 
@@ -284,6 +290,7 @@ namespace C1.WPF
 			// OpenFileDialog always returns true or false once the dialog closes, never null.
 			if (_m_fileDialog.ShowDialog().Value)
 			{
+				_m_hasSelectedFiles = true;
 				try
 				{
 					if (Multiselect)
@@ -765,8 +772,8 @@ namespace C1.WPF
 			}
 			else
 			{
-				// Visual states and the read-only flag are only applied when both parts were
-				// found, because ResetProperties dereferences the text part.
+				// Visual states and the read-only flag are only applied when no error was
+				// collected. ResetProperties skips a missing text part.
 				ChangeVisualStateCommon(false);
 				ChangeVisualStateFocus(false);
 				ResetProperties();
