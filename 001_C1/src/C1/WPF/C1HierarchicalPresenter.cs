@@ -222,9 +222,10 @@ namespace C1.WPF
             foreach (var item in presenter.Items)
             {
                 var container = presenter.GetContainer(item);
-                // The action and the recursion both get the container as is, so every descendant
-                // must be realized; an unrealized item gives null and the recursion then fails on
-                // presenter.Items.
+                // The action and the recursion both get the container; an item that is not yet
+                // realized has no container and is skipped together with its descendants.
+                if (container == null)
+                    continue;
                 action(container, arg);
 
                 ApplyToDescendants(action, arg, container);
@@ -245,6 +246,8 @@ namespace C1.WPF
             foreach (var item in presenter.Items)
             {
                 var container = presenter.GetContainer(item);
+                if (container == null)
+                    continue;
                 // The search is depth-first and pre-order: a matching item is returned before its
                 // own children are looked at, and a sibling is tried only when the whole subtree
                 // before it has no match.
