@@ -772,8 +772,8 @@ namespace C1.WPF
         this.UpdateLayout();
 
         // correct the scroll offset keeping the mid point on the same place (now moved along with mouse movements)
-        var verticalOffset = Math.Max(0, Math.Min(Panel.ActualHeight, _midAbsoluteY * ActualZoom - _midScreenY + e.CumulativeTranslation.Y));
-        var horizontalOffset = Math.Max(0, Math.Min(Panel.ActualWidth, _midAbsoluteX * ActualZoom - _midScreenX + e.CumulativeTranslation.X));
+        var verticalOffset = Math.Max(0, Math.Min(Panel.ActualHeight, _midAbsoluteY * ActualZoom - _midScreenY - e.CumulativeTranslation.Y));
+        var horizontalOffset = Math.Max(0, Math.Min(Panel.ActualWidth, _midAbsoluteX * ActualZoom - _midScreenX - e.CumulativeTranslation.X));
 
         ScrollViewer.ScrollToVerticalOffset(verticalOffset);
         ScrollViewer.ScrollToHorizontalOffset(horizontalOffset);
