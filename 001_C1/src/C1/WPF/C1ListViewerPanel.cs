@@ -453,9 +453,16 @@ namespace C1.WPF
 								// reaches ItemLengths.
 								if (!containerItem.VisualStateSuppressed)
 								{
-									AddInternalChild(child);
-									this.ItemContainerGenerator.PrepareItemContainer(child);
-									AfterItemPrepared(containerItem);
+									bool added = !this.Children.Contains(child);
+									if (added)
+									{
+										AddInternalChild(child);
+									}
+									if (newlyRealized || added)
+									{
+										this.ItemContainerGenerator.PrepareItemContainer(child);
+										AfterItemPrepared(containerItem);
+									}
 								}
 
 								bool caching = index >= first && index <= last;
