@@ -893,7 +893,7 @@ namespace C1.WPF
 			// loss that has not yet fired.
 			if (!_clickTimer)
 			{
-				_timer.Stop();
+				_timer?.Stop();
 			}
 
 			// With no item containers, for example a menu holding only separators, nothing can be
@@ -927,7 +927,7 @@ namespace C1.WPF
 				// does not count as leaving the menu.
 				if (currentFocus == null || !IsWithinMenu(currentFocus))
 				{
-					_timer.Start();
+					_timer?.Start();
 					_clickTimer = false;
 					return;
 				}
