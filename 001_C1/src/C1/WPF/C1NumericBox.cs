@@ -1060,6 +1060,7 @@ namespace C1.WPF
                 return;
             }
 
+            GotFocus -= OnEditFocusChanged;
             _elementText.Text = _strEditKey;
             // A caret placed after a lone separator would stay in the wrong place, so it is not
             // set in that case.
@@ -1159,7 +1160,7 @@ namespace C1.WPF
                 if (res)
                 {
                     string trimmedString = TrimToValidFormat(s);
-                    if (s == "")
+                    if (trimmedString == "")
                     {
                         result = 0;
                     }
