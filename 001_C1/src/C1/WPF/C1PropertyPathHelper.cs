@@ -60,13 +60,13 @@ namespace C1.WPF
         public static Func<object, X> CreateSelector<X>(Type type, string path)
         {
             // The object parameter is cast to the given type, so calling the selector with an
-            // instance of another type throws InvalidCastException. Value-type results are boxed
-            // for the object return.
+            // instance of another type throws InvalidCastException. The result is converted to
+            // the requested type.
             var param = Expression.Parameter(typeof(object), "i");
             Expression nullCheck = Expression.Constant(true, typeof(bool));
             return Expression.Lambda<Func<object, X>>(
                 Expression.Convert(MakePropertyAccess(type,
-                    Expression.Convert(param, type), path, ref nullCheck), typeof(object)), param).Compile();
+                    Expression.Convert(param, type), path, ref nullCheck), typeof(X)), param).Compile();
         }
 
         internal static Expression MakePropertyAccess(Type type, Expression param, string propertyPath, ref Expression nullCheck)
@@ -193,7 +193,7 @@ namespace C1.WPF
                     }
                     else
                     {
-                        converted = Expression.Call(typeof(System.Convert).GetMethod("ChangeType", new Type[] { typeof(object), typeof(Type), typeof(IFormatProvider) }), exp, Expression.Constant(type, typeof(Type)), Expression.Constant(null, typeof(IFormatProvider)));
+                        converted = Expression.Call(typeof(System.Convert).GetMethod("ChangeType", new Type[] { typeof(object), typeof(Type), typeof(IFormatProvider) }), Expression.Convert(exp, typeof(object)), Expression.Constant(type, typeof(Type)), Expression.Constant(null, typeof(IFormatProvider)));
                         converted = Expression.Convert(converted, type);
                     }
                 }
