@@ -1421,7 +1421,7 @@ namespace C1.WPF
 
                     // IsCollapsed is set before navigating back so GoBack skips overlay close
                     // animations; this unwinds the overlay first, then every submenu level,
-                    // leaving the menu at its root.
+                    // leaving the menu at its root unless a close is cancelled.
                     IsCollapsed = true;
                     if (_isNavigatedToRadialSlider||_isNavigatedToColorMenu)
                     {
@@ -1429,7 +1429,12 @@ namespace C1.WPF
                     }
                     while (_parentsHistory.Count > 0)
                     {
+                        int historyCount = _parentsHistory.Count;
                         GoBack();
+                        if (_parentsHistory.Count == historyCount)
+                        {
+                            break;
+                        }
                     }
                     OnAutoCollapseChanged(false);
                     HighlightedItem = null;
@@ -1539,14 +1544,19 @@ namespace C1.WPF
             else if (_parentsHistory.Count > 0)
             {
                 // A null entry is popped and discarded without raising any event.
-                ItemsControl parentItem = _parentsHistory.Pop();
-                if (parentItem != null)
+                ItemsControl parentItem = _parentsHistory.Peek();
+                if (parentItem == null)
+                {
+                    _parentsHistory.Pop();
+                }
+                else
                 {
                     var args = new CancelSourceEventArgs { Source = CurrentItem };
                     OnItemClosing(args);
 
                     if (!args.Cancel)
                     {
+                        _parentsHistory.Pop();
                         SetCurrentItem(parentItem);
                         OnItemClosed(new SourcedEventArgs { Source = args.Source });
                     }
