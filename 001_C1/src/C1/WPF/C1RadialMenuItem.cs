@@ -397,7 +397,7 @@ namespace C1.WPF
                 // SelectedIndex defaults to 0, so with ShowSelectedItem on, the first child is
                 // chosen unless the index is set to a negative value. The lookup indexes
                 // ChildItems, not Items.
-                if (_selectedItem == null && ShowSelectedItem && SelectedIndex >= 0 && ChildItems.Count > 0)
+                if (_selectedItem == null && ShowSelectedItem && SelectedIndex >= 0 && SelectedIndex < ChildItems.Count)
                 {
                     _selectedItem = ChildItems[SelectedIndex];
 
@@ -1771,7 +1771,7 @@ namespace C1.WPF
         protected void ChangeVisualStateCommon(bool useTransitions)
         {
             // For an item with children, the effective enabled state can come from its command or
-            // selected child. Leaf items use IsEnabled here and apply their command's state in
+            // selected child. Leaf items use IsEnabled and their command's state here as well as in
             // UpdateCanExecuteChanged.
             bool isEnabled = this.IsEnabled;
             if (this.HasItems)
@@ -1793,6 +1793,14 @@ namespace C1.WPF
                 {
                     // Disabling hit testing on the header panel stops clicks on a disabled parent
                     // while its children stay untouched.
+                    this._elementHeaderPanel.IsHitTestVisible = isEnabled;
+                }
+            }
+            else if (isEnabled && this.Command != null)
+            {
+                isEnabled = this.Command.CanExecute(this.CommandParameter);
+                if (this._elementHeaderPanel != null)
+                {
                     this._elementHeaderPanel.IsHitTestVisible = isEnabled;
                 }
             }
