@@ -389,13 +389,13 @@ namespace C1.WPF {
         /// <summary>
         /// With all three range values set, items are rebuilt from the range. For example Minimum
         /// 0, Maximum 10 and Interval 2.5 give 0, 2.5, 5, 7.5 and 10. Repeated adds can drift in
-        /// floating point and lose the last value. A zero or negative Interval never ends the loop.
+        /// floating point and lose the last value. A zero or negative Interval gives no items.
         /// </summary>
         private void doUpdateItems() {
             if (!double.IsNaN(this.Minimum) && !double.IsNaN(this.Maximum) && !double.IsNaN(this.Interval)) {
                 this.manageableItems = true;
                 this.Items.Clear();
-                for (double d = this.Minimum; d <= this.Maximum; d += this.Interval) {
+                for (double d = this.Minimum; this.Interval > 0 && d <= this.Maximum; d += this.Interval) {
                     Items.Add(d);
                 }
             } else {
@@ -404,12 +404,12 @@ namespace C1.WPF {
                 // empty list leaves the range unchanged.
                 if (this.Items.Count > 0) {
                     this.manageableItems = false;
-                    if ((Double)this.Items[0] < (Double)this.Items[this.Items.Count - 1]) {
-                        this.mn = (Double)this.Items[0];
-                        this.mx = (Double)this.Items[this.Items.Count - 1];
+                    if (Convert.ToDouble(this.Items[0]) < Convert.ToDouble(this.Items[this.Items.Count - 1])) {
+                        this.mn = Convert.ToDouble(this.Items[0]);
+                        this.mx = Convert.ToDouble(this.Items[this.Items.Count - 1]);
                     } else {
-                        this.mn = (Double)this.Items[this.Items.Count - 1];
-                        this.mx = (Double)this.Items[0];
+                        this.mn = Convert.ToDouble(this.Items[this.Items.Count - 1]);
+                        this.mx = Convert.ToDouble(this.Items[0]);
                     }
                 }
             }
