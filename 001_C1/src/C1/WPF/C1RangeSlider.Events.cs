@@ -210,9 +210,9 @@ namespace C1.WPF
                     }
                 }
 
-                // Marks every key as handled while the control is enabled, including keys it does
-                // not act on.
-                e.Handled = true;
+                // Marks as handled only the keys it acts on while the control is enabled.
+                e.Handled = e.Key == Key.Left || e.Key == Key.Down || e.Key == Key.Right ||
+                            e.Key == Key.Up || e.Key == Key.Home || e.Key == Key.End;
             }
         }
 
