@@ -15,7 +15,7 @@ namespace C1.WPF
         {
             // The value must be a bool: true gives full opacity 1, false gives 0. Null or another
             // type fails the unboxing cast.
-            return (bool)value ? 1 : 0;
+            return (bool)value ? 1.0 : 0.0;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
