@@ -459,7 +459,7 @@ namespace C1.WPF
             // The content binding is read before the base call and re-applied after it, so a tab
             // whose Content is bound keeps the binding.
             Binding contentBinding = null;
-            if (container.ReadLocalValue(ContentControl.ContentProperty) is BindingExpressionBase)
+            if (container.ReadLocalValue(ContentControl.ContentProperty) is BindingExpression)
             {
                 contentBinding = ((BindingExpression)container.ReadLocalValue(ContentControl.ContentProperty)).ParentBinding;
             }
@@ -491,9 +491,9 @@ namespace C1.WPF
             container.ContentTemplate = GetContentTemplate(container, item);
 
             UpdateSelectedContent();
-            // With a selection, the items view's current position decides which container is
-            // selected; with no selection nothing matches -1, so every container is deselected.
-            if (SelectedIndex != -1)
+            // With a selection and an updatable source, the items view's current position decides
+            // which container is selected; otherwise the container at SelectedIndex is selected.
+            if (SelectedIndex != -1 && GetUpdatableSourceCollection() != null)
             {
                 container.IsSelected = containerIndex == Items.CurrentPosition;
             }
@@ -1571,9 +1571,13 @@ namespace C1.WPF
             // removal.
             if ((index == Items.Count - 1) && (index > 0))
             {
-                if (tempItem.IsSelected)
+                if (tempItem != null && tempItem.IsSelected)
                 {
-                    GetTabItemFromIndex(index - 1).Focus();
+                    C1TabItem neighbour = GetTabItemFromIndex(index - 1);
+                    if (neighbour != null)
+                    {
+                        neighbour.Focus();
+                    }
                 }
             }
 
