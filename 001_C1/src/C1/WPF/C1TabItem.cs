@@ -866,6 +866,7 @@ namespace C1.WPF
             if (view != null && view.SortDescriptions != null && view.SortDescriptions.Count > 0)
             {
                 ActualPinMode = PinMode.Unpinned;
+                tabControl.isSyncingSelection = false;
                 return;
             }
             isVirtual = source == null && item != this;
