@@ -112,6 +112,11 @@ namespace C1.WPF
       // Stays empty here, so the error branch below never runs and the shape is always applied.
       var unknown = String.Empty;
       base.OnApplyTemplate();
+      ClearContent();
+      _rectangleContentPresent = null;
+      _roundContentPresent = null;
+      _slopedContentPresent = null;
+      _ribbonContentPresent = null;
       _isLoaded = true;
 
       if (!String.IsNullOrEmpty(unknown))
