@@ -207,6 +207,7 @@ namespace C1.WPF
                     c.ContentVisible = false;
                     continue;
                 }
+                c.ContentVisible = true;
                 c.Measure(size);
                 if (c.Visibility == Visibility.Visible)
                 {
@@ -368,7 +369,7 @@ namespace C1.WPF
                             // The SelectedRank > 0 guard keeps that from happening.
                             if (_itemOffset != -1)
                             {
-                                int iCompensateVisibility = owner.tabRanking.IndexFromRank(_itemOffset);
+                                int iCompensateVisibility = owner.tabRanking.IndexFromRank(_itemOffset + owner.pinnedTabCount);
                                 (Children[iCompensateVisibility] as C1TabItem).ContentVisible = true;
                             }
                             recalculate = true;
