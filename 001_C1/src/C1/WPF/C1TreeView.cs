@@ -1486,7 +1486,7 @@ namespace C1.WPF
 			int targetIndex;
 			int lastSelectedIndex = 0;
 
-			if (target1.Index > _lastSelectedNodeIndex)
+			if (_selectedNodesList.IndexOf(target1) > _lastSelectedNodeIndex)
 			{
 				targetIndex = _lastSelectedNodeIndex;
 				lastSelectedIndex = _selectedNodesList.IndexOf(target1);
@@ -2128,7 +2128,7 @@ namespace C1.WPF
 			}
 			if (previousOffset != offset)
 			{
-				ScrollViewer.ScrollToVerticalOffset(AdjustOffset(offset, item.ParentItem.Panel.ScrollMode));
+				ScrollViewer.ScrollToVerticalOffset(AdjustOffset(offset, item.ParentItem == null ? Panel.ScrollMode : item.ParentItem.Panel.ScrollMode));
 				PlatformIndependent.BeginInvoke(Dispatcher, new Action(() => ContinueScrollToItem(offset, indexPath, item)));
 				return;
 			}
