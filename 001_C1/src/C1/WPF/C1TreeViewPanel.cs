@@ -690,8 +690,8 @@ namespace C1.WPF
 						offset -= height;
 					}
 
-					// In this branch _realizionIndex is never advanced, so the loop only
-					// re-measures one item until the budget runs out or isUpdating is set.
+					// In this branch _realizionIndex is advanced item by item until the budget
+					// runs out or isUpdating is set.
 					while (_realizionIndex < this.Owner.Items.Count)
 					{
 						var item = GetItemContainer(_realizionIndex);
@@ -706,6 +706,7 @@ namespace C1.WPF
 						{
 							break;
 						}
+						_realizionIndex++;
 					}
 				}
 			}
