@@ -717,10 +717,16 @@ namespace C1.WPF
                 _mainWindow = app.MainWindow;
                 if (_mainWindow == null) return;
 
-                // After the main window renders or closes, the default canvas reference is
-                // dropped, so windows created later get a fresh default canvas.
+                // After the main window closes, or renders while no window uses the default
+                // canvas, the default canvas reference is dropped, so windows created later get a
+                // fresh default canvas.
                 _mainWindow.Closed += (sender, args) => { defaultCanvas = null; };
-                _mainWindow.ContentRendered += (sender, args) => { defaultCanvas = null; };
+                _mainWindow.ContentRendered += (sender, args) =>
+                {
+                    WindowGroup defaultGroup;
+                    if (defaultCanvas != null && (!canvasGroups.TryGetValue(defaultCanvas, out defaultGroup) || defaultGroup.stackOrder.Count == 0))
+                        defaultCanvas = null;
+                };
                 if (_mainWindow.IsLoaded)
                 {
                     CleanUpDefaultCanvas();
@@ -1069,9 +1075,9 @@ namespace C1.WPF
             {
                 Closed(this, EventArgs.Empty);
             }
-            // When nothing in the group remains open or active, the canvas entry is dropped from
-            // the static map so a later window starts with a fresh group.
-            if (group.modalWindows.Count == 0 && group.recentWindows.Count == 0 && group.ActiveWindow == null)
+            // When nothing in the group remains stacked, open or active, the canvas entry is
+            // dropped from the static map so a later window starts with a fresh group.
+            if (group.modalWindows.Count == 0 && group.recentWindows.Count == 0 && group.ActiveWindow == null && group.stackOrder.Count == 0)
             {
                 canvasGroups.Remove(canvas);
             }
@@ -1103,10 +1109,9 @@ namespace C1.WPF
                     group.stackOrder.Remove(this);
                     RepositionWindows();
                 }
-                // Holds the outgoing group. If the new canvas has no group yet, the old group's
-                // canvas entry is removed from the static map and its lists are emptied, and a new
-                // group is created. Any other windows that still refer to that old group lose
-                // their bookkeeping.
+                // Holds the outgoing group. If the new canvas has no group yet, a new group is
+                // created. The old group's canvas entry is removed from the static map and its
+                // lists are emptied only when no other window is still stacked in it.
                 var areaBounds = group;
                 canvas = value;
                 canvas.SizeChanged += OnCanvasSizeChanged;
@@ -1121,7 +1126,7 @@ namespace C1.WPF
                             break;
                         }
                     }
-                    if (oldCanvas != null)
+                    if (oldCanvas != null && areaBounds.stackOrder.Count == 0)
                     {
                         canvasGroups.Remove(oldCanvas);
                         areaBounds.stackOrder.Clear();
