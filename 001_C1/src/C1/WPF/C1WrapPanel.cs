@@ -444,15 +444,17 @@ namespace C1.WPF
                         secondaryOffset += lineSize.CrossLength;
                         lineSize = childSize;
 
+                        // The next line starts at the current index.
+                        curLine = index;
+
                         if (childSize.MainLength > panelSize.MainLength)
                         {
                             // If the child is too big to fit on it's own row, arrange and move on.
-                            ArrangeLine(secondaryOffset, childSize.CrossLength, index, ++index, itemMeasured, itemMajor);
+                            ArrangeLine(secondaryOffset, childSize.CrossLength, index, index + 1, itemMeasured, itemMajor);
                             secondaryOffset += childSize.CrossLength;
                             lineSize = new OrientedSize(this.Orientation);
+                            curLine = index + 1;
                         }
-                        // The next line starts at the current index.
-                        curLine = index;
                     }
                     else
                     {
