@@ -160,9 +160,9 @@ namespace C1.WPF
 			switch (Type)
 			{
 				case C1ZoomUnitType.Fixed:
-					// Uses the current culture, while ConvertFrom parses with the invariant
-					// culture, so a value such as 1.5 may not read back the same way.
-					return String.Format("{0}", _value);
+					// Uses the invariant culture, the same culture ConvertFrom parses with,
+					// so a value such as 1.5 reads back the same way.
+					return String.Format(CultureInfo.InvariantCulture, "{0}", _value);
 				case C1ZoomUnitType.Fill:
 					return "Fill";
 				case C1ZoomUnitType.OneItem:
