@@ -52,16 +52,15 @@ namespace C1.WPF
         internal static void ExecuteDelayed<T>(Action<T> method, TimeSpan delay, T parameter)
         {
             DispatcherTimer timer;
-            // Equal Action<T> delegates share one timer. The tick handler captured the parameter
-            // from the first call, so later calls restart the wait but do not replace the
-            // argument.
+            // Equal Action<T> delegates share one timer. The parameter is kept on the timer, so
+            // later calls restart the wait and replace the argument.
             if (!_timers.TryGetValue(method, out timer))
             {
                 timer = new DispatcherTimer();
                 timer.Tick += new EventHandler((s, e) =>
                 {
                     timer.Stop();
-                    method.Invoke(parameter);
+                    method.Invoke((T)timer.Tag);
                     _timers.Remove(method);
                 });
                 _timers.Add(method, timer);
@@ -72,6 +71,7 @@ namespace C1.WPF
                     timer.Stop();
             }
             timer.Interval = delay;
+            timer.Tag = parameter;
             timer.Start();
         }
     }
