@@ -423,7 +423,8 @@ namespace C1.WPF
         /// </summary>
         public static Uri GetAbsoluteUri(string uriString)
         {
-            if (!uriString.StartsWith(@"http://", StringComparison.OrdinalIgnoreCase))    // absolute path already?
+            if (!uriString.StartsWith(@"http://", StringComparison.OrdinalIgnoreCase) &&
+                !uriString.StartsWith(@"https://", StringComparison.OrdinalIgnoreCase))    // absolute path already?
             {
                 if (uriString.StartsWith(@"/"))
                     uriString = uriString.Substring(1); // get rid of leading /
