@@ -237,13 +237,34 @@ namespace C1.WPF
         if (item.Value == c)
         {
           // Unpacks the lookup key: the high bits give the key value and the low byte gives the
-          // platform key code, reversing the packing in GetKeyString. The subtraction applied
-          // there is not undone.
-          return new C1KeyEventArgs { Key = (Key)((int)Math.Abs(item.Key) >> 8), PlatformKeyCode = (int)Math.Abs(item.Key) & 0x0FF };
+          // platform key code, reversing the packing in GetKeyString. The group shift applied
+          // there is added back.
+          return new C1KeyEventArgs { Key = RestoreKey((int)Math.Abs(item.Key) >> 8), PlatformKeyCode = (int)Math.Abs(item.Key) & 0x0FF };
         }
       }
       // An unknown character yields default args rather than null.
       return new C1KeyEventArgs();
+    }
+
+    private static Key RestoreKey(int value)
+    {
+      if (value >= (int)Key.Subtract - 7)
+      {
+        return (Key)(value + 7);
+      }
+      if (value >= (int)Key.NumPad0 - 6)
+      {
+        return (Key)(value + 6);
+      }
+      if (value >= (int)Key.D0 - 14)
+      {
+        return (Key)(value + 14);
+      }
+      if (value == 9)
+      {
+        return Key.Space;
+      }
+      return (Key)value;
     }
   }
 }
