@@ -164,9 +164,13 @@ namespace C1.WPF
 
     public void OnRemoved(int index, int count)
     {
+      var removedRanks = new List<int>();
       for (int i = 0; i < count; i++)
       {
-        var rank = rankFromIndex[i + index];
+        removedRanks.Add(rankFromIndex[i + index]);
+      }
+      foreach (var rank in removedRanks.OrderByDescending(r => r))
+      {
         indexFromRank.RemoveAt(rank);
       }
 
@@ -178,6 +182,10 @@ namespace C1.WPF
         {
           rankFromIndex[i] -= count;
         }
+      }
+
+      for (int i = 0; i < indexFromRank.Count; i++)
+      {
         if (index <= indexFromRank[i])
         {
           indexFromRank[i] -= count;
