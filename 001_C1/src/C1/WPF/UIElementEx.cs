@@ -82,9 +82,11 @@ namespace C1.WPF
 					ProcessTransformChain(transformGroup, parentChain2, nonstandardTransforms2, parentChain2.Count);
 
 					// Negative transforms
-					for (int i = localTransformCount; i < transformChildren.Count; i++)
+					for (int i = localTransformCount, j = transformChildren.Count - 1; i <= j; i++, j--)
 					{
-						transformChildren[i] = transformChildren[i].Inverse as Transform;
+						Transform t = transformChildren[i].Inverse as Transform;
+						transformChildren[i] = transformChildren[j].Inverse as Transform;
+						transformChildren[j] = t;
 					}
 				}
 
