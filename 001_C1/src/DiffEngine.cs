@@ -37,7 +37,7 @@ internal static class TextDiffHelper
         if (prefixLength == oldCount && oldCount == newCount) return result;
 
         int suffixLength = 0;
-        if (prefixLength < oldCount)
+        if (prefixLength < Math.Max(oldCount, newCount))
         {
             // Matching trailing elements are counted from the end; this can overlap the prefix
             // when the change sits inside a run of repeated elements.
