@@ -77,7 +77,8 @@ internal class AnnotationHitEntry
                 double lineY = (-point.X * (Points[0].Y - Points[1].Y) - (Points[0].X * Points[1].Y - Points[1].X * Points[0].Y)) / (Points[1].X - Points[0].X);
                 // The band reaches tolerance plus half the stroke on one side, and adds the text
                 // height on the other side where the label sits.
-                return lineY - (tolerance + thickness / 2d + textHeight) < point.Y && point.Y < lineY + (tolerance + thickness / 2d);
+                return lineY - (tolerance + thickness / 2d + textHeight) < point.Y && point.Y < lineY + (tolerance + thickness / 2d)
+                    && point.X >= Math.Min(Points[0].X, Points[1].X) - tolerance && point.X <= Math.Max(Points[0].X, Points[1].X) + tolerance;
             }
         }
         else
