@@ -223,10 +223,12 @@ internal class AnnotationRenderer
             return;
         }
         engine.DrawLine(start.X, start.Y, end.X, end.Y);
-        // A line without content returns here, after drawing but before RegisterHit, so it gets no
-        // hit entry.
+        // A line without content is registered here with a hit box covering its stroke only, and
+        // returns before the text layout.
         if (string.IsNullOrEmpty(line.Content))
         {
+            double halfStroke = style.StrokeThickness / 2d;
+            RegisterHit(line, new _Rect(Math.Min(start.X, end.X) - halfStroke, Math.Min(start.Y, end.Y) - halfStroke, Math.Abs(end.X - start.X) + style.StrokeThickness, Math.Abs(end.Y - start.Y) + style.StrokeThickness), new _Point[] { start, end, new _Point(style.StrokeThickness, 0d) });
             return;
         }
         _Point textPosition = new _Point((start.X + end.X) / 2d, (start.Y + end.Y) / 2d);
@@ -305,7 +307,7 @@ internal class AnnotationRenderer
                     double[] yValues = series.GetValues(0);
                     if (xValues == null || pointIndex <= xValues.Length - 1)
                     {
-                        if (yValues == null || pointIndex <= yValues.Length - 1)
+                        if (yValues != null && pointIndex <= yValues.Length - 1)
                         {
                             // On a rotated chart the roles swap: Y values go through axisX and X
                             // values through axisY.
