@@ -564,9 +564,9 @@ internal class LabelLayout
     private void _updateOverlapping(List<LabelItem> labels, _Rect plotRect, LabelOverlappingOptions overlapping)
     {
         int lc = labels.Count;
-        // Both flags are true when the matching option bit is absent.
-        bool alignOnCenter = (overlapping & LabelOverlappingOptions.AlignOnCenter) <= 0;
-        bool hideIfExceedsPlotArea = (overlapping & LabelOverlappingOptions.HideIfExceedsPlotArea) <= 0;
+        // Both flags are true when the matching option bit is present.
+        bool alignOnCenter = (overlapping & LabelOverlappingOptions.AlignOnCenter) != 0;
+        bool hideIfExceedsPlotArea = (overlapping & LabelOverlappingOptions.HideIfExceedsPlotArea) != 0;
 
         for (int i = 0; i < lc; i++)
         {
