@@ -213,6 +213,8 @@ internal class BreakEvenSeries
             case 8:
                 return _breakEven.GetStyle("BreakEven");
         }
+        if (style == null)
+            return null;
         if (style.Fill == null)
             style.Fill = 0;
         style.Stroke = null;
