@@ -110,37 +110,37 @@ namespace C1.Chart
         case Position.Top:
           sz.Height = Math.Min(sz.Height, realAvailH);
           chartHeight -= sz.Height;
-          pt = new _Point(0.5 * (chartWidth - sz.Width), availableSpace.Top);
+          pt = new _Point(availableSpace.Left + 0.5 * (chartWidth - sz.Width), availableSpace.Top);
           // A top legend pushes the plot's top edge down. Bottom positions only reduce the height.
           availableSpace.Top += sz.Height;
           break;
         case Position.Bottom:
           sz.Height = Math.Min(sz.Height, realAvailH);
           chartHeight -= sz.Height;
-          pt = new _Point(0.5 * (chartWidth - sz.Width),
+          pt = new _Point(availableSpace.Left + 0.5 * (chartWidth - sz.Width),
             availableSpace.Top + chartHeight);
           break;
         case Position.TopLeft:
           sz.Height = Math.Min(sz.Height, realAvailH);
           chartHeight -= sz.Height;
-          pt = new _Point(0, availableSpace.Top);
+          pt = new _Point(availableSpace.Left, availableSpace.Top);
           availableSpace.Top += sz.Height;
           break;
         case Position.TopRight:
           sz.Height = Math.Min(sz.Height, realAvailH);
           chartHeight -= sz.Height;
-          pt = new _Point(chartWidth - sz.Width, availableSpace.Top);
+          pt = new _Point(availableSpace.Left + chartWidth - sz.Width, availableSpace.Top);
           availableSpace.Top += sz.Height;
           break;
         case Position.BottomLeft:
           sz.Height = Math.Min(sz.Height, realAvailH);
           chartHeight -= sz.Height;
-          pt = new _Point(0, availableSpace.Top + chartHeight);
+          pt = new _Point(availableSpace.Left, availableSpace.Top + chartHeight);
           break;
         case Position.BottomRight:
           sz.Height = Math.Min(sz.Height, realAvailH);
           chartHeight -= sz.Height;
-          pt = new _Point(chartWidth - sz.Width, availableSpace.Top + chartHeight);
+          pt = new _Point(availableSpace.Left + chartWidth - sz.Width, availableSpace.Top + chartHeight);
           break;
         case Position.LeftTop:
           sz.Width = Math.Min(sz.Width, realAvailW);
