@@ -419,7 +419,7 @@ namespace C1.Chart
                     else if (Series?.GetValues(1) == null)
                     {
                         var xitems = chart.GetXItems();
-                        if (xitems != null && PointIndex > 0 && PointIndex < xitems.Count)
+                        if (xitems != null && PointIndex >= 0 && PointIndex < xitems.Count)
                         {
                             ret = xitems[PointIndex];
                         }
