@@ -215,8 +215,7 @@ namespace C1.Chart
                     case FitType.MinY:
                     case FitType.MaxX:
                     case FitType.MaxY:
-                        this.calcBounds(xvals, yvals);
-                        break;
+                        return this.calcBounds(xvals, yvals);
                 }
 
                 int i0, count0;
