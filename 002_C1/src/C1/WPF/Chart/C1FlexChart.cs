@@ -39,6 +39,8 @@ namespace C1.WPF.Chart
         private ObservableCollection<Series> seriesCollection = new ObservableCollection<Series>();
         private ObservableCollection<C1.WPF.Chart.Interaction.IBehavior> behaviors = new ObservableCollection<Interaction.IBehavior>();
         private ObservableCollection<IChartLayer> layers = new ObservableCollection<IChartLayer>();
+        private List<IBehavior> attachedBehaviors = new List<IBehavior>();
+        private List<IChartLayer> attachedLayers = new List<IChartLayer>();
         private ObservableCollection<PlotArea> plotAreas = new ObservableCollection<PlotArea>();
 
         /// <summary>
@@ -608,9 +610,9 @@ namespace C1.WPF.Chart
             if (src != null && !string.IsNullOrEmpty(binding))
             {
                 me = new List<object>();
-                // The values are always read from the chart's own ItemsSource, even when src came
-                // from the series; src only decides whether any list is built.
-                System.Collections.IEnumerable p = ItemsSource as System.Collections.IEnumerable;
+                // The values are read from src, which is the series' source when it has one and
+                // otherwise the chart's own ItemsSource.
+                System.Collections.IEnumerable p = src as System.Collections.IEnumerable;
                 if (p != null)
                 {
                     foreach (object o in p)
@@ -778,7 +780,7 @@ namespace C1.WPF.Chart
             int index = legend.HitTest(a.X, a.Y);
             // A funnel chart always toggles the first series, wherever on the legend the click
             // lands.
-            index = ChartType == ChartType.Funnel ? 0 : index;
+            index = ChartType == ChartType.Funnel && index >= 0 ? 0 : index;
             if (index >= 0 && index < Series.Count)
             {
                 Series s = Series[index];
@@ -1081,8 +1083,8 @@ namespace C1.WPF.Chart
 
         private void OnBehaviorsCollectionChanged(object a, NotifyCollectionChangedEventArgs b)
         {
-            // Behaviors are attached when added and detached when removed. For a Reset,
-            // ObservableCollection gives no OldItems, so cleared behaviors are not detached.
+            // Behaviors are attached when added and detached when removed. For a Reset, which
+            // gives no OldItems, the attached behaviors no longer in the collection are detached.
             if (b.Action == NotifyCollectionChangedAction.Add)
             {
                 if (b.NewItems != null)
@@ -1094,21 +1096,24 @@ namespace C1.WPF.Chart
                         {
                             behavior.Chart = this;
                             behavior.OnAttach();
+                            attachedBehaviors.Add(behavior);
                         }
                     }
                 }
             }
             else if (b.Action == NotifyCollectionChangedAction.Remove || b.Action == NotifyCollectionChangedAction.Reset)
             {
-                if (b.OldItems != null)
+                System.Collections.IList old = b.OldItems ?? attachedBehaviors.Where(x => !behaviors.Contains(x)).ToList();
+                if (old != null)
                 {
-                    foreach (object oi in b.OldItems)
+                    foreach (object oi in old)
                     {
                         C1.WPF.Chart.Interaction.IBehavior behavior = oi as C1.WPF.Chart.Interaction.IBehavior;
                         if (behavior != null)
                         {
                             behavior.Chart = null;
                             behavior.OnDetach();
+                            attachedBehaviors.Remove(behavior);
                         }
                     }
                 }
@@ -1127,8 +1132,9 @@ namespace C1.WPF.Chart
                         if (image != null)
                         {
                             image.Chart = this;
-                            // For a Reset, OldItems is empty, so cleared layers stay in the layers
-                            // canvas with their chart still set.
+                            attachedLayers.Add(image);
+                            // For a Reset, which gives no OldItems, the layers added here that are
+                            // no longer in the collection are the ones released.
                             if (layersCanvas != null && !(image is C1.Chart.Annotation.IAnnotationLayer))
                             {
                                 layersCanvas.Children.Add(ni as Control);
@@ -1139,14 +1145,16 @@ namespace C1.WPF.Chart
             }
             else if (b.Action == NotifyCollectionChangedAction.Remove || b.Action == NotifyCollectionChangedAction.Reset)
             {
-                if (b.OldItems != null)
+                System.Collections.IList old = b.OldItems ?? attachedLayers.Where(x => !layers.Contains(x)).ToList();
+                if (old != null)
                 {
-                    foreach (object oi in b.OldItems)
+                    foreach (object oi in old)
                     {
                         IChartLayer image = oi as IChartLayer;
                         if (image != null)
                         {
                             image.Chart = null;
+                            attachedLayers.Remove(image);
                             if (layersCanvas != null && !(image is C1.Chart.Annotation.IAnnotationLayer))
                             {
                                 layersCanvas.Children.Remove(oi as Control);
