@@ -401,11 +401,15 @@ namespace C1.WPF.Chart
                     List<TreeItem> items = new List<TreeItem>();
                     if (MaxDepth < 2)
                     {
-                        // When there is no grandparent the list stays empty. An empty list is
-                        // different from null, which the code uses to mean the full view.
+                        // When there is no grandparent the list is set to null, which the code
+                        // uses to mean the full view.
                         if (firstItem.ParentItem.ParentItem != null && firstItem.ParentItem.ParentItem.Items.Any())
                         {
                             items.AddRange(firstItem.ParentItem.ParentItem.Items);
+                        }
+                        else
+                        {
+                            items = null;
                         }
                     }
                     else
