@@ -489,7 +489,7 @@ namespace C1.WPF.Chart
         /// </summary>
         string[] IPieChart.GetLegendLabels()
         {
-            if (HasLegendItemFormatHandlers)
+            if (HasLegendItemFormatHandlers && _names != null)
             {
                 string[] mappedNames = new string[_names.Length];
                 for (int i = 0; i < _names.Length; i++)
