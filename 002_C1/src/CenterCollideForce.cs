@@ -38,9 +38,9 @@ internal class CenterCollideForce : ForceBase, IDataBinder
           var rH = node1.HalfHeight + node2.HalfHeight + padding;
           if (dxAbs < rW && dyAbs < rH)
           {
-            // The separation happens along the axis with the larger gap, which is the smaller
+            // The separation happens along the axis with the smaller
             // overlap, so the correction stays small.
-            if (dxAbs > dyAbs)
+            if (rW - dxAbs < rH - dyAbs)
             {
               dxAbs = (dxAbs - rW) * (dx < 0 ? -strength : strength);
               CorrectX(nodes[k], -dxAbs);
