@@ -215,9 +215,9 @@ internal class D3DHostImage : System.Windows.Controls.Image
     public bool IsRenderAvailable { get
         {
             if (_d3dImage == null) return false;
-            // When the fallback overload is in use, this reports false regardless of the front
+            // When the fallback overload is in use, this reports true regardless of the front
             // buffer.
-            if (_setBackBufferMI != null) return false;
+            if (_setBackBufferMI != null) return true;
             return _d3dImage.IsFrontBufferAvailable;
         } }
 
