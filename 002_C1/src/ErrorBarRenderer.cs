@@ -153,8 +153,10 @@ internal class ErrorBarRenderer {
                 result = new double[values.Length];
                 for (int i = 0; i < values.Length; i++) {
                     if (C1.Chart.DataUtils.IsValid(values[i])) {
-                        // Invalid indices keep the array default of 0 here, not NaN.
+                        // Invalid indices get NaN, as with the other amounts.
                         result[i] = mean + deviation * sign;
+                    } else {
+                        result[i] = double.NaN;
                     }
                 }
             } else if (_errorBar.ErrorAmount == C1.Chart.ErrorAmount.StandardError) {
