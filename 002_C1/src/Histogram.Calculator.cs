@@ -96,6 +96,7 @@ internal class HistogramCalculator : System.ComponentModel.INotifyPropertyChange
 
 
     private double _binWidth = double.NaN;
+    private double _autoBinWidth = double.NaN;
     private double _overflowBin = double.NaN, _underflowBin = double.NaN;
 
     /// <summary>
@@ -258,6 +259,7 @@ internal class HistogramCalculator : System.ComponentModel.INotifyPropertyChange
         _xVals = null;
         _yVals = null;
         cumulativeCounts = null;
+        if (_binWidth == _autoBinWidth) { _binWidth = double.NaN; }
     }
 
 
@@ -309,8 +311,11 @@ internal class HistogramCalculator : System.ComponentModel.INotifyPropertyChange
 
         if (xvals != null && yvals != null)
         {
-            xvals = xvals.Where(x => !Double.IsNaN(x)).ToArray();
-            yvals = yvals.Where(x => !Double.IsNaN(x)).ToArray();
+            double[] xs = xvals, ys = yvals;
+            int[] keep = Enumerable.Range(0, Math.Max(xs.Length, ys.Length)).Where(i => (i >= xs.Length || !Double.IsNaN(xs[i])) && (i >= ys.Length || !Double.IsNaN(ys[i]))).ToArray();
+            xvals = keep.Where(i => i < xs.Length).Select(i => xs[i]).ToArray();
+            yvals = keep.Where(i => i < ys.Length).Select(i => ys[i]).ToArray();
+            if (xLabels != null && keep.Length < Math.Max(xs.Length, ys.Length)) { List<string> labels = xLabels; xLabels = keep.Where(i => i < labels.Count).Select(i => labels[i]).ToList(); }
 
             if (type == null || RenderUtils.IsHistogram(type))
             {
@@ -344,15 +349,15 @@ internal class HistogramCalculator : System.ComponentModel.INotifyPropertyChange
         }
         double min = xvals.Min();
 
-        if (double.IsNaN(_binWidth) || _binWidth <= 0) { _binWidth = GetInterVal(xvals); }
+        if (double.IsNaN(_binWidth) || _binWidth <= 0) { _autoBinWidth = _binWidth = GetInterVal(xvals); }
 
         Dictionary<double, double> dict = new Dictionary<double, double>();
 
-        double start = Math.Floor(min / _binWidth) * _binWidth;
+        double start = _binWidth > 0 ? Math.Floor(min / _binWidth) * _binWidth : min;
 
         for (int i = 0; i < len; i++)
         {
-            double key = Math.Round(start + (Math.Floor(Math.Round((xvals[i] - start) / _binWidth, 14)) * _binWidth), 14);
+            double key = _binWidth > 0 ? Math.Round(start + (Math.Floor(Math.Round((xvals[i] - start) / _binWidth, 14)) * _binWidth), 14) : start;
 
             if (!dict.ContainsKey(key)) { dict.Add(key, 0d); }
             dict[key] = dict[key] + 1;
@@ -402,18 +407,15 @@ internal class HistogramCalculator : System.ComponentModel.INotifyPropertyChange
 
             if (ShowOverflowBin)
             {
-                if (double.IsNaN(_overflowBin))
-                {
-                    _overflowBin = GetMaxWidth(yvals);
-                }
+                double overflowBin = double.IsNaN(_overflowBin) ? GetMaxWidth(yvals) : _overflowBin;
 
-                undefinedVals = dataWithoutNan.Where(GreaterMax).ToList();
+                undefinedVals = dataWithoutNan.Where(x => x > overflowBin).ToList();
 
-                dataWithoutNan = dataWithoutNan.Where(LessEqMax).ToArray();
+                dataWithoutNan = dataWithoutNan.Where(x => x <= overflowBin).ToArray();
 
                 if (undefinedVals.Count > 0)
                 {
-                    max = _overflowBin;
+                    max = overflowBin;
                     addToBinCount++;
                 }
             }
