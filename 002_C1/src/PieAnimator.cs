@@ -201,8 +201,8 @@ internal class PieAnimator : ChartAnimationBase
             {
                 var t = GetAnimationTiming(ProgressY, i, cnt, UpdateOptions);
                 t = GetAnimationValue(t, UpdateOptions.Easing);
-                var vOld = (i < _totalValues.Length ? _totalValues[i] : 0) / totalOld;
-                var v = (i < values.Length ? values[i] : 0) / totalVal;
+                var vOld = totalOld != 0 ? (i < _totalValues.Length ? _totalValues[i] : 0) / totalOld : 0;
+                var v = totalVal != 0 ? (i < values.Length ? values[i] : 0) / totalVal : 0;
                 // get the transition value
                 vals[i] = v + (1 - t) * (vOld - v);
             }
