@@ -163,8 +163,14 @@ internal class SeriesTracker
           }
           else
           {
-            if (IsEquals(itemsSaved[i], itemsCurrent[i]) == false)
+            if (i >= itemsCurrent.Count || IsEquals(itemsSaved[i], itemsCurrent[i]) == false)
             {
+              // A mismatch only counts as an insertion when exactly one item was added.
+              if (itemsCurrent.Count != itemsSaved.Count + 1)
+              {
+                isStopped = true;
+                break;
+              }
               result = i;
             }
           }
