@@ -249,6 +249,7 @@ internal class WpfRenderEngine : PaintContextBase, IRenderEngine2
             {
                 var i = new System.Windows.Media.Imaging.BitmapImage();
                 i.BeginInit();
+                i.CacheOption = System.Windows.Media.Imaging.BitmapCacheOption.OnLoad;
                 i.StreamSource = s;
                 i.EndInit();
 
