@@ -27,9 +27,9 @@ internal class SectorHitArea : C1.Chart.IHitArea {
         double dy = pt.Y - center.Y;
         if (dx * dx + dy * dy <= radiusSquared) {
             double angle = System.Math.Atan2(dy, dx) * 180d / System.Math.PI;
-            // Both angles are clamped before subtracting, so a sector that crosses the clamp
-            // boundary can give a large delta.
-            double delta = C1.Chart.MathUtils.ClampAngle(startAngle) - C1.Chart.MathUtils.ClampAngle(angle);
+            // The difference is clamped, so a sector that crosses the clamp boundary still
+            // gives a small delta.
+            double delta = C1.Chart.MathUtils.ClampAngle(startAngle - angle);
             if (isFullCircle || System.Math.Abs(delta) <= halfSweep) {
                 return true;
             }
