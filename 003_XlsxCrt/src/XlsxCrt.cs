@@ -490,7 +490,7 @@ namespace XlsxCrt
         {
             sbyte* pszFontName = (sbyte*) AllocMemory((ulong) ((fontname.Length * 2) + 1));
             this.StringToLPSTR(fontname, pszFontName);
-            int fontHeight = GetFontHeight(point);
+            int fontHeight = GetFontHeight(pszFontName, point);
             FreeMemory(pszFontName);
             height = fontHeight;
         }
