@@ -36,7 +36,7 @@ class BoundedHistory<T>
 	{
 		// Evicts the oldest entry once full. A capacity of zero or less never matches Count, so
 		// the history then grows without limit.
-		if (_list.Count == Capacity)
+		if (Capacity > 0 && _list.Count == Capacity)
 		{
 			_list.RemoveAt(0);
 		}
