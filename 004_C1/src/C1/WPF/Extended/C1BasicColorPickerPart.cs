@@ -220,8 +220,8 @@ namespace C1.WPF.Extended
                     e.Handled = true;
                     break;
                 case Key.End:
-                    y = GetMaxY(0);
-                    x = GetMaxX((int)y);
+                    x = GetMaxY(0);
+                    y = GetMaxX((int)x);
                     e.Handled = true;
                     break;
                 case Key.Enter:
