@@ -171,6 +171,7 @@ namespace C1.WPF.Extended
             LicenseHelper.License(typeof(C1PropertyGrid), this);
             this.AvailableEditors = new List<ITypeEditorControl>();
             this.SelectedObjects = new ObservableCollection<object>();
+            SelectedObjects.CollectionChanged -= new NotifyCollectionChangedEventHandler(SelectedObjectsChanged);
             SelectedObjects.CollectionChanged += new NotifyCollectionChangedEventHandler(SelectedObjectsChanged);
 
             this.AvailableEditors.Add(new PropertyGrid.BoolEditor());
@@ -441,7 +442,7 @@ namespace C1.WPF.Extended
 
             // Before OnApplyTemplate has resolved the template parts there is nothing to fill;
             // ApplyTemplateSettings calls RefreshAll again once they exist.
-            if (_elementProperties is null || _elementMethods is null)
+            if (_elementProperties is null)
                 return;
 
             // With no selection the boxes and visual items are cleared, but the category
@@ -449,7 +450,7 @@ namespace C1.WPF.Extended
             if (SelectedObjects.Count < 1)
             {
                 _elementProperties.Items.Clear();
-                _elementMethods.Items.Clear();
+                _elementMethods?.Items.Clear();
                 MethodBoxes.Clear();
                 PropertyBoxes.Clear();
                 return;
@@ -459,7 +460,7 @@ namespace C1.WPF.Extended
             // subscribers still see every old box and container once.
             if (containerNeedRefresh)
             {
-                _elementMethods.Items.Clear();
+                _elementMethods?.Items.Clear();
                 foreach (var method in MethodBoxes)
                 {
                     method.Loaded -= OnMethodBoxLoaded;
@@ -490,12 +491,18 @@ namespace C1.WPF.Extended
             // stand after the clearing above.
             RefreshProperties(containerNeedRefresh);
 
-            RefreshMethods(containerNeedRefresh);
+            if (_elementMethods is not null)
+            {
+                RefreshMethods(containerNeedRefresh);
+            }
 
             // An empty section is collapsed so the template shows no blank properties or methods
             // area.
             _elementProperties.Visibility = _elementProperties.Items.Count > 0 ? Visibility.Visible : Visibility.Collapsed;
-            _elementMethods.Visibility = _elementMethods.Items.Count > 0 ? Visibility.Visible : Visibility.Collapsed;
+            if (_elementMethods is not null)
+            {
+                _elementMethods.Visibility = _elementMethods.Items.Count > 0 ? Visibility.Visible : Visibility.Collapsed;
+            }
 
             if (_elementDescription is not null)
             {
@@ -949,6 +956,16 @@ namespace C1.WPF.Extended
         /// <param name="containerNeedRefresh">call OnMethodBoxAdded event if they are new container</param>
         private void RefreshMethods(bool containerNeedRefresh)
         {
+            if (!containerNeedRefresh)
+            {
+                _elementMethods.Items.Clear();
+                foreach (var method in MethodBoxes)
+                {
+                    method.Loaded -= OnMethodBoxLoaded;
+                }
+                MethodBoxes.Clear();
+            }
+
             IEnumerable<MethodAttribute> newMethodAttribtues = MethodAttributes;
             // Get method attributes
             if (AutoGenerateMethods)
@@ -978,8 +995,8 @@ namespace C1.WPF.Extended
                     // attributes declared in MethodAttributes.
                     attr.SelectedObject = this.SelectedObject;
 
-                    // Method boxes are always recreated, even when containerNeedRefresh is false,
-                    // because RefreshMethods does not clear the earlier ones in that case.
+                    // Method boxes are always recreated, even when containerNeedRefresh is false;
+                    // the earlier ones are cleared at the start of RefreshMethods in that case.
                     var box = new MethodBox { MethodAttribute = attr };
                     box.Loaded += new RoutedEventHandler(OnMethodBoxLoaded);
                     _elementMethods.Items.Add(box);
@@ -1597,8 +1614,17 @@ namespace C1.WPF.Extended
             var oldObjects = (ObservableCollection<object>)args.OldValue;
 
             // Only replacing the whole collection reaches here; changes inside it go through
-            // SelectedObjectsChanged. The new collection gets no CollectionChanged handler; only
-            // the one created in Init has it.
+            // SelectedObjectsChanged. The CollectionChanged handler moves from the old collection
+            // to the new one.
+            if (oldObjects is not null)
+            {
+                oldObjects.CollectionChanged -= pg.SelectedObjectsChanged;
+            }
+            if (args.NewValue is ObservableCollection<object> newObjects)
+            {
+                newObjects.CollectionChanged -= pg.SelectedObjectsChanged;
+                newObjects.CollectionChanged += pg.SelectedObjectsChanged;
+            }
             pg.SelectedObjectChanged(oldObjects);
         }
 
