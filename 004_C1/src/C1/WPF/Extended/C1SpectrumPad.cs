@@ -244,8 +244,8 @@ namespace C1.WPF.Extended
 
         void dragger_DragDelta(object sender, C1DragDeltaEventArgs e)
         {
-            // Position is taken relative to the control, not the canvas, unlike tap_Tapped.
-            SetPoint((e as C1InputEventArgs).GetPosition(this));
+            // Position is taken relative to the canvas, like tap_Tapped.
+            SetPoint((e as C1InputEventArgs).GetPosition(_elementPadCanvas));
             Focus();
         }
 
@@ -258,7 +258,7 @@ namespace C1.WPF.Extended
         void C1SpectrumPad_KeyDown(object sender, KeyEventArgs e)
         {
             // Arrow keys move one pixel from the indicator's current Canvas position; any other
-            // key still calls SetPoint with that position and is marked handled.
+            // key is left unhandled.
             double x = Canvas.GetLeft(_elementIndicator);
             double y = Canvas.GetTop(_elementIndicator);
             switch (e.Key)
@@ -275,6 +275,8 @@ namespace C1.WPF.Extended
                 case Key.Up:
                     y = Math.Max(y - 1, 0);
                     break;
+                default:
+                    return;
             }
             SetPoint(new Point(x, y));
 
