@@ -95,6 +95,10 @@ namespace C1.WPF.Extended.PropertyGrid
         public void Attach(PropertyGroup group)
         {
             currentGroup = group;
+            this.SelectionChanged -= new SelectionChangedEventHandler(comboBox_SelectionChanged);
+            // The old binding goes first, so clearing the items writes no null back to the object.
+            this.ClearValue(SelectedItemProperty);
+            this.Items.Clear();
             // Items must exist before binding, because EnumValueConverter.Convert searches them
             // for the current value.
             InitData();
