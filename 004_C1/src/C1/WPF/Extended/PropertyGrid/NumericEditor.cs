@@ -120,7 +120,7 @@ namespace C1.WPF.Extended.PropertyGrid
             }
             // Unsigned types force a minimum of 0 even over a lower declared minimum, for example
             // -5 becomes 0.
-            if (_propertyGroup.Properties[0].PropertyInfo.PropertyType.GetNonNullableType().IsNumericIntegralUnsigned())
+            if (_propertyGroup.Properties[0].PropertyInfo.PropertyType.GetNonNullableType().IsNumericIntegralUnsigned() && this.Minimum < 0)
             {
                 this.Minimum = 0;
             }
