@@ -256,7 +256,7 @@ namespace C1.WPF.Extended
 				return new BitmapImage(Extensions.GetAbsoluteUri(value as string));
 
 			// The value could be set to null back if the property is Nullable<double> and that value is NaN.
-			if (pi.PropertyType.Name == "Double")
+			if (TypeEx.GetNonNullableType(pi.PropertyType) == typeof(double))
 			{
 				// NaN in the editor stands for "no value" on a nullable double, so the property is
 				// set to null.
