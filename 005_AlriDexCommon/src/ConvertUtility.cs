@@ -18,6 +18,7 @@ namespace AlriDex.Common
         {
             // Any value that ToInt cannot parse counts as 0, so such values become false. A string
             // like "true" also becomes false, because ToInt does not parse it.
+            if (value is bool b) return b;
             return ToInt(value) != 0;
         }
 
