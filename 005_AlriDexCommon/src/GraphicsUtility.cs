@@ -28,7 +28,7 @@ namespace AlriDex.Common
             // The second image starts where the first ends, at the right edge or the bottom edge.
             var pt2 = isHorizontal ? new Point(img1.Width, 0) : new Point(0, img1.Height);
 
-            var img3 = new Bitmap(newWidth + 10, newHeight);
+            var img3 = new Bitmap(newWidth, newHeight);
             using (var g = Graphics.FromImage(img3))
             {
                 // Areas that neither image covers remain transparent in the new bitmap.
