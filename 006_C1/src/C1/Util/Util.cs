@@ -298,7 +298,9 @@ namespace C1.Util
                             var expr = fe.GetBindingExpression(dependencyProperty);
                             if (expr != null)
                             {
-                                if (!twoWay || expr.ParentBinding.Mode == BindingMode.TwoWay)
+                                var meta = dependencyProperty.GetMetadata(fe) as FrameworkPropertyMetadata;
+                                if (!twoWay || expr.ParentBinding.Mode == BindingMode.TwoWay
+                                    || (expr.ParentBinding.Mode == BindingMode.Default && meta != null && meta.BindsTwoWayByDefault))
                                 {
                                     child = fe;
                                     dp = dependencyProperty;
