@@ -664,7 +664,7 @@ namespace C1.WPF.FlexGrid
             
             GroupRow gRow;
 
-            if (!groupRows.TryGetValue(groupRows, out gRow))
+            if (!groupRows.TryGetValue(grp, out gRow))
                 gRow = new GroupRow();
 
             gRow.Level = level;
@@ -1049,9 +1049,9 @@ namespace C1.WPF.FlexGrid
                         {
                             for (var rc = 0; rc < RowHeaders.Columns.Count; rc++)
                             {
-                                if (Columns[rc].Visible)
+                                if (RowHeaders.Columns[rc].Visible)
                                 {
-                                    if (!isCols || Columns[rc].Selected)
+                                    if (!isCols || RowHeaders.Columns[rc].Selected)
                                     {
                                         var hdat = RowHeaders.GetDataFormatted(r, rc);
                                         var hStr = hdat != null ? hdat.ToString() : string.Empty;
