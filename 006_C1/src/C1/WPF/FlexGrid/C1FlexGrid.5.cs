@@ -1185,14 +1185,14 @@ namespace C1.WPF.FlexGrid
                 // With VisibleColumns, zero-width (hidden) columns are left out.
                 if (visible && panel.Columns[c].ActualWidth == 0)
                     continue;
-                if (sb.Length > 0)
+                if (cols > 0 || sb.Length > 0)
                     sb.Append(args[0]);
                 var text = GetCellText(panel, rowIndex, c, formatted, visible);
                 text = text.Replace(args[1], args[2]);
                 sb.AppendFormat(args[3], text);
                 cols++;
             }
-            // A row of empty cells in text format adds nothing to sb. A space is appended so the
+            // A row of empty cells in text format may add nothing to sb. A space is appended so the
             // caller still writes the line and the row count stays the same.
             if (cols > 0 && sb.Length == 0)
                 sb.Append(' ');
