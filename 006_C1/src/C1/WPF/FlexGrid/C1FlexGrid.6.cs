@@ -25,6 +25,8 @@ namespace C1.WPF.FlexGrid
             var saveColumnHeaders = (options & SaveOptions.SaveColumnHeaders) != 0;
             var saveRowHeaders = (options & SaveOptions.SaveRowHeaders) != 0;
 
+            var range = GetSaveRange(options);
+
             // save column headers
             if (saveColumnHeaders)
             {
@@ -33,7 +35,7 @@ namespace C1.WPF.FlexGrid
                 {
                     var cells = new System.Text.StringBuilder();
                     if (saveRowHeaders) AppendCellHtml(cells, this.TopLeftCells, hr, options, "th");
-                    AppendCellHtml(cells, this.ColumnHeaders, hr, options, "th");
+                    AppendCellHtml(cells, this.ColumnHeaders, hr, options, "th", range.Column, range.Column2);
                     // A row whose cells were all skipped (hidden row or no visible columns) writes
                     // no empty <tr>.
                     if (cells.Length > 0)
@@ -48,7 +50,6 @@ namespace C1.WPF.FlexGrid
 
             // save cells and row headers
             sw.WriteLine("<tbody>");
-            var range = GetSaveRange(options);
             for (var r = range.Row; r <= range.Row2; r++)
             {
                 // Detail rows hold nested content rather than cell values, so they never produce a
@@ -71,8 +72,8 @@ namespace C1.WPF.FlexGrid
             for (var sr = 0; sr < this.ColumnFooters.Rows.Count; sr++)
             {
                 var cells = new System.Text.StringBuilder();
-                if (saveRowHeaders) AppendCellHtml(cells, this.RowHeaders, sr, options, "td");
-                AppendCellHtml(cells, this.ColumnFooters, sr, options, "td");
+                if (saveRowHeaders) AppendCellHtml(cells, this.BottomLeftCells, sr, options, "td");
+                AppendCellHtml(cells, this.ColumnFooters, sr, options, "td", range.Column, range.Column2);
                 if (cells.Length > 0)
                 {
                     sw.WriteLine("<tr>");
@@ -331,8 +332,8 @@ namespace C1.WPF.FlexGrid
             var paginator = p.PrintFactory?.CreatePrintPaginator(pageSize, pages, p, colBreaks, rowBreaks, zoom)
                 ?? CreatePrintPaginator(pageSize, pages, p, colBreaks, rowBreaks, zoom);
 
-            using (var xps = new XpsDocument(tempFile, FileAccess.ReadWrite))
             {
+                var xps = new XpsDocument(tempFile, FileAccess.ReadWrite);
                 XpsDocumentWriter xw = XpsDocument.CreateXpsDocumentWriter(xps);
                 // A supplied PrintTicket is written into the XPS, so the preview reflects its page
                 // settings.
@@ -353,6 +354,7 @@ namespace C1.WPF.FlexGrid
                 w.Content = prv;
                 w.Title = p.DocumentName ?? "Print Preview";
 
+                w.Closed += (s, e) => xps.Close();
                 this.ShowPrintPreviewWindow(w);
             }
         }
