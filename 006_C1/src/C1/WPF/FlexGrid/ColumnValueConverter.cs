@@ -266,7 +266,7 @@ namespace C1.WPF.FlexGrid
 				foreach (object v in _values)
 				{
 					if (v != null && string.Equals(sValue, v.ToString(), StringComparison.OrdinalIgnoreCase))
-						return v.ToString();
+						return v;
 				}
 				throw new Exception("Value not found in converter value list.");
 			}
