@@ -94,6 +94,11 @@ namespace C1.WPF.FlexGrid
                 // The bottom margin keeps the content clear of the footer, which aligns to the
                 // bottom of the host.
                 fe.Margin = new Thickness(0, 0, 0, margin);
+                Panel oldHost = fe.Parent as Panel;
+                if (oldHost != null)
+                {
+                    oldHost.Children.Remove(fe);
+                }
                 host.Children.Add(fe);
             }
 
