@@ -264,7 +264,7 @@ namespace C1.WPF.FlexGrid
                         {
                             // The winning row is measured with a real cell, so padding and
                             // templates are included; extra is added only here.
-                            Size desired = MeasureCell(ix, col, double.PositiveInfinity, _grid.Rows[ix].ActualHeight);
+                            Size desired = MeasureCell(ix, col, double.PositiveInfinity, Rows[ix].ActualHeight);
                             max = desired.Width + extra;
                         }
                     }
