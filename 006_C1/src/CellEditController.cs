@@ -125,7 +125,7 @@ internal class CellEditController
 		{
 			// if replaced while being added, don't continue
 			var euiv = _g.CollectionView as IEditableCollectionView;
-			if (_g.Rows[row].DataItem != euiv.CurrentAddItem)
+			if (euiv == null || _g.Rows[row].DataItem != euiv.CurrentAddItem)
 				return false;
 		}
 
@@ -193,9 +193,8 @@ internal class CellEditController
 	{
 		// strings available first
 		Type dataType = TypeEx.GetNonNullableType(_g.Columns[col].DataType);
-		// dataType is dereferenced here, before the null check below, so that check never decides
-		// anything.
-		bool isEnum = dataType.IsEnum;
+		// dataType is null when the column has no data type set.
+		bool isEnum = dataType != null && dataType.IsEnum;
 		if (dataType == null ||
 			dataType == typeof(object) ||
 			dataType == typeof(string) ||
