@@ -1075,7 +1075,7 @@ internal class FlexGridInteractionHandler
         CellRange rg = CellRange.Empty;
         var tolerance = C1InputEventArgs.GetPointerType(ht.MouseEventArgs) == C1PointerDeviceType.Mouse
             ? RESIZING_TOLERANCE
-            : FREEZING_TOLERANCE;
+            : RESIZING_TOLERANCE_TOUCH;
 
         if (ht.CellType == CellType.ColumnHeader || ht.CellType == CellType.TopLeft)
         {
