@@ -30,7 +30,8 @@ internal static class GridFinalizer
 		// DisplayAttribute runs again after every removal and move, so each Order is applied to
 		// the final column set.
 		foreach (var column in list)
-			ProcessDataAnnotationAttribute(column, "DisplayAttribute");
+			if (column.Grid != null)
+				ProcessDataAnnotationAttribute(column, "DisplayAttribute");
 	}
 
 	private static void ProcessDataAnnotationAttribute(Column column, string attributeName)
@@ -104,7 +105,7 @@ internal static class GridFinalizer
 		if (!string.IsNullOrEmpty(formatText))
 		{
 			// e.g: FormatText = "{0:(000) 000-00-00}", should be treated as: "(000) 000-00-00"
-			var start = formatText.LastIndexOf(':');
+			var start = formatText.IndexOf(':');
 			var end = formatText.LastIndexOf('}');
 			if (start > -1 && end > start)
 				formatText = formatText.Substring(start + 1, end - start - 1);
