@@ -80,7 +80,7 @@ internal class NewRowSynchronizer
                     FocusNewRowAsync();
             }
         }
-        else if (editableView.IsAddingNew && e.Row > -1 && _grid.Rows[e.Row].DataItem == editableView.CurrentAddItem)
+        else if (editableView.IsAddingNew && e.Row > -1 && e.Row < _grid.Rows.Count && _grid.Rows[e.Row].DataItem == editableView.CurrentAddItem)
         {
             CommitNewItem(view, editableView);
         }
