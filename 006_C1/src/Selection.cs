@@ -103,10 +103,10 @@ internal class SelectionManager
 		if (_g.CachedRowDetailsTemplate != null && _g.CachedRowDetailsVisibilityMode == DataGridRowDetailsVisibilityMode.VisibleWhenSelected)
 		{
 			// Collapses details of the previously selected rows before expanding the new ones; the
-			// check on old.Row2 skips rows that were removed since.
-			if (old.IsValid && old.Row2 < _g.Rows.Count)
+			// check on old.BottomRow skips rows that were removed since.
+			if (old.IsValid && old.BottomRow < _g.Rows.Count)
 			{
-				for (int i = old.Row; i <= old.Row2; ++i)
+				for (int i = old.TopRow; i <= old.BottomRow; ++i)
 				{
 					RowWithDetails rowDetails = _g.Rows[i] as RowWithDetails;
 					if (rowDetails != null)
@@ -116,7 +116,7 @@ internal class SelectionManager
 				}
 			}
 
-			for (int i = sel.Row; i <= sel.Row2; ++i)
+			for (int i = sel.TopRow; i <= sel.BottomRow; ++i)
 			{
 				RowWithDetails rowDetails = _g.Rows[i] as RowWithDetails;
 				if (rowDetails != null)
