@@ -917,7 +917,7 @@ namespace C1.WPF.DataGrid
             // Style is a reference type, so a null previous value reaches the instance handler as
             // null.
             Style oldValue = (Style)args.OldValue;
-            grid.OnLoadingIndicatorStyleChanged(oldValue);
+            grid.OnRowHeaderStyleChanged(oldValue);
         }
 
         /// <summary>
@@ -934,7 +934,7 @@ namespace C1.WPF.DataGrid
             C1DataGrid grid = sender as C1DataGrid;
             // The old style may be null here too, and the handler receives it unchanged.
             Style oldValue = (Style)args.OldValue;
-            grid.OnGroupRowStyleChanged(oldValue);
+            grid.OnNewRowHeaderStyleChanged(oldValue);
         }
 
         /// <summary>
