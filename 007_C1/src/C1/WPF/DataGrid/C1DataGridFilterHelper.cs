@@ -77,7 +77,11 @@ namespace C1.WPF.DataGrid
                 // Without a passed value the current filter value is used, which throws if that
                 // value is null.
                 if (value == null)
+                {
+                    if (filterInfo.Value is IList)
+                        return;
                     value = filterInfo.Value.ToString();
+                }
                 // Only text filters carry match-case and whole-word settings; other filters match
                 // without case and ignore word boundaries.
                 if (filterInfo is DataGridFilterTextInfo matchCaseFilterTextInfo)
@@ -160,7 +164,7 @@ namespace C1.WPF.DataGrid
             if(filterStates != null && filterStates.Length > 0)
             {
                 var spaceSeperatedValues = GetSpaceSeperatedValues(filterStates);
-                if (spaceSeperatedValues != null)
+                if (spaceSeperatedValues != null && spaceSeperatedValues.Length > 0)
                 {
                     Expression tempBody = null;
                     // Each word rewrites the shared filter infos and builds its own expression,
