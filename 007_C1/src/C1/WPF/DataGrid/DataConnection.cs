@@ -456,7 +456,7 @@ namespace C1.WPF.DataGrid
       // one; only the first item of the change is carried.
       if (e.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Move || e.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Replace)
       {
-        System.Collections.Specialized.NotifyCollectionChangedEventArgs args = new System.Collections.Specialized.NotifyCollectionChangedEventArgs(System.Collections.Specialized.NotifyCollectionChangedAction.Remove, e.NewItems[0], e.OldStartingIndex);
+        System.Collections.Specialized.NotifyCollectionChangedEventArgs args = new System.Collections.Specialized.NotifyCollectionChangedEventArgs(System.Collections.Specialized.NotifyCollectionChangedAction.Remove, e.OldItems[0], e.OldStartingIndex);
         C1CollectionChangedEventArgs collectionChangedEventArgs1 = this.ToC1CollectionChangedEventArgs(args);
         this.CollectionChanged((object) this, collectionChangedEventArgs1);
         System.Collections.Specialized.NotifyCollectionChangedEventArgs e1 = new System.Collections.Specialized.NotifyCollectionChangedEventArgs(System.Collections.Specialized.NotifyCollectionChangedAction.Add, e.NewItems[0], e.NewStartingIndex);
@@ -493,7 +493,7 @@ namespace C1.WPF.DataGrid
       string str = "";
       foreach (object obj in (IEnumerable) list)
       {
-        str += obj.ToString();
+        str += Convert.ToString(obj);
         str += ",";
       }
       if (str.Length > 0)
