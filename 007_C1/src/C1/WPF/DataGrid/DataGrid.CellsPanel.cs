@@ -247,7 +247,7 @@ namespace C1.WPF.DataGrid
 		/// </returns>
 		protected override Size ArrangeOverride(Size finalSize)
 		{
-			if (RowPresenter.RowContainer != null)
+			if (RowPresenter != null && RowPresenter.RowContainer != null)
 			{
 				var panelWidth = finalSize.Width;
 				var viewport = GridContext.Viewport;
