@@ -456,8 +456,10 @@ namespace C1.WPF.DataGrid
         /// <returns></returns>
         public override object GetCellValue(DataGridRow Row)
         {
-            // Reads through the binding path, so Binding and its Path must not be null. XPath-only
-            // bindings are not handled here.
+            // Reads through the binding path. A column without a binding path (for example an
+            // XPath-only binding) yields null.
+            if (Binding == null || Binding.Path == null)
+                return null;
             return Row.DataItem.GetPropertyValue<object>(Binding.Path.Path);
         }
         /// <summary>
@@ -469,6 +471,8 @@ namespace C1.WPF.DataGrid
         {
             // Writes through the resolved converter, format and culture. This is the same
             // converter chain used for display, so values can round-trip.
+            if (Binding == null || Binding.Path == null)
+                return;
             Row.DataItem.SetPropertyValue<object>(Binding.Path.Path, value, this.ResolveConverter(), Format, this.GetActualCulture());
         }
 
