@@ -661,10 +661,10 @@ namespace C1.WPF.DataGrid
 		}
 
 		/// <summary>
-		/// Adds r to the set l so that the result has no overlaps. Existing ranges that touch r
-		/// keep only the part outside it, and r keeps only the part outside them, so each cell
+		/// Adds r to the set l so that the result has no overlaps. Existing ranges are kept whole,
+		/// and r keeps only the part outside them, so each cell
 		/// appears in exactly one output range. Example: l = {(0,0)-&gt;(0,4)}, r = (0,2)-&gt;(1,2)
-		/// gives (0,0)-&gt;(0,1), (0,3)-&gt;(0,4), (1,2)-&gt;(1,2).
+		/// gives (0,0)-&gt;(0,4), (1,2)-&gt;(1,2).
 		/// </summary>
 		internal static DataGridCellsRange[] Combine(IEnumerable<DataGridCellsRange> l, DataGridCellsRange r)
 		{
@@ -675,9 +675,9 @@ namespace C1.WPF.DataGrid
 			{
 				if (IntersectsAny(remainder, range))
 				{
-					// The existing range is cut by the remainder, not by r; the overlap stays in
-					// the remainder and is added at the end.
-					result.AddRange(Subtract(range, remainder));
+					// The existing range is kept whole; the overlap is taken out of the
+					// remainder below.
+					result.Add(range);
 					// Removes from the remainder the cells already covered by this range.
 					remainder = SubtractFromEach(remainder, range).ToList();
 				}
