@@ -43,8 +43,8 @@ namespace C1.WPF.DataGrid
 			C1OrderedSet selectedColumns = new C1OrderedSet();
 			foreach (DataGridCellsRange range in this.RangeList)
 			{
-				// Collects display indexes, which the column callbacks later use as positions in
-				// the visible columns array.
+				// Collects display indexes, which the column callbacks later match against the
+				// display index of each column.
 				selectedColumns.AddRange(range.TopLeftCell.Column.DisplayIndex, range.BottomRightCell.Column.DisplayIndex);
 			}
 			return selectedColumns;
@@ -396,8 +396,9 @@ namespace C1.WPF.DataGrid
 
 		private DataGridColumn GetSelectedColumn(int index)
 		{
-			// The selected display index is mapped through the visible columns array.
-			return this.DataGrid.Columns.VisibleColumns[this.GetSelectedColumns()[index]];
+			// The selected display index is matched against the display index of each column.
+			int displayIndex = this.GetSelectedColumns()[index];
+			return this.DataGrid.Columns.First(column => column.DisplayIndex == displayIndex);
 		}
 
 		private int GetSelectedColumnCount()
@@ -412,7 +413,7 @@ namespace C1.WPF.DataGrid
 
 		private IEnumerable<DataGridColumn> GetSelectedColumnItems()
 		{
-			return this.GetSelectedColumns().Select(colIndex => this.DataGrid.Columns.VisibleColumns[colIndex]);
+			return this.GetSelectedColumns().Select(displayIndex => this.DataGrid.Columns.First(column => column.DisplayIndex == displayIndex));
 		}
 	}
 }
