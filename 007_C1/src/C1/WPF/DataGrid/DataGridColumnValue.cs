@@ -47,10 +47,11 @@ namespace C1.WPF.DataGrid {
     /// <returns><c>true</c> if the specified <see cref="System.Object"/> is equal to the current
     /// <see cref="DataGridColumnValue"/>; otherwise, <c>false</c>.</returns>
     public override bool Equals(object obj) {
-      // A null Value never equals anything, not even another instance with a null value. So Equals
-      // is not reflexive for nulls, although GetHashCode still handles them.
+      // A null Value equals only another instance with the same column and a null value,
+      // consistent with GetHashCode.
       if (Value == null) {
-        return false;
+        var other = obj as DataGridColumnValue<T>;
+        return other != null && Column.Equals(other.Column) && other.Value == null;
       }
       // Requires the same generic T; a value of another type argument never matches.
       if (obj is DataGridColumnValue<T> && Column.Equals(((DataGridColumnValue<T>)obj).Column)) {
