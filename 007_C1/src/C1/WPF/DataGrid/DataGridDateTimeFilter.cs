@@ -365,7 +365,7 @@ namespace C1.WPF.DataGrid
                     filterInfo.FilterType = DataGridFilterType.DateTime;
                     if (EditMode == C1DateTimePickerEditMode.Time)
                     {
-                        filterInfo.FilterType = DataGridFilterType.Other;
+                        filterInfo.Value = ((DateTime)_dt2).TimeOfDay;
                     }
                     else
                     {
