@@ -179,6 +179,7 @@ namespace C1.WPF.DataGrid
 										// This sets the event's own flag as well as the local one,
 										// so the focus move is not undone by default Tab handling.
 										originalEventArgs.Handled = true;
+										handled = true;
 									}
 									else
 										DataGrid.EndEdit(true, true);
@@ -1231,7 +1232,7 @@ namespace C1.WPF.DataGrid
 				var topLeftCell = dataGrid.Viewport.GetTopLeftAndBottomRightCellFromCell(currentCell);
 				int colIndex = topLeftCell.TopLeftCell.Column.DisplayIndex;
 				int rowIndex = topLeftCell.TopLeftCell.Row.Index;
-				var columns = dataGrid.Columns.Cast<DataGridColumn>().ToArray();
+				var columns = dataGrid.Columns.Cast<DataGridColumn>().OrderBy(c => c.DisplayIndex).ToArray();
 				// Cells are walked as one flat index, row * columnCount + DisplayIndex. With 4
 				// columns, the cell at row 2, display column 1 is index 9, and the search starts
 				// at 10 (row 2, column 2).
@@ -1240,8 +1241,8 @@ namespace C1.WPF.DataGrid
 				// run off the end of the grid.
 				while (index < dataGrid.Rows.Count * columns.Length)
 				{
-					// The column part of the flat index is used as an index into the Columns
-					// collection, while the starting index was built from DisplayIndex.
+					// The column part of the flat index is a DisplayIndex, matching the order of
+					// the columns array.
 					int nextColIndex = index % columns.Length;
 					int nextRowIndex = (int)Math.Floor((double)index / columns.Length);
 					var nextRow = dataGrid.Rows[nextRowIndex];
@@ -1290,7 +1291,7 @@ namespace C1.WPF.DataGrid
 				var topLeftCell = dataGrid.Viewport.GetTopLeftAndBottomRightCellFromCell(currentCell);
 				int colIndex = topLeftCell.TopLeftCell.Column.DisplayIndex;
 				int rowIndex = topLeftCell.TopLeftCell.Row.Index;
-				var columns = dataGrid.Columns.Cast<DataGridColumn>().ToArray();
+				var columns = dataGrid.Columns.Cast<DataGridColumn>().OrderBy(c => c.DisplayIndex).ToArray();
 				// Going backwards from index 0 gives -1, so the loop does not run and the first
 				// cell of the grid has no previous cell.
 				int index = rowIndex * columns.Length + colIndex -1; // -1 -> previous cell
