@@ -61,9 +61,10 @@ namespace C1.WPF.DataGrid
         /// <returns>Returns an integer which serves as the hashcode</returns>
         public override int GetHashCode()
         {
-            // Throws when FilterInfo is null. The list's reference hash is used, so equal states
-            // can give different hash codes.
-            return FilterInfo.GetHashCode();
+            // A null FilterInfo gives zero. Otherwise the infos' hash codes are combined in order,
+            // so equal states give equal hash codes.
+            if (FilterInfo == null) return 0;
+            return FilterInfo.Aggregate(17, (hash, info) => unchecked(hash * 31 + (info?.GetHashCode() ?? 0)));
         }
     }
 }
