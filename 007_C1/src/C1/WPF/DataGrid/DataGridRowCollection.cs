@@ -29,8 +29,8 @@ namespace C1.WPF.DataGrid
         private bool _isLoading;
         private DataGridRowCache _rows;
         internal List<DataGridGroupRow> groupRows = new List<DataGridGroupRow>();
-        private ObservableCollection<DataGridRow> _topRows = new ObservableCollection<DataGridRow>();
-        private ObservableCollection<DataGridRow> _bottomRows = new ObservableCollection<DataGridRow>();
+        private ObservableCollection<DataGridRow> _topRows = new RowListCollection();
+        private ObservableCollection<DataGridRow> _bottomRows = new RowListCollection();
 
         /// <summary>
         /// The aggregating table of <see cref="DataGridRow"/>s collections included in grouping,
@@ -620,9 +620,8 @@ namespace C1.WPF.DataGrid
                     }
                     else
                     {
-                        // The start of the next group's span is taken here, minus one, plus the
-                        // bottom row count.
-                        return parentIndex + TopRows.Count + GroupSpans.FindByIndex(row.LocalIndex + 1).Offset + BottomRows.Count - 1;
+                        // The start of the next group's span is taken here, minus one.
+                        return parentIndex + TopRows.Count + GroupSpans.FindByIndex(row.LocalIndex + 1).Offset - 1;
                     }
                 }
             }
@@ -648,9 +647,8 @@ namespace C1.WPF.DataGrid
         /// <param name="skipTopAndBottomRows">Whether to keep the top and bottom rows.</param>
         internal void ClearRows(bool skipTopAndBottomRows)
         {
-            // Handlers must be removed before the lists are cleared. Clear on an
-            // ObservableCollection raises Reset with no OldItems, so the change handlers cannot
-            // detach those rows themselves.
+            // Handlers must be removed before the lists are cleared. The change handlers then
+            // skip the top and bottom rows that are already detached.
             ClearHandlers(skipTopAndBottomRows);
 
             foreach (var groupRow in groupRows)
@@ -1394,8 +1392,8 @@ namespace C1.WPF.DataGrid
         /// </summary>
         private void TopRows_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            // Added rows are attached as Top rows. Removed rows are detached. A Reset from Clear
-            // has no OldItems, so the rows must be detached beforehand, as ClearRows does.
+            // Added rows are attached as Top rows. Removed rows are detached. Clear removes rows
+            // one at a time, so rows that ClearRows already detached are skipped here.
             switch (e.Action)
             {
                 case NotifyCollectionChangedAction.Add:
@@ -1410,7 +1408,10 @@ namespace C1.WPF.DataGrid
                     {
                         foreach (DataGridRow row in e.OldItems)
                         {
-                            RemoveHandler(row);
+                            if (row.ParentCollection == this)
+                            {
+                                RemoveHandler(row);
+                            }
                         }
                     }
                     break;
@@ -1448,7 +1449,10 @@ namespace C1.WPF.DataGrid
                     {
                         foreach (DataGridRow row in e.OldItems)
                         {
-                            RemoveHandler(row);
+                            if (row.ParentCollection == this)
+                            {
+                                RemoveHandler(row);
+                            }
                         }
                     }
                     break;
@@ -1485,6 +1489,21 @@ namespace C1.WPF.DataGrid
         private void Rows_BottomRowsChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             OnBottomRowsChanged(e);
+        }
+
+        /// <summary>
+        /// A list of top or bottom rows whose Clear removes rows one at a time, so each removal
+        /// reports the removed row.
+        /// </summary>
+        private class RowListCollection : ObservableCollection<DataGridRow>
+        {
+            protected override void ClearItems()
+            {
+                for (int i = Count - 1; i >= 0; i--)
+                {
+                    RemoveItem(i);
+                }
+            }
         }
     }
 }
