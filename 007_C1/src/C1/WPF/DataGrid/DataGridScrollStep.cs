@@ -111,9 +111,8 @@ namespace C1.WPF.DataGrid
                 case DataGridScrollStepUnitType.Discrete:
                     return "Discrete";
                 default:
-                    // Formats with the current culture, while ConvertFrom parses with the thread
-                    // culture too, ignoring its culture argument; a "1,5" written in one culture
-                    // may not parse back elsewhere.
+                    // Formats with the current culture, while ConvertFrom parses with its culture
+                    // argument; a "1,5" written in one culture may not parse back elsewhere.
                     return _value.ToString();
             }
         }
@@ -166,7 +165,7 @@ namespace C1.WPF.DataGrid
                 double d;
                 // A negative or non-finite parse result reaches the constructor and throws
                 // IndexOutOfRangeException instead of a conversion failure.
-                if (double.TryParse(s, out d))
+                if (double.TryParse(s, NumberStyles.Float | NumberStyles.AllowThousands, culture, out d))
                 {
                     return new DataGridScrollStep(d);
                 }
