@@ -179,7 +179,7 @@ namespace C1.WPF.DataGrid
                 // use the static Convert.ChangeType method
                 propertyAccess = Expression.Call(
                         typeof(Convert).GetMethod("ChangeType", new Type[] { typeof(object), typeof(Type), typeof(IFormatProvider) }),
-                        propertyAccess,
+                        Expression.Convert(propertyAccess, typeof(object)),
                         Expression.Constant(constantExpression.Type, typeof(Type)),
                         Expression.Constant(null, typeof(IFormatProvider))
                         );
@@ -551,7 +551,7 @@ namespace C1.WPF.DataGrid
                     pattern = string.Format(@"^(\b{0}\b)", Regex.Escape(query));
                     break;
                 case DataGridFilterOperation.EndsWith:
-                    pattern = string.Format(@"(\b{0}(\b|.))$", Regex.Escape(query));
+                    pattern = string.Format(@"(\b{0}(\b|\W))$", Regex.Escape(query));
                     break;
             }
             return pattern;
