@@ -171,7 +171,7 @@ namespace C1.WPF.DataGrid
                     ShowElement(uIElement);
                     // Outside Enabled mode the pooled element was removed from Children, so it has
                     // to be added back.
-                    if (recyclingMode == ActivationMode.Active)
+                    if (recyclingMode != ActivationMode.Enabled)
                     {
                         Children.Add(uIElement);
                     }
