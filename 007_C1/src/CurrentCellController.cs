@@ -162,31 +162,28 @@ internal class CurrentCellController
 
     public bool SetCurrentCell(DataGridCell cell)
     {
-        if (cell.DataGrid != Model.DataGrid)
+        if (cell != null && cell.DataGrid != Model.DataGrid)
             return false;
 
         DataGridCell newCell = cell;
         var oldCell = CurrentCell;
         if (newCell != oldCell)
         {
+            // A null cell clears the current cell; ClearCurrentCellCore raises the events itself.
+            if (cell == null)
+                return ClearCurrentCellCore(false, true);
+
             if (RaiseCurrentCellChanging(oldCell, newCell))
             {
-                // This branch is unreachable for a null cell, since the grid comparison above
-                // already dereferences it.
-                if (cell == null)
-                    ClearCurrentCellCore(false, true);
-                else
-                {
-                    // Column then row are set silently; the single Changing event above already
-                    // covered the combined move.
-                    SetCurrentColumn(cell.Column, false);
-                    SetCurrentRow(cell.Row, false);
-                }
+                // Any edit in progress ends before the cell moves, so the ended event reports the
+                // cell that was being edited.
+                EndCellEdit();
+                // Column then row are set silently; the single Changing event above already
+                // covered the combined move.
+                SetCurrentColumn(cell.Column, false);
+                SetCurrentRow(cell.Row, false);
 
-                // RaiseCurrentCellChanged always returns true, so any edit in progress always ends
-                // after the cell moves.
-                if (RaiseCurrentCellChanged(oldCell, newCell))
-                    EndCellEdit();
+                RaiseCurrentCellChanged(oldCell, newCell);
                 return true;
             }
             else
@@ -210,11 +207,11 @@ internal class CurrentCellController
 
         if (RaiseCurrentCellChanging(oldCell, Model.DataGrid[row, column]))
         {
+            // The cell edit is ended but the row edit flag is not reset, so row editing survives a
+            // cleared current cell.
+            EndCellEdit();
             CurrentColumn = column;
             CurrentRow = row;
-            // The cell edit flag is reset but the row edit flag is not, so row editing survives a
-            // cleared current cell.
-            CurrentCellEditing = false;
             RaiseCurrentCellChanged(oldCell, CurrentCell);
             return true;
         }
