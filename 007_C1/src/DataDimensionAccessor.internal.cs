@@ -277,7 +277,7 @@ internal class ColumnWidthAggregator : LengthAggregatorBase
     #region HandleXxx methods
     void HandleEffectiveWidthRefresh(object sender, DataGridColumnEventArgs e)
     {
-        int i = e.Column.DisplayIndex;
+        int i = Array.IndexOf(Grid.Grid.Columns.VisibleColumns, e.Column);
         // Read before the bounds check so the frozen and visibility tests below use the same
         // column state.
         var view = e.Column.EffectiveWidth;
