@@ -259,6 +259,17 @@ internal class DataGridPrinter
 			}
 		}
 
+		if (_horFragments.Count == 0)
+		{
+			horFragment = CreateDataGridFragment(_dataGrid, columns);
+			_printElementRoot.Children.Add(horFragment);
+			horFragment.FrozenColumnCount = horFrozenStart;
+			horFragment.Width = widthTemp;
+			horFragment.UpdateLayout();
+			_horFragments.Add(new ColumnRange(horFragment, horFrozenStart, columns.Count - 1));
+			horFragment = null;
+		}
+
 		if (_horFragments.Count > 0)
 		{
 			// Each range holds a clone of every column; columns outside the range are collapsed,
