@@ -50,10 +50,12 @@ internal static class FilterExpressionBuilder
 			// The formatter carries the culture into the LINQ Select delegate that formats IsOneOf
 			// items.
 			FilterExpressionBuilder.ValueFormatter formatter = new FilterExpressionBuilder.ValueFormatter();
+			int entryStart = expression.Length;
 			if (hasPrevious)
 			{
 				expression += ((filterInfo.FilterCombination == DataGridFilterCombination.Or) ? " OR " : " AND ");
 			}
+			int clauseStart = expression.Length;
 			// Brackets let member paths that contain spaces or other special characters work as
 			// column names.
 			string column = "[" + columnFilter.Column.ActualFilterMemberPath + "]";
@@ -170,10 +172,10 @@ internal static class FilterExpressionBuilder
 					expression += string.Format("Convert({0}, 'System.String') NOT LIKE '*{1}*'", column, FilterExpressionBuilder.EscapeValue((string)value));
 					break;
 				case DataGridFilterOperation.Equal:
-					expression += string.Format("Convert({0}, 'System.String') = '{1}'", column, FilterExpressionBuilder.EscapeValue((string)value));
+					expression += string.Format("Convert({0}, 'System.String') = '{1}'", column, FilterExpressionBuilder.EscapeQuotes((string)value));
 					break;
 				case DataGridFilterOperation.NotEqual:
-					expression += string.Format("Convert({0}, 'System.String') <> '{1}'", column, FilterExpressionBuilder.EscapeValue((string)value));
+					expression += string.Format("Convert({0}, 'System.String') <> '{1}'", column, FilterExpressionBuilder.EscapeQuotes((string)value));
 					break;
 				case DataGridFilterOperation.StartsWith:
 					expression += string.Format("Convert({0}, 'System.String') LIKE '{1}*'", column, FilterExpressionBuilder.EscapeValue((string)value));
@@ -186,9 +188,16 @@ internal static class FilterExpressionBuilder
 			case DataGridFilterType.Other:
 				break;
 			}
-			// This is set even when no clause was written (type Other, or an unhandled operation).
-			// That can leave a trailing AND/OR behind.
-			hasPrevious = true;
+			// When no clause was written (type Other, or an unhandled operation), the separator
+			// added for this entry is removed again.
+			if (expression.Length > clauseStart)
+			{
+				hasPrevious = true;
+			}
+			else
+			{
+				expression = expression.Substring(0, entryStart);
+			}
 		}
 		return expression;
 	}
@@ -212,7 +221,7 @@ internal static class FilterExpressionBuilder
 		}
 		else
 		{
-			result = string.Format("'{0}'", FilterExpressionBuilder.EscapeValue(value.ToString()));
+			result = string.Format("'{0}'", FilterExpressionBuilder.EscapeQuotes(value.ToString()));
 		}
 		return result;
 	}
@@ -262,6 +271,11 @@ internal static class FilterExpressionBuilder
 			return text;
 		}
 		return stringBuilder.ToString();
+	}
+
+	private static string EscapeQuotes(string text)
+	{
+		return string.IsNullOrEmpty(text) ? text : text.Replace("'", "''");
 	}
 
 	private class ValueFormatter
