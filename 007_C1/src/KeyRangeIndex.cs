@@ -11,7 +11,7 @@ internal class KeyRangeIndex<T>
    private Func<T, int> _keySelector;
    private Func<T, bool> _isExcludedFromRange;
    private List<T> _items = new List<T>();
-   private int _minKey = -1;
+   private int _minKey = int.MaxValue;
    private int _maxKey = -1;
 
    public KeyRangeIndex(Func<T, int> keySelector, Func<T, bool> isExcludedFromRange)
