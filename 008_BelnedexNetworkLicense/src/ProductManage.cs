@@ -810,7 +810,7 @@ namespace Belnedex.NetworkLicense
             // Postデータの作成
             string postData = "";
             foreach (string key in hashParam.Keys)
-                postData += string.Format("{0}={1}&", key, RuntimeHelpers.GetObjectValue(hashParam[key]));
+                postData += string.Format("{0}={1}&", key, Convert.ToString(RuntimeHelpers.GetObjectValue(hashParam[key])).Replace("%", "%25").Replace("&", "%26").Replace("=", "%3D").Replace("+", "%2B"));
             var postDataBytes = Encoding.UTF8.GetBytes(postData);
 
             // リクエスト作成
