@@ -913,6 +913,12 @@ namespace Belnedex.NetworkLicense
         {
             ProductManage productManage = new ProductManage();
 
+            var savedProxyUse = ProxyOption.ProxyUse;
+            var savedProxyFromSystemProperty = ProxyOption.ProxyFromSystemProperty;
+            var savedProxyAddress = ProxyOption.ProxyAddress;
+            var savedProxyUserID = ProxyOption.ProxyUserID;
+            var savedProxyUserPassWord = ProxyOption.ProxyUserPassWord;
+
             //プロキシ設定
             ProxyOption.ProxyUse = _hasProxy.Checked;
             ProxyOption.ProxyFromSystemProperty = _setupFromIE.Checked;
@@ -935,6 +941,12 @@ namespace Belnedex.NetworkLicense
             ProductManageArgs.ProxyOption = ProxyOption;
 
             var Success = productManage.ConnectTest(ProductManageArgs);
+
+            ProxyOption.ProxyUse = savedProxyUse;
+            ProxyOption.ProxyFromSystemProperty = savedProxyFromSystemProperty;
+            ProxyOption.ProxyAddress = savedProxyAddress;
+            ProxyOption.ProxyUserID = savedProxyUserID;
+            ProxyOption.ProxyUserPassWord = savedProxyUserPassWord;
 
             Cursor = Cursors.Default;
 
