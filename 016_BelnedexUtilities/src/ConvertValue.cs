@@ -330,34 +330,34 @@ namespace Belnedex.Utilities
             if (diff != 0)
             {
                 // 彩度
-                if (max + min <= 1)
+                if (max + min <= 255)
                 {
-                    s = (diff / (max + min));
+                    s = (diff * 255 / (max + min));
                 }
                 else
                 {
-                    s = (diff / (2 - (max + min)));
+                    s = (diff * 255 / (510 - (max + min)));
                 }
                 // 色相
                 if (r == max)
                 {
-                    h = (g - b) / diff;
+                    h = (g - b);
                 }
                 else if (g == max)
                 {
-                    h = (2 + (b - r) / diff);
+                    h = (2 * diff + (b - r));
                 }
                 else if (b == max)
                 {
-                    h = (4 + (r - g) / diff);
+                    h = (4 * diff + (r - g));
                 }
                 h = (h * 60);
                 if (h < 0)
                 {
-                    h = (h + 360);
+                    h = (h + 360 * diff);
                 }
                 // Excel用補正（HSLは0に対してExcelは144）
-                h = (h * 360 / 256);
+                h = (h * 256 / (360 * diff));
             }
 
             // Bit演算でHSLをByte変換
