@@ -78,12 +78,13 @@ namespace Belnedex.ExBook.AS
             bool ret = false;
             try
             {
+                Workbook newBook = new Workbook(openBookName);
                 if (_xlbook != null)
                 {
-                    // The previous workbook is disposed before the new file is loaded.
+                    // The previous workbook is disposed after the new file is loaded.
                     _xlbook.Dispose();
                 }
-                _xlbook = new Workbook(openBookName);
+                _xlbook = newBook;
                 _bookName = openBookName;
                 // The sheet wrappers are rebuilt by name, in the file's sheet order.
                 _sheets.Clear();
@@ -169,6 +170,8 @@ namespace Belnedex.ExBook.AS
 
                 foreach(ExSheet sheet in _sheets)
                 {
+                    opt.CustomPrintPageEventHandler = null;
+                    opt.CustomQueryPageSettingsEventHandler = null;
                     if (sheet.PrintPageEvent != null) 
                     {
                         opt.CustomPrintPageEventHandler = sheet.PrintPageEvent;
