@@ -421,7 +421,7 @@ namespace Belnedex.ExBook.AS
                 this.SetValueByAddress(_pageRows * this._pageCountOfVertical - 1, this._pageCols - 1, "");
             }
 
-            string startCell = sheet.Cells.GetCell(0, 0).Name;
+            string startCell = sheet.Cells[0, 0].Name;
             string endCell = sheet.Cells.GetCell(this._pageRows * this._pageCountOfVertical - 1, this._pageCols - 1).Name;
             // The print area always starts at A1 and runs to the last row and column of the last
             // page. Example: 2 pages of 40 rows and 10 columns give A1:J80.
@@ -1068,9 +1068,9 @@ namespace Belnedex.ExBook.AS
             if (_cellAddresses.TryGetValue(startCellKey, out start) && _cellAddresses.TryGetValue(endCellKey, out end))
             {
                 int startRowIndex = start.Row + offsetRow + _activePageOffsetRow;
-                int startColIndex = start.Column;
+                int startColIndex = start.Column + offsetCol;
                 int endRowIndex = end.Row + offsetRow + _activePageOffsetRow;
-                int endColIndex = end.Column;
+                int endColIndex = end.Column + offsetCol;
 
                 this.SetImageByAddress(startRowIndex, startColIndex, endRowIndex, endColIndex, newValue);
                 // Both corners are recorded so that ClearPageValues blanks both cells on later
