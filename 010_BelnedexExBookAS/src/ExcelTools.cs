@@ -101,7 +101,7 @@ namespace Belnedex.ExBook.AS
             {
                 // The workbook is closed before its wrapper is released, because Close cannot be
                 // called on a released object.
-                objBook.GetType().InvokeMember("Close", System.Reflection.BindingFlags.InvokeMethod, null, objBook, null);
+                objBook.GetType().InvokeMember("Close", System.Reflection.BindingFlags.InvokeMethod, null, objBook, new object[1] { false });
                 System.Runtime.InteropServices.Marshal.ReleaseComObject(objBook);
                 objBook = null;
                 releaseF = true;
