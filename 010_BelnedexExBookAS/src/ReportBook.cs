@@ -253,13 +253,14 @@ namespace Belnedex.ExBook.AS
         //指定してシートを削除
         public void Remove(string sheetName)
         {
-            // After a removal i still goes up, so a matching sheet right after another match is
-            // skipped.
+            // After a removal i is stepped back, so a matching sheet right after another match is
+            // also checked.
             for (int i = 0 ; i < _sheets.Count ; i++)
             {
                 if (_sheets[i].SheetName == sheetName)
                 {
                     _sheets.RemoveAt(i);
+                    i--;
                 }
             }
         }
