@@ -56,8 +56,8 @@ namespace Belnedex.Brarerex.AcLoad.Model.Logic.Calc.CalcLoadValue
                     //夏期か？
                     if (season == SeasonType.Summer)
                     {
-                        // Door draft volumes are assigned only for the cooling load-total types;
-                        // for any other type this loop stores nothing, and the calculation below
+                        // Door draft volumes for both seasons are assigned for the cooling load-total types;
+                        // for any other type only the winter volume is stored, and the calculation below
                         // uses whatever the result already holds.
                         result.SummerDraftVolme = room.DraftLoadDoorAirVolume(season);
                     }
@@ -67,6 +67,10 @@ namespace Belnedex.Brarerex.AcLoad.Model.Logic.Calc.CalcLoadValue
                         // values, the last one enumerated would set the winter volume.
                         result.WinterDraftVolme = room.DraftLoadDoorAirVolume(season);
                     }
+                }
+                else if (season != SeasonType.Summer) //暖房計算：冬期
+                {
+                    result.WinterDraftVolme = room.DraftLoadDoorAirVolume(season);
                 }
             }
 
