@@ -629,7 +629,7 @@ namespace Belnedex.Brarerex.AcLoad.Model.Logic.Calc.CalcLoadValue
                                 {
                                     draftLoad = new DraftLoadRoomStructure();
                                     draftLoad.RoomStructureID = roomStructure.ID;
-                                    draftLoad.StructureID = roomStructure.RoomID;
+                                    draftLoad.StructureID = roomStructure.StructureID;
                                     draftLoad.Direction = roomStructure.Direction;
                                 }
                                 //サブ関数で計算する
