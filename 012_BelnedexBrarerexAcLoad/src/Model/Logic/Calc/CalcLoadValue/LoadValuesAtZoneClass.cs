@@ -53,8 +53,8 @@ namespace Belnedex.Brarerex.AcLoad.Model.Logic.Calc.CalcLoadValue
         {
             // Rebuilt on every call, so a previous run's target set never leaks into this one.
             zones = new Dictionary<int, Zone>();
-            // A single-zone run drops only that zone's earlier result, so reruns do not add a
-            // duplicate entry. A full run discards every earlier result.
+            // A single-zone run drops the earlier results of that zone and its related zones, so
+            // reruns do not add a duplicate entry. A full run discards every earlier result.
             if (zoneID != null)
             {
                 //２重登録防止
@@ -96,6 +96,9 @@ namespace Belnedex.Brarerex.AcLoad.Model.Logic.Calc.CalcLoadValue
 
                 // 子ゾーンの検索を掛ける
                 GetChildZones(zoneID.Value);
+
+                //２重登録防止
+                document.ZoneLoads.RemoveAll(x => this.zones.ContainsKey(x.ID));
             }
             else
             {
