@@ -208,6 +208,29 @@ namespace Brarerex.Tests.Calc
         }
 
         /// <summary>
+        /// A partition (RC150 間仕切壁, K 2.3, 10 m²) next to a non-air-conditioned room takes Δt from
+        /// the room's formula; a number typed without its leading zero counts as the same number.
+        /// </summary>
+        [Fact]
+        public void NonAirconNeighbourFormulaGivesThePartitionItsTemperatureDifference()
+        {
+            var doc = document();
+            doc.NonAirconNextRoomTemps.Add(new NonAirconNextRoomTemperature { ID = 9, ViewOrder = 9, Name = "倉庫", SummerExpression = "(to-ti)*.4", WinterExpression = "(ti-to)*.4" });
+            doc.Structures.Add(structure(LoadMaster(), 42));
+            var room = doc.Rooms.Single();
+            var wall = new RoomStructure { ID = 5, ViewOrder = 5, RoomID = 1, IsEnabled = true, StructureID = 42, StructureType = ComponentTypes.内壁, Direction = DirectionTypes.S, Total = 10, NonAirconNextRoomID = 9 };
+            wall.Structure = doc.Structures.Single(x => x.ID == 42);
+            doc.RoomStructures.Add(wall);
+            room.RoomStructures.Add(wall);
+            calc(doc);
+
+            var load = doc.RoomLoads.Single().LoadTotal.StructureLoad.Last().LoadValue;
+            // KA 2.3 × 10 = 23; Δt 14時 (34.4 − 26) × 0.4 = 3.36 → 3.4; winter (22 − 1.4) × 0.4 = 8.24 → 8.2
+            Assert.Equal(78m, load.SummerSH.At14);
+            Assert.Equal(189m, load.WinterSH);
+        }
+
+        /// <summary>
         /// Areas entered on the room page: width × height is the area, the area less the deducted glass
         /// area is the total that the load is computed from.
         /// </summary>

@@ -418,7 +418,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc
                                         // syntax error.
                                         pattern = @"([^a-z]*)([a-z][0-9a-z]+)(.*)";
                                         match = Regex.Match(expression, pattern);
-                                        refValue = variables[match.Groups[2].Value];
+                                        refValue = variables[match.Groups[2].Value] ?? 0M;
                                         value1 = refValue.ToString();
                                         value3 = match.Groups[2].Value;
                                         refValue = value1.ToDecimal();
@@ -433,7 +433,10 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc
                                         // A round trip that changes the text means the value was
                                         // not held exactly, so it is reported as overflow rather
                                         // than success.
-                                        if (value1 == myvalue.ToString())
+                                        string typed = value1.TrimStart('0');
+                                        if (typed.EndsWith(".")) typed = typed.Substring(0, typed.Length - 1);
+                                        if (typed.Length == 0 || typed.StartsWith(".")) typed = "0" + typed;
+                                        if (typed == myvalue.ToString())
                                         {
                                             newExpression = match.Groups[1].Value + value3 + match.Groups[3].Value;
                                             calcError = ExpressionCalcError.Success;
