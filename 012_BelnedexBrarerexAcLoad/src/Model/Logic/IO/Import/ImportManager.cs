@@ -193,6 +193,7 @@ namespace Belnedex.Brarerex.AcLoad.Model.Logic.IO.Import
                     // This overwrites the document built above, including RoomStructures and the
                     // cleared RoomLoads and ZoneLoads, with the raw EntityData.json content.
                     r4ImportData = EntityBase.DeserializeJsonString<AlmDocument>(jsonData);
+                    DeserializeSplitBigComponents(r4ImportData, importFolderPath);
                     // The extracted folder is deleted once its JSON has been read.
                     Directory.Delete(importFolderPath, true);
 
@@ -943,6 +944,10 @@ namespace Belnedex.Brarerex.AcLoad.Model.Logic.IO.Import
             else
             {
                 // Walks the tree from the given parent; the root parent ID is 1.
+                if (parentID == 1)
+                {
+                    impZonesID[1] = 1;
+                }
                 foreach (var impZone in zones.FindAll(x => x.ParentID == parentID))
                 {
                     var docZone = ZoneRegist.GetZone(impZone.Name);
