@@ -278,6 +278,7 @@ namespace Belnedex.Brarerex.AcLoad.Model.Logic.IO.Print
                         {
                             // 室負荷の室数の取得
                             int count = 0;
+                            isExistSubZone = false;
 
                             foreach (Belnedex.Brarerex.AcLoad6.Model.Entity.Room room in BM.DocData.Rooms.FindAll(x => x.ZoneID == zone.ID))
                             {
@@ -330,8 +331,8 @@ namespace Belnedex.Brarerex.AcLoad.Model.Logic.IO.Print
                                 }
                             }
 
-                            // isExistSubZone is not reset between categories. Once one category
-                            // has written rooms, later categories also get their totals written.
+                            // isExistSubZone is reset for each category, so totals are written
+                            // only for a category that has written rooms.
                             if (isExistSubZone == true)
                             {
                                 // The category total comes from the zone's per-category value and
