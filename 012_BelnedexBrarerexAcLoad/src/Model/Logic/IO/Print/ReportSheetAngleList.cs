@@ -318,6 +318,7 @@ namespace Belnedex.Brarerex.AcLoad.Model.Logic.IO.Print
                 // The image is read from the stream inside the using block, before the
                 // MemoryStream is disposed.
                 encoder.Save(ms);
+                ms.Position = 0;
                 ((ExSheet)_args[0]).SetRangeImage((int)xlCell.建物方位図, (int)xlCell.建物方位図_終点, System.Drawing.Image.FromStream(ms));
             }
 
