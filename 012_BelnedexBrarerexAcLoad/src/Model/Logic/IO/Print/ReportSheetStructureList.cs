@@ -554,6 +554,7 @@ namespace Belnedex.Brarerex.AcLoad.Model.Logic.IO.Print
                 // image is placed on the sheet inside the using block, before the stream is
                 // disposed.
                 encoder.Save(memoryStream);
+                memoryStream.Position = 0;
 
                 var reportSheet = (Belnedex.ExBook.AS.ExSheet)param[0];
                 var offset = (int)param[1];
