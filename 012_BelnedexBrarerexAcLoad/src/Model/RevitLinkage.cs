@@ -101,6 +101,7 @@ namespace Belnedex.Brarerex.AcLoad.Model
             // 構造体ID
             structureID = 0;
             structureViewOrder = 0;
+            structureIDs.Clear();
 
             // 定数、定数詳細、構造体抽出
             foreach (var wall in SurfaceDoc.AllSurfaces)
@@ -365,9 +366,9 @@ namespace Belnedex.Brarerex.AcLoad.Model
                 result.MaterialID = 0;
                 result.IsSoil = false;
 
-                // The source thickness is multiplied by 100 and rounded to 1 place, e.g. 0.125
-                // becomes 12.5.
-                result.Thickness = (decimal)(Math.Round(material.Thickness * 100, 1, MidpointRounding.AwayFromZero));
+                // The source thickness [m] is turned into millimetres, as materials hold it, and
+                // rounded to 1 place, e.g. 0.125 becomes 125.
+                result.Thickness = (decimal)(Math.Round(material.Thickness * 1000, 1, MidpointRounding.AwayFromZero));
                 if (material.Conductivity.HasValue)
                 {
                     result.Lambda = (decimal)(Math.Round(material.Conductivity.Value, 3, MidpointRounding.AwayFromZero));
@@ -399,7 +400,7 @@ namespace Belnedex.Brarerex.AcLoad.Model
                 }
                 else
                 {
-                    result.Thickness = (decimal)(Math.Round(material.Thickness * 100, 1, MidpointRounding.AwayFromZero));
+                    result.Thickness = (decimal)(Math.Round(material.Thickness * 1000, 1, MidpointRounding.AwayFromZero));
                     result.Lambda = material2.Lambda;
                     // This reads Lambda.Value without a HasValue check.
                     if (result.Lambda.Value != 0)
@@ -615,6 +616,7 @@ namespace Belnedex.Brarerex.AcLoad.Model
 
                 // ガラス面積
                 element.GlassArea = 0;
+                element.Total = element.Area;
                 element.WindowRoofID = 0;
 
                 // 名称
