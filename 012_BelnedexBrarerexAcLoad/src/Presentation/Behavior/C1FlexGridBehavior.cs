@@ -84,12 +84,12 @@ namespace Belnedex.Brarerex.AcLoad.Presentation.Behavior
 			if (element.ContextMenu != null)
 			{
 				var items = element.ContextMenu.Items;
-				// Every context menu item is cast to MenuItem, and its command to RoutedCommand.
+				// Only MenuItem entries whose command is a RoutedCommand are considered.
 				// The first row command found stops the scan.
-				foreach (MenuItem item in items)
+				foreach (var item in items.OfType<MenuItem>())
 				{
-					var command = item.Command;
-					string commandName = ((RoutedCommand)command).Name;
+					var command = item.Command as RoutedCommand;
+					string commandName = command?.Name;
 					if (commandName == "RowPaste" || commandName == "RowInsert" || commandName == "RowDelete")
 					{
 						this.IsAddNewRow = true;
