@@ -196,6 +196,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Behavior
         private string validateValue(string text)
         {
             string result = "";
+            if (null == text) return result;
             char[] valid_chrs = text.ToCharArray();
             foreach (char chr in valid_chrs)
             {
