@@ -64,6 +64,7 @@ namespace Belnedex.Brarerex.AcLoad.Presentation.Behavior
 
             TextBlock textBlock = AssociatedObject;
             if (null == textBlock) return;
+            originalStyle = textBlock.Style;
 
             // Alignment
             textBlock.HorizontalAlignment = HorizontalAlignment.Right;
@@ -111,6 +112,9 @@ namespace Belnedex.Brarerex.AcLoad.Presentation.Behavior
         // ログ
         private log4net.ILog logger = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
+        // アタッチ時のスタイル
+        private Style originalStyle;
+
         /// <summary>コントロールの更新後＝》数値チェックすること</summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
@@ -153,8 +157,8 @@ namespace Belnedex.Brarerex.AcLoad.Presentation.Behavior
                 isError |= (MaxValue != null && newValue > MaxValue);
             }
 
-            // A fresh empty style resets any earlier error style when the value is back in range.
-            object style = new Style(typeof(TextBlock));
+            // The original style (or a fresh empty style) resets any earlier error style when the value is back in range.
+            object style = originalStyle ?? new Style(typeof(TextBlock));
             if (isError)
             {
                 style = ErrorStyle;
