@@ -68,11 +68,11 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content {
 		}
 
 		public override FrameworkElement CreateCell(C1FlexGrid grid, CellType cellType, CellRange rng) {
-			// Row read-only state is set once per row, when column 0 is built, so IsReadOnly sees
-			// it for the later columns of that row. This relies on column 0 being created before
-			// the other cells of the row.
-			if (cellType == CellType.Cell && rng.Column == 0 && this.IsReadOnlyRow != null) {
-				grid.Rows[rng.Row].IsReadOnly = this.IsReadOnlyRow(rng.Row, rng.Column);
+			// Row read-only state is set whenever a cell of the row is built, so IsReadOnly sees
+			// it even when column 0 is scrolled out of view or hidden. The row is always
+			// evaluated for column 0.
+			if (cellType == CellType.Cell && this.IsReadOnlyRow != null) {
+				grid.Rows[rng.Row].IsReadOnly = this.IsReadOnlyRow(rng.Row, 0);
 			}
 			var result = base.CreateCell(grid, cellType, rng);
 			if (cellType == CellType.Cell && rng.IsSingleCell) {
@@ -380,6 +380,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content {
 					tbk.TextAlignment = oldTbk.TextAlignment;
 					var oldBinding = oldTbk.GetBindingExpression(TextBlock.TextProperty);
 					if (oldBinding != null) {
+						tbk.SetBinding(TextBlock.TextProperty, oldBinding.ParentBinding);
 						this.setTextBlockBinding(grid, rng, tbk, oldBinding);
 					}
 					// 列位置を設定、追加先を１列目に変更
@@ -454,9 +455,9 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content {
 						newBinding.StringFormat = "{0:N" + decimalPrecision.ToString() + "}";
 					}
 					else {
-						// Without commas the format becomes "{0:2}"-style, for Dec=2, rather than
+						// Without commas the format becomes "{0:F2}"-style, for Dec=2, rather than
 						// "N2".
-						newBinding.StringFormat = "{0:" + decimalPrecision.ToString() + "}";
+						newBinding.StringFormat = "{0:F" + decimalPrecision.ToString() + "}";
 					}
 				}
 				if (property.PropertyType == typeof(string)) {
