@@ -128,7 +128,7 @@ namespace Belnedex.Brarerex.AcLoad.Presentation.Content.DistrictData
                 logger.Info(AlriDex.Common.LogUtility.GetStartLog(""));
 
 
-                base.OnHistoryRestoring(sender, e);
+                base.OnHistoryResotored(sender, e);
 
                 // The same guard as on restoring: the grid refresh and the DoCheck reset apply
                 // only when this page is the navigation target.
