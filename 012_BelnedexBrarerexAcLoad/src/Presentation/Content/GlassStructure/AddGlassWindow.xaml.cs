@@ -779,7 +779,9 @@ namespace Belnedex.Brarerex.AcLoad.Presentation.Content.GlassStructure
             // FindAll runs to completion before ForEach, so the threshold stays 100 while it
             // selects rows. Named rows whose ID is blank or above 100 are renumbered from 101 in
             // list order, and IDs of 100 or less are kept. For example, named rows with IDs "3",
-            // "150" and "" end up as 3, 101 and 102. Unnamed rows are never given an ID.
+            // "150" and "" end up as 3, 101 and 102. Unnamed rows with an ID above 100 lose it,
+            // and unnamed rows are never given an ID.
+            addGlassItemSource.FindAll(x => !string.IsNullOrWhiteSpace(x.ID) && int.Parse(x.ID) > newID && string.IsNullOrWhiteSpace(x.Name)).ForEach(x => x.ID = null);
             addGlassItemSource.FindAll(x => (string.IsNullOrWhiteSpace(x.ID) || int.Parse(x.ID) > newID) && !string.IsNullOrWhiteSpace(x.Name)).ForEach(x => x.ID = (++newID).ToString());
             for (int row = 0; row < c1grd.Rows.Count; row++)
             {
