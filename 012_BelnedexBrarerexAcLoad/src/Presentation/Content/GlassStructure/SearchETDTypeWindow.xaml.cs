@@ -125,9 +125,14 @@ namespace Belnedex.Brarerex.AcLoad.Presentation.Content.GlassStructure
                     break;
             }
 
+            if (!allType && !c1gridStructureName.Columns[targetCol].Visible)
+            {
+                targetCol = 0;
+            }
+
             // This selects the whole starting column, from row 0 to the last row, in the same
             // shape SelectionChanging enforces. If allType is false and SelectedETDType is ブリッヂ or
-            // ブリッヂ外断熱, the selected column is one that _initGrid has hidden.
+            // ブリッヂ外断熱, the first column is selected instead of the hidden one.
             c1gridStructureName.Selection = new CellRange(0, targetCol, c1gridStructureName.Rows.Count - 1, targetCol);
             c1gridStructureName.Focus();
 
