@@ -97,7 +97,9 @@ namespace Belnedex.Brarerex.AcLoad.Presentation.Content.IndoorData
             // once.
             this.Loaded -= this.HumanCalorificValue_Loaded;
             this.Loaded += this.HumanCalorificValue_Loaded;
+            this.c1grdHumanCalorificValue.Rows.CollectionChanged -= this.c1grdHumanCalorificValue_Rows_CollectionChanged;
             this.c1grdHumanCalorificValue.Rows.CollectionChanged += this.c1grdHumanCalorificValue_Rows_CollectionChanged;
+            btnSaveUserData.Click -= this.btnSaveUserData_Click;
             btnSaveUserData.Click += this.btnSaveUserData_Click;
 
             List<CommandBinding> lstCommandBinding = new List<CommandBinding>();
