@@ -267,8 +267,11 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.LoadCheck
                 loadValue.Add(dc);
             }
             // Clears the group-end mark on the last category row. An empty but non-null
-            // LoadCategory leaves the list empty, and Last() then throws.
-            loadValue.Last().IsGroupEnd = false;
+            // LoadCategory leaves the list empty, and then there is no row to clear.
+            if (loadValue.Count > 0)
+            {
+                loadValue.Last().IsGroupEnd = false;
+            }
             return loadValue;
         }
 
@@ -282,7 +285,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.LoadCheck
         static public List<LoadValueDc> GetRoomTypeLoad(OutlineDC outline, LoadTotalType type, ref CalcTimeType maxTime)
         {
             List<LoadValueDc> loadValue = new List<LoadValueDc>();
-            RoomLoadTotalValue loadTotalValue = outline.RoomLoad.LoadCategory.Find(x => x.LoadTotalCategory == type)?.LoadValue;
+            RoomLoadTotalValue loadTotalValue = outline.RoomLoad.LoadCategory?.Find(x => x.LoadTotalCategory == type)?.LoadValue;
             if (loadTotalValue == null)
             {
                 return loadValue;
