@@ -236,11 +236,11 @@ namespace Belnedex.Brarerex.AcLoad.Presentation.Content.Progress
                 }
                 // Subscribers receive the caller's argment rather than the internal wrapper. For
                 // reports from this class the percentage is 0.
-                this.ProgressChanged.Invoke(this, new ProgressChangedEventArgs(e.ProgressPercentage, arg.Argment));
+                this.ProgressChanged?.Invoke(this, new ProgressChangedEventArgs(e.ProgressPercentage, arg.Argment));
             }
             else
             {
-                this.ProgressChanged.Invoke(this, e);
+                this.ProgressChanged?.Invoke(this, e);
             }
         }
 
