@@ -114,6 +114,8 @@ namespace Belnedex.Brarerex.AcLoad.Presentation.Content.Progress
             // whenever the value differs.
             set
             {
+                this.progressValue = value;
+
                 // 同じならば更新しない
                 if (value != ProgressBar.Value)
                 {
