@@ -173,10 +173,14 @@ namespace Belnedex.Brarerex.AcLoad.Presentation.Content.Progress
         /// <param name="e"></param>
         private void lstOutputRoom_PreviewKeyDown(object sender, KeyEventArgs e)
         {
-            // Space toggles the check on the selected row, since the row, not the checkbox, has
-            // focus.
+            // Space toggles the check on the selected row when the row, not the checkbox, has
+            // focus; a focused checkbox toggles itself.
             if (e.Key == Key.Space)
             {
+                if (e.OriginalSource is CheckBox)
+                {
+                    return;
+                }
                 OutputRoomDc item = lstOutputRoom.SelectedItem as OutputRoomDc;
                 if (item == null)
                 {
