@@ -735,8 +735,7 @@ namespace Belnedex.Brarerex.AcLoad.Presentation.Content.RoomRegist
 		}
 
 		/// <summary>
-		/// The dialog works on the first room in the draft grid's source, whichever row was
-		/// clicked.
+		/// The dialog works on the room in the clicked row of the draft grid.
 		/// </summary>
 		private void SearchAirVolume(int row, int col, Point viewPoint)
 		{
@@ -744,7 +743,8 @@ namespace Belnedex.Brarerex.AcLoad.Presentation.Content.RoomRegist
 			var item = (fg.ItemsSource as List<RoomDc>);
 			if (item == null)
 				return;
-			var searchAirVolumeWindow = new SearchAirVolumeWindow(item.First())
+			var room = fg.Rows[row].DataItem as RoomDc;
+			var searchAirVolumeWindow = new SearchAirVolumeWindow(room)
 			{
 					WindowStartupLocation = WindowStartupLocation.CenterOwner,
 					Owner = WM.MainWindow
@@ -754,8 +754,8 @@ namespace Belnedex.Brarerex.AcLoad.Presentation.Content.RoomRegist
 			// example, 120 and 80 are shown as "夏期=120 冬期=80".
 			if (ret.Value == true)
 			{
-				int summerAirVolume = RoomDc.GetSashDraftVolume(item.First().ID, SeasonType.夏期);
-				int winterAirVolume = RoomDc.GetSashDraftVolume(item.First().ID, SeasonType.冬期);
+				int summerAirVolume = RoomDc.GetSashDraftVolume(room.ID, SeasonType.夏期);
+				int winterAirVolume = RoomDc.GetSashDraftVolume(room.ID, SeasonType.冬期);
 				fg[row, (int)DraftLoadColItem.風量] = string.Format("夏期={0} 冬期={1}", summerAirVolume, winterAirVolume);
 				// Moving focus to the outdoor-air grid takes the caret out of the air-volume cell
 				// after the update.
