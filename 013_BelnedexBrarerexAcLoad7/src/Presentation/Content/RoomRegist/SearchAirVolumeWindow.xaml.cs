@@ -596,7 +596,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             Belnedex.CommonEntity.Building.DirectionTypes summerMostWind = BM.PageData.DistrictData.OutdoorConditionDc.OutdoorConditionItemsSource[0].MostWindDirection(SeasonType.夏期);
             Belnedex.CommonEntity.Building.DirectionTypes winterMostWind = BM.PageData.DistrictData.OutdoorConditionDc.OutdoorConditionItemsSource[0].MostWindDirection(SeasonType.冬期);
             // 夏期の有効対象方位
-            var summerArea = SelectedRoom.StructureItemsSource[0].DraftWindSashRangeDirections(summerMostWind);
+            var summerArea = new RoomStructure().DraftWindSashRangeDirections(summerMostWind);
             List<string> areaString1 = new List<string>();
             foreach (var item in summerArea)
             {
@@ -605,7 +605,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             string[] areaStringArray1 = areaString1.ToArray();
             string joinMessage1 = string.Join(", ", areaStringArray1);
             // 冬期の有効対象方位
-            var winterArea = SelectedRoom.StructureItemsSource[0].DraftWindSashRangeDirections(winterMostWind);
+            var winterArea = new RoomStructure().DraftWindSashRangeDirections(winterMostWind);
             List<string> areaString2 = new List<string>();
             foreach (var item in winterArea)
             {
