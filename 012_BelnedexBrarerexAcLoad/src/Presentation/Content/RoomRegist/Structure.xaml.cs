@@ -773,6 +773,7 @@ namespace Belnedex.Brarerex.AcLoad.Presentation.Content.RoomRegist
                 case Belnedex.CommonEntity.Building.ComponentTypes.ExposedFloor:
                     // 方位
                     object direction = grid[row, (int)ColItem.方位];
+                    if (direction == null || direction.ToString().Length == 0) { break; }
                     decimal area = 0;
                     // 同じ方位の窓面積を合計する
                     items.FindAll(item => item.Direction == (Belnedex.CommonEntity.Building.DirectionTypes)
