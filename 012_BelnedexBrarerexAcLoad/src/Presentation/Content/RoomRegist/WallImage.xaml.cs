@@ -283,18 +283,19 @@ namespace Belnedex.Brarerex.AcLoad.Presentation.Content.RoomRegist
                         {
                             // 重なる部分の透過度が低い方の値を格納する
                             // 前画像
+                            var blendHeight = Math.Min(bmps[i - 1].Height, bmps[i].Height);
                             var prevImgData = bmps[i - 1].LockBits(
-                                new Rectangle(bmps[i - 1].Width - overlap, 0, overlap, height),
+                                new Rectangle(bmps[i - 1].Width - overlap, 0, overlap, blendHeight),
                                 ImageLockMode.ReadOnly,
                                 System.Drawing.Imaging.PixelFormat.Format32bppArgb);
-                            var prevImgValues = new byte[overlap * height * 4]; // 4byte固定
+                            var prevImgValues = new byte[overlap * blendHeight * 4]; // 4byte固定
                             Marshal.Copy(prevImgData.Scan0, prevImgValues, 0, prevImgValues.Length);
 
                             // 後画像
-                            var currImgData = bmps[i].LockBits(new Rectangle(0, 0, overlap, height),
+                            var currImgData = bmps[i].LockBits(new Rectangle(0, 0, overlap, blendHeight),
                                                                ImageLockMode.ReadWrite,
                                                                System.Drawing.Imaging.PixelFormat.Format32bppArgb);
-                            var currImgValues = new byte[overlap * height * 4];
+                            var currImgValues = new byte[overlap * blendHeight * 4];
                             Marshal.Copy(currImgData.Scan0, currImgValues, 0, currImgValues.Length);
 
                             // In 32bpp ARGB data each 4-byte group is blue, green, red, alpha.
