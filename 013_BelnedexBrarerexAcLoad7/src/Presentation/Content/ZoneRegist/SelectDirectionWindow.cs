@@ -166,7 +166,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.ZoneRegist
             {
                 lv.SelectedIndex = 0;
             }
-            (lv.ItemContainerGenerator.ContainerFromIndex(lv.SelectedIndex) as ListViewItem).Focus();
+            (lv.ItemContainerGenerator.ContainerFromIndex(lv.SelectedIndex) as ListViewItem)?.Focus();
         }
 
         /// <summary>
@@ -206,6 +206,10 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.ZoneRegist
             }
 
             var item = this.lstDirection.SelectedItem as OtherDirectionItemDc;
+            if (item == null)
+            {
+                return;
+            }
             item.IsChecked = !item.IsChecked;
         }
 
@@ -232,7 +236,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.ZoneRegist
             {
                 lv.SelectedIndex = 0;
             }
-            (lv.ItemContainerGenerator.ContainerFromIndex(lv.SelectedIndex) as ListViewItem).Focus();
+            (lv.ItemContainerGenerator.ContainerFromIndex(lv.SelectedIndex) as ListViewItem)?.Focus();
         }
 
         /// <summary>
