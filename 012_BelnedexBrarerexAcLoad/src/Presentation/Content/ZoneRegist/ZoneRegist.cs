@@ -358,10 +358,14 @@ namespace Belnedex.Brarerex.AcLoad.Presentation.Content.ZoneRegist
             RemoveRooms(zones);
             logger.Info(LogUtility.GetStartLog());
 
+            // Rooms that share a missing zone ID and a zone name go to the one zone made for the
+            // first of them.
+            var createdZones = new Dictionary<Tuple<int, string>, ZoneTreeItemDc>();
             foreach (var room in rooms.OrderBy(x => x.ViewOrder))
             {
                 var zone = GetZone(room.ZoneID, zones);
-                if (zone == null)
+                var createdKey = Tuple.Create(room.ZoneID, room.Zone);
+                if (zone == null && !createdZones.TryGetValue(createdKey, out zone))
                 {
                     // AddZone returns null for a blank zone name. Because null > 1 is false, that
                     // case, like ID 1, falls back to the top-level node. Otherwise the zone just
@@ -375,6 +379,7 @@ namespace Belnedex.Brarerex.AcLoad.Presentation.Content.ZoneRegist
                     {
                         zone = zones[0];
                     }
+                    createdZones[createdKey] = zone;
                 }
 
                 // A room always ends up on a leaf. If the matched zone has children, the room goes
