@@ -686,9 +686,12 @@ namespace Belnedex.Brarerex.AcLoad.Presentation.Content.ZoneRegist
             }
             else
             {
-                // A drop outside any item is still allowed. The target is then whatever zone is
-                // already selected.
-                e.Effects = DragDropEffects.Copy;
+                // A drop outside any item is still allowed when the zone already selected has no
+                // child zones. The target is then that selected zone.
+                ZoneTreeItemDc selZone = trvZoneTree.SelectedItem as ZoneTreeItemDc;
+
+                if (selZone != null && (selZone.Children == null || selZone.Children.Count <= 0))
+                    e.Effects = DragDropEffects.Copy;
             }
 
             e.Handled = true;
