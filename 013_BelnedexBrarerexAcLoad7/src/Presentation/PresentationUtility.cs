@@ -701,14 +701,15 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation
                         if (overlap > 0 && i != 0)
                         {
                             //２つの画像の境目の色で薄い方の色を使ったイメージになるようにする
-                            var bd1 = bmps[i - 1].LockBits(new Rectangle(bmps[i - 1].Width - overlap, 0, overlap, height), ImageLockMode.ReadOnly, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+                            int seamHeight = Math.Min(bmps[i - 1].Height, bmps[i].Height);
+                            var bd1 = bmps[i - 1].LockBits(new Rectangle(bmps[i - 1].Width - overlap, 0, overlap, seamHeight), ImageLockMode.ReadOnly, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
                             // Format32bppArgb stores each pixel as the bytes B, G, R, A, so j+2,
                             // j+1 and j are red, green and blue. Alpha is not compared or copied.
-                            byte[] copyarr1 = new byte[overlap * height * 4];
+                            byte[] copyarr1 = new byte[overlap * seamHeight * 4];
                             System.Runtime.InteropServices.Marshal.Copy(bd1.Scan0, copyarr1, 0, copyarr1.Length);
 
-                            var bd2 = bmps[i].LockBits(new Rectangle(0, 0, overlap, height), ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
-                            byte[] copyarr2 = new byte[overlap * height * 4];
+                            var bd2 = bmps[i].LockBits(new Rectangle(0, 0, overlap, seamHeight), ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+                            byte[] copyarr2 = new byte[overlap * seamHeight * 4];
                             System.Runtime.InteropServices.Marshal.Copy(bd2.Scan0, copyarr2, 0, copyarr2.Length);
 
                             for (int j = 0; j < copyarr1.Length; j = j + 4)
