@@ -296,6 +296,10 @@ namespace Belnedex.Brarerex.AcLoad7.Common
             {
                 return false;
             }
+            catch (UnauthorizedAccessException)
+            {
+                return false;
+            }
         }
 
         /// <summary>
