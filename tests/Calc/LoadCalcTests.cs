@@ -371,6 +371,8 @@ namespace Brarerex.Tests.Calc
             Assert.Equal(3974m, t.IndoorLoadSubtotal.SummerSH.At14);
             Assert.Equal(599m, t.IndoorLoadSubtotal.SummerLH.At14);
             Assert.Equal(3218m, t.IndoorLoadSubtotal.WinterSH);
+            // each window's draft row names its own structure: S glass 1, N glass 4
+            Assert.Equal(new[] { 1, 4 }, t.DraftLoadRoomStructure.Select(x => x.StructureID));
         }
     }
 }

@@ -671,7 +671,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
 								{
 									ret = new DraftLoadRoomStructure();
 									ret.RoomStructureID = roomStructure.ID;
-									ret.StructureID = roomStructure.RoomID;
+									ret.StructureID = roomStructure.StructureID;
 									ret.Direction = roomStructure.Direction;
 								}
 								GetLoadValue(roomStructure, calc, ret.LoadValue);
