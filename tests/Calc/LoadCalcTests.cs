@@ -208,6 +208,28 @@ namespace Brarerex.Tests.Calc
         }
 
         /// <summary>
+        /// Recalculating one zone recalculates its parents too, each from the fresh result of its
+        /// child: zone 1 (now 3 rooms) under zone 2 under zone 3, one result each.
+        /// </summary>
+        [Fact]
+        public void RecalculatingOneZoneRetotalsItsParentsFromTheNewResult()
+        {
+            var doc = document();
+            doc.Zones.Add(new Zone { ID = 2, ViewOrder = 2, Name = "2系統", ParentID = 3, RoomLoadTotalCategory = RoomLoadTotalType.All });
+            doc.Zones.Add(new Zone { ID = 3, ViewOrder = 3, Name = "全体", RoomLoadTotalCategory = RoomLoadTotalType.All });
+            doc.Zones[0].ParentID = 2;
+            calc(doc);
+
+            doc.Rooms.Single().RoomCount = 3;
+            new LoadValuesAtRoomClass(doc, ETDRoomTempType.室温26).Calc();
+            new LoadValuesAtZoneClass(doc).Calc(1);
+
+            Assert.Equal(new[] { 1, 2, 3 }, doc.ZoneLoads.Select(x => x.ID).OrderBy(x => x));
+            // 3 × 6699.1
+            Assert.All(doc.ZoneLoads, z => Assert.Equal(20097.3m, z.LoadTotal.Total.WinterTH));
+        }
+
+        /// <summary>
         /// A partition (RC150 間仕切壁, K 2.3, 10 m²) next to a non-air-conditioned room takes Δt from
         /// the room's formula; a number typed without its leading zero counts as the same number.
         /// </summary>

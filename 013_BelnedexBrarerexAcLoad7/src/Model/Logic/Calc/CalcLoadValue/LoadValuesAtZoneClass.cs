@@ -49,8 +49,8 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
 
             if (zoneID != null)
             {
-                // A single-zone run drops only that zone's old result; the other results stay, so
-                // parents can still read their children's loads through GetChildLoad.
+                // A single-zone run drops only the old results of the zones it recomputes; the
+                // other results stay, so parents can still read their children's loads through GetChildLoad.
                 document.ZoneLoads.RemoveAll(x => x.ID == zoneID.Value);
             }
             else
@@ -90,6 +90,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
                 // Descendants are added as well; the parent zones among them are re-totalled from
                 // their children.
                 GetChildZones(zoneID.Value);
+                document.ZoneLoads.RemoveAll(x => this.zones.ContainsKey(x.ID));
                 #endregion
             }
             else
