@@ -204,6 +204,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                             {
                                 if (isPrintOutdoorAirLoad || category.LoadTotalCategory != LoadTotalType.外気)
                                 {
+                                    isExists = false;
                                     var roomCnt = 0;
                                     // Rooms are counted per copy (RoomCount), not per record,
                                     // because the loop below prints one row for each copy. A room
