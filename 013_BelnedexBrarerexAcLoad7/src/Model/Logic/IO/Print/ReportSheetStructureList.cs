@@ -502,6 +502,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
         using (var stram = new MemoryStream())
         {
             jpegEnc.Save(stram);
+            stram.Position = 0;
 
             ExSheet sheet = (ExSheet)argsArray[0];
             int cellOffse = (int)argsArray[1];
