@@ -165,7 +165,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.DesignCondition
 
         public override void OnHistoryResotored(object sender, AppWindowManagerEventArgs e)
         {
-            base.OnHistoryRestoring(sender, e);
+            base.OnHistoryResotored(sender, e);
             if (WM.NavigatedPage != this) { return; }
             //チェック動作を再開する。
             DistrictData.DistrictData.DoCheck = true;
