@@ -72,12 +72,12 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.DistrictData
                 return;
             }
 
+            // 前のページで編集された編集データを即時に更新する。
+            PresentationUtility.TextUpdateSource();
+
             // The room list takes its copy of the district data before the page is left and before
             // the dirty flag is computed.
             Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist.RoomListDc.CopyDistrictData();
-
-            // 前のページで編集された編集データを即時に更新する。
-            PresentationUtility.TextUpdateSource();
 
             // An earlier change is kept: the page's changed flag is ORed in and can never clear
             // the document flag.
@@ -103,7 +103,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.DistrictData
 
         public override void OnHistoryResotored(object sender, AppWindowManagerEventArgs e)
         {
-            base.OnHistoryRestoring(sender, e);
+            base.OnHistoryResotored(sender, e);
 
             if (!object.ReferenceEquals(WM.NavigatedPage, this))
             {
