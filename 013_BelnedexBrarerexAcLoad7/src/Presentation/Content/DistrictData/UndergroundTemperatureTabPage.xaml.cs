@@ -583,8 +583,8 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.DistrictData
             BM.PageData.DistrictData.UndergroundTempDc.UndergroundTemperatureItemsSource.Where(ugt => ugt.ID == userItemsSource.ID).ToList()
                 .ForEach(item =>
                 {
-                    // Every page item with this ID receives values from the copied row list.
-                    ReflectionUtility.OverrideDifferentValueProperty(registItem, item);
+                    // Every page item with this ID receives values from the first copied row.
+                    ReflectionUtility.OverrideDifferentValueProperty(registItem.First(), item);
                 });
             //リストを更新
             BM.PageData.DistrictData.UndergroundTemperatureBindData.UndergroundTemperatureSelectedItem = registDistrict;
