@@ -663,7 +663,11 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
             // IDs are renumbered from 101 upward in list order for every named row that has no ID
             // or an ID above 101; for example, two new rows after an existing row with ID 101 get
             // 102 and 103, and an existing ID of 105 can become 102. Rows with an empty or blank
-            // name never get an ID.
+            // name never get an ID, and lose any ID they had.
+            foreach (var item in addMaterialItemSource.FindAll(x => x.ID > newID && string.IsNullOrWhiteSpace(x.Name)))
+            {
+                item.ID = 0;
+            }
             foreach (var item in addMaterialItemSource.FindAll(x => (x.ID == 0 || x.ID > newID) && !string.IsNullOrWhiteSpace(x.Name)))
             {
                 item.ID = ++newID;
