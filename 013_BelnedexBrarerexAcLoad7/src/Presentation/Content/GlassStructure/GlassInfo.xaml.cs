@@ -87,7 +87,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
             if (txtSymbol.Text != "")
             {
                 // フォーカス喪失処理が新規追加ボタンに対してなら
-                if (e.NewFocus.Equals(btnAddNew))
+                if (btnAddNew.Equals(e.NewFocus))
                 {
                     (txtSymbol.DataContext as GlassSymbolNameDc).Name = txtSymbol.Text; // 入力値をModel側に反映
                     e.Handled = true;
