@@ -24,6 +24,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
         private void onGlassNoChanged()
         {
             C1FlexGrid grid = this.c1grdGlassType;
+            if (grid == null || grid.ColumnHeaders.Rows.Count < 3) return;
             GridPanel gridHeader = grid.ColumnHeaders;
             gridHeader[2, (int)colItem.夏期_種類] = string.IsNullOrWhiteSpace(GlassNo) == false && GlassNo == "0" ? "－" : "種類";
             gridHeader[2, (int)colItem.冬期_種類] = string.IsNullOrWhiteSpace(GlassNo) == false && GlassNo == "0" ? "－" : "種類";
@@ -47,6 +48,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
         private void onBlindDispTypeChanged()
         {
             C1FlexGrid grid = this.c1grdGlassType;
+            if (grid == null || grid.ColumnHeaders.Rows.Count < 3) return;
             GridPanel gridHeader = grid.ColumnHeaders;
             // With BlindDispType null both headers show "－". With 0 only the summer column gets a
             // label. Any other value labels both columns.
