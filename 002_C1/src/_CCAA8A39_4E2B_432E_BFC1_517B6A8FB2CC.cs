@@ -48,7 +48,7 @@ internal class SectorHitArea : C1.Chart.IHitArea {
         double dy = pt.Y - center.Y;
         double distSquared = dx * dx + dy * dy;
         double angle = System.Math.Atan2(dy, dx) * 180d / System.Math.PI;
-        double delta = C1.Chart.MathUtils.ClampAngle(startAngle) - C1.Chart.MathUtils.ClampAngle(angle);
+        double delta = C1.Chart.MathUtils.ClampAngle(startAngle - angle);
         if (isFullCircle || System.Math.Abs(delta) <= halfSweep) {
             return System.Math.Sqrt(distSquared) - radius;
         }
@@ -120,7 +120,7 @@ internal class RingSectorHitArea : SectorHitArea {
         double dy = pt.Y - center.Y;
         double distSquared = dx * dx + dy * dy;
         double angle = System.Math.Atan2(dy, dx) * 180d / System.Math.PI;
-        double delta = C1.Chart.MathUtils.ClampAngle(startAngle) - C1.Chart.MathUtils.ClampAngle(angle);
+        double delta = C1.Chart.MathUtils.ClampAngle(startAngle - angle);
         // Inside the angular span, the distance is measured to whichever arc the point lies
         // beyond.
         if (isFullCircle || System.Math.Abs(delta) <= halfSweep)  {
