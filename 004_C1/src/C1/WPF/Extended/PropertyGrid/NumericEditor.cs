@@ -91,6 +91,7 @@ namespace C1.WPF.Extended.PropertyGrid
             PropertyBinder.BindProperty(this, this.propertyPath, NumericEditor.ValueProperty, _propertyGroup, new global::NumericValueConverter());
             // Uses the base box's typed event and forwards it through this class's own
             // ValueChanged.
+            base.ValueChanged -= new System.EventHandler<PropertyChangedEventArgs<double>>(numeric_ValueChanged);
             base.ValueChanged += new System.EventHandler<PropertyChangedEventArgs<double>>(numeric_ValueChanged);
         }
 
