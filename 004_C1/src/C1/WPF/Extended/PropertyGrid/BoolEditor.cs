@@ -79,8 +79,9 @@ namespace C1.WPF.Extended.PropertyGrid
 				CheckBox.IsCheckedProperty,
 				group,
 				null);
-			// Handlers are added on every Attach; attaching the same editor twice fires
-			// ValueChanged twice per change until Detach.
+			// Removing first keeps a repeated Attach from subscribing the handlers twice.
+			this.Checked -= new RoutedEventHandler(this.BoolEditor_CheckedChanged);
+			this.Unchecked -= new RoutedEventHandler(this.BoolEditor_CheckedChanged);
 			this.Checked += new RoutedEventHandler(this.BoolEditor_CheckedChanged);
 			this.Unchecked += new RoutedEventHandler(this.BoolEditor_CheckedChanged);
 		}
