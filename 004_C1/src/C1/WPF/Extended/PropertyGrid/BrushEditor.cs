@@ -78,6 +78,7 @@ namespace C1.WPF.Extended.PropertyGrid
 				null);
 			// Change notification follows the selected colour while the binding targets the
 			// selected brush.
+			this.SelectedColorChanged -= new EventHandler<PropertyChangedEventArgs<Color>>(this.PropertyGroup_ValueChanged);
 			this.SelectedColorChanged += new EventHandler<PropertyChangedEventArgs<Color>>(this.PropertyGroup_ValueChanged);
 		}
 
