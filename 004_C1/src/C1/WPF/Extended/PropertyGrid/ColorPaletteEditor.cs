@@ -95,8 +95,8 @@ namespace C1.WPF.Extended.PropertyGrid
             // palette among these items.
             InitData();
             PropertyBinder.BindProperty(this, this.propertyPath, SelectedItemProperty, group, new global::ColorPaletteConverter(this));
-            // Attach subscribes each time it runs, so attaching twice without Detach raises
-            // ValueChanged twice per change.
+            // Removing first keeps a repeated Attach from subscribing the handler twice.
+            this.SelectionChanged -= new SelectionChangedEventHandler(comboBox_SelectionChanged);
             this.SelectionChanged += new SelectionChangedEventHandler(comboBox_SelectionChanged);
         }
 
