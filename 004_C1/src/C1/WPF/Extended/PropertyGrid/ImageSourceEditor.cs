@@ -86,6 +86,7 @@ namespace C1.WPF.Extended.PropertyGrid
             // by the converter.
             PropertyBinder.BindProperty(this, this.propertyPath, TextBox.TextProperty, group, new global::ImageSourceConverter());
             // Every keystroke raises ValueChanged, not only a finished edit.
+            this.TextChanged -= new System.Windows.Controls.TextChangedEventHandler(text_Changed);
             this.TextChanged +=new System.Windows.Controls.TextChangedEventHandler(text_Changed);
         }
 
