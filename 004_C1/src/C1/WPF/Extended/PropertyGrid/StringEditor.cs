@@ -84,6 +84,7 @@ namespace C1.WPF.Extended.PropertyGrid
                 PropertyBinder.BindProperty(this, this.propertyPath, C1TextBoxBase.C1TextProperty, group, new global::ChangeTypeConverter(_propertyGroup.Properties[0].PropertyInfo.PropertyType.GetNonNullableType()));
             }
             // Each edit raises ValueChanged once per subscription.
+            this.TextChanged -= new System.Windows.Controls.TextChangedEventHandler(text_Changed);
             this.TextChanged += new System.Windows.Controls.TextChangedEventHandler(text_Changed);
         }
 
