@@ -84,6 +84,7 @@ namespace C1.WPF.Extended.PropertyGrid
             // The box edits the address as text, and the converter builds the Uri from it.
             PropertyBinder.BindProperty(this, this.propertyPath, TextBox.TextProperty, group, new global::UriConverter());
             // Every keystroke raises ValueChanged, not only a finished edit.
+            this.TextChanged -= new System.Windows.Controls.TextChangedEventHandler(text_Changed);
             this.TextChanged += new System.Windows.Controls.TextChangedEventHandler(text_Changed);
         }
 
