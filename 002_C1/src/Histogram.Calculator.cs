@@ -422,13 +422,13 @@ internal class HistogramCalculator : System.ComponentModel.INotifyPropertyChange
 
             if (ShowUnderflowBin)
             {
-                if (double.IsNaN(_underflowBin)) { _underflowBin = GetMinWidth(yvals); }
-                overflowVals = dataWithoutNan.Where(LessEqMin).ToList();
-                dataWithoutNan = dataWithoutNan.Where(GreaterMin).ToArray();
+                double underflowBin = double.IsNaN(_underflowBin) ? GetMinWidth(yvals) : _underflowBin;
+                overflowVals = dataWithoutNan.Where(x => x <= underflowBin).ToList();
+                dataWithoutNan = dataWithoutNan.Where(x => x > underflowBin).ToArray();
 
                 if (overflowVals.Count > 0)
                 {
-                    min = _underflowBin;
+                    min = underflowBin;
                     addToBinCount++;
                 }
             }
