@@ -447,7 +447,7 @@ internal class HistogramCalculator : System.ComponentModel.INotifyPropertyChange
             {
                 if (Double.IsNaN(_binWidth) || _binWidth <= 0)
                 {
-                    _binWidth = GetInterVal(yvals);
+                    _autoBinWidth = _binWidth = GetInterVal(yvals);
                 }
                 _numberOfBins = (int)Math.Ceiling((max - min) / _binWidth) + addToBinCount;
             }
