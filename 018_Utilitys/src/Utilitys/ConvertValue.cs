@@ -315,41 +315,37 @@ namespace Utilitys					// その他の色々
             {
                 // S を求める
                 // 色相 H を求める
-                if (max + min <= 1)
+                if (max + min <= 255)
                 {
-                    // The formula is written for channels between 0 and 1, but these are 0 to 255
-                    // integers, so integer division usually yields 0; for example dif 100 over
-                    // max+min 300 gives 0.
-                    S = dif / (max + min);
+                    S = dif * 255 / (max + min);
                 }
                 else
                 {
-                    // Not reached while max+min is above 1, apart from single-unit channel values.
-                    S = dif / (2 - (max + min));
+                    S = dif * 255 / (510 - (max + min));
                 }
 
                 if (r == max)
                 {
-                    // Integer division truncates, so H is a whole sector value before the scaling
-                    // by 60.
-                    H = (g - b) / dif;
+                    // H is kept multiplied by dif until the end, so integer division does not
+                    // drop its fraction.
+                    H = (g - b);
                 }
                 else if (g == max)
                 {
-                    H = 2 + (b - r) / dif;
+                    H = 2 * dif + (b - r);
                 }
                 else if (b == max)
                 {
-                    H = 4 + (r - g) / dif;
+                    H = 4 * dif + (r - g);
                 }
 
                 H *= 60;
                 if (H < 0)
                 {
-                    H += 360;
+                    H += 360 * dif;
                 }
                 // Hを0～360から0～255に変換する
-                H = H * 360 / 256;
+                H = H * 256 / (360 * dif);
             }
 
             // Masking keeps only the low byte; for example a hue of 421 becomes 165.
