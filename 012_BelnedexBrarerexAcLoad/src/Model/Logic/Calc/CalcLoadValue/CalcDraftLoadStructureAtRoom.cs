@@ -73,9 +73,7 @@ namespace Belnedex.Brarerex.AcLoad.Model.Logic.Calc.CalcLoadValue
                         // excluded in every season yields null rather than an empty load.
                         _res = new DraftLoadRoomStructure();
                         _res.RoomStructureID = structure.ID;
-                        // StructureID is filled from the room ID of the part, not from the part's
-                        // own structure ID; callers reading StructureID get the room ID.
-                        _res.StructureID = structure.RoomID;
+                        _res.StructureID = structure.StructureID;
                         _res.Direction = structure.Direction;
                     }
                     // Each qualifying time writes only its own slot of LoadValue, so slots for
