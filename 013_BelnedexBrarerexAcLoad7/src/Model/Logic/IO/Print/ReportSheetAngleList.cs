@@ -304,6 +304,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                 // The image is read from the stream inside the using block, while the stream is
                 // still open.
                 enc.Save(memory);
+                memory.Position = 0;
                 ((ExSheet)paramList[0])
                     .SetRangeImage((int)xlCell.建物方位図, (int)xlCell.btm, System.Drawing.Image.FromStream(memory));
             }
