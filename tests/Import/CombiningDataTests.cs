@@ -48,7 +48,9 @@ namespace Brarerex.Tests.Import
                 return (bool)typeof(ImportManager).GetMethod("importCombiningData", BindingFlags.NonPublic | BindingFlags.Static)
                     .Invoke(null, new object[] { path, new AnotherThreadProgress() });
             }
-            catch (TargetInvocationException ex) when (ex.InnerException is FileNotFoundException f && f.FileName.StartsWith("PresentationFramework"))
+            // (after the first time in a run, the runtime reports the missing assembly as a type load failure)
+            catch (TargetInvocationException ex) when (ex.InnerException is FileNotFoundException f && f.FileName.StartsWith("PresentationFramework")
+                || ex.InnerException is TypeLoadException t && t.Message.Contains("'PresentationFramework,"))
             {
                 Assert.Contains("SetDocData", ex.InnerException.StackTrace);
                 return true;
@@ -92,6 +94,21 @@ namespace Brarerex.Tests.Import
             Assert.Equal(wall.ID, part.StructureID);
             Assert.Equal(room.ID, part.RoomID);
             Assert.Equal(15m, part.Total);
+        }
+
+        [Fact]
+        public void ARoomInTheTopZoneOfTheOtherFileIsAdded()
+        {
+            var other = ImportDocument.New();
+            other.Rooms.Add(new Room { ID = 1, ViewOrder = 1, FloorName = "2F", Number = "201", Name = "会議室", ZoneID = 1, Area = 30 });
+            string path = Path.Combine(dir, "other.issal7");
+            other.SaveFileForApp(path);
+
+            Assert.True(combine(path));
+
+            // the top zone's room is added; the room page keeps rooms in the first zone under the top
+            var room = bm.PageData.RoomRegist.Room.RoomItemSource.Single(x => x.Name == "会議室");
+            Assert.Equal("系統 1", ZoneRegist.GetZone(room.ZoneID).Name);
         }
     }
 }

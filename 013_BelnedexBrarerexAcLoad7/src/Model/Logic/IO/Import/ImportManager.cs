@@ -1250,7 +1250,12 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Import
             {
                 // The hierarchy is walked level by level, starting with the children of the
                 // top-level zone (1) and recursing only into children of matched zones. Children
-                // of added zones are handled by addZone.
+                // of added zones are handled by addZone. The top-level zone maps onto the
+                // document's top-level zone, so rooms placed directly in it keep it.
+                if (parentID == 1)
+                {
+                    impZonesID[1] = 1;
+                }
                 foreach (var impZone in zones.FindAll(x => x.ParentID == parentID))
                 {
                     //同名の系統がなければ、親系統の下に追加する
