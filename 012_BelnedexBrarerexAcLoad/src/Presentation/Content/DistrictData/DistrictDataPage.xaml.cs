@@ -84,11 +84,11 @@ namespace Belnedex.Brarerex.AcLoad.Presentation.Content.DistrictData
                     return;
                 }
 
-                // 室リストの地域データを変更
-                Presentation.Content.RoomRegist.RoomListDc.CopyDistrictData();
-
                 // ビューソースの強制更新
                 PresentationUtility.TextUpdateSource();
+
+                // 室リストの地域データを変更
+                Presentation.Content.RoomRegist.RoomListDc.CopyDistrictData();
 
                 // ドキュメントに変更有
                 WM.IsDocumentDataChanged |= WM.IsViewPageDataContextChanged;
