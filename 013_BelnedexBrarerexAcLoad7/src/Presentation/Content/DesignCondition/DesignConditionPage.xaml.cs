@@ -135,14 +135,13 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.DesignCondition
             if (e.OriginalSource != this) { return; }
 
 
+            //テキストボックスのコントロールソースが未更新の場合更新する
+            PresentationUtility.TextUpdateSource();
+
             //備考欄にコピー
             RoomListDc.CopyDistrictData();
             //外気量再計算
             RoomListDc.RecalcOutdoorAir();
-
-            
-            //テキストボックスのコントロールソースが未更新の場合更新する
-            PresentationUtility.TextUpdateSource();
 
 
             // Because of the OR, this can only set the document-changed flag. It never clears a
