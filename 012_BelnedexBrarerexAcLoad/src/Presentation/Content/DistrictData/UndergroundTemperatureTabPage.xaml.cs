@@ -477,7 +477,7 @@ namespace Belnedex.Brarerex.AcLoad.Presentation.Content.DistrictData
             BM.SaveUserData();
             AlriDex.Common.ReflectionUtility.OverrideDifferentValueProperty(userItemsSource, registDistrict);
             BM.PageData.DistrictData.UndergroundTempDc.UndergroundTemperatureItemsSource.Where(ugt => ugt.ID == userItemsSource.ID).ToList()
-                .ForEach(item => AlriDex.Common.ReflectionUtility.OverrideDifferentValueProperty(registItem, item));
+                .ForEach(item => AlriDex.Common.ReflectionUtility.OverrideDifferentValueProperty(registItem.First(), item));
 
             BM.PageData.DistrictData.UndergroundTemperatureBindData.UndergroundTemperatureSelectedItem = registDistrict;
 
