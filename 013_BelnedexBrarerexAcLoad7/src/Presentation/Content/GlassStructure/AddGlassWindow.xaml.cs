@@ -683,6 +683,9 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
             // "101" become 101, 102, and the third keeps "101" because 101 is not above the
             // counter of 102 at that point.
             var newID = 100;
+            // Unnamed rows with an ID above 100 lose it.
+            addGlassItemSource.FindAll(x => !string.IsNullOrWhiteSpace(x.ID) && int.Parse(x.ID) > newID
+                && string.IsNullOrWhiteSpace(x.Name)).ForEach(x => x.ID = null);
             addGlassItemSource.FindAll(x => (string.IsNullOrWhiteSpace(x.ID) || int.Parse(x.ID) > newID)
                 && !string.IsNullOrWhiteSpace(x.Name)).ForEach(x => x.ID = (++newID).ToString());
 
