@@ -648,9 +648,14 @@ namespace Belnedex.Brarerex.AcLoad.Presentation.Content.GlassStructure
             #region 番号をリナンバー
             // Renumbering starts after 100, so the first named row gets 101. A row is renumbered
             // when it has no ID yet or its ID is above the running counter. Rows with a blank name
-            // are skipped and keep their ID. For example, named rows holding 0, 105 and 0 become
-            // 101, 102 and 103.
+            // are skipped and lose an ID above 100. For example, named rows holding 0, 105 and 0
+            // become 101, 102 and 103.
             int newID = 100;
+            foreach (AddMaterialDc dc in addMaterialItemSource
+                .FindAll(x => x.ID > newID && String.IsNullOrWhiteSpace(x.Name)))
+            {
+                dc.ID = 0;
+            }
             foreach (AddMaterialDc dc in addMaterialItemSource
                 .FindAll(x => (x.ID == 0 || x.ID > newID) && !String.IsNullOrWhiteSpace(x.Name)))
             {
