@@ -50,8 +50,10 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.IndoorData
             this.Loaded -= HumanCalorificValue_Loaded;
             this.Loaded += HumanCalorificValue_Loaded;
             // 行の追加検知処理
+            c1grdHumanCalorificValue.Rows.CollectionChanged -= c1grdHumanCalorificValue_Rows_CollectionChanged;
             c1grdHumanCalorificValue.Rows.CollectionChanged += c1grdHumanCalorificValue_Rows_CollectionChanged;
             //ユーザーデータ登録
+            btnSaveUserData.Click -= BtnSaveUserData_Click;
             btnSaveUserData.Click += BtnSaveUserData_Click;
 
             // 行削除ボタンをグリッドに設定
