@@ -69,7 +69,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
         private void txtSymbol_PreviewLostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
         {
             //他のコントロールにフォーカスが映る時
-            if (txtSymbol.Text != "" && e.NewFocus.Equals(this.btnAddNew))
+            if (txtSymbol.Text != "" && this.btnAddNew.Equals(e.NewFocus))
             {
                 // This runs only when the box is not empty and focus is moving to the reset
                 // button. The typed text is pushed straight into the data context, and marking the
