@@ -107,7 +107,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure {
         /// <param name="sender"></param>
         /// <param name="e"></param>
         void txtSymbol_PreviewLostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e) {
-            if (txtSymbol.Text != "" && e.NewFocus.Equals(btnAddNew)) {
+            if (txtSymbol.Text != "" && btnAddNew.Equals(e.NewFocus)) {
                 (txtSymbol.DataContext as SymbolNameDc).Name = txtSymbol.Text;
                 e.Handled = true;
             }
