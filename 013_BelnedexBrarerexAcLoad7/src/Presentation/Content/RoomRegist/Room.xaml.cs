@@ -1788,7 +1788,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
         /// <param name="e"></param>
         public override void OnHistoryResotored(object sender, AppWindowManagerEventArgs e)
         {
-            base.OnHistoryRestoring(sender, e);
+            base.OnHistoryResotored(sender, e);
 
             //室登録のページでなければ
             if (WM.NavigatedPage.GetType() != typeof(RoomRegistPage))
