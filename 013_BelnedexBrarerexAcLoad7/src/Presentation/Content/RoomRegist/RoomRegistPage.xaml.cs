@@ -189,7 +189,7 @@ WM.IsDocumentDataChanged = WM.IsViewPageDataContextChanged | WM.IsDocumentDataCh
 
         public override void OnHistoryResotored(object sender, AppWindowManagerEventArgs e)
         {
-            base.OnHistoryRestoring(sender, e);
+            base.OnHistoryResotored(sender, e);
             if (this.WM.NavigatedPage != this)
             {
                 return;
