@@ -134,7 +134,7 @@ namespace Belnedex.Brarerex.AcLoad.Presentation.Content.RoomRegist {
         //------------------------------
         public override void OnHistoryResotored(object sender, AppWindowManagerEventArgs e) {
             logger.Info(LogUtility.GetStartLog());
-            base.OnHistoryRestoring(sender, e);
+            base.OnHistoryResotored(sender, e);
             if (WM.NavigatedPage != this) {
                 logger.Info(LogUtility.GetEndLog());
                 return;
