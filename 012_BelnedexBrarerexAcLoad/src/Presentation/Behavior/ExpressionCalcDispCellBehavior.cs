@@ -73,6 +73,8 @@ namespace Belnedex.Brarerex.AcLoad.Presentation.Behavior
 			}
 		}
 
+		private Style originalStyle;
+
 		public static readonly DependencyProperty ErrorStyleProperty = DependencyProperty.Register("ErrorStyle", typeof(Style), typeof(ExpressionCalcDispCellBehavior), new PropertyMetadata());
 
 		public Style ErrorStyle
@@ -95,6 +97,7 @@ namespace Belnedex.Brarerex.AcLoad.Presentation.Behavior
 			{
 				return;
 			}
+			originalStyle = associatedObject.Style;
 			associatedObject.VerticalAlignment = VerticalAlignment.Center;
 			associatedObject.Padding = new Thickness(4.0, 0.0, 0.0, 0.0);
 			// The existing Text binding is rebuilt from its path alone so NotifyOnTargetUpdated is
@@ -167,9 +170,9 @@ namespace Belnedex.Brarerex.AcLoad.Presentation.Behavior
 					flag = true;
 				}
 			}
-			// A fresh empty Style replaces any earlier error style, so the cell returns to its
-			// normal look once it is valid again.
-			value = new Style(typeof(TextBlock));
+			// The original Style (or a fresh empty Style) replaces any earlier error style, so the
+			// cell returns to its normal look once it is valid again.
+			value = originalStyle ?? new Style(typeof(TextBlock));
 			if (flag)
 			{
 				// Without an explicit ErrorStyle the shared error style is looked up as a dynamic
