@@ -9,6 +9,7 @@ using Belnedex.Brarerex.AcLoad7.Model.Logic.Calc;
 using Belnedex.Brarerex.AcLoad7.Presentation.Content;
 using RoomDc = Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist.RoomDc;
 using RoomListDc = Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist.RoomListDc;
+using RoomRegist = Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist.RoomRegist;
 using AlriDex.Common;
 using Xunit;
 using static Belnedex.CommonEntity.Building;
@@ -192,6 +193,45 @@ namespace Brarerex.Tests.Calc
             // in their zones from the start (系統 1 is ID 2), and so still after leaving the page
             Assert.Equal(new[] { zone2, 2, 2, zone2 + 1, zone2 + 1 }, zoneIDs);
             Assert.Equal(zoneIDs, typed.Select(x => x.ZoneID));
+        }
+
+        /// <summary>
+        /// Rooms copied from a zone that is then deleted on the zone page, and pasted into the room
+        /// grid (RoomRegist.DoCheck off, as the paste runs), keep that zone's ID and name. Leaving the
+        /// page makes one zone of that name for all of them.
+        /// </summary>
+        [Fact]
+        public void RoomsPastedFromADeletedZoneShareOneNewZoneAfterLeavingThePage()
+        {
+            var dm = newDocument();
+            int zone3;
+            RoomDc guest, board;
+            ZoneRegist.DoCheck = false;
+            try
+            {
+                zone3 = ZoneRegist.AddZone("系統 3").Value;
+            }
+            finally
+            {
+                ZoneRegist.DoCheck = true;
+            }
+            dm.PageData.ZoneRegist.ZoneTree.ZtItemSource[0].Children.Remove(ZoneRegist.GetZone(zone3));
+            RoomRegist.DoCheck = false;
+            try
+            {
+                guest = typeRoom(dm, "応接室", "系統 3");
+                guest.ZoneID = zone3;
+                board = typeRoom(dm, "役員室", "系統 3");
+                board.ZoneID = zone3;
+            }
+            finally
+            {
+                RoomRegist.DoCheck = true;
+            }
+
+            ZoneRegist.CopyRoomRegist();
+            Assert.Equal(new[] { "建物集計:", "系統 1:", "系統 3:応接室,役員室" }, zoneTree(dm));
+            Assert.Equal(guest.ZoneID, board.ZoneID);
         }
 
         /// <summary>
