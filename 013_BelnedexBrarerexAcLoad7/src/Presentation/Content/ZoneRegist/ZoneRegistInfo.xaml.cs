@@ -765,9 +765,13 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.ZoneRegist
             }
             else
             {
-                // A position that is over no zone still shows Copy. moveRooms then receives the
-                // current tree selection.
-                e.Effects = DragDropEffects.Copy;
+                // A position that is over no zone still shows Copy when the zone already selected
+                // has no child zones. moveRooms then receives that selection.
+                ZoneTreeItemDc selZone = trv.SelectedItem as ZoneTreeItemDc;
+                if (selZone != null && (selZone.Children == null || selZone.Children.Count <= 0))
+                {
+                    e.Effects = DragDropEffects.Copy;
+                }
             }
 
             e.Handled = true;
