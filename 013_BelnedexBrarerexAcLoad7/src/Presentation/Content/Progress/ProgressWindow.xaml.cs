@@ -59,6 +59,8 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Progress
             get { return this.ProgressBar.Value; }
             set
             {
+                this.progressValue = value;
+
                 // Setting an equal value is skipped, so repeated reports of the same number cause
                 // no layout pass.
                 if (value != this.ProgressBar.Value)
@@ -132,8 +134,8 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Progress
         /// <param name="e">イベント引数</param>
         void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            // Applies the text given to the constructor; progressValue is never assigned
-            // elsewhere, so the bar starts at 0 here.
+            // Applies the text given to the constructor; no value has been reported before the
+            // window loads, so the bar starts at 0 here.
             this.TextProgress = this.textProgress;
             this.ProgressValue = this.progressValue;
         }
