@@ -230,11 +230,12 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                         if(overlap > 0 && i != 0)
                         {
                             // 重なるピクセルは暗い方の色にして重ねる
-                            var leftDt = bitmaps[i-1].LockBits(new Rectangle(bitmaps[i - 1].Width - overlap, 0, overlap, height), System.Drawing.Imaging.ImageLockMode.ReadOnly, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
-                            var leftBytes = new Byte[overlap * height * 4];
+                            var seamHeight = Math.Min(bitmaps[i - 1].Height, bitmaps[i].Height);
+                            var leftDt = bitmaps[i-1].LockBits(new Rectangle(bitmaps[i - 1].Width - overlap, 0, overlap, seamHeight), System.Drawing.Imaging.ImageLockMode.ReadOnly, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+                            var leftBytes = new Byte[overlap * seamHeight * 4];
                             System.Runtime.InteropServices.Marshal.Copy(leftDt.Scan0, leftBytes, 0, leftBytes.Length);
-                            var rightDt = bitmaps[i].LockBits(new Rectangle(0, 0, overlap, height), System.Drawing.Imaging.ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
-                            var rightBytes = new Byte[overlap * height * 4];
+                            var rightDt = bitmaps[i].LockBits(new Rectangle(0, 0, overlap, seamHeight), System.Drawing.Imaging.ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+                            var rightBytes = new Byte[overlap * seamHeight * 4];
                             System.Runtime.InteropServices.Marshal.Copy(rightDt.Scan0, rightBytes, 0, rightBytes.Length);
                             for (var n = 0; n < leftBytes.Length; n = n + 4)
                             {
