@@ -537,23 +537,6 @@ internal class HistogramCalculator : System.ComponentModel.INotifyPropertyChange
     }
     #endregion
 
-    private bool GreaterMax(double x)
-    {
-        return x > _overflowBin;
-    }
-    private bool LessEqMax(double x)
-    {
-        return x <= _overflowBin;
-    }
-    private bool LessEqMin(double x)
-    {
-        return x <= _underflowBin;
-    }
-    private bool GreaterMin(double x)
-    {
-        return x > _underflowBin;
-    }
-
 }
 
 internal class PaddedHistogramCalculator : HistogramCalculator

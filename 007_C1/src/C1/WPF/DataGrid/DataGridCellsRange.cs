@@ -645,22 +645,6 @@ namespace C1.WPF.DataGrid
 		}
 
 		/// <summary>
-		/// Subtracts every range in r from l in turn; the result is the part of l covered by none
-		/// of them.
-		/// </summary>
-		private static IEnumerable<DataGridCellsRange> Subtract(DataGridCellsRange l, List<DataGridCellsRange> r)
-		{
-			List<DataGridCellsRange> result = new List<DataGridCellsRange> { l };
-
-			foreach (DataGridCellsRange range in r)
-			{
-				result = SubtractFromEach(result, range).ToList();
-			}
-
-			return result.ToArray();
-		}
-
-		/// <summary>
 		/// Adds r to the set l so that the result has no overlaps. Existing ranges are kept whole,
 		/// and r keeps only the part outside them, so each cell
 		/// appears in exactly one output range. Example: l = {(0,0)-&gt;(0,4)}, r = (0,2)-&gt;(1,2)
@@ -673,17 +657,12 @@ namespace C1.WPF.DataGrid
 
 			foreach (DataGridCellsRange range in l)
 			{
+				// The existing range is kept whole; the overlap is taken out of the remainder.
+				result.Add(range);
 				if (IntersectsAny(remainder, range))
 				{
-					// The existing range is kept whole; the overlap is taken out of the
-					// remainder below.
-					result.Add(range);
 					// Removes from the remainder the cells already covered by this range.
 					remainder = SubtractFromEach(remainder, range).ToList();
-				}
-				else
-				{
-					result.Add(range);
 				}
 			}
 			result.AddRange(remainder);
