@@ -130,7 +130,8 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
             CollectionViewSource.GetDefaultView(this.lstGlassesArepoH28.ItemsSource).Filter = this.userFilter;
 
             // プロパティの選択されているタブを開く
-            if (this.SelectedID == null || this.glassesItemSource.Any(x => x.ID == this.SelectedID))
+            if (this.SelectedID == null || this.glassesItemSource.Any(x => x.ID == this.SelectedID)
+                || (this.glassesArepoH28ItemSource.Count == 0 && !this.glassesArepoItemSource.Any(x => x.ID == this.SelectedID)))
             {
                 this.tabGlasses.SelectedIndex = 0;
                 //ロードが完了したらスクロールを移動させる
