@@ -125,7 +125,12 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
             // first image.
             SearchMaterialImageDc selectedImage = itemSource.FirstOrDefault(x => x.Name == this.SelectedImage);
             if (selectedImage == null)
-                selectedImage = itemSource.First();
+                selectedImage = itemSource.FirstOrDefault();
+            if (selectedImage == null)
+            {
+                targetView.Loaded -= this.lstImages_Loaded;
+                return;
+            }
 
             targetView.SelectedItem = selectedImage;
             targetView.ScrollIntoView(selectedImage);
