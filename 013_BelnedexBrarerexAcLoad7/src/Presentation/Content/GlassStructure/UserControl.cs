@@ -258,7 +258,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
             {
                 // The base name is the last non-blank name above the selected row. For example,
                 // with rows "G1", "", "G2" and selIndex 3, the base is "G2".
-                var selName = nameList.GetRange(0, selIndex).FindAll(x => !string.IsNullOrWhiteSpace(x));
+                var selName = nameList.GetRange(0, Math.Max(0, selIndex)).FindAll(x => !string.IsNullOrWhiteSpace(x));
                 if (selName.Count > 0)
                     ret = selName.Last();
                 if (string.IsNullOrWhiteSpace(ret))
