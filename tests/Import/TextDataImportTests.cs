@@ -206,5 +206,19 @@ namespace Brarerex.Tests.Import
             Assert.Empty(exist);
             Assert.Equal(2, none.Count);
         }
+
+        [Fact]
+        public void OverwriteKeepsTheNumberAndVentilationCountWhenTheirColumnsAreNotMapped()
+        {
+            var vm = read(write("1F,999,旧事務室\r\n", Encoding.UTF8), 0, ImportTeams.階_室名_上書き, Encoding.UTF8);
+            set(vm, "selectedRoomColList", new List<ImportRoomCols> { ImportRoomCols.階, ImportRoomCols.なし, ImportRoomCols.室名 });
+            call(vm, "CreateImportRoomInfoList");
+            var room = bm.PageData.RoomRegist.Room.RoomItemSource.Single(x => x.ID == 1);
+            room.OutdoorAirTimes = 2m;
+
+            Assert.Empty(overwrite(vm));
+            Assert.Equal("101", room.Number);
+            Assert.Equal(2m, room.OutdoorAirTimes);
+        }
     }
 }

@@ -2377,8 +2377,11 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
                 room.Name = importRoomiInfo.Room.Name;
             }
 
-            // Copied whether or not a column is mapped to it.
-            room.Number = importRoomiInfo.Room.Number;
+            // Copied only when a column is mapped to it.
+            if (IsExistImportRoomCols(ImportRoomCols.室番号))
+            {
+                room.Number = importRoomiInfo.Room.Number;
+            }
 
             if (IsExistImportRoomCols(ImportRoomCols.階))
             {
@@ -2644,8 +2647,11 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
                 room.OutdoorAirPerPpeople = importRoomiInfo.Room.OutdoorAirPerPpeople;
             }
 
-            // Copied whether or not a column is mapped to it.
-            room.OutdoorAirTimes = importRoomiInfo.Room.OutdoorAirTimes;
+            // Copied only when a column is mapped to it.
+            if (IsExistImportRoomCols(ImportRoomCols.換気回数))
+            {
+                room.OutdoorAirTimes = importRoomiInfo.Room.OutdoorAirTimes;
+            }
 
             if (IsExistImportRoomCols(ImportRoomCols.設計外気量))
             {
