@@ -169,6 +169,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import{
 		/// グリッドのカラムのサイズ変更
 		/// </summary>
 		private void changeGridColomnWidth() {
+			if (this.flexGrid.Rows.Count == 0) return;
 			var room = this.flexGrid.Rows[0].DataItem as TextDataImport.Room;
 			if (room == null) return;
 
