@@ -115,7 +115,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.IndoorData
             hd[1, (int)colItem.冬期_乾球温度] = "冬期";
             hd[1, (int)colItem.冬期_相対湿度] = "冬期";
             hd[1, (int)colItem.照明負荷_m2] = "[W/m\xB2]";
-            hd[1, (int)colItem.人員密度] = "人員密度" + Environment.NewLine + "[W/m\xB2]";
+            hd[1, (int)colItem.人員密度] = "人員密度" + Environment.NewLine + "[人/m\xB2]";
             hd[1, (int)colItem.人員] = "人員" + Environment.NewLine + "[人/室]";
             hd[1, (int)colItem.人体負荷_潜熱LH] = "潜熱LH" + Environment.NewLine + "[W/人]";
             hd[1, (int)colItem.人体負荷_顕熱SH] = "顕熱SH" + Environment.NewLine + "[W/人]";
@@ -135,7 +135,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.IndoorData
             hd[2, (int)colItem.冬期_乾球温度] = "乾球温度" + Environment.NewLine + "[\x2103]";
             hd[2, (int)colItem.冬期_相対湿度] = "相対湿度" + Environment.NewLine + "[\xFF05]";
             hd[2, (int)colItem.照明負荷_m2] = "[W/m\xB2]";
-            hd[2, (int)colItem.人員密度] = "人員密度" + Environment.NewLine + "[W/m\xB2]";
+            hd[2, (int)colItem.人員密度] = "人員密度" + Environment.NewLine + "[人/m\xB2]";
             hd[2, (int)colItem.人員] = "人員" + Environment.NewLine + "[人/室]";
             hd[2, (int)colItem.人体負荷_潜熱LH] = "潜熱LH" + Environment.NewLine + "[W/人]";
             hd[2, (int)colItem.人体負荷_顕熱SH] = "顕熱SH" + Environment.NewLine + "[W/人]";
