@@ -965,17 +965,17 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
          List<RoomDc> rooms = grid.ItemsSource as List<RoomDc>;
          if (rooms == null) { return; }
 
-         // The dialog and both volume reads always use the first room, whatever row was clicked;
-         // an empty list makes First throw.
-         SearchAirVolumeWindow win = new SearchAirVolumeWindow(rooms.First());
+         // The dialog and both volume reads use the room bound to the clicked row.
+         RoomDc room = grid.Rows[row].DataItem as RoomDc;
+         SearchAirVolumeWindow win = new SearchAirVolumeWindow(room);
          win.WindowStartupLocation = WindowStartupLocation.CenterOwner;
          win.Owner = WM.MainWindow;
          // ShowDialog returns a nullable bool; a dialog closed without setting DialogResult gives
          // false here, so nothing is written.
          if (win.ShowDialog().Value)
          {
-            Int32 summerVal = RoomDc.GetSashDraftVolume(rooms.First().ID, SeasonType.夏期);
-            Int32 winterVal = RoomDc.GetSashDraftVolume(rooms.First().ID, SeasonType.冬期);
+            Int32 summerVal = RoomDc.GetSashDraftVolume(room.ID, SeasonType.夏期);
+            Int32 winterVal = RoomDc.GetSashDraftVolume(room.ID, SeasonType.冬期);
             // The cell holds display text, for example "夏期=120 冬期=80", not a number.
             grid[row, (int)DraftLoadColItem.風量] = String.Format("夏期={0} 冬期={1}", summerVal, winterVal);
             // Focus moves to the outdoor-air grid, at the same row index, after the air-volume
