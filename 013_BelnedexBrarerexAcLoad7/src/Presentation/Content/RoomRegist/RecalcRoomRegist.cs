@@ -84,8 +84,12 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             // reference and may be overwritten.
             var tmpX = x;
             var tmpH = h;
-            // An empty dry-bulb temperature or relative humidity is treated as 0, so the call
-            // still returns values instead of leaving X and H empty.
+            // An empty dry-bulb temperature or relative humidity leaves X and H as they are,
+            // so they are calculated once both values are entered.
+            if (!db.HasValue || !rh.HasValue)
+            {
+                return;
+            }
             Model.Logic.Calc.HeatCalcClass.CalcAirTempXAndH(db ?? 0, rh ?? 0, ref x, ref h);
             if (season == AcLoad7.Model.SeasonType.夏期)
             {
