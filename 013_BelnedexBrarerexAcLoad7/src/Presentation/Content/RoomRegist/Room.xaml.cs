@@ -1168,9 +1168,9 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             else
             {
                 // 編集可能行内か判定
-                if (grid.Rows.Count == Brarerex.AcLoad7.Common.Constant.MaxRoomCount)
+                if (grid.Rows.Count == Brarerex.AcLoad7.Common.Constant.MaxRoomStructureCount)
                 {
-                    if (grid.Selection.Row >= grid.Rows.Count - 1) return false;
+                    if (grid.Selection.BottomRow >= grid.Rows.Count - 1) return false;
                 }
             }
 
