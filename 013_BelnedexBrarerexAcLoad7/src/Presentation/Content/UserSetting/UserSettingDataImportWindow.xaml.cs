@@ -520,7 +520,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.UserSetting
                 sourceItem.ID = maxId;
                 BM.UserData.Structures.Add(sourceItem);
 
-                foreach (StructureMaterial structureMaterial in userDTO.StructureMaterials.Where(x => x.WallID == structureid))
+                foreach (StructureMaterial structureMaterial in userDTO.StructureMaterials.Where(x => x.WallID == structureid && !BM.UserData.StructureMaterials.Any(m => ReferenceEquals(m, x))))
                 {
                     structureMaterial.WallID = maxId;
                     BM.UserData.StructureMaterials.Add(structureMaterial);
