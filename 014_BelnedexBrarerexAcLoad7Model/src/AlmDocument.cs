@@ -810,7 +810,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model
             // value. The sign is chosen so that the difference is positive in the usual case:
             // outdoor minus indoor for 冷房期, indoor minus outdoor in every other season. For
             // example, a cooling season with 33 outdoors and 26 indoors gives 7.
-            decimal? OutAirDb = this.ReadOutdoorConditionByTime(season, timeIndex, room.AllTimeAirconIsCalc).DB ?? 0;
+            decimal? OutAirDb = this.ReadOutdoorConditionByTime(season, timeIndex, room.AllTimeAirconIsCalc)?.DB ?? 0;
             decimal? IndoorDb = room.IndoorConditionCorrectedDB(season) ?? 0;
             switch (season)
             {
@@ -832,7 +832,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model
         {
             // The humidity difference uses the same sign rule as GetRoomDt, and null values
             // likewise count as 0.
-            decimal? OutAirX = this.ReadOutdoorConditionByTime(season, timeIndex, room.AllTimeAirconIsCalc).X ?? 0;
+            decimal? OutAirX = this.ReadOutdoorConditionByTime(season, timeIndex, room.AllTimeAirconIsCalc)?.X ?? 0;
             decimal? RoomX = room.IndoorConditionCorrectedX(season) ?? 0;
             switch (season)
             {
@@ -1252,28 +1252,32 @@ namespace Belnedex.Brarerex.AcLoad7.Model
             // GetTempFileName creates a unique empty file. That file is deleted and a directory is
             // created under the same path, which gives a unique scratch folder for the split
             // files.
-            string extractedFolderPathChk = Path.GetTempFileName();
-            File.Delete(extractedFolderPathChk);
-            DirectoryInfo exJsonDir = Directory.CreateDirectory(extractedFolderPathChk);
+            try
+            {
+                string extractedFolderPathChk = Path.GetTempFileName();
+                File.Delete(extractedFolderPathChk);
+                DirectoryInfo exJsonDir = Directory.CreateDirectory(extractedFolderPathChk);
 
-            // The room elements and results have to be written to the temp folder before
-            // RoomStructures is cleared below, because the batches are read from the live list.
-            var fileInfos = SaveFileSplitData(this, exJsonDir);
+                // The room elements and results have to be written to the temp folder before
+                // RoomStructures is cleared below, because the batches are read from the live list.
+                var fileInfos = SaveFileSplitData(this, exJsonDir);
 
-            // 室躯体・ガラスは分割ファイルとして保存するため、本体からは除く
-            RoomStructures.Clear();
-            // Room elements travel only in the split files, so clearing the list first keeps them
-            // from also being serialized into the main document. The list is not lost, because
-            // AfterSave replaces it with the copy taken in BeforeSave.
-            base.SaveFile(filePath, fileInfos);
+                // 室躯体・ガラスは分割ファイルとして保存するため、本体からは除く
+                RoomStructures.Clear();
+                // Room elements travel only in the split files, so clearing the list first keeps them
+                // from also being serialized into the main document. The list is not lost, because
+                // AfterSave replaces it with the copy taken in BeforeSave.
+                base.SaveFile(filePath, fileInfos);
 
-            //後始末
-            exJsonDir.Delete(true);
-
-            // This restore step only runs when nothing above throws. If the save fails partway,
-            // the document is left with its read-only items removed, its view orders renumbered
-            // and RoomStructures empty.
-            AfterSave(backupDoc, this);
+                //後始末
+                exJsonDir.Delete(true);
+            }
+            finally
+            {
+                // This restore step runs even when the save fails partway, so the document gets
+                // back its read-only items, view orders and RoomStructures.
+                AfterSave(backupDoc, this);
+            }
         }
 
         private static List<EntityCompressFileInfo> SaveFileSplitData(AlmDocument doc, DirectoryInfo exJsonDir)

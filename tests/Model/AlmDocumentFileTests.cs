@@ -58,5 +58,18 @@ namespace Brarerex.Tests.Model
                 File.Delete(path);
             }
         }
+
+        [Fact]
+        public void FailedSaveLeavesTheDocumentInMemoryAsItWas()
+        {
+            var doc = new AlmDocument();
+            doc.InitializeDocument();
+            doc.RoomStructures.Add(new RoomStructure { ID = 1, RoomID = 1, ViewOrder = 1, StructureType = ComponentTypes.外壁 });
+
+            // The folder does not exist, so writing the file fails.
+            string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName(), "x.issal7");
+            Assert.ThrowsAny<IOException>(() => doc.SaveFileForApp(path));
+            Assert.Single(doc.RoomStructures);
+        }
     }
 }
