@@ -44,7 +44,8 @@ namespace Belnedex.Brarerex.AcLoad7.Model
             // The bracketed form is tried first because the full string, with its display name and
             // parentheses, would not parse as an enum name. The match is case-sensitive.
             if (!string.IsNullOrEmpty(valuePart) &&
-                Enum.TryParse<ImportRoomCols>(valuePart, false, out result))
+                Enum.TryParse<ImportRoomCols>(valuePart, false, out result) &&
+                Enum.IsDefined(typeof(ImportRoomCols), result))
             {
                 return true;
             }
@@ -52,7 +53,8 @@ namespace Belnedex.Brarerex.AcLoad7.Model
             //^^^ 括弧書き対応ここまで ^^^
 
             // 列挙型名で変換
-            if (Enum.TryParse<ImportRoomCols>(input, false, out result))
+            if (Enum.TryParse<ImportRoomCols>(input, false, out result) &&
+                Enum.IsDefined(typeof(ImportRoomCols), result))
                 return true;
 
             // DisplayAttribute で表示名から検索
@@ -74,6 +76,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model
                 return true;
             }
 
+            result = ImportRoomCols.なし;
             return false;
         }
 
@@ -94,8 +97,8 @@ namespace Belnedex.Brarerex.AcLoad7.Model
             // "Value =" の後ろの文字列を取得
             string remainder = s.Substring(valueIndex + "Value =".Length).Trim();
 
-            // "," があればその手前までを取り出す
-            int closeParenIndex = remainder.IndexOf(",", StringComparison.Ordinal);
+            // "," または ")" があればその手前までを取り出す
+            int closeParenIndex = remainder.IndexOfAny(new[] { ',', ')' });
             if (closeParenIndex >= 0)
             {
                 remainder = remainder.Substring(0, closeParenIndex).Trim();  // 「2」だけ抽出
