@@ -77,7 +77,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Entity
                         // OtherTotalDirections is a comma-separated list of direction enum
                         // integers, such as "1,5,9". Entries are compared as exact strings, so a
                         // space or a leading zero stops an entry from matching.
-                        if (Array.IndexOf(OtherTotalDirections.Split(new char[] { ',' }), ((int)direction).ToString()) >= 0)
+                        if (OtherTotalDirections != null && Array.IndexOf(OtherTotalDirections.Split(new char[] { ',' }), ((int)direction).ToString()) >= 0)
                         {
                             return true;
                         }
