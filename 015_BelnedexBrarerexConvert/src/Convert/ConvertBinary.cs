@@ -121,11 +121,10 @@ namespace Belnedex.Brarerex.Convert.Convert
         private static void setFields(BinaryReader reader, ADOX.Table table)
         {
             ADOX.Column column;
-            byte i;
+            short i;
             short fieldCount;
             fieldCount = reader.ReadInt16();
-            // The field count is read as a 16-bit value but counted with a byte, so a count above
-            // 255 never lets the loop finish.
+            // The field count is read as a 16-bit value and counted with a 16-bit counter.
             for (i = 1; i <= fieldCount; i++)
             {
                 column = new ADOX.Column();
@@ -158,12 +157,8 @@ namespace Belnedex.Brarerex.Convert.Convert
             ADODB.DataTypeEnum itemAdoType;
 
             var tableName = table.Name;
-            // The name is bracketed only when it holds a parenthesis; other names go into the
-            // query unquoted.
-            if (tableName.IndexOf("(") >= 0 || tableName.IndexOf(")") >= 0)
-            {
-                tableName = "[" + tableName + "]";
-            }
+            // The name is always bracketed so that any valid table name can go into the query.
+            tableName = "[" + tableName + "]";
             sql = "SELECT * FROM " + tableName;
             recordset = new ADODB.Recordset();
             //動的に組み込むされる場合
