@@ -465,6 +465,7 @@ namespace Belnedex.Brarerex.Convert.Convert
                 int nID = 100;
 
                 DataTable dt_GlassContainer = dtSet.Tables["GlassContainer"].Clone();
+                HashSet<DataRow> movedWalls = new HashSet<DataRow>();
 
                 foreach (DataRow dr in dtSet.Tables["GlassContainer"].Select(null, "ViewOrder"))
                 {
@@ -479,10 +480,11 @@ namespace Belnedex.Brarerex.Convert.Convert
                     if (dtSet.Tables.Contains("WallContainer") && dtSet.Tables["WallContainer"].Rows.Count > 0)
                     {
                         // Walls that pointed to the old glass ID are moved to the new one. A wall
-                        // already moved to a new ID that equals a later old ID would be matched
-                        // again.
+                        // already moved is not matched again, even when its new ID equals a later
+                        // old ID.
                         foreach (DataRow tmp_dr2 in dtSet.Tables["WallContainer"].Select("GlassID = " + strID))
                         {
+                            if (!movedWalls.Add(tmp_dr2)) { continue; }
                             tmp_dr2["GlassID"] = nID.ToString();
                         }
                     }
@@ -507,6 +509,7 @@ namespace Belnedex.Brarerex.Convert.Convert
                 int nID = 100;
 
                 DataTable dt_WallMaterialContainer = dtSet.Tables["WallMaterialContainer"].Clone();
+                HashSet<DataRow> movedStructures = new HashSet<DataRow>();
 
                 foreach (DataRow dr in dtSet.Tables["WallMaterialContainer"].Select(null, "ViewOrder"))
                 {
@@ -522,6 +525,7 @@ namespace Belnedex.Brarerex.Convert.Convert
                     {
                         foreach (DataRow tmp_dr2 in dtSet.Tables["WallStructureContainer"].Select("MaterialID = " + strID))
                         {
+                            if (!movedStructures.Add(tmp_dr2)) { continue; }
                             tmp_dr2["MaterialID"] = nID.ToString();
                         }
                     }
@@ -566,7 +570,7 @@ namespace Belnedex.Brarerex.Convert.Convert
                     DataRow convDr = convTable.NewRow();
                     convDr.ItemArray = dr.ItemArray;
 
-                    if (dtSet.Tables.Contains("Zones"))
+                    if (dtSet.Tables.Contains("Zones") && dr["ZoneID"].ToString() != "")
                     {
                         DataRow[] zoneDrArr = dtSet.Tables["Zones"].Select("ID = " + dr["ZoneID"].ToString());
                         if (zoneDrArr != null && zoneDrArr.Length > 0)
@@ -837,7 +841,7 @@ namespace Belnedex.Brarerex.Convert.Convert
                 }
             }
 
-            if (oldColumn == info.NewColumn)
+            if (oldColumn == newColumn)
             {
                 return false;
             }
