@@ -600,17 +600,19 @@ namespace Belnedex.Utilities
 								if (clipboardText.Length - i >= 2)
 								{
 									j = clipboardText.IndexOf("\"\t", i + 1);
+									int rowEnd = clipboardText.IndexOf("\"\r\n", i + 1);
+									if (rowEnd >= 0 && (j < 0 || rowEnd < j))
+									{
+										j = rowEnd;
+									}
+									rowEnd = clipboardText.IndexOf("\"\n", i + 1);
+									if (rowEnd >= 0 && (j < 0 || rowEnd < j))
+									{
+										j = rowEnd;
+									}
 									if (j < 0)
 									{
-										j = clipboardText.IndexOf("\"\r\n", i + 1);
-										if (j < 0)
-										{
-											j = clipboardText.LastIndexOf("\"\n", clipboardText.Length - 1);
-											if (j < 0)
-											{
-												j = clipboardText.LastIndexOf('\"', clipboardText.Length - 1);
-											}
-										}
+										j = clipboardText.LastIndexOf('\"', clipboardText.Length - 1);
 									}
 								}
 								if (j >= 0)
