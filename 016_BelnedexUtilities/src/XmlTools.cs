@@ -664,10 +664,10 @@ namespace Belnedex.Utilities {
             // dialog path below reports it instead.
             try {
                 if (createFolder) {
-                    // GetDirectoryName returns null for a root path, and CreateDirectory is
-                    // reached only when the folder does not already exist.
+                    // A bare file name or a root path has no folder part to create; otherwise
+                    // CreateDirectory is reached only when the folder does not already exist.
                     String folderPath = Path.GetDirectoryName(filePath);
-                    if (!Directory.Exists(folderPath)) {
+                    if (!String.IsNullOrEmpty(folderPath) && !Directory.Exists(folderPath)) {
                         Directory.CreateDirectory(folderPath);
                     }
                 }
