@@ -47,7 +47,7 @@ namespace AlriDex.Common
             // searched too.
             foreach (var file in Directory.GetFiles(path, "*.*", SearchOption.AllDirectories).Where(file => extensions.Any(ext => (ext == Path.GetExtension(file)))))
             {
-                LoadPluginAssembly(file, type);
+                LoadPluginAssembly(Path.GetFullPath(file), type);
             }
         }
 
