@@ -111,9 +111,13 @@ public class IntRegistryIO : RegistryIO
         {
             try
             {
-                // Registry.GetValue returns null when the key itself does not exist, and
-                // defaultValue when only the value is missing.
-                object data = Registry.GetValue(KeyName, ValueName, defaultValue);
+                // data stays null when the key itself does not exist, and is defaultValue when
+                // only the value is missing.
+                object data = null;
+                using (RegistryKey key = GetRootKey(KeyName).OpenSubKey(GetSubKeyName(KeyName)))
+                {
+                    if (key != null) { data = key.GetValue(ValueName, defaultValue); }
+                }
                 if (data != null)
                 {
                     value = (int)data;
@@ -191,7 +195,11 @@ public class StringRegistryIO : RegistryIO
         {
             try
             {
-                object data = Registry.GetValue(KeyName, ValueName, defaultValue);
+                object data = null;
+                using (RegistryKey key = GetRootKey(KeyName).OpenSubKey(GetSubKeyName(KeyName)))
+                {
+                    if (key != null) { data = key.GetValue(ValueName, defaultValue); }
+                }
                 if (data != null)
                 {
                     // Non-string registry data, such as a DWORD, is read back as its text form.

@@ -43,6 +43,26 @@ namespace Brarerex.Tests.LicenseTools
         }
 
         [Fact]
+        public void LicenceValuesAreReadUnderAShortHiveName()
+        {
+            string subKey = TestKey + @"\Short\License";
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(subKey))
+            {
+                key.SetValue("ProductKey", "CDXA-6B3M-YEFG-8HJK-L5W4-ABCD");
+                key.SetValue("ProxyUse", 1);
+            }
+            try
+            {
+                Assert.Equal("CDXA-6B3M-YEFG-8HJK-L5W4-ABCD", new StringRegistryIO(@"HKCU\" + subKey, "ProductKey").Value);
+                Assert.Equal(1, new IntRegistryIO(@"HKCU\" + subKey, "ProxyUse").Value);
+            }
+            finally
+            {
+                Registry.CurrentUser.DeleteSubKeyTree(TestKey, false);
+            }
+        }
+
+        [Fact]
         public void SilentUnregisterWithServerRefusingKeepsTheLicenceValues()
         {
             string subKey = TestKey + @"\Unregist\License";
