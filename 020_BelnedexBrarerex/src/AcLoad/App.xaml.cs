@@ -49,11 +49,14 @@ namespace Belnedex.Brarerex.AcLoad
             // Log4net.Config.xml is a relative path, read from the current working directory.
             ILog logger = LogManager.GetLogger("BrarerexAL.log");
             FileAppender appender = ((((Hierarchy)logger.Logger.Repository).Root.GetAppender("RollingFileAppender_Size")) as FileAppender);
-            var savedPath = appender.File;
-            // Log file moves to <LogsDirPath>\BrarerexAL.log; ActivateOptions makes the appender
-            // reopen at the new path.
-            appender.File = Path.Combine(Root.LogsDirPath, "BrarerexAL.log");
-            appender.ActivateOptions();
+            if (appender != null)
+            {
+                var savedPath = appender.File;
+                // Log file moves to <LogsDirPath>\BrarerexAL.log; ActivateOptions makes the appender
+                // reopen at the new path.
+                appender.File = Path.Combine(Root.LogsDirPath, "BrarerexAL.log");
+                appender.ActivateOptions();
+            }
 
             // プラグインのロード
             string pluginDirPath = Path.Combine(System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location), "Plugin");
