@@ -106,7 +106,8 @@ namespace Belnedex.Brarerex.AcLoad7.Main
       // 実行ステータス
       WM.Notificator.Notify(new Notification { Message = @"物件ファイル保存中...", Progress = new ProgressSettings() { IsIndeterminate = true } });
 
-      if (BM.TrySave(fileName))
+      bool isSaved = BM.TrySave(fileName);
+      if (isSaved)
       {
         UpdHistry(fileName);
         WM.IsViewPageDataContextChanged = false;
@@ -132,7 +133,7 @@ namespace Belnedex.Brarerex.AcLoad7.Main
       // 実行ステータス
       WM.Notificator.Notify(new Notification { Message = " ", Progress = new ProgressSettings() { IsHidden = true } });
 
-      return true;
+      return isSaved;
     }
 
     /// <summary>
@@ -144,7 +145,8 @@ namespace Belnedex.Brarerex.AcLoad7.Main
       PresentationUtility.TextUpdateSource();
 
       string fileName = filePath;
-      if (BM.TrySaveWithoutSettings(fileName))
+      bool isSaved = BM.TrySaveWithoutSettings(fileName);
+      if (isSaved)
       {
         UpdHistry(fileName);
         WM.IsViewPageDataContextChanged = false;
@@ -167,7 +169,7 @@ namespace Belnedex.Brarerex.AcLoad7.Main
         focusedMainWindownElement.Focus();
       }
 
-      return true;
+      return isSaved;
     }
 
     /// <summary>
@@ -210,7 +212,8 @@ namespace Belnedex.Brarerex.AcLoad7.Main
       // 実行ステータス
       WM.Notificator.Notify(new Notification { Message = @"物件ファイル保存中...", Progress = new ProgressSettings() { IsIndeterminate = true } });
 
-      if (BM.TrySave(fileName))
+      bool isSaved = BM.TrySave(fileName);
+      if (isSaved)
       {
         WM.IsViewPageDataContextChanged = false;
         WM.IsDocumentDataChanged = false;
@@ -230,7 +233,7 @@ namespace Belnedex.Brarerex.AcLoad7.Main
       // 実行ステータス
       WM.Notificator.Notify(new Notification { Message = " ", Progress = new ProgressSettings() { IsHidden = true } });
 
-      return true;
+      return isSaved;
     }
 
     /// <summary>
@@ -363,10 +366,13 @@ namespace Belnedex.Brarerex.AcLoad7.Main
 
         PresentationUtility.TextUpdateSource();
 
-        BM.TrySave(BM.FilePath);
+        bool isSaved = BM.TrySave(BM.FilePath);
 
-        WM.IsViewPageDataContextChanged = false;
-        WM.IsDocumentDataChanged = false;
+        if (isSaved)
+        {
+          WM.IsViewPageDataContextChanged = false;
+          WM.IsDocumentDataChanged = false;
+        }
 
         IInputElement focusedMainWindownElement = FocusManager.GetFocusedElement(this);
 
@@ -379,7 +385,7 @@ namespace Belnedex.Brarerex.AcLoad7.Main
           focusedMainWindownElement.Focus();
         }
 
-        isSave = true;
+        isSave = isSaved;
 
         // 実行ステータス
         WM.Notificator.Notify(new Notification { Message = " ", Progress = new ProgressSettings() { IsHidden = true } });
