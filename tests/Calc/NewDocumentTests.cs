@@ -307,5 +307,27 @@ namespace Brarerex.Tests.Calc
             Assert.Equal(4, Convert.ToInt32(reopened.ReadZoneLoad(reopened.Zones[0].ID).LoadTotal.RoomCount));
             opened.UnlockFile();
         }
+
+        /// <summary>
+        /// A room pasted with a zone ID the document lacks (copied in another document) and the name
+        /// of a zone it has goes into that zone when the page is left; no second zone of the name is made.
+        /// </summary>
+        [Fact]
+        public void RoomPastedWithAnUnknownZoneIDJoinsTheZoneOfItsName()
+        {
+            var dm = newDocument();
+            RoomRegist.DoCheck = false;
+            try
+            {
+                typeRoom(dm, "会議室", "系統 1").ZoneID = 99;
+            }
+            finally
+            {
+                RoomRegist.DoCheck = true;
+            }
+
+            ZoneRegist.CopyRoomRegist();
+            Assert.Equal(new[] { "建物集計:", "系統 1:会議室" }, zoneTree(dm));
+        }
     }
 }

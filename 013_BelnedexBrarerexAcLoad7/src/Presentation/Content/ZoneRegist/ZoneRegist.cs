@@ -308,15 +308,17 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.ZoneRegist
 
 			logger.LogInformation(LogUtility.GetStartLog());
 			// DoCheck is off for the whole copy, so names given by AddZone skip the duplicate
-			// check and the message box. Rooms that share a missing zone ID and a zone name go to
-			// the one zone made for the first of them.
-			var createdZones = new Dictionary<Tuple<int, string>, ZoneTreeItemDc>();
+			// check and the message box. Rooms whose zone ID is missing go to the zone of their
+			// zone name, which the first of them adds when there is none.
 			foreach (var roomData in srcRooms.OrderBy(x => x.ViewOrder)) {
 				//コピー先のゾーンを決める
 				//IDからゾーンを取得
 				var zone = GetZone(roomData.ZoneID, zones);
-				var createdKey = Tuple.Create(roomData.ZoneID, roomData.Zone);
-				if (zone == null && !createdZones.TryGetValue(createdKey, out zone)) {
+				//名前からゾーンを取得
+				if (zone == null && !string.IsNullOrWhiteSpace(roomData.Zone)) {
+					zone = GetZone(roomData.Zone, zones);
+				}
+				if (zone == null) {
 					//名前からゾーンを追加
 					if (AddZone(roomData.Zone) > 1) {
 						//追加したゾーンを取得
@@ -325,7 +327,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.ZoneRegist
 						//デフォルトを取得
 						zone = zones[0];
 					}
-					createdZones[createdKey] = zone;
 				}
 				//最下層を取得
 				while (zone.Children != null && zone.Children.Count > 0) {
