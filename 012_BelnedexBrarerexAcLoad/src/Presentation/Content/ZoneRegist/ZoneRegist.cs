@@ -358,14 +358,16 @@ namespace Belnedex.Brarerex.AcLoad.Presentation.Content.ZoneRegist
             RemoveRooms(zones);
             logger.Info(LogUtility.GetStartLog());
 
-            // Rooms that share a missing zone ID and a zone name go to the one zone made for the
-            // first of them.
-            var createdZones = new Dictionary<Tuple<int, string>, ZoneTreeItemDc>();
+            // Rooms whose zone ID is missing go to the zone of their zone name, which the first of
+            // them adds when there is none.
             foreach (var room in rooms.OrderBy(x => x.ViewOrder))
             {
                 var zone = GetZone(room.ZoneID, zones);
-                var createdKey = Tuple.Create(room.ZoneID, room.Zone);
-                if (zone == null && !createdZones.TryGetValue(createdKey, out zone))
+                if (zone == null && !string.IsNullOrWhiteSpace(room.Zone))
+                {
+                    zone = GetZone(room.Zone, zones);
+                }
+                if (zone == null)
                 {
                     // AddZone returns null for a blank zone name. Because null > 1 is false, that
                     // case, like ID 1, falls back to the top-level node. Otherwise the zone just
@@ -379,7 +381,6 @@ namespace Belnedex.Brarerex.AcLoad.Presentation.Content.ZoneRegist
                     {
                         zone = zones[0];
                     }
-                    createdZones[createdKey] = zone;
                 }
 
                 // A room always ends up on a leaf. If the matched zone has children, the room goes
