@@ -88,9 +88,9 @@ namespace Belnedex.Brarerex.AcLoad.Model.Entity
                         // OtherTotalDirections holds comma-separated integer enum values, not
                         // names; for example "0,4,8" matches the directions whose underlying
                         // values are 0, 4 and 8. Entries must have no spaces, because " 4" would
-                        // not match "4". A null OtherTotalDirections throws here, and an empty
+                        // not match "4". A null OtherTotalDirections or an empty
                         // string never matches.
-                        if (System.Array.IndexOf(OtherTotalDirections.Split(','), ((int)direction).ToString()) >= 0)
+                        if (OtherTotalDirections != null && System.Array.IndexOf(OtherTotalDirections.Split(','), ((int)direction).ToString()) >= 0)
                             return true;
                         return false;
                 }
