@@ -45,18 +45,20 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logging.Log4Net
         {
             // ファイル名を変更するように修正
             var repository = ((log4net.Core.ILoggerWrapper)log4net.LogManager.GetLogger(_defaultLoggerName)).Logger.Repository as log4net.Repository.Hierarchy.Hierarchy;
-            // The XML config must define a root appender of this name, or the line below throws a
-            // NullReferenceException.
+            // Without the XML config (none in the working directory) there is no such appender,
+            // and the log file is left as it is.
             log4net.Appender.FileAppender fileAppender = repository.Root.GetAppender("RollingFileAppender_Size") as log4net.Appender.FileAppender;
+            if (fileAppender != null)
+            {
+                var fileName = fileAppender.File; // 取得
+                // Redirects the log file into the given directory while keeping the default file name;
+                // this affects the shared root appender, so the last provider created decides where
+                // the file goes.
+                fileAppender.File = Path.Combine(outputFileDirectory, _defaultLoggerName);
 
-            var fileName = fileAppender.File; // 取得
-            // Redirects the log file into the given directory while keeping the default file name;
-            // this affects the shared root appender, so the last provider created decides where
-            // the file goes.
-            fileAppender.File = Path.Combine(outputFileDirectory, _defaultLoggerName);
-
-            // log4net only reopens the file with its new path after ActivateOptions.
-            fileAppender.ActivateOptions();
+                // log4net only reopens the file with its new path after ActivateOptions.
+                fileAppender.ActivateOptions();
+            }
 
             this._minimumLogLevel = minummLogLevel;
         }
