@@ -348,7 +348,7 @@ namespace Utilitys					// その他の色々
                 H = H * 256 / (360 * dif);
             }
 
-            // Masking keeps only the low byte; for example a hue of 421 becomes 165.
+            // Each part is masked to one byte.
             H &= 0xff;
             S &= 0xff;
             L &= 0xff;
