@@ -600,15 +600,13 @@ namespace Belnedex.Utilities
 								if (clipboardText.Length - i >= 2)
 								{
 									j = clipboardText.IndexOf("\"\t", i + 1);
-									int rowEnd = clipboardText.IndexOf("\"\r\n", i + 1);
-									if (rowEnd >= 0 && (j < 0 || rowEnd < j))
+									foreach (string rowEndMark in new[] { "\"\r\n", "\"\n" })
 									{
-										j = rowEnd;
-									}
-									rowEnd = clipboardText.IndexOf("\"\n", i + 1);
-									if (rowEnd >= 0 && (j < 0 || rowEnd < j))
-									{
-										j = rowEnd;
+										int rowEnd = clipboardText.IndexOf(rowEndMark, i + 1);
+										if (rowEnd >= 0 && (j < 0 || rowEnd < j))
+										{
+											j = rowEnd;
+										}
 									}
 									if (j < 0)
 									{
