@@ -44,6 +44,15 @@ public abstract class RegistryIO
         return rootKey;
     }
 
+    // Reads the value: null when the key does not exist, defaultValue when only the value is missing.
+    protected object GetValue(object defaultValue)
+    {
+        using (RegistryKey key = GetRootKey(KeyName).OpenSubKey(GetSubKeyName(KeyName)))
+        {
+            return key?.GetValue(ValueName, defaultValue);
+        }
+    }
+
     // フルキー名からサブキー名を取得
     public static string GetSubKeyName(string fullKeyName)
     {
@@ -111,13 +120,7 @@ public class IntRegistryIO : RegistryIO
         {
             try
             {
-                // data stays null when the key itself does not exist, and is defaultValue when
-                // only the value is missing.
-                object data = null;
-                using (RegistryKey key = GetRootKey(KeyName).OpenSubKey(GetSubKeyName(KeyName)))
-                {
-                    if (key != null) { data = key.GetValue(ValueName, defaultValue); }
-                }
+                object data = GetValue(defaultValue);
                 if (data != null)
                 {
                     value = (int)data;
@@ -195,11 +198,7 @@ public class StringRegistryIO : RegistryIO
         {
             try
             {
-                object data = null;
-                using (RegistryKey key = GetRootKey(KeyName).OpenSubKey(GetSubKeyName(KeyName)))
-                {
-                    if (key != null) { data = key.GetValue(ValueName, defaultValue); }
-                }
+                object data = GetValue(defaultValue);
                 if (data != null)
                 {
                     // Non-string registry data, such as a DWORD, is read back as its text form.
