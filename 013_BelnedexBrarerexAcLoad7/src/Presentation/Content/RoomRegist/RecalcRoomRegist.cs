@@ -90,7 +90,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             {
                 return;
             }
-            Model.Logic.Calc.HeatCalcClass.CalcAirTempXAndH(db ?? 0, rh ?? 0, ref x, ref h);
+            Model.Logic.Calc.HeatCalcClass.CalcAirTempXAndH(db.Value, rh.Value, ref x, ref h);
             if (season == AcLoad7.Model.SeasonType.夏期)
             {
                 room.IndoorConditionSummerX = tmpX ?? x;
