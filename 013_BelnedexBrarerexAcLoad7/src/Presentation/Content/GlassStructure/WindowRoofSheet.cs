@@ -131,7 +131,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
             C1FlexGrid grid = this.c1grdNameList;
 
             // Enterキーで下に移動
-            grid.KeyActionEnter = (KeyAction)4;
+            grid.KeyActionEnter = KeyAction.None;
 
             // 名称を固定列にする
             grid.Columns.Frozen = 1;
