@@ -245,15 +245,15 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Behavior
             if (!decimal.TryParse(newText, out val)) return false;
 
             // 桁数チェック
-            var array = newText.Split('.');
+            var parts = newText.Split('.');
 
             // 整数部チェック
-            if ((IntegerMaxLength != null) && (IntegerMaxLength > 0) && (array[0].Replace("-", "").Length > IntegerMaxLength)) return false;
+            if ((IntegerMaxLength != null) && (IntegerMaxLength > 0) && (parts[0].Replace("-", "").Length > IntegerMaxLength)) return false;
 
             // 小数部チェック
             int decimalMaxLength = DecimalMaxLength;
             // With DecimalMaxLength 2, "1.23" passes and "1.234" fails.
-            if ((2 <= array.Length) && (decimalMaxLength < array[1].Length))
+            if ((2 <= parts.Length) && (decimalMaxLength < parts[1].Length))
             {
                 return false;
             }

@@ -72,9 +72,9 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Behavior
 			}
 			else if (!isCheckTextIme(textBox, e.Text, ref newText))
 			{
-				int num = textBox.Text.Length - textBox.SelectionStart;
+				int charsAfterCaret = textBox.Text.Length - textBox.SelectionStart;
 				textBox.Text = newText;
-				textBox.SelectionStart = textBox.Text.Length - num;
+				textBox.SelectionStart = textBox.Text.Length - charsAfterCaret;
 			}
 		}
 
@@ -111,9 +111,9 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Behavior
 					bool result = isCheckText(textBox, text, ref newText);
 					// Characters after the selection are counted so the caret ends just after the
 					// inserted part however much of it was kept.
-					int num = textBox.Text.Length - (textBox.SelectionStart + textBox.SelectionLength);
+					int charsAfterSelection = textBox.Text.Length - (textBox.SelectionStart + textBox.SelectionLength);
 					textBox.Text = newText;
-					textBox.SelectionStart = textBox.Text.Length - num;
+					textBox.SelectionStart = textBox.Text.Length - charsAfterSelection;
 					if (!result)
 					{
 						textBox.SelectionLength = 0;
@@ -138,29 +138,29 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Behavior
 			{
 				// The committed text is assumed to end at the caret; when it does, it is cut out
 				// and then added back one character at a time.
-				string text = textBox.Text.Substring(0, textBox.SelectionStart);
+				string textBefore = textBox.Text.Substring(0, textBox.SelectionStart);
 				if (textBox.Text.Substring(textBox.SelectionStart - addText.Length, addText.Length) == addText)
 				{
-					text = textBox.Text.Substring(0, textBox.SelectionStart - addText.Length);
+					textBefore = textBox.Text.Substring(0, textBox.SelectionStart - addText.Length);
 				}
-				string str = textBox.Text.Substring(textBox.SelectionStart);
+				string textAfter = textBox.Text.Substring(textBox.SelectionStart);
 				// Even without the new text the box is over the limit, so the whole text is cut
 				// from the end down to fit.
-				if (Constant.SjisEnc.GetByteCount(text + str) > textBox.MaxLength)
+				if (Constant.SjisEnc.GetByteCount(textBefore + textAfter) > textBox.MaxLength)
 				{
-					newText = cutString(text + str, textBox.MaxLength);
+					newText = cutString(textBefore + textAfter, textBox.MaxLength);
 					return false;
 				}
 				// Keeps the longest prefix of the added text that fits; newText keeps its last
 				// value that fit, or the full text if none did.
 				for (int i = 0; i < addText.Length; i++)
 				{
-					string text2 = text + addText.Substring(0, i) + str;
-					if (Constant.SjisEnc.GetByteCount(text2) > textBox.MaxLength)
+					string candidate = textBefore + addText.Substring(0, i) + textAfter;
+					if (Constant.SjisEnc.GetByteCount(candidate) > textBox.MaxLength)
 					{
 						break;
 					}
-					newText = text2;
+					newText = candidate;
 				}
 				return false;
 			}
@@ -174,21 +174,21 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Behavior
 			{
 				return true;
 			}
-			string text = textBox.Text.Substring(0, textBox.SelectionStart);
-			string str = textBox.Text.Substring(textBox.SelectionStart + textBox.SelectionLength);
-			newText = text + addText + str;
+			string textBefore = textBox.Text.Substring(0, textBox.SelectionStart);
+			string textAfter = textBox.Text.Substring(textBox.SelectionStart + textBox.SelectionLength);
+			newText = textBefore + addText + textAfter;
 			if (Constant.SjisEnc.GetByteCount(newText) > textBox.MaxLength)
 			{
 				// With a limit of 10 bytes, 8 bytes already used and "あい" typed (2 bytes each),
 				// the prefix "あ" makes 10 and is kept, and "あい" is refused.
 				for (int i = 0; i < addText.Length; i++)
 				{
-					string text2 = text + addText.Substring(0, i) + str;
-					if (Constant.SjisEnc.GetByteCount(text2) > textBox.MaxLength)
+					string candidate = textBefore + addText.Substring(0, i) + textAfter;
+					if (Constant.SjisEnc.GetByteCount(candidate) > textBox.MaxLength)
 					{
 						break;
 					}
-					newText = text2;
+					newText = candidate;
 				}
 				return false;
 			}
@@ -201,15 +201,15 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Behavior
 		/// </summary>
 		private string cutString(string value, int maxLength)
 		{
-			int num = value.Length;
-			while (num > 0)
+			int length = value.Length;
+			while (length > 0)
 			{
-				string text = value.Substring(0, num);
+				string text = value.Substring(0, length);
 				if (Constant.SjisEnc.GetByteCount(text) <= maxLength)
 				{
 					return text;
 				}
-				num--;
+				length--;
 			}
 			return "";
 		}
