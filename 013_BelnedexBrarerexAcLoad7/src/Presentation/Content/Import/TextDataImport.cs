@@ -487,39 +487,39 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
                 // header rows, then to the range 0..10. With 5 rows in ReadItemList (the mapping
                 // row plus 4 file rows), at most 3 header rows are allowed. Typing 15 with 20 rows
                 // stores 10, and the notification below puts 10 back into the text box.
-                int num = ConvertUtility.ToInt(value);
+                int headerRowCount = ConvertUtility.ToInt(value);
 
-                if (this.selectedHeaderRowCount != num)
+                if (this.selectedHeaderRowCount != headerRowCount)
                 {
                     // With no rows read, only 0 is allowed.
                     if (this.ReadItemList == null)
                     {
-                        num = DigitsZero;
+                        headerRowCount = DigitsZero;
                     }
                     else
                     {
                         // The count includes the mapping row, hence Count - 2: one for the mapping
                         // row and one for the data row that must remain. With fewer than two rows
                         // this goes negative, and the lower bound below brings it back to 0.
-                        if (this.ReadItemList.Count <= num + DigitsTwo)
+                        if (this.ReadItemList.Count <= headerRowCount + DigitsTwo)
                         {
-                            num = this.ReadItemList.Count - DigitsTwo;
+                            headerRowCount = this.ReadItemList.Count - DigitsTwo;
                         }
 
                         // 上限・下限処理
-                        if (num > 10)
+                        if (headerRowCount > 10)
                         {
-                            num = 10;
+                            headerRowCount = 10;
                         }
-                        else if (num < DigitsZero)
+                        else if (headerRowCount < DigitsZero)
                         {
-                            num = DigitsZero;
+                            headerRowCount = DigitsZero;
                         }
                     }
 
                     // Changing the header count does not reread the file. It only moves the index
                     // where data starts.
-                    this.selectedHeaderRowCount = num;
+                    this.selectedHeaderRowCount = headerRowCount;
                     this.SetEditPreset();
                     OnPropertyChanged("SelectedHeaderRowCount");
                 }
@@ -1103,10 +1103,10 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
                 for (int i = 0; i < this.ReadItemList[0].Values.Count; i++)
                 {
                     ImportRoomCols importRoomCols = ImportRoomCols.なし;
-                    Array val = Enum.GetValues(typeof(ImportRoomCols));
+                    Array allColumns = Enum.GetValues(typeof(ImportRoomCols));
                     string value = ConvertUtility.ConvertToString(this.ReadItemList[0].Values[i]);
 
-                    foreach (ImportRoomCols item in val)
+                    foreach (ImportRoomCols item in allColumns)
                     {
                         if (item.DisplayName() == value)
                         {
@@ -1556,13 +1556,13 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
                 if (!this.ReadItemList[i].Values.All(x => string.IsNullOrWhiteSpace(x)))
                 {
                     Belnedex.Brarerex.AcLoad7.Model.Entity.Room room = new Belnedex.Brarerex.AcLoad7.Model.Entity.Room();
-                    for (int i2 = 0; i2 < this.ReadItemList[i].Values.Count; i2++)
+                    for (int columnIndex = 0; columnIndex < this.ReadItemList[i].Values.Count; columnIndex++)
                     {
-                        string value = ReadItemList[i].Values[i2];
-                        ImportRoomCols col = GetRoomCol(i2);
-                        decimal? val, val2, val3, val4, val5;
-                        int? val6;
-                        decimal? val7, val8, val9, val10, val11, val12, val13, val14, val15, val16, val17, val18, val19, val20, val21, val22, val23, val24, val25, val26, val27, val28, val29, val30, val31;
+                        string value = ReadItemList[i].Values[columnIndex];
+                        ImportRoomCols col = GetRoomCol(columnIndex);
+                        decimal? number, floorHeight, ceilingHeight, volume, powerPerUnit;
+                        int? unitCount;
+                        decimal? illumination, powerPerSquareMeter, correctionCoef, lightingPerSquareMeter, lightingPerRoom, peopleDensity, peopleCount, humanLH, humanSH, oaPowerConsumption, oaLoadRate, largePowerConsumption, largeLoadRate, otherLH, otherSH, airPerPerson, ventilationTimes, designAirVolume, summerExchangeRate, winterExchangeRate, summerMarginCoef, summerIntermittentCoef, summerFanCoef, winterMarginCoef, winterValue;
                         switch (col)
                         {
                             case ImportRoomCols.なし:
@@ -1582,31 +1582,31 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
                                 // the given digits, and are kept only when positive. Zero,
                                 // negative, blank and unparseable cells leave the property at its
                                 // default. Area is stored as text in AreaExpression.
-                                val = GetConvertNullableDecimalRoundUp(value, DigitsTwo, MaxRoomArea);
-                                if (val != null && val > 0)
+                                number = GetConvertNullableDecimalRoundUp(value, DigitsTwo, MaxRoomArea);
+                                if (number != null && number > 0)
                                 {
-                                    room.AreaExpression = ConvertUtility.ConvertToString(val);
+                                    room.AreaExpression = ConvertUtility.ConvertToString(number);
                                 }
                                 break;
                             case ImportRoomCols.階高:
-                                val2 = GetConvertNullableDecimalRoundUp(value, DigitsThree, MaxFloorHeight);
-                                if (val2 != null && val2 > 0)
+                                floorHeight = GetConvertNullableDecimalRoundUp(value, DigitsThree, MaxFloorHeight);
+                                if (floorHeight != null && floorHeight > 0)
                                 {
-                                    room.FloorHeight = val2;
+                                    room.FloorHeight = floorHeight;
                                 }
                                 break;
                             case ImportRoomCols.天井高:
-                                val3 = GetConvertNullableDecimalRoundUp(value, DigitsThree, MaxCeilingHeight);
-                                if (val3 != null && val3 > 0)
+                                ceilingHeight = GetConvertNullableDecimalRoundUp(value, DigitsThree, MaxCeilingHeight);
+                                if (ceilingHeight != null && ceilingHeight > 0)
                                 {
-                                    room.CeilingHeight = val3;
+                                    room.CeilingHeight = ceilingHeight;
                                 }
                                 break;
                             case ImportRoomCols.室容積:
-                                val4 = GetConvertNullableDecimalRoundUp(value, DigitsTwo, MaxRoomVolume);
-                                if (val4 != null && val4 > 0)
+                                volume = GetConvertNullableDecimalRoundUp(value, DigitsTwo, MaxRoomVolume);
+                                if (volume != null && volume > 0)
                                 {
-                                    room.Volume = val4;
+                                    room.Volume = volume;
                                 }
                                 break;
                             case ImportRoomCols.夏期乾球温度:
@@ -1625,162 +1625,162 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
                                 room.IndoorConditionWinterRH = GetConvertNullableDecimalRound(value, DigitsZero, MaxIndoorConditionRH);
                                 break;
                             case ImportRoomCols.消費電力_台:
-                                val5 = GetConvertNullableDecimalRoundUp(value, DigitsZero, MaxPowerConsumptionPerUnit);
-                                if (val5 != null && val5 > 0)
+                                powerPerUnit = GetConvertNullableDecimalRoundUp(value, DigitsZero, MaxPowerConsumptionPerUnit);
+                                if (powerPerUnit != null && powerPerUnit > 0)
                                 {
-                                    room.LightingLoadPowerConsumptionPerUnit = val5;
+                                    room.LightingLoadPowerConsumptionPerUnit = powerPerUnit;
                                 }
                                 break;
                             case ImportRoomCols.台数:
                                 // Converted and limited as a decimal with no decimal places first,
                                 // then turned into an int.
-                                val6 = ConvertUtility.ToInt(GetConvertNullableDecimalRoundUp(value, DigitsZero, MaxUnitCount));
-                                if (val6 != null && val6 > 0)
+                                unitCount = ConvertUtility.ToInt(GetConvertNullableDecimalRoundUp(value, DigitsZero, MaxUnitCount));
+                                if (unitCount != null && unitCount > 0)
                                 {
-                                    room.LightingLoadUnitCount = val6;
+                                    room.LightingLoadUnitCount = unitCount;
                                 }
                                 break;
                             case ImportRoomCols.設計照度:
-                                val7 = GetConvertNullableDecimalRoundUp(value, DigitsZero, MaxStandardIllumination);
-                                if (val7 != null && val7 > 0)
+                                illumination = GetConvertNullableDecimalRoundUp(value, DigitsZero, MaxStandardIllumination);
+                                if (illumination != null && illumination > 0)
                                 {
-                                    room.LightingLoadStandardIllumination = val7;
+                                    room.LightingLoadStandardIllumination = illumination;
                                 }
                                 break;
                             case ImportRoomCols.消費電力_平米:
-                                val8 = GetConvertNullableDecimalRoundUp(value, DigitsOne, MaxPowerConsumptionPerSquareMeter);
-                                if (val8 != null && val8 > 0)
+                                powerPerSquareMeter = GetConvertNullableDecimalRoundUp(value, DigitsOne, MaxPowerConsumptionPerSquareMeter);
+                                if (powerPerSquareMeter != null && powerPerSquareMeter > 0)
                                 {
-                                    room.LightingLoadPowerConsumption = val8;
+                                    room.LightingLoadPowerConsumption = powerPerSquareMeter;
                                 }
                                 break;
                             case ImportRoomCols.照明負荷補正:
-                                val9 = GetConvertNullableDecimalRoundUp(value, DigitsTwo, MaxCorrectedIllumination);
-                                if (val9 != null && val9 > 0)
+                                correctionCoef = GetConvertNullableDecimalRoundUp(value, DigitsTwo, MaxCorrectedIllumination);
+                                if (correctionCoef != null && correctionCoef > 0)
                                 {
-                                    room.LightingLoadcorrectionCoef = val9;
+                                    room.LightingLoadcorrectionCoef = correctionCoef;
                                 }
                                 break;
                             case ImportRoomCols.照明負荷_平米:
-                                val10 = GetConvertNullableDecimalRoundUp(value, DigitsOne, MaxPowerConsumptionPerSquareMeter);
-                                if (val10 != null && val10 > 0)
+                                lightingPerSquareMeter = GetConvertNullableDecimalRoundUp(value, DigitsOne, MaxPowerConsumptionPerSquareMeter);
+                                if (lightingPerSquareMeter != null && lightingPerSquareMeter > 0)
                                 {
-                                    room.LightingLoadPowerConsumptionPerSquareMeter = val10;
+                                    room.LightingLoadPowerConsumptionPerSquareMeter = lightingPerSquareMeter;
                                 }
                                 break;
                             case ImportRoomCols.照明負荷_室:
-                                val11 = GetConvertNullableDecimalRoundUp(value, DigitsZero, MaxPowerConsumptionPerRoom);
-                                if (val11 != null && val11 > 0)
+                                lightingPerRoom = GetConvertNullableDecimalRoundUp(value, DigitsZero, MaxPowerConsumptionPerRoom);
+                                if (lightingPerRoom != null && lightingPerRoom > 0)
                                 {
-                                    room.LightingLoadPowerConsumptionPerRoom = val11;
+                                    room.LightingLoadPowerConsumptionPerRoom = lightingPerRoom;
                                 }
                                 break;
                             case ImportRoomCols.人員密度:
-                                val12 = GetConvertNullableDecimalRoundUp(value, DigitsTwo, MaxPeopleDensity);
-                                if (val12 != null && val12 > 0)
+                                peopleDensity = GetConvertNullableDecimalRoundUp(value, DigitsTwo, MaxPeopleDensity);
+                                if (peopleDensity != null && peopleDensity > 0)
                                 {
-                                    room.HumanLoadPeopleDensity = val12;
+                                    room.HumanLoadPeopleDensity = peopleDensity;
                                 }
                                 break;
                             case ImportRoomCols.人員:
-                                val13 = GetConvertNullableDecimalRoundUp(value, DigitsZero, MaxPeopleCount);
-                                if (val13 != null && val13 > 0)
+                                peopleCount = GetConvertNullableDecimalRoundUp(value, DigitsZero, MaxPeopleCount);
+                                if (peopleCount != null && peopleCount > 0)
                                 {
-                                    room.HumanLoadPeopleCount = val13;
+                                    room.HumanLoadPeopleCount = peopleCount;
                                 }
                                 break;
                             case ImportRoomCols.人体潜熱:
-                                val14 = GetConvertNullableDecimalRoundUp(value, DigitsZero, MaxLhSh);
-                                if (val14 != null && val14 > 0)
+                                humanLH = GetConvertNullableDecimalRoundUp(value, DigitsZero, MaxLhSh);
+                                if (humanLH != null && humanLH > 0)
                                 {
-                                    room.HumanLoadLH = val14;
+                                    room.HumanLoadLH = humanLH;
                                 }
                                 break;
                             case ImportRoomCols.人体顕熱:
-                                val15 = GetConvertNullableDecimalRoundUp(value, DigitsZero, MaxLhSh);
-                                if (val15 != null && val15 > 0)
+                                humanSH = GetConvertNullableDecimalRoundUp(value, DigitsZero, MaxLhSh);
+                                if (humanSH != null && humanSH > 0)
                                 {
-                                    room.HumanLoadSH = val15;
+                                    room.HumanLoadSH = humanSH;
                                 }
                                 break;
                             case ImportRoomCols.事務機器_消費電力:
-                                val16 = GetConvertNullableDecimalRoundUp(value, DigitsZero, MaxOAPowerConsumption);
-                                if (val16 != null && val16 > 0)
+                                oaPowerConsumption = GetConvertNullableDecimalRoundUp(value, DigitsZero, MaxOAPowerConsumption);
+                                if (oaPowerConsumption != null && oaPowerConsumption > 0)
                                 {
-                                    room.OtherLoadOAPowerConsumption = val16;
+                                    room.OtherLoadOAPowerConsumption = oaPowerConsumption;
                                 }
                                 break;
                             case ImportRoomCols.事務機器_負荷率:
-                                val17 = GetConvertNullableDecimalRoundUp(value, DigitsTwo, MaxLoadRate);
-                                if (val17 != null && val17 > 0)
+                                oaLoadRate = GetConvertNullableDecimalRoundUp(value, DigitsTwo, MaxLoadRate);
+                                if (oaLoadRate != null && oaLoadRate > 0)
                                 {
-                                    room.OtherLoadOALoadRate = val17;
+                                    room.OtherLoadOALoadRate = oaLoadRate;
                                 }
                                 break;
                             case ImportRoomCols.大形事務機器_消費電力:
-                                val18 = GetConvertNullableDecimalRoundUp(value, DigitsZero, MaxLargePowerConsumption);
-                                if (val18 != null && val18 > 0)
+                                largePowerConsumption = GetConvertNullableDecimalRoundUp(value, DigitsZero, MaxLargePowerConsumption);
+                                if (largePowerConsumption != null && largePowerConsumption > 0)
                                 {
-                                    room.OtherLoadLargePowerConsumption = val18;
+                                    room.OtherLoadLargePowerConsumption = largePowerConsumption;
                                 }
                                 break;
                             case ImportRoomCols.大形事務機器_負荷率:
-                                val19 = GetConvertNullableDecimalRoundUp(value, DigitsTwo, MaxLoadRate);
-                                if (val19 != null && val19 > 0)
+                                largeLoadRate = GetConvertNullableDecimalRoundUp(value, DigitsTwo, MaxLoadRate);
+                                if (largeLoadRate != null && largeLoadRate > 0)
                                 {
-                                    room.OtherLoadLargeLoadRate = val19;
+                                    room.OtherLoadLargeLoadRate = largeLoadRate;
                                 }
                                 break;
                             case ImportRoomCols.その他_潜熱LH:
-                                val20 = GetConvertNullableDecimalRoundUp(value, DigitsZero, MaxOtherLoadLhSh);
-                                if (val20 != null && val20 > 0)
+                                otherLH = GetConvertNullableDecimalRoundUp(value, DigitsZero, MaxOtherLoadLhSh);
+                                if (otherLH != null && otherLH > 0)
                                 {
-                                    room.OtherLoadLH = val20;
+                                    room.OtherLoadLH = otherLH;
                                 }
                                 break;
                             case ImportRoomCols.その他_顕熱SH:
-                                val21 = GetConvertNullableDecimalRoundUp(value, DigitsZero, MaxOtherLoadLhSh);
-                                if (val21 != null && val21 > 0)
+                                otherSH = GetConvertNullableDecimalRoundUp(value, DigitsZero, MaxOtherLoadLhSh);
+                                if (otherSH != null && otherSH > 0)
                                 {
-                                    room.OtherLoadSH = val21;
+                                    room.OtherLoadSH = otherSH;
                                 }
                                 break;
                             case ImportRoomCols.一人当たりの外気量:
-                                val22 = GetConvertNullableDecimalRoundUp(value, DigitsZero, MaxPeopleAirVolume);
-                                if (val22 != null && val22 > 0)
+                                airPerPerson = GetConvertNullableDecimalRoundUp(value, DigitsZero, MaxPeopleAirVolume);
+                                if (airPerPerson != null && airPerPerson > 0)
                                 {
-                                    room.OutdoorAirPerPpeople = val22;
+                                    room.OutdoorAirPerPpeople = airPerPerson;
                                 }
                                 break;
                             case ImportRoomCols.換気回数:
-                                val23 = GetConvertNullableDecimalRoundUp(value, DigitsOne, MaxVentilationCount);
-                                if (val23 != null && val23 > 0)
+                                ventilationTimes = GetConvertNullableDecimalRoundUp(value, DigitsOne, MaxVentilationCount);
+                                if (ventilationTimes != null && ventilationTimes > 0)
                                 {
-                                    room.OutdoorAirTimes = val23;
+                                    room.OutdoorAirTimes = ventilationTimes;
                                 }
                                 break;
                             case ImportRoomCols.設計外気量:
-                                val24 = GetConvertNullableDecimalRoundUp(value, DigitsZero, MaxDesignVentilationVolume);
-                                if (val24 != null && val24 > 0)
+                                designAirVolume = GetConvertNullableDecimalRoundUp(value, DigitsZero, MaxDesignVentilationVolume);
+                                if (designAirVolume != null && designAirVolume > 0)
                                 {
                                     // A positive design volume also switches the room to direct
                                     // input; otherwise OutdoorAirDesignIsDirect keeps its default.
                                     room.OutdoorAirDesignIsDirect = true;
-                                    room.OutdoorAirDesign = val24;
+                                    room.OutdoorAirDesign = designAirVolume;
                                 }
                                 break;
                             case ImportRoomCols.夏期全熱交換効率:
-                                val25 = GetConvertNullableDecimalRoundUp(value, DigitsOne, MaxOutdoorAirRate);
-                                if (val25 != null && val25 > 0)
+                                summerExchangeRate = GetConvertNullableDecimalRoundUp(value, DigitsOne, MaxOutdoorAirRate);
+                                if (summerExchangeRate != null && summerExchangeRate > 0)
                                 {
-                                    room.OutdoorAirSummerRate = val25;
+                                    room.OutdoorAirSummerRate = summerExchangeRate;
                                 }
                                 break;
                             case ImportRoomCols.冬期全熱交換効率:
-                                val26 = GetConvertNullableDecimalRoundUp(value, DigitsOne, MaxOutdoorAirRate);
-                                if (val26 != null && val26 > 0)
+                                winterExchangeRate = GetConvertNullableDecimalRoundUp(value, DigitsOne, MaxOutdoorAirRate);
+                                if (winterExchangeRate != null && winterExchangeRate > 0)
                                 {
-                                    room.OutdoorAirWinterRate = val26;
+                                    room.OutdoorAirWinterRate = winterExchangeRate;
                                 }
                                 break;
                             case ImportRoomCols.空調負荷区分:
@@ -1800,38 +1800,38 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
                                 }
                                 break;
                             case ImportRoomCols.夏期ダクト損失係数:
-                                val27 = GetConvertNullableDecimalRoundUp(value, DigitsTwo, MaxSHLoadCorrectionCoef);
-                                if (val27 != null && val27 > 0)
+                                summerMarginCoef = GetConvertNullableDecimalRoundUp(value, DigitsTwo, MaxSHLoadCorrectionCoef);
+                                if (summerMarginCoef != null && summerMarginCoef > 0)
                                 {
-                                    room.SHLoadCorrectionCoefSummarMargin = val27;
+                                    room.SHLoadCorrectionCoefSummarMargin = summerMarginCoef;
                                 }
                                 break;
                             case ImportRoomCols.夏期間欠運転係数:
-                                val28 = GetConvertNullableDecimalRoundUp(value, DigitsTwo, MaxSHLoadCorrectionCoef);
-                                if (val28 != null && val28 > 0)
+                                summerIntermittentCoef = GetConvertNullableDecimalRoundUp(value, DigitsTwo, MaxSHLoadCorrectionCoef);
+                                if (summerIntermittentCoef != null && summerIntermittentCoef > 0)
                                 {
-                                    room.SHLoadCorrectionCoefSummarIntermittent = val28;
+                                    room.SHLoadCorrectionCoefSummarIntermittent = summerIntermittentCoef;
                                 }
                                 break;
                             case ImportRoomCols.夏期送風機負荷係数:
-                                val29 = GetConvertNullableDecimalRoundUp(value, DigitsTwo, MaxSHLoadCorrectionCoef);
-                                if (val29 != null && val29 > 0)
+                                summerFanCoef = GetConvertNullableDecimalRoundUp(value, DigitsTwo, MaxSHLoadCorrectionCoef);
+                                if (summerFanCoef != null && summerFanCoef > 0)
                                 {
-                                    room.SHLoadCorrectionCoefSummerFun = val29;
+                                    room.SHLoadCorrectionCoefSummerFun = summerFanCoef;
                                 }
                                 break;
                             case ImportRoomCols.冬期ダクト損失係数:
-                                val30 = GetConvertNullableDecimalRoundUp(value, DigitsTwo, MaxSHLoadCorrectionCoef);
-                                if (val30 != null && val30 > 0)
+                                winterMarginCoef = GetConvertNullableDecimalRoundUp(value, DigitsTwo, MaxSHLoadCorrectionCoef);
+                                if (winterMarginCoef != null && winterMarginCoef > 0)
                                 {
-                                    room.SHLoadCorrectionCoefWinterMargin = val30;
+                                    room.SHLoadCorrectionCoefWinterMargin = winterMarginCoef;
                                 }
                                 break;
                             case ImportRoomCols.冬期間欠運転係数:
-                                val31 = GetConvertNullableDecimalRoundUp(value, DigitsTwo, MaxSHLoadCorrectionCoef);
-                                if (val31 != null && val31 > 0)
+                                winterValue = GetConvertNullableDecimalRoundUp(value, DigitsTwo, MaxSHLoadCorrectionCoef);
+                                if (winterValue != null && winterValue > 0)
                                 {
-                                    room.SHLoadCorrectionCoefWinterIntermittent = val31;
+                                    room.SHLoadCorrectionCoefWinterIntermittent = winterValue;
                                 }
                                 break;
                             case ImportRoomCols.天井高暖房設計用屋内温度補正条件:
@@ -1847,10 +1847,10 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
                                 }
                                 break;
                             case ImportRoomCols.天井高暖房設計用屋内温度補正係数:
-                                val = GetConvertNullableDecimalRoundUp(value, DigitsTwo, MaxCeilingTempCorrectionCoefDirect);
-                                if (val != null && val > 0)
+                                number = GetConvertNullableDecimalRoundUp(value, DigitsTwo, MaxCeilingTempCorrectionCoefDirect);
+                                if (number != null && number > 0)
                                 {
-                                    room.CeilingTempCorrectionCoefDirectInput = val;
+                                    room.CeilingTempCorrectionCoefDirectInput = number;
                                 }
                                 break;
                             case ImportRoomCols.常時空調:
@@ -1865,31 +1865,31 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
                                 }
                                 break;
                             case ImportRoomCols.冬期照明負荷率:
-                                val31 = GetConvertNullableDecimalRoundUp(value, DigitsZero, MaxWinterInnerLoadRate);
-                                if (val31 != null && val31 > 0)
+                                winterValue = GetConvertNullableDecimalRoundUp(value, DigitsZero, MaxWinterInnerLoadRate);
+                                if (winterValue != null && winterValue > 0)
                                 {
-                                    room.WinterInnerLightingLoadRate = val31;
+                                    room.WinterInnerLightingLoadRate = winterValue;
                                 }
                                 break;
                             case ImportRoomCols.冬期人体負荷率:
-                                val31 = GetConvertNullableDecimalRoundUp(value, DigitsZero, MaxWinterInnerLoadRate);
-                                if (val31 != null && val31 > 0)
+                                winterValue = GetConvertNullableDecimalRoundUp(value, DigitsZero, MaxWinterInnerLoadRate);
+                                if (winterValue != null && winterValue > 0)
                                 {
-                                    room.WinterInnerHumanLoadRate = val31;
+                                    room.WinterInnerHumanLoadRate = winterValue;
                                 }
                                 break;
                             case ImportRoomCols.冬期その他負荷率機器:
-                                val31 = GetConvertNullableDecimalRoundUp(value, DigitsZero, MaxWinterInnerLoadRate);
-                                if (val31 != null && val31 > 0)
+                                winterValue = GetConvertNullableDecimalRoundUp(value, DigitsZero, MaxWinterInnerLoadRate);
+                                if (winterValue != null && winterValue > 0)
                                 {
-                                    room.WinterInnerOtherLoadAppliance = val31;
+                                    room.WinterInnerOtherLoadAppliance = winterValue;
                                 }
                                 break;
                             case ImportRoomCols.冬期その他負荷率その他:
-                                val31 = GetConvertNullableDecimalRoundUp(value, DigitsZero, MaxWinterInnerLoadRate);
-                                if (val31 != null && val31 > 0)
+                                winterValue = GetConvertNullableDecimalRoundUp(value, DigitsZero, MaxWinterInnerLoadRate);
+                                if (winterValue != null && winterValue > 0)
                                 {
-                                    room.WinterInnerOtherLoadOther = val31;
+                                    room.WinterInnerOtherLoadOther = winterValue;
                                 }
                                 break;
                         }
@@ -2478,8 +2478,8 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
 
             if (IsExistImportRoomCols(ImportRoomCols.設計照度))
             {
-                decimal? val = importRoomiInfo.Room.LightingLoadStandardIllumination;
-                int roomid = GetLightingLoadRoomID(val);
+                decimal? illumination = importRoomiInfo.Room.LightingLoadStandardIllumination;
+                int roomid = GetLightingLoadRoomID(illumination);
 
                 // With no master row for this illumination, the ID is cleared unless the per-unit
                 // mode was chosen above, and the imported illumination is not stored.
@@ -2496,8 +2496,8 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
                     // 正常な値の場合
                     room.LightingLoadRoomID = roomid;
                     // A matched illumination also becomes the corrected illumination.
-                    room.LightingLoadStandardIllumination = val;
-                    room.LightingLoadCorrectedIllumination = val;
+                    room.LightingLoadStandardIllumination = illumination;
+                    room.LightingLoadCorrectedIllumination = illumination;
                 }
             }
 
