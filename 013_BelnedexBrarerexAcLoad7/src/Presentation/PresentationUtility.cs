@@ -1012,30 +1012,30 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation
         /// </summary>
         public static bool IsAllowKey(KeyEventArgs e)
         {
-            bool flag = true;
+            bool isAllowed = true;
 
             if (e.Key >= Key.D0 && e.Key <= Key.Z)
             {
-                flag = false;
+                isAllowed = false;
             }
             else if (e.Key >= Key.NumPad0 && e.Key <= Key.Divide)
             {
-                flag = false;
+                isAllowed = false;
             }
             else if (e.Key >= Key.OemSemicolon && e.Key <= Key.OemFinish ||
                 e.Key >= Key.OemCopy && e.Key <= Key.OemClear)
             {
-                flag = false;
+                isAllowed = false;
             }
             else if (e.Key == Key.Back ||
                 e.Key == Key.Delete ||
                 e.Key == Key.Clear ||
                 e.Key == Key.F2)
             {
-                flag = false;
+                isAllowed = false;
             }
 
-            return flag;
+            return isAllowed;
         }
 
         /// <summary>

@@ -576,14 +576,14 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content
 
             // Removed at edit end, so an editor reused later does not get the handler twice.
             e.Editor.PreviewKeyDown -= new KeyEventHandler(Editor_PreviewKeyDown);
-            bool b = false;
+            bool hasTextBox = false;
             UIElement tmpControl = e.Editor;
             while (tmpControl != null)
             {
                 if (tmpControl.GetType() == typeof(System.Windows.Controls.TextBox)
                     || tmpControl.GetType() == typeof(C1.WPF.FlexGrid.C1FlexComboBox))
                 {
-                    b = true;
+                    hasTextBox = true;
                     if (editValue != ((System.Windows.Controls.TextBox)tmpControl).Text)
                     {
                         isViewPageDataContextChanged = null;
@@ -594,7 +594,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content
                 tmpControl = (tmpControl as System.Windows.Controls.Decorator).Child;
             }
             // Editors with no text box are compared using the selected item's text.
-            if (!b && editValue != grid.SelectedItem.ToString())
+            if (!hasTextBox && editValue != grid.SelectedItem.ToString())
             {
                 isViewPageDataContextChanged = null;
             }

@@ -21,23 +21,23 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.ValueConverter
 
             // A value counts as present when its text has a non-whitespace character; null, empty
             // and blank all give false.
-            var flag = !string.IsNullOrWhiteSpace(value?.ToString());
+            var result = !string.IsNullOrWhiteSpace(value?.ToString());
             // A leading "!" inverts the test. For example, "!Visibility" shows the element only
             // when the name is blank. An empty parameter throws here.
             if (param.Substring(0, 1) == "!")
             {
                 param = param.Substring(1);
-                flag = !flag;
+                result = !result;
             }
 
 
-            if (param == "Visibility") return flag ? Visibility.Visible : Visibility.Collapsed;
+            if (param == "Visibility") return result ? Visibility.Visible : Visibility.Collapsed;
             // A filled name gets a white background, and a blank one gets the system control
             // colour.
-            if (param == "Background") return !flag ? SystemColors.ControlBrush : new SolidColorBrush(Colors.White);
+            if (param == "Background") return !result ? SystemColors.ControlBrush : new SolidColorBrush(Colors.White);
 
             // Any other parameter returns the plain flag for bool targets.
-            return flag;
+            return result;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) => Binding.DoNothing;
