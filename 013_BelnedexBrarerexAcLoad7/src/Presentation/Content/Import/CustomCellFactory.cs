@@ -89,13 +89,13 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
                         // 項目なし and this combo's own current value are never flagged as used, so
                         // several columns may stay unmapped and the current choice stays
                         // selectable.
-                        var flag = !Equals(o.Value, Belnedex.Brarerex.AcLoad7.Model.ImportRoomCols.なし)
+                        var isUsed = !Equals(o.Value, Belnedex.Brarerex.AcLoad7.Model.ImportRoomCols.なし)
                                 && !Equals(o.Value, current)
                                 && used.Contains(o.Value);
 
-                        if (o.IsUsed != flag)
+                        if (o.IsUsed != isUsed)
                         {
-                            o.IsUsed = flag;
+                            o.IsUsed = isUsed;
                         }
                     }
 

@@ -2212,7 +2212,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
                 for (int i = roomItemsSources.Count; i < setRows; i++)
                 {
                     roomItemsSources.Add(new RoomDc { SortIndex = ++addRow });
-                    for (int i2 = 0; i2 < Constant.MaxRoomStructureCount; i2++)
+                    for (int structureIndex = 0; structureIndex < Constant.MaxRoomStructureCount; structureIndex++)
                     {
                         roomItemsSources[i].StructureItemsSource.Add(new StructureDc(roomItemsSources[i].ID));
                     }
@@ -2239,7 +2239,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Import
 
                     // New rooms are topped up to MaxRoomStructureCount structure rows, the same as
                     // blank rows.
-                    for (int i2 = newroom.StructureItemsSource.Count; i2 < Constant.MaxRoomStructureCount; i2++)
+                    for (int structureIndex = newroom.StructureItemsSource.Count; structureIndex < Constant.MaxRoomStructureCount; structureIndex++)
                     {
                         newroom.StructureItemsSource.Add(new StructureDc(newroom.ID));
                     }

@@ -1431,18 +1431,18 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
 
             //挿入行をNewで生成し、元データは削除処理する
             //追加行の値が一時的に入るので先に挿入処理をして、値をクリアし表示へ反映する
-            for (int i2 = sel.TopRow; i2 < sel.TopRow + range; i2++)
+            for (int rowIndex = sel.TopRow; rowIndex < sel.TopRow + range; rowIndex++)
             {
                 // Each blank structure inserted here is paired with removing the last item, which
                 // keeps the structure count constant. ItemsSource is changed before Rows at each
                 // step.
                 var row = Activator.CreateInstance(g.ItemType);
 
-                ((IList)g.ItemsSource).Insert(i2, row);
+                ((IList)g.ItemsSource).Insert(rowIndex, row);
 
                 ((IList)g.ItemsSource).RemoveAt(((IList)g.ItemsSource).Count - 1);
 
-                g.Rows.Insert(i2, new C1.WPF.FlexGrid.BoundRow(row));
+                g.Rows.Insert(rowIndex, new C1.WPF.FlexGrid.BoundRow(row));
 
                 g.Rows.RemoveAt(g.Rows.Count - 1);
             }

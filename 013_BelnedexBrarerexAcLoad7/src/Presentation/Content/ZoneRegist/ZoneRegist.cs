@@ -770,9 +770,9 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.ZoneRegist
 				}
 				// UI スレッドからのイベントとった処理用に書き換え
 				foreach (System.Collections.Specialized.NotifyCollectionChangedEventHandler item in this.CollectionChanged.GetInvocationList()) {
-					var item2 = item.Target as System.Windows.Threading.DispatcherObject;
-					if (item2 != null && item2.CheckAccess() == false) {
-						item2.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.DataBind, item, this, e);
+					var dispatcherObject = item.Target as System.Windows.Threading.DispatcherObject;
+					if (dispatcherObject != null && dispatcherObject.CheckAccess() == false) {
+						dispatcherObject.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.DataBind, item, this, e);
 					} else {
 						item(this, e);
 					}
