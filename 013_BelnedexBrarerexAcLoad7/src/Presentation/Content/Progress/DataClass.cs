@@ -308,7 +308,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.Progress {
 			// and set no flags. Apart from IsRoom, the data flags come only from air-conditioned
 			// rooms.
 			foreach (var room in inPageData.RoomRegist.Room.RoomItemSource.FindAll(x => !string.IsNullOrWhiteSpace(((RoomEntity)x).Name))) {
-				this.Rooms.Add(new OutputRoomDc((Model.Entity.Room)room));
+				this.Rooms.Add(new OutputRoomDc(room));
 
 				this.IsRoom = true;
 				if (room.IsAirCondition) {

@@ -1863,7 +1863,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                 if (grid.Rows.Count < e.Row + 1) return;
 
                 //未選択はADDしない
-                if (grid[(int)e.Row, (int)e.Column] == null) return;
+                if (grid[e.Row, e.Column] == null) return;
 
                 addRoom(grid, e.Row);
 
@@ -1910,7 +1910,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
             // 室名称に変更があった場合
             if (e.Column == (int)ColItem.室名)
             {
-                if (grid[(int)e.Row, (int)e.Column] == null) return;
+                if (grid[e.Row, e.Column] == null) return;
 
                 // A row index in the detail grid is not a row in the room list, so the room list's
                 // selected row is used.
