@@ -15,8 +15,8 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Entity
         /// Directions are handled as a 16-step ring from value 3 to 18; arithmetic below wraps
         /// through this range.
         /// </summary>
-        private const DirectionTypes FirstDirection = (DirectionTypes)3;
-        private const DirectionTypes LastDirection = (DirectionTypes)18;
+        private const DirectionTypes FirstDirection = DirectionTypes.N;
+        private const DirectionTypes LastDirection = DirectionTypes.NNW;
         private const int DirectionCount = 16;
 
         [DataMember]
