@@ -473,7 +473,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
                 default:
                     // The offset is counted from LoadType1. Direction value 3 gives LoadType1 and
                     // 18 gives LoadType16, which matches the 3 to 18 range checked in Glasses.
-                    loadtotal = LoadTotalType.外皮N + ((int)direction - 3);
+                    loadtotal = LoadTotalType.外皮N + ((int)direction - (int)Belnedex.CommonEntity.Building.DirectionTypes.N);
                     break;
             }
 
@@ -516,7 +516,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
 
                         // Structure types 1 to 4 are the outer-wall members. All other members
                         // always go into the Wall and Inner totals.
-                        if ((int)structureLoad.StructureTypeID >= 1 && (int)structureLoad.StructureTypeID <= 4)
+                        if (structureLoad.StructureTypeID >= Belnedex.CommonEntity.Building.ComponentTypes.窓ガラス && structureLoad.StructureTypeID <= Belnedex.CommonEntity.Building.ComponentTypes.ピロティ床)
                         {
                             //外壁を集計する場合に、隣室等があったらその部材は集計しない
 
@@ -556,7 +556,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
                     default:
 
                         //その他の集計ゾーンの場合
-                        if ((int)structureLoad.StructureTypeID >= 1 && (int)structureLoad.StructureTypeID <= 4)
+                        if (structureLoad.StructureTypeID >= Belnedex.CommonEntity.Building.ComponentTypes.窓ガラス && structureLoad.StructureTypeID <= Belnedex.CommonEntity.Building.ComponentTypes.ピロティ床)
                         {
                             //外壁の部材の場合のみ、方位が一致する部材を集計する
                             if (structureLoad.Direction == loadTotalInfo.Direction)
@@ -594,7 +594,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
                         // The range 3 to 18 covers the directions that ItemByDirectionID maps to
                         // LoadType1 to LoadType16. Glass facing a direction with its own total is
                         // left out of the Wall and Inner totals.
-                        if ((int)glassSurfaceLoad.Direction >= 3 && (int)glassSurfaceLoad.Direction <= 18)
+                        if (glassSurfaceLoad.Direction >= Belnedex.CommonEntity.Building.DirectionTypes.N && glassSurfaceLoad.Direction <= Belnedex.CommonEntity.Building.DirectionTypes.NNW)
                         {
                             if (IsLoadZone(ItemByDirectionID(glassSurfaceLoad.Direction, loadTotalInfo.LoadTotal == LoadTotalType.内部)) !=  true)
                             {
