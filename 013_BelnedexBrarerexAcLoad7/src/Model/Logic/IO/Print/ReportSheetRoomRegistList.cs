@@ -114,7 +114,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
             // 貼り付け回数
             var retsuNumber = (int)Math.Ceiling(roomNumber / (decimal)((endRow - startRow) + 1));
 
-            int num = 0;
+            int cellOffsetRow = 0;
             // Rooms are written in ViewOrder, not in collection order.
             foreach (Room room in from x in BM.DocData.Rooms orderby x.ViewOrder select x)
             {
@@ -126,14 +126,14 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
 
                 // The page break is checked before writing, so the first room that does not fit
                 // starts a new page at offset 0 rather than writing past the last row.
-                if (startRow + num > endRow)
+                if (startRow + cellOffsetRow > endRow)
                 {
-                    num = 0;
+                    cellOffsetRow = 0;
                     AddPage(wkSheet);
                 }
                 // The title is written only for the first row of each page, after any AddPage, so
                 // PageCount already includes the new page.
-                if (num == 0)
+                if (cellOffsetRow == 0)
                 {
                     // The "[page/total]" suffix appears only when there is more than one page. A
                     // single page shows the bare sheet name.
@@ -146,36 +146,36 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                         wkSheet.SetValue((int)xlCell.タイトル, sheetName);
                     }
                 }
-                this.setDataRoomName(wkSheet, room, num); // 室名称
+                this.setDataRoomName(wkSheet, room, cellOffsetRow); // 室名称
             
                 switch (this.type)
                 {
                     case RoomPrintFormType.寸法_設計用屋内条件:
-                        this.setDataRoomSize(wkSheet, room, num); // 室寸法
-                        this.setDataIndoorCondition(wkSheet, room, num); // 設計用屋内条件
-                        this.setDataZone(wkSheet, room, num); // 系統
-                        this.setDataNote(wkSheet, room, num); // 備考
+                        this.setDataRoomSize(wkSheet, room, cellOffsetRow); // 室寸法
+                        this.setDataIndoorCondition(wkSheet, room, cellOffsetRow); // 設計用屋内条件
+                        this.setDataZone(wkSheet, room, cellOffsetRow); // 系統
+                        this.setDataNote(wkSheet, room, cellOffsetRow); // 備考
                         break;
 
                     case RoomPrintFormType.照明_人体:
-                        this.setDataLightingLoad(wkSheet, room, num); // 照明負荷
-                        this.setDataHumanLoad(wkSheet, room, num); // 人体負荷
+                        this.setDataLightingLoad(wkSheet, room, cellOffsetRow); // 照明負荷
+                        this.setDataHumanLoad(wkSheet, room, cellOffsetRow); // 人体負荷
                         break;
 
                     case RoomPrintFormType.その他内部発熱_すきま風_外気:
-                        this.setDataOtherLoad(wkSheet, room, num); // その他の内部発熱負荷
-                        this.setDataDraftLoad(wkSheet, room, num); // すきま風負荷
-                        this.setDataOutdoorAir(wkSheet, room, num); // 外気負荷
+                        this.setDataOtherLoad(wkSheet, room, cellOffsetRow); // その他の内部発熱負荷
+                        this.setDataDraftLoad(wkSheet, room, cellOffsetRow); // すきま風負荷
+                        this.setDataOutdoorAir(wkSheet, room, cellOffsetRow); // 外気負荷
                         break;
 
                     case RoomPrintFormType.計算条件:
-                        this.setDataCalcCondition(wkSheet, room, num); // 計算条件
+                        this.setDataCalcCondition(wkSheet, room, cellOffsetRow); // 計算条件
                         break;
 
                     default:
                         break;
                 }
-                num++;
+                cellOffsetRow++;
             }
 
             logger.LogInformation(LogUtility.GetEndLog(""));
@@ -455,14 +455,14 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
             sheet.SetValue((int)xlCell.計算条件_顕熱負荷補正係数_冷房_送風機負荷, cellOffsetRow, 0, room.SHLoadCorrectionCoefSummerFun);
             sheet.SetValue((int)xlCell.計算条件_顕熱負荷補正係数_暖房_余裕, cellOffsetRow, 0, room.SHLoadCorrectionCoefMargin(AirconType.暖房));
             sheet.SetValue((int)xlCell.計算条件_顕熱負荷補正係数_暖房_間欠運転, cellOffsetRow, 0, room.SHLoadCorrectionCoefIntermittent(AirconType.暖房));
-            int num = 0;
+            int columnOffset = 0;
             foreach (DirectionTypes position in Enum.GetValues(typeof(DirectionTypes)))
             {
                 // The column offset advances by one per direction, so coefficients fill 方位係数1
                 // onward in the order Enum.GetValues returns, which is ascending underlying value.
                 // The template reserves 18 consecutive slots for them: 日影 to NNW, as the room grid.
                 if (position < DirectionTypes.日影 || position > DirectionTypes.NNW) continue;
-                sheet.SetValue((int)xlCell.計算条件_方位係数1, cellOffsetRow, num++, room.DirectionCoef(position));
+                sheet.SetValue((int)xlCell.計算条件_方位係数1, cellOffsetRow, columnOffset++, room.DirectionCoef(position));
             }
             sheet.SetValue((int)xlCell.計算条件_ブラインド条件_9時の開閉条件, cellOffsetRow, 0, Constant.AirconCalcTypeName(room.BlindAt9OpenCloseType));
             sheet.SetValue((int)xlCell.計算条件_ブラインド条件_12_14_16時の開閉条件, cellOffsetRow, 0, Constant.AirconCalcTypeName(room.BlindOtherAt9OpenCloseType));
