@@ -987,7 +987,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                 // The outdoor-air load cells stay empty for night purge, atrium, or when outdoor
                 // air is not printed. The design outdoor-air volume, humidification rate and
                 // humidification amount are still written.
-                var flag = category.LoadTotalCategory == LoadTotalType.内部 || category.LoadTotalCategory == LoadTotalType.外皮_内部 || !isPrintOutdoorAirLoad;
+                var skipOutdoorAirLoad = category.LoadTotalCategory == LoadTotalType.内部 || category.LoadTotalCategory == LoadTotalType.外皮_内部 || !isPrintOutdoorAirLoad;
 
                 sheet.SetValue((int)xlCell.外気_設計外気量, room.OutdoorAirDesign);
                 if (room.OutdoorAirIsCalc)
@@ -996,7 +996,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                     sheet.SetValue((int)xlCell.外気_全熱交効率_冬, room.OutdoorAirRate(SeasonType.冬期));
                     sheet.SetValue((int)xlCell.外気_全熱交効率_通過率, room.OutdoorAirPassingRate);
                 }
-                if (!flag)
+                if (!skipOutdoorAirLoad)
                 {
                     var lv5 = category.LoadValue.OutdoorAirLoad;
                     sheet.SetValue((int)xlCell.外気_夏_SH_9, lv5.Value(HeatType.全熱, CalcTimeType.夏期_9).GetValueOrDefault(0));
