@@ -232,11 +232,11 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc
                     // design unit. For example, 430 required with a unit of 100 gives Floor(529 /
                     // 100) = 5, so the design value is 500. A zero unit throws
                     // DivideByZeroException, and a null requirement counts as 0, which gives 0.
-                    decimal num = Math.Floor(((room.OutdoorAirRequired ?? 0m) + designOutdoorAir - 1m) / designOutdoorAir);
+                    decimal designUnitCount = Math.Floor(((room.OutdoorAirRequired ?? 0m) + designOutdoorAir - 1m) / designOutdoorAir);
 
                     // 計算後の値
                     room.OutdoorAirDesign =
-                        (designOutdoorAir * num);
+                        (designOutdoorAir * designUnitCount);
                 }
 
                 //------------------------------------------
@@ -360,18 +360,18 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc
                             Belnedex.CommonEntity.Building.DirectionTypes mostWindDirection = this.document.OutdoorCondition.MostWindDirection(season);
 
 
-                            bool flag = wallItem.IsDraftWindSashDirectionRange(mostWindDirection, wallItem.Direction);
+                            bool isInSashDirectionRange = wallItem.IsDraftWindSashDirectionRange(mostWindDirection, wallItem.Direction);
 
                             // AllSummer results go to the summer fields. Every other season writes
                             // the winter fields, so the last season enumerated decides the final
                             // winter value.
                             if (season == SeasonType.夏期)
                             {
-                                wallItem.SummerCalcCategory = flag;
+                                wallItem.SummerCalcCategory = isInSashDirectionRange;
                             }
                             else
                             {
-                                wallItem.WinterCalcCategory = flag;
+                                wallItem.WinterCalcCategory = isInSashDirectionRange;
                             }
                         }
 

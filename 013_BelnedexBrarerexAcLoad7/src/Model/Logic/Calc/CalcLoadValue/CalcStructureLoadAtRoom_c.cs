@@ -263,9 +263,9 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
 						// The summer ETD is shifted by the base temperature minus the indoor dry
 						// bulb. The base is 28 for LongLivedForFood and 26 otherwise. Example: ETD
 						// 10 with indoor 24 gives 10 + 26 − 24 = 12.
-						decimal num = type == ETDRoomTempType.室温28 ? 28 : 26;
+						decimal baseTemp = type == ETDRoomTempType.室温28 ? 28 : 26;
 
-						value += num - ConvertUtility.ToDecimal(room.IndoorConditionDB(season));
+						value += baseTemp - ConvertUtility.ToDecimal(room.IndoorConditionDB(season));
 						// Negative results are clamped to 0, so a roof never yields a negative
 						// summer load.
 						value = value < 0 ? 0 : value;
