@@ -115,8 +115,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Entity
                 {
                     if (FloorArea == 0)
                     {
-                        decimal m;
-                        return new decimal?(m = decimal.Zero);
+                        return new decimal?(decimal.Zero);
                     }
                     return new decimal?(System.Math.Round(loadValue.Value / this.FloorArea.Value, System.MidpointRounding.AwayFromZero));
                 }
