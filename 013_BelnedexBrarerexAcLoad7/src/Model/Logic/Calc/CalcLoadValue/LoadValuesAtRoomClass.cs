@@ -97,7 +97,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.Calc.CalcLoadValue
                 // calculators read them back through this instance.
                 this.room = room;
 
-                roomLoad = new RoomLoad(room.ID, ((Belnedex.CommonEntity.RoomEntity)room).Area);
+                roomLoad = new RoomLoad(room.ID, room.Area);
 
                 var loadZones = GetLoadZones();
                 // A fresh accumulator for each room. The structure calculator receives it

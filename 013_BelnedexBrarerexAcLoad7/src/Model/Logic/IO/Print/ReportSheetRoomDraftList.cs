@@ -499,7 +499,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
             {
                 sheet.SetValue((int)xlCell.階, intOffsetRow, 0, room.FloorName);
                 sheet.SetValue((int)xlCell.室番号, intOffsetRow, 0, room.Number);
-                sheet.SetValue((int)xlCell.室名, intOffsetRow, 0, ((RoomEntity)room).Name);
+                sheet.SetValue((int)xlCell.室名, intOffsetRow, 0, room.Name);
                 printRoomInfo = false;
             }
             sheet.SetValue((int)xlCell.期間, intOffsetRow, 0, Constant.SeasonTypeName(season));

@@ -137,13 +137,13 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                             {
                                 if (pageCount == 1)
                                 {
-                                    sheet.SetValue(1, ((GlassRoofEntity)wr).Name);
+                                    sheet.SetValue(1, wr.Name);
                                 }
                                 else
                                 {
                                     // A louver spread over several pages gets a "[page/total]"
                                     // suffix, for example "[2/3]".
-                                    sheet.SetValue(1, ((GlassRoofEntity)wr).Name+" ["+pageOffsetCount+"/"+pageCount+"]");
+                                    sheet.SetValue(1, wr.Name+" ["+pageOffsetCount+"/"+pageCount+"]");
                                 }
 
                                 string templateDir = Path.GetDirectoryName(base.ReportBook.TemplateFileName);

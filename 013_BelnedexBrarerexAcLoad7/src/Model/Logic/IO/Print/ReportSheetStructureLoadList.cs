@@ -611,9 +611,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
                             structureInfo1.Direction = roomStructure.Direction;
                             structureInfo1.Structure = structureInfo.StructureKind;
                             structureInfo1.ETDWallType = structureInfo.ETDWallType;
-                            // The cast to WallEntity is needed to read the symbol name. It throws
-                            // if the structure is not a WallEntity.
-                            structureInfo1.StructureName = ((Belnedex.CommonEntity.WallEntity)structureInfo).Name;
+                            structureInfo1.StructureName = structureInfo.Name;
                             structureInfo1.GlassName = structureInfo.GlassName;
                             structureInfo1.K[(int)SeasonType.夏期] = structureInfo.K( SeasonType.夏期 ).GetValueOrDefault(decimal.Zero);
                             structureInfo1.K[(int)SeasonType.冬期] = structureInfo.K(SeasonType.冬期 ).GetValueOrDefault(decimal.Zero);
