@@ -505,8 +505,8 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
             stram.Position = 0;
 
             ExSheet sheet = (ExSheet)argsArray[0];
-            int cellOffse = (int)argsArray[1];
-            sheet.SetRangeImage((int)xlCell.イメージ, (int)xlCell.イメージ終点, cellOffse, 0, Image.FromStream(stram));
+            int cellOffsetRow = (int)argsArray[1];
+            sheet.SetRangeImage((int)xlCell.イメージ, (int)xlCell.イメージ終点, cellOffsetRow, 0, Image.FromStream(stram));
         }
 
         // Queues a shutdown so the Run call below drains pending work and returns. Without it this
