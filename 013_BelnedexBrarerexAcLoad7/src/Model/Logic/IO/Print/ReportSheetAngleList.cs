@@ -149,8 +149,6 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Logic.IO.Print
             //--------------------------------------
             // 気象データ
             //--------------------------------------
-            // 外気条件
-            _ = BM.DocData.OutdoorCondition;
 
             // 太陽位置
             SunAngleDistrict clsSunAngleDistrict;
