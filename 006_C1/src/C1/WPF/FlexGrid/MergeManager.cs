@@ -66,8 +66,8 @@ public class MergeManager : IMergeManager
 		RowCollection rows = panel.Rows;
 		ColumnCollection columns = panel.Columns;
 		CellRange viewRange = panel.ViewRange;
-		int count = rows.Count;
-		int count2 = columns.Count;
+		int rowCount = rows.Count;
+		int columnCount = columns.Count;
 		Row item = rows[row];
 		// The new-row template and the item being added never merge, so the editing row stays a
 		// single cell.
@@ -75,24 +75,24 @@ public class MergeManager : IMergeManager
 		{
 			return rng;
 		}
-		object obj = (grid.CollectionView as IEditableCollectionView)?.CurrentAddItem;
-		if (obj != null && object.Equals(obj, item.DataItem))
+		object currentAddItem = (grid.CollectionView as IEditableCollectionView)?.CurrentAddItem;
+		if (currentAddItem != null && object.Equals(currentAddItem, item.DataItem))
 		{
 			return rng;
 		}
 		// Merging never crosses the frozen boundary: the view range is clamped to the frozen part
 		// when the start cell is frozen.
-		bool flag = columns.IsFrozen(column);
-		if (flag)
+		bool isFrozenColumn = columns.IsFrozen(column);
+		if (isFrozenColumn)
 		{
 			viewRange.Column = 0;
-			viewRange.Column2 = Math.Min(columns.Frozen - 1, count2 - 1);
+			viewRange.Column2 = Math.Min(columns.Frozen - 1, columnCount - 1);
 		}
-		bool flag2 = rows.IsFrozen(row);
-		if (flag2)
+		bool isFrozenRow = rows.IsFrozen(row);
+		if (isFrozenRow)
 		{
 			viewRange.Row = 0;
-			viewRange.Row2 = Math.Min(rows.Frozen - 1, count - 1);
+			viewRange.Row2 = Math.Min(rows.Frozen - 1, rowCount - 1);
 		}
 		// Detail rows always span every column.
 		if (item is DetailRow)
@@ -111,69 +111,69 @@ public class MergeManager : IMergeManager
 		{
 			// Group rows absorb empty neighbouring cells in columns without aggregates, stopping
 			// at aggregate columns and the frozen edge.
-			while (rng.Column > 0 && columns[rng.Column - 1].GroupAggregate == Aggregate.None && columns.IsFrozen(rng.Column - 1) == flag && panel[row, rng.Column] == null)
+			while (rng.Column > 0 && columns[rng.Column - 1].GroupAggregate == Aggregate.None && columns.IsFrozen(rng.Column - 1) == isFrozenColumn && panel[row, rng.Column] == null)
 			{
 				rng.Column--;
 			}
-			while (rng.Column2 < panel.Columns.Count - 1 && columns[rng.Column2].GroupAggregate == Aggregate.None && columns[rng.Column2 + 1].GroupAggregate == Aggregate.None && columns.IsFrozen(rng.Column2 + 1) == flag && panel[row, rng.Column2 + 1] == null)
+			while (rng.Column2 < panel.Columns.Count - 1 && columns[rng.Column2].GroupAggregate == Aggregate.None && columns[rng.Column2 + 1].GroupAggregate == Aggregate.None && columns.IsFrozen(rng.Column2 + 1) == isFrozenColumn && panel[row, rng.Column2 + 1] == null)
 			{
 				rng.Column2++;
 			}
 			return rng;
 		}
-		Column column2 = columns[column];
-		if (column2.AllowMerging)
+		Column col = columns[column];
+		if (col.AllowMerging)
 		{
-			bool flag3 = TypeEx.GetNonNullableType(column2.DataType) == typeof(bool);
-			object obj2 = panel.GetFormattedData(row, column2);
+			bool isBoolColumn = TypeEx.GetNonNullableType(col.DataType) == typeof(bool);
+			object cellData = panel.GetFormattedData(row, col);
 			// Bool columns merge even when the text is empty; other columns need non-empty text.
-			if (flag3 || (obj2 != null && !object.Equals(obj2, string.Empty)))
+			if (isBoolColumn || (cellData != null && !object.Equals(cellData, string.Empty)))
 			{
-				for (int num = row - 1; num >= viewRange.TopRow && rows.IsFrozen(num) == flag2; num--)
+				for (int i = row - 1; i >= viewRange.TopRow && rows.IsFrozen(i) == isFrozenRow; i--)
 				{
-					Row row2 = rows[num];
+					Row prevRow = rows[i];
 					// Hidden non-data rows are skipped; a visible one ends the merge.
-					if (!row2.IsDataRow)
+					if (!prevRow.IsDataRow)
 					{
-						if (row2.IsVisible)
+						if (prevRow.IsVisible)
 						{
 							break;
 						}
 						continue;
 					}
 					// A run of equal values stops at the row being added.
-					if (obj != null && object.Equals(row2.DataItem, obj))
+					if (currentAddItem != null && object.Equals(prevRow.DataItem, currentAddItem))
 					{
 						break;
 					}
-					string dataFormatted = row2.GetDataFormatted(column2);
-					if (!object.Equals(obj2, dataFormatted))
+					string dataFormatted = prevRow.GetDataFormatted(col);
+					if (!object.Equals(cellData, dataFormatted))
 					{
 						break;
 					}
-					rng.Row = num;
+					rng.Row = i;
 				}
-				for (int i = row + 1; i <= viewRange.BottomRow && rows.IsFrozen(i) == flag2; i++)
+				for (int i = row + 1; i <= viewRange.BottomRow && rows.IsFrozen(i) == isFrozenRow; i++)
 				{
-					Row row3 = rows[i];
-					if (row3 == null)
+					Row nextRow = rows[i];
+					if (nextRow == null)
 					{
 						break;
 					}
-					if (!row3.IsDataRow)
+					if (!nextRow.IsDataRow)
 					{
-						if (row3.IsVisible)
+						if (nextRow.IsVisible)
 						{
 							break;
 						}
 						continue;
 					}
-					if (obj != null && object.Equals(row3.DataItem, obj))
+					if (currentAddItem != null && object.Equals(nextRow.DataItem, currentAddItem))
 					{
 						break;
 					}
-					string dataFormatted2 = row3.GetDataFormatted(column2);
-					if (!object.Equals(obj2, dataFormatted2))
+					string dataFormatted = nextRow.GetDataFormatted(col);
+					if (!object.Equals(cellData, dataFormatted))
 					{
 						break;
 					}
@@ -185,22 +185,22 @@ public class MergeManager : IMergeManager
 		// two-dimensional.
 		if (rng.IsSingleCell && item.AllowMerging)
 		{
-			object obj3 = panel.GetDataFormatted(rng.Row, rng.Column);
-			if (obj3 != null && !object.Equals(obj3, string.Empty))
+			object cellData = panel.GetDataFormatted(rng.Row, rng.Column);
+			if (cellData != null && !object.Equals(cellData, string.Empty))
 			{
-				for (int j = column - 1; j >= viewRange.LeftColumn && columns.IsFrozen(j) == flag; j--)
+				for (int j = column - 1; j >= viewRange.LeftColumn && columns.IsFrozen(j) == isFrozenColumn; j--)
 				{
-					object dataFormatted3 = panel.GetDataFormatted(row, j);
-					if (!object.Equals(obj3, dataFormatted3))
+					object dataFormatted = panel.GetDataFormatted(row, j);
+					if (!object.Equals(cellData, dataFormatted))
 					{
 						break;
 					}
 					rng.Column = j;
 				}
-				for (int k = column + 1; k <= viewRange.RightColumn && columns.IsFrozen(k) == flag; k++)
+				for (int k = column + 1; k <= viewRange.RightColumn && columns.IsFrozen(k) == isFrozenColumn; k++)
 				{
-					object dataFormatted4 = panel.GetDataFormatted(row, k);
-					if (!object.Equals(obj3, dataFormatted4))
+					object dataFormatted = panel.GetDataFormatted(row, k);
+					if (!object.Equals(cellData, dataFormatted))
 					{
 						break;
 					}
