@@ -88,7 +88,7 @@ internal class AutoCompleteBehavior
 		{
 			// The old state is read first so the change event is raised only when the popup
 			// actually opened or closed.
-			bool flag = IsDropDownOpen;
+			bool wasOpen = IsDropDownOpen;
 			if (IsDropDownOpen && !value)
 			{
 				// Closing may fail while the host is being torn down; failures are swallowed so
@@ -106,7 +106,7 @@ internal class AutoCompleteBehavior
 			{
 				OpenDropDown();
 			}
-			if (flag != IsDropDownOpen)
+			if (wasOpen != IsDropDownOpen)
 			{
 				this.OnIsDropDownOpenChanged(EventArgs.Empty);
 			}
@@ -239,37 +239,37 @@ internal class AutoCompleteBehavior
 			{
 				return;
 			}
-			bool flag = completeOnTextChange;
+			bool shouldComplete = completeOnTextChange;
 			completeOnTextChange = false;
 			// In auto-select mode completion runs only after a non-delete key; after Back or
 			// Delete the shorter text stays as typed.
-			if (AutoSelectMatch && !flag)
+			if (AutoSelectMatch && !shouldComplete)
 			{
 				return;
 			}
 			// Typed length is kept so only the completed tail is selected, e.g. typing "ap" for
 			// "apple" selects "ple".
-			int text = inputBox.Text.Length;
-			int num = FindMatch();
+			int typedLength = inputBox.Text.Length;
+			int matchIndex = FindMatch();
 			// Without auto-select, a miss keeps the current item (or the first) and selects its
 			// whole text.
-			if (num < 0 && !AutoSelectMatch)
+			if (matchIndex < 0 && !AutoSelectMatch)
 			{
-				text = 0;
+				typedLength = 0;
 				if (SuggestionList.Items.Count > 0)
 				{
-					num = Math.Max(0, SelectedIndex);
+					matchIndex = Math.Max(0, SelectedIndex);
 				}
 				else
 				{
 					SetText(string.Empty);
 				}
 			}
-			SelectItem(num);
-			if (num > -1)
+			SelectItem(matchIndex);
+			if (matchIndex > -1)
 			{
 				// Selecting the tail lets the next keystroke replace the suggested part.
-				inputBox.Select(text, inputBox.Text.Length - text);
+				inputBox.Select(typedLength, inputBox.Text.Length - typedLength);
 			}
 			updateTextOnSelect = true;
 		}
@@ -286,7 +286,7 @@ internal class AutoCompleteBehavior
 		{
 			return;
 		}
-		int num = SelectedIndex;
+		int selectedIndex = SelectedIndex;
 		switch (e.Key)
 		{
 		case Key.Return:
@@ -308,13 +308,13 @@ internal class AutoCompleteBehavior
 			}
 			else
 			{
-				SelectItem((num >= SuggestionList.Items.Count - 1) ? 0 : (num + 1));
+				SelectItem((selectedIndex >= SuggestionList.Items.Count - 1) ? 0 : (selectedIndex + 1));
 			}
 			e.Handled = true;
 			break;
 		case Key.Up:
 			// No selection goes to the first item; the first item wraps to the last.
-			SelectItem((num < 0) ? 0 : ((num > 0) ? (num - 1) : (SuggestionList.Items.Count - 1)));
+			SelectItem((selectedIndex < 0) ? 0 : ((selectedIndex > 0) ? (selectedIndex - 1) : (SuggestionList.Items.Count - 1)));
 			e.Handled = true;
 			break;
 		case Key.Tab:
@@ -412,10 +412,10 @@ internal class AutoCompleteBehavior
 	{
 		// The search starts at the current selection and wraps, so repeated matches cycle rather
 		// than always returning the first.
-		int num = Math.Max(0, SelectedIndex);
+		int startIndex = Math.Max(0, SelectedIndex);
 		for (int i = 0; i < SuggestionList.Items.Count; i++)
 		{
-			int index = (num + i) % SuggestionList.Items.Count;
+			int index = (startIndex + i) % SuggestionList.Items.Count;
 			// Prefix match ignoring case; an empty box text matches the first item searched.
 			if (SuggestionList.Items[index].ToString().StartsWith(inputBox.Text, StringComparison.OrdinalIgnoreCase))
 			{
