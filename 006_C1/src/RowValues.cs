@@ -19,11 +19,11 @@ internal class RowValues : Dictionary<Column, object>
 		}
 
 		// Values are converted to the column's data type only for data cells in data columns.
-		bool bToConvert = _row.OwnerCollection.aai == CellType.Cell
-			&& c.rl.aai == CellType.Cell;
+		bool bToConvert = _row.OwnerCollection.PanelCellType == CellType.Cell
+			&& c.OwnerCollection.PanelCellType == CellType.Cell;
 
 		// if grid has an itemsource - row should have a dataItem
-		if (_row.OwnerCollection.aah.ItemsSource != null && _row.DataItem == null)
+		if (_row.OwnerCollection.Grid.ItemsSource != null && _row.DataItem == null)
 		{
 			bToConvert = false;
 		}
@@ -35,7 +35,7 @@ internal class RowValues : Dictionary<Column, object>
 			if (type != null && type != typeof(object))
 			{
 				// A failed conversion leaves the stored value unchanged and reports no change.
-				if (c.gs(ref newValue))
+				if (c.TryConvertValue(ref newValue))
 				{
 					this[c] = newValue;
 					return true;

@@ -136,7 +136,7 @@ internal class SelectionManager
 			{
 				// In ListBox mode every row is rewritten, so rows outside the new range lose their
 				// Selected flag.
-				rows[i].zc(RowColFlags.Selected, sel.ContainsRow(i));
+				rows[i].SetFlags(RowColFlags.Selected, sel.ContainsRow(i));
 			}
 		}
 
@@ -344,7 +344,7 @@ internal class SelectionManager
 		{
 			return SelectedState.Cursor;
 		}
-		if (_g.Rows.aab(cr.Row) || _g.Columns.aab(cr.Column))
+		if (_g.Rows.IsItemSelected(cr.Row) || _g.Columns.IsItemSelected(cr.Column))
 		{
 			return SelectedState.Selected;
 		}
@@ -384,41 +384,41 @@ internal class SelectionManager
 
 		if (moveHorizontal == MoveDirection.Last)
 		{
-			int newCol = cols.zt(sel.Column, MoveDirection.Stay, pageSize);
+			int newCol = cols.GetNextSelectableIndex(sel.Column, MoveDirection.Stay, pageSize);
 			int newRow = sel.Row;
 			// When the column cannot move further, the move wraps to the next row's first column.
 			if (newCol == sel.Column)
 			{
-				newRow = rows.zt(newRow, MoveDirection.Stay, pageSize);
+				newRow = rows.GetNextSelectableIndex(newRow, MoveDirection.Stay, pageSize);
 				if (newRow > sel.Row)
 				{
-					newCol = cols.zt(0, MoveDirection.Stay, pageSize);
-					newCol = cols.zt(newCol, MoveDirection.Advance, pageSize);
+					newCol = cols.GetNextSelectableIndex(0, MoveDirection.Stay, pageSize);
+					newCol = cols.GetNextSelectableIndex(newCol, MoveDirection.Advance, pageSize);
 				}
 			}
 			_g.Select(newRow, newCol, true);
 		}
 		else if (moveHorizontal == MoveDirection.First)
 		{
-			int newCol = cols.zt(sel.Column, MoveDirection.Advance, pageSize);
+			int newCol = cols.GetNextSelectableIndex(sel.Column, MoveDirection.Advance, pageSize);
 			int newRow = sel.Row;
 			// When the column cannot move further, the move wraps to the previous row's last
 			// column.
 			if (newCol == sel.Column)
 			{
-				newRow = rows.zt(newRow, MoveDirection.Advance, pageSize);
+				newRow = rows.GetNextSelectableIndex(newRow, MoveDirection.Advance, pageSize);
 				if (newRow < sel.Row)
 				{
-					newCol = cols.zt(cols.Count - 1, MoveDirection.Advance, pageSize);
-					newCol = cols.zt(newCol, MoveDirection.Stay, pageSize);
+					newCol = cols.GetNextSelectableIndex(cols.Count - 1, MoveDirection.Advance, pageSize);
+					newCol = cols.GetNextSelectableIndex(newCol, MoveDirection.Stay, pageSize);
 				}
 			}
 			_g.Select(newRow, newCol, true);
 		}
 		else
 		{
-			int newRow = rows.zt(sel.Row, moveVertical, pageSize);
-			int newCol = cols.zt(sel.Column, moveHorizontal, pageSize);
+			int newRow = rows.GetNextSelectableIndex(sel.Row, moveVertical, pageSize);
+			int newCol = cols.GetNextSelectableIndex(sel.Column, moveHorizontal, pageSize);
 			Point pt;
 			if (extend)
 			{

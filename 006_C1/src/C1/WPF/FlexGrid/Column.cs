@@ -51,7 +51,7 @@ namespace C1.WPF.FlexGrid
         [Browsable(false)]
         public override C1FlexGrid Grid
         {
-            get { return rl != null ? rl._g : null; }
+            get { return OwnerCollection != null ? OwnerCollection._g : null; }
         }
 
         /// <summary>
@@ -60,11 +60,11 @@ namespace C1.WPF.FlexGrid
         [Browsable(false)]
         public override GridPanel GridPanel
         {
-            get { return rl != null ? rl._gp : null; }
+            get { return OwnerCollection != null ? OwnerCollection._gp : null; }
         }
 
         // the collection that owns the column
-        internal ColumnCollection rl
+        internal ColumnCollection OwnerCollection
         {
             get { return _owner as ColumnCollection; }
         }
@@ -77,7 +77,7 @@ namespace C1.WPF.FlexGrid
         {
             get
             {
-                var cols = rl;
+                var cols = OwnerCollection;
                 if (cols == null)
                     return -1;
                 cols.VerifyVersion();
@@ -115,7 +115,7 @@ namespace C1.WPF.FlexGrid
         {
             get
             {
-                var cols = rl;
+                var cols = OwnerCollection;
                 if (cols == null)
                     return Size < 0 ? (_width.IsAbsolute ? _width.Value : 0) : Size;
                 return cols.GetSize(Index);
@@ -513,7 +513,7 @@ namespace C1.WPF.FlexGrid
         /// <summary>
         /// Links a column declared by the user to the bound property its binding names.
         /// </summary>
-        internal void rc(Dictionary<string, BoundPropertyInfo> boundColumns, IValueConverter converter)
+        internal void LinkToBoundProperty(Dictionary<string, BoundPropertyInfo> boundColumns, IValueConverter converter)
         {
             _defaultConverter = converter;
             _displayBinding = null;
@@ -528,7 +528,7 @@ namespace C1.WPF.FlexGrid
         /// </summary>
         internal void BindTemplate(Dictionary<string, BoundPropertyInfo> boundColumns, IValueConverter converter)
         {
-            rc(boundColumns, converter);
+            LinkToBoundProperty(boundColumns, converter);
         }
 
         #endregion
@@ -595,7 +595,7 @@ namespace C1.WPF.FlexGrid
         /// <summary>
         /// Converts a value to the column's data type. Returns false if it cannot be converted.
         /// </summary>
-        internal bool gs(ref object value)
+        internal bool TryConvertValue(ref object value)
         {
             var grid = Grid;
             if (grid != null)
@@ -633,7 +633,7 @@ namespace C1.WPF.FlexGrid
                 return;
             }
             object parsed = s;
-            if (gs(ref parsed))
+            if (TryConvertValue(ref parsed))
                 value = parsed;
         }
 
@@ -644,7 +644,7 @@ namespace C1.WPF.FlexGrid
         internal void OnConverterValueChanged(ref object value)
         {
             object converted = value;
-            if (gs(ref converted))
+            if (TryConvertValue(ref converted))
                 value = converted;
         }
 
@@ -657,7 +657,7 @@ namespace C1.WPF.FlexGrid
         /// </summary>
         protected override void OnPropertyChanged(string name)
         {
-            var cols = rl;
+            var cols = OwnerCollection;
             if (cols != null)
                 cols.OnCollectionChanged(this, name);
         }

@@ -608,12 +608,6 @@ namespace C1.WPF.FlexGrid
             }
         }
 
-        // position of the row's item in the collection view
-        internal int zg
-        {
-            get { return BindingDataIndex; }
-        }
-
         internal bool GetFlags(RowColFlags flag)
         {
             return HasFlag(flag);
@@ -625,11 +619,6 @@ namespace C1.WPF.FlexGrid
         internal void SetFlags(RowColFlags flag, bool value)
         {
             Flags = value ? Flags | flag : Flags & ~flag;
-        }
-
-        internal void zc(RowColFlags flag, bool value)
-        {
-            SetFlags(flag, value);
         }
 
         /// <summary>

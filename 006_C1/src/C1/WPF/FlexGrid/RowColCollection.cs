@@ -487,7 +487,7 @@ namespace C1.WPF.FlexGrid
         /// Gets the index of the next item that can take the selection, moving as given by dir.
         /// Returns the index itself when there is nowhere to move.
         /// </summary>
-        internal int zt(int index, MoveDirection dir, double pageSize)
+        internal int GetNextSelectableIndex(int index, MoveDirection dir, double pageSize)
         {
             int count = Count;
             if (count == 0)
@@ -520,21 +520,21 @@ namespace C1.WPF.FlexGrid
                     {
                         // page back
                         if (index < 0)
-                            return zt(index, MoveDirection.Unspecified, pageSize);
+                            return GetNextSelectableIndex(index, MoveDirection.Unspecified, pageSize);
                         int target = GetItemAt(Math.Max(0, GetItemPosition(index) - pageSize));
                         for (int i = Math.Max(0, target); i < index; i++)
                             if (IsNavigable(i)) return i;
-                        return zt(index, MoveDirection.Advance, pageSize);
+                        return GetNextSelectableIndex(index, MoveDirection.Advance, pageSize);
                     }
                 case MoveDirection.Retreat:
                     {
                         // page forward
                         if (index < 0)
-                            return zt(index, MoveDirection.Stay, pageSize);
+                            return GetNextSelectableIndex(index, MoveDirection.Stay, pageSize);
                         int target = GetItemAt(GetItemPosition(index) + pageSize);
                         for (int i = Math.Min(count - 1, target); i > index; i--)
                             if (IsNavigable(i)) return i;
-                        return zt(index, MoveDirection.Stay, pageSize);
+                        return GetNextSelectableIndex(index, MoveDirection.Stay, pageSize);
                     }
                 default:
                     return index;
@@ -549,33 +549,17 @@ namespace C1.WPF.FlexGrid
         /// <summary>
         /// Returns true if the item at the index is marked as selected.
         /// </summary>
-        internal bool aab(int index)
+        internal bool IsItemSelected(int index)
         {
             return index > -1 && index < Count && this[index].Selected;
         }
 
         /// <summary>
-        /// Gets the grid that owns the collection.
-        /// </summary>
-        internal C1FlexGrid aah
-        {
-            get { return _g; }
-        }
-
-        /// <summary>
         /// Gets the cell type of the panel that owns the collection.
         /// </summary>
-        internal CellType aai
+        internal CellType PanelCellType
         {
             get { return _gp != null ? _gp.CellType : CellType.None; }
-        }
-
-        /// <summary>
-        /// Gets the index of the first visible item.
-        /// </summary>
-        internal int aaj
-        {
-            get { return FirstVisibleIndex; }
         }
 
         void IRowColOwner.VerifyVersion()
