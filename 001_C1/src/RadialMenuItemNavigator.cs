@@ -139,10 +139,10 @@ internal class RadialMenuItemNavigator {
             }
         }
 
-        for (int i2 = 0; i2 < startIndex; i2++) {
-            C1.WPF.C1RadialMenuItem item2 = items[i2];
-            if (item2.IsEnabled && item2.HasContent) {
-                return item2;
+        for (int i = 0; i < startIndex; i++) {
+            C1.WPF.C1RadialMenuItem item = items[i];
+            if (item.IsEnabled && item.HasContent) {
+                return item;
             }
         }
 
@@ -161,10 +161,10 @@ internal class RadialMenuItemNavigator {
             }
         }
 
-        for (int i2 = items.Count - 1; i2 > startIndex; i2--) {
-            C1.WPF.C1RadialMenuItem item2 = items[i2];
-            if (item2.IsEnabled && item2.HasContent) {
-                return item2;
+        for (int i = items.Count - 1; i > startIndex; i--) {
+            C1.WPF.C1RadialMenuItem item = items[i];
+            if (item.IsEnabled && item.HasContent) {
+                return item;
             }
         }
 

@@ -289,19 +289,19 @@ namespace C1.WPF
             // Keeps c's hue and adds the difference b minus a in saturation, luminance and alpha.
             // For example a with luminance 0.5, b with 0.7 and c with 0.4 gives a luminance of
             // 0.6.
-            var hslBrush1 = new C1HslColor(a);
-            var hslColor2 = new C1HslColor(b);
-            var hslColor3 = new C1HslColor(c);
+            var hslA = new C1HslColor(a);
+            var hslB = new C1HslColor(b);
+            var hslC = new C1HslColor(c);
 
             // The Saturation and Luminance setters clamp the sum to the 0 to 1 range, so large
             // differences saturate instead of wrapping.
-            hslColor3.Saturation += hslColor2.Saturation - hslBrush1.Saturation;
-            hslColor3.Luminance += hslColor2.Luminance - hslBrush1.Luminance;
+            hslC.Saturation += hslB.Saturation - hslA.Saturation;
+            hslC.Luminance += hslB.Luminance - hslA.Luminance;
             // Alpha is clamped by hand because the byte setter does not clamp; for example 200
             // plus a difference of 100 becomes 255 rather than wrapping.
-            hslColor3.Alpha = (byte)Math.Max(0, Math.Min(255, hslColor3.Alpha + (hslColor2.Alpha - hslBrush1.Alpha)));
+            hslC.Alpha = (byte)Math.Max(0, Math.Min(255, hslC.Alpha + (hslB.Alpha - hslA.Alpha)));
 
-            return hslColor3.ToColor();
+            return hslC.ToColor();
         }
 
         /// <summary>

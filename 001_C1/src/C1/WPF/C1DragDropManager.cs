@@ -236,17 +236,17 @@ namespace C1.WPF
 		/// </summary>
 		public void RegisterDropTarget(UIElement target, bool register)
 		{
-			int num = targets.IndexOf(target);
+			int index = targets.IndexOf(target);
 			if (register)
 			{
-				if (num < 0)
+				if (index < 0)
 				{
 					targets.Add(target);
 				}
 			}
-			else if (num > -1)
+			else if (index > -1)
 			{
-				targets.RemoveAt(num);
+				targets.RemoveAt(index);
 			}
 		}
 

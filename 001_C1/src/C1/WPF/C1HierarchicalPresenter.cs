@@ -317,7 +317,7 @@ namespace C1.WPF
         /// <param name="presenter">The parent presenter.</param>
         private bool InitializeItemProperties(C1HierarchicalPresenter rootPresenter, C1HierarchicalPresenter oldPresenter, C1HierarchicalPresenter newPresenter, C1HierarchicalPresenter presenter)
         {
-            bool flag = false;
+            bool found = false;
 
             // The root keeps its own parent and root as they are; every other node on the walk
             // gets its parent set to the presenter it was reached through.
@@ -330,23 +330,23 @@ namespace C1.WPF
             // visited.
             if (presenter == newPresenter)
             {
-                flag = true;
+                found = true;
             }
             else
             {
                 foreach (var item in presenter.Items)
                 {
                     var container = presenter.GetContainer(item);
-                    flag = InitializeItemProperties(rootPresenter, presenter, newPresenter, container);
+                    found = InitializeItemProperties(rootPresenter, presenter, newPresenter, container);
 
-                    if (flag)
+                    if (found)
                     {
                         break;
                     }
                 }
             }
 
-            return flag;
+            return found;
         }
 
         /// <summary>
@@ -528,7 +528,7 @@ namespace C1.WPF
             // own header and template.
             if (destination != item && this != item)
             {
-                bool flag = true;
+                bool useItemAsHeader = true;
 
                 if (itemtemplate != null)
                 {
@@ -557,10 +557,10 @@ namespace C1.WPF
                     this.SetBinding(C1HierarchicalPresenter.HeaderProperty, b);
                     // With DisplayMemberPath the header is bound to that member, relative to the
                     // DataContext, so assigning the raw item would overwrite the binding.
-                    flag = false;
+                    useItemAsHeader = false;
                 }
 
-                if (flag)
+                if (useItemAsHeader)
                 {
                     Header = item;
                 }
@@ -587,7 +587,7 @@ namespace C1.WPF
             // An item that is its own container must not be made its own content.
             if (contentPresenter != item) 
             {
-                bool flag = true;
+                bool useItemAsContent = true;
 
                 if (ItemTemplate != null)
                 {
@@ -608,10 +608,10 @@ namespace C1.WPF
                     contentPresenter.SetBinding(ContentPresenter.ContentProperty, b);
                     // The content stays bound to DisplayMemberPath instead of being set to the
                     // item directly.
-                    flag = false;
+                    useItemAsContent = false;
                 }
 
-                if (flag)
+                if (useItemAsContent)
                 {
                     contentPresenter.Content = item;
                 }
@@ -626,7 +626,7 @@ namespace C1.WPF
         {
             if (contentControl != item)
             {
-                bool flag = true;
+                bool useItemAsContent = true;
 
                 if (ItemTemplate != null)
                 {
@@ -645,10 +645,10 @@ namespace C1.WPF
                 {
                     var b = new Binding(DisplayMemberPath);
                     contentControl.SetBinding(ContentControl.ContentProperty, b);
-                    flag = false;
+                    useItemAsContent = false;
                 }
 
-                if (flag)
+                if (useItemAsContent)
                 {
                     contentControl.Content = item;
                 }

@@ -479,18 +479,18 @@ namespace C1.WPF
             double upperLimit = isLower ? UpperValue : Maximum;
             // The running total _start is clamped here, not stored clamped, so the thumb resumes
             // moving only once the pointer is back inside the limits.
-            double val2 = Math.Min(upperLimit, Math.Max(lowerLimit, _start));
+            double clampedValue = Math.Min(upperLimit, Math.Max(lowerLimit, _start));
 
-            if (isLower && val2 != LowerValue)
+            if (isLower && clampedValue != LowerValue)
             {
-                LowerValue = val2;
+                LowerValue = clampedValue;
                 // Keeps the pan origin in sync, so a following middle drag starts from the current
                 // lower value.
-                _previousPosition = val2;
+                _previousPosition = clampedValue;
             }
-            else if (!isLower && val2 != UpperValue)
+            else if (!isLower && clampedValue != UpperValue)
             {
-                UpperValue = val2;
+                UpperValue = clampedValue;
             }
         }
 
