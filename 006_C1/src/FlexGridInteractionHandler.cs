@@ -1106,18 +1106,18 @@ internal class FlexGridInteractionHandler
                 // rows.
                 for (var r = row - 1; r > -1; r--)
                 {
-                    Row row2 = ht.Panel.Rows[r];
-                    if (row2.IsVisible)
+                    Row aboveRow = ht.Panel.Rows[r];
+                    if (aboveRow.IsVisible)
                     {
-                        rg.Row = row2.AllowResizing ? r : -1;
+                        rg.Row = aboveRow.AllowResizing ? r : -1;
                         break;
                     }
                 }
             }
             else if (Math.Abs(ht.Point.Y - rc.Bottom) <= RESIZING_TOLERANCE)
             {
-                Row row2 = ht.Panel.Rows[row];
-                rg.Row = row2.AllowResizing ? row : -1;
+                Row currentRow = ht.Panel.Rows[row];
+                rg.Row = currentRow.AllowResizing ? row : -1;
             }
         }
 

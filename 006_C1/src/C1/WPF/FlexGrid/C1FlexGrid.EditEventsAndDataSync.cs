@@ -101,8 +101,8 @@ namespace C1.WPF.FlexGrid
         /// </summary>
         public event EventHandler<CellEditEventArgs> RowEditEnding
         {
-            add { cellEditEndingHandler2 += value; }
-            remove { cellEditEndingHandler2 -= value; }
+            add { rowEditEndingHandler += value; }
+            remove { rowEditEndingHandler -= value; }
         }
 
         /// <summary>
@@ -110,8 +110,8 @@ namespace C1.WPF.FlexGrid
         /// </summary>
         protected internal virtual void OnRowEditEnding(CellEditEventArgs e)
         {
-            if (cellEditEndingHandler2 != null)
-                cellEditEndingHandler2(this, e);
+            if (rowEditEndingHandler != null)
+                rowEditEndingHandler(this, e);
         }
 
         /// <summary>

@@ -210,8 +210,8 @@ namespace C1.WPF.FlexGrid
             // convert Countable Enumerable into ICollectionView
             if (collectionView == null && source != null)
             {
-                var source2 = source as IListSource;
-                if (source2 != null) source = source2.GetList();
+                var listSource = source as IListSource;
+                if (listSource != null) source = listSource.GetList();
                 var cvs = new CollectionViewSource();
                 cvs.Source = source;
                 collectionView = cvs.View;

@@ -69,7 +69,7 @@ namespace C1.WPF.FlexGrid
         private EventHandler loadingHandler, layoutChangedHandler;
         private EventHandler<CellRangeEventArgs> cellRangeChangingHandler, cellRangeValidatingHandler;
         private EventHandler<CellEditEventArgs> beginningEditHandler, cellEditStartedHandler, cellEditEndingHandler,
-            cellEditEndingHandler2, cellEditEndedHandler, cellEditValidatingHandler;
+            rowEditEndingHandler, cellEditEndedHandler, cellEditValidatingHandler;
         private DataTemplate rowDetailsTemplate;
         private DataGridRowDetailsVisibilityMode rowDetailsVisibility;
         private Brush cellBackgroundBrush, headerBackgroundBrush, footerBackgroundBrush, frozenBackgroundBrush,

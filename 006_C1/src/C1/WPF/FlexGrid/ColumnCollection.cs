@@ -176,8 +176,8 @@ namespace C1.WPF.FlexGrid
 		/// <param name="e">Argument of event '<see cref="INotifyCollectionChanged.CollectionChanged"/>'.</param>
 		protected override void OnCollectionChanged(System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
 		{
-			C1FlexGrid c1FlexGrid = Grid;
-			if (c1FlexGrid != null)
+			C1FlexGrid grid = Grid;
+			if (grid != null)
 			{
 				if (e.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Add)
 				{
@@ -189,7 +189,7 @@ namespace C1.WPF.FlexGrid
 							column.PropertyInfo == null &&
 							column.Binding != null)
 						{
-							column.BindTemplate(c1FlexGrid.boundColumns, c1FlexGrid.columnValueConverter);
+							column.BindTemplate(grid.boundColumns, grid.columnValueConverter);
 						}
 					}
 				}
@@ -201,7 +201,7 @@ namespace C1.WPF.FlexGrid
 							column.PropertyInfo == null &&
 							column.Binding != null)
 						{
-							column.BindTemplate(c1FlexGrid.boundColumns, c1FlexGrid.columnValueConverter);
+							column.BindTemplate(grid.boundColumns, grid.columnValueConverter);
 						}
 					}
 				}
@@ -209,15 +209,15 @@ namespace C1.WPF.FlexGrid
 				{
 					// After a removal, FrozenColumns is kept at or below the column count. An
 					// empty collection also clears the selection.
-					int count = c1FlexGrid.Columns.Count;
+					int count = grid.Columns.Count;
 					if (count == 0)
 					{
-						c1FlexGrid.Selection = CellRange.Empty;
-						c1FlexGrid.FrozenColumns = 0;
+						grid.Selection = CellRange.Empty;
+						grid.FrozenColumns = 0;
 					}
-					else if(c1FlexGrid.FrozenColumns != 0 && c1FlexGrid.FrozenColumns > count)
+					else if(grid.FrozenColumns != 0 && grid.FrozenColumns > count)
 					{
-						c1FlexGrid.FrozenColumns = count;
+						grid.FrozenColumns = count;
 					}
 				}
 			}

@@ -134,16 +134,16 @@ public class HitTestInfo
 		Run run = hoveredInputElement as Run;
 		// A Run is not a Visual, so text hits climb to the Border around its TextBlock before
 		// walking up the visual tree.
-		Visual val = ((!(run is Run run2)) ? (hoveredInputElement as Visual) : ((run2.Parent is TextBlock textBlock) ? (Extensions.FindParent<Border>(textBlock)?.Parent as Visual) : (hoveredInputElement as Visual)));
-		while (val != null)
+		Visual visual = ((!(run is Run run2)) ? (hoveredInputElement as Visual) : ((run2.Parent is TextBlock textBlock) ? (Extensions.FindParent<Border>(textBlock)?.Parent as Visual) : (hoveredInputElement as Visual)));
+		while (visual != null)
 		{
-			gridPanel = val as GridPanel;
+			gridPanel = visual as GridPanel;
 			// Only a panel of this grid counts; nested grids' panels are skipped.
 			if (gridPanel != null && gridPanel.Grid == owner)
 			{
 				break;
 			}
-			val = VisualTreeHelper.GetParent(val) as Visual;
+			visual = VisualTreeHelper.GetParent(visual) as Visual;
 		}
 		if (gridPanel != null)
 		{
