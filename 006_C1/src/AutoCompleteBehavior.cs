@@ -461,10 +461,10 @@ internal class AutoCompleteBehavior
 		// one is left to the list.
 		if (Util.GetParentOfType<ListBoxItem>((DependencyObject)e.OriginalSource) is ListBoxItem listBoxItem)
 		{
-			object obj = SuggestionList.ItemContainerGenerator.ItemFromContainer(listBoxItem);
-			if (!obj.Equals(SuggestionList.SelectedItem))
+			object clickedItem = SuggestionList.ItemContainerGenerator.ItemFromContainer(listBoxItem);
+			if (!clickedItem.Equals(SuggestionList.SelectedItem))
 			{
-				SuggestionList.SelectedItem = obj;
+				SuggestionList.SelectedItem = clickedItem;
 				e.Handled = true;
 			}
 		}
