@@ -12,7 +12,7 @@ class DataProxy : FrameworkElement
 		DependencyProperty.Register("Data", typeof(object), typeof(DataProxy), new PropertyMetadata(null, OnDataChanged));
 	internal object Data
 	{
-		get { return (object)GetValue(DataProperty); }
+		get { return GetValue(DataProperty); }
 		set { SetValue(DataProperty, value); }
 	}
 

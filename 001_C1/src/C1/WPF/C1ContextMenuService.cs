@@ -32,7 +32,7 @@ namespace C1.WPF
 
         static C1ContextMenuService()
         {
-            ContextMenuProperty = DependencyProperty.RegisterAttached("ContextMenu", typeof(IC1ContextMenu), typeof(C1ContextMenuService), new PropertyMetadata((object)null, (PropertyChangedCallback)new PropertyChangedCallback(OnContextMenuPropertyChanged)));
+            ContextMenuProperty = DependencyProperty.RegisterAttached("ContextMenu", typeof(IC1ContextMenu), typeof(C1ContextMenuService), new PropertyMetadata((object)null, new PropertyChangedCallback(OnContextMenuPropertyChanged)));
             ContextMenuObjectProperty = DependencyProperty.RegisterAttached("ContextMenuObject", typeof(IC1ContextMenu), typeof(C1ContextMenuService), (PropertyMetadata)null);
             TapHelperProperty = DependencyProperty.RegisterAttached("TapHelper", typeof(C1TapHelper), typeof(C1ContextMenuService), (PropertyMetadata)null);
         }

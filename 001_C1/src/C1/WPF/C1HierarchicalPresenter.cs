@@ -299,8 +299,7 @@ namespace C1.WPF
         {
             if (ParentPresenter == null)
             {
-                IList<T> s = new List<T>();
-                return s;
+                return new List<T>();
             }
             else
             {

@@ -239,7 +239,7 @@ namespace C1.WPF
           // Unpacks the lookup key: the high bits give the key value and the low byte gives the
           // platform key code, reversing the packing in GetKeyString. The group shift applied
           // there is added back.
-          return new C1KeyEventArgs { Key = RestoreKey((int)Math.Abs(item.Key) >> 8), PlatformKeyCode = (int)Math.Abs(item.Key) & 0x0FF };
+          return new C1KeyEventArgs { Key = RestoreKey(Math.Abs(item.Key) >> 8), PlatformKeyCode = Math.Abs(item.Key) & 0x0FF };
         }
       }
       // An unknown character yields default args rather than null.
