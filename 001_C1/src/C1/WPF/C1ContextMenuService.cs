@@ -32,9 +32,9 @@ namespace C1.WPF
 
         static C1ContextMenuService()
         {
-            ContextMenuProperty = DependencyProperty.RegisterAttached("ContextMenu", typeof(IC1ContextMenu), typeof(C1ContextMenuService), new PropertyMetadata((object)null, new PropertyChangedCallback(OnContextMenuPropertyChanged)));
-            ContextMenuObjectProperty = DependencyProperty.RegisterAttached("ContextMenuObject", typeof(IC1ContextMenu), typeof(C1ContextMenuService), (PropertyMetadata)null);
-            TapHelperProperty = DependencyProperty.RegisterAttached("TapHelper", typeof(C1TapHelper), typeof(C1ContextMenuService), (PropertyMetadata)null);
+            ContextMenuProperty = DependencyProperty.RegisterAttached("ContextMenu", typeof(IC1ContextMenu), typeof(C1ContextMenuService), new PropertyMetadata(null, new PropertyChangedCallback(OnContextMenuPropertyChanged)));
+            ContextMenuObjectProperty = DependencyProperty.RegisterAttached("ContextMenuObject", typeof(IC1ContextMenu), typeof(C1ContextMenuService), null);
+            TapHelperProperty = DependencyProperty.RegisterAttached("TapHelper", typeof(C1TapHelper), typeof(C1ContextMenuService), null);
         }
 
         private static void OnContextMenuPropertyChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
@@ -119,7 +119,7 @@ namespace C1.WPF
             if (target == null)
                 target = element.GetChildren<Panel>().FirstOrDefault<Panel>();
             if (target == null)
-                target = element.GetAllParents().FirstOrDefault<FrameworkElement>((Func<FrameworkElement, bool>)(fe => fe is Panel)) as Panel;
+                target = element.GetAllParents().FirstOrDefault<FrameworkElement>(fe => fe is Panel) as Panel;
             if (target == null)
                 return;
             try

@@ -137,7 +137,7 @@ namespace C1.WPF
             "Value",
             typeof(double), typeof(C1NumericBox),
             new PropertyMetadata(
-                (double)0.0,
+                0.0,
                 OnValuePropertyChanged));
 
         private static void OnValuePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

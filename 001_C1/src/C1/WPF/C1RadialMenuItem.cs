@@ -460,7 +460,7 @@ namespace C1.WPF
                 "ExpandAreaThickness",
                 typeof(double),
                 typeof(C1RadialMenuItem),
-                new PropertyMetadata((double)25.0));
+                new PropertyMetadata(25.0));
 
         #endregion end of ['ExpandAreaThickness' property]
 
@@ -1240,7 +1240,7 @@ namespace C1.WPF
                 typeof(int),
                 typeof(C1RadialMenuItem),
                 new PropertyMetadata(
-                    (int)0,
+                    0,
                     (s, e) =>
                     {
                         var target = s as C1RadialMenuItem;
@@ -1331,7 +1331,7 @@ namespace C1.WPF
                 "SectorCount",
                 typeof(int),
                 typeof(C1RadialMenuItem),
-                new PropertyMetadata((int)-1));
+                new PropertyMetadata(-1));
 
         #endregion end of ['SectorCount' property]
 
@@ -1354,7 +1354,7 @@ namespace C1.WPF
                 "DisplayIndex",
                 typeof(int),
                 typeof(C1RadialMenuItem),
-                new PropertyMetadata((int)-1));
+                new PropertyMetadata(-1));
 
         #endregion end of ['DisplayIndex' property]
 

@@ -112,10 +112,10 @@ namespace C1.WPF
         /// </summary>
         private void InitializeDefaultValues()
         {
-            var minimumMetadata = (PropertyMetadata) MinimumProperty.GetMetadata(typeof (C1RangeSlider));
-            var maximumMetadata = (PropertyMetadata) MaximumProperty.GetMetadata(typeof (C1RangeSlider));
-            var lowerValueMetadata = (PropertyMetadata) LowerValueProperty.GetMetadata(typeof (C1RangeSlider));
-            var upperValueMetadata = (PropertyMetadata) UpperValueProperty.GetMetadata(typeof (C1RangeSlider));
+            var minimumMetadata = MinimumProperty.GetMetadata(typeof (C1RangeSlider));
+            var maximumMetadata = MaximumProperty.GetMetadata(typeof (C1RangeSlider));
+            var lowerValueMetadata = LowerValueProperty.GetMetadata(typeof (C1RangeSlider));
+            var upperValueMetadata = UpperValueProperty.GetMetadata(typeof (C1RangeSlider));
 
             var minimum = (double) minimumMetadata.DefaultValue;
             var maximum = (double) maximumMetadata.DefaultValue;

@@ -77,7 +77,7 @@ namespace C1.WPF
 
       // Packs the adjusted key into the high part and the platform key code into the low byte. For
       // example, key 3 with code 65 gives 3*256+65 = 833.
-      newEcKey = (newEcKey * 256) + (int)e.PlatformKeyCode;
+      newEcKey = (newEcKey * 256) + e.PlatformKeyCode;
       if (!Shift)
       {
         // Unshifted keys are stored under negative numbers, so the sign alone selects the

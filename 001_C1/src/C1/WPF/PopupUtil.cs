@@ -63,7 +63,7 @@ namespace C1.WPF
                 // With no popup child, the popup's own anchor offset stays (0, 0), so its top-left
                 // corner is placed on the element's anchor point.
                 if (positionElement != null)
-                    AdjustAnchorOffset(((FrameworkElement)positionElement).ActualSize(), ref containerOffset, positionAnchor, overlapHorizontal, overlapVertical, flowDir);
+                    AdjustAnchorOffset(positionElement.ActualSize(), ref containerOffset, positionAnchor, overlapHorizontal, overlapVertical, flowDir);
 
                 // Subtracting the popup's anchor offset puts the chosen popup corner on the chosen
                 // element corner. Example: element corner at (100, 40) and a BottomRight popup of
