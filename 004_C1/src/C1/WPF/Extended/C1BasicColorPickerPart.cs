@@ -199,19 +199,19 @@ namespace C1.WPF.Extended
                 case Key.Up:
                     // Adding the count before the modulo keeps the result non-negative when
                     // stepping back from 0.
-                    x = ((int)x + yCount - 1) % yCount;
+                    x = (x + yCount - 1) % yCount;
                     e.Handled = true;
                     break;
                 case Key.Down:
-                    x = ((int)x + yCount + 1) % yCount;
+                    x = (x + yCount + 1) % yCount;
                     e.Handled = true;
                     break;
                 case Key.Right:
-                    y = ((int)y + xCount + 1) % xCount;
+                    y = (y + xCount + 1) % xCount;
                     e.Handled = true;
                     break;
                 case Key.Left:
-                    y = ((int)y + xCount - 1) % xCount;
+                    y = (y + xCount - 1) % xCount;
                     e.Handled = true;
                     break;
                 case Key.Home:
@@ -221,7 +221,7 @@ namespace C1.WPF.Extended
                     break;
                 case Key.End:
                     x = GetMaxY(0);
-                    y = GetMaxX((int)x);
+                    y = GetMaxX(x);
                     e.Handled = true;
                     break;
                 case Key.Enter:

@@ -245,7 +245,7 @@ namespace C1.WPF.Extended
         void dragger_DragDelta(object sender, C1DragDeltaEventArgs e)
         {
             // Position is taken relative to the canvas, like tap_Tapped.
-            SetPoint((e as C1InputEventArgs).GetPosition(_elementPadCanvas));
+            SetPoint(e.GetPosition(_elementPadCanvas));
             Focus();
         }
 
