@@ -262,7 +262,7 @@ namespace C1.WPF.FlexGrid
         public bool AllowAddNew
         {
             get { return (bool)GetValue(AllowAddNewProperty); }
-            set { SetValue(AllowAddNewProperty, (bool)value); }
+            set { SetValue(AllowAddNewProperty, value); }
         }
 
         private static void OnAllowAddNewChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

@@ -1202,7 +1202,7 @@ namespace C1.WPF.FlexGrid
 			// binding is left unchanged.
 			if (cv != null && object.Equals(bdr.DataContext, cv.CurrentAddItem))
 			{
-				binding = (Binding)(C1.Util.Util.CloneBinding(binding));
+				binding = C1.Util.Util.CloneBinding(binding);
 				C1.Util.Util.SetBindingValidation(binding, false);
 			}
 
@@ -1263,7 +1263,7 @@ namespace C1.WPF.FlexGrid
 				}
 			}
 
-			var converter = (IValueConverter)col.ValueConverter;
+			var converter = col.ValueConverter;
 			IEditValueConverter editValueConverter = converter as IEditValueConverter;
 			// An IEditValueConverter supplies the list items. When it is Exclusive, only values
 			// from the list can be chosen.
