@@ -173,9 +173,9 @@ namespace Belnedex.Brarerex.Convert.Convert
                     ((ADODB._Recordset)recordset).AddNew();
                     // Values arrive in the recordset's field order, and that order has to match
                     // the field order written in the export.
-                    foreach (ADODB.Field field_loopVariable in recordset.Fields)
+                    foreach (ADODB.Field recordsetField in recordset.Fields)
                     {
-                        field = field_loopVariable;
+                        field = recordsetField;
                         // The column type decides how many bytes the value takes, so a wrong type
                         // misaligns every later read.
                         itemAdoType = (ADODB.DataTypeEnum)table.Columns[field.Name].Type;
