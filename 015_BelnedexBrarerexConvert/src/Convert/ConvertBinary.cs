@@ -213,7 +213,7 @@ namespace Belnedex.Brarerex.Convert.Convert
                                     case ADODB.DataTypeEnum.adBoolean:
                                         // A Boolean takes one byte, and any nonzero byte reads as
                                         // true.
-                                        recordset.Fields[field.Name].Value = ((byte)reader.ReadByte() == 0 ? false : true);
+                                        recordset.Fields[field.Name].Value = (reader.ReadByte() == 0 ? false : true);
                                         break;
                                     case ADODB.DataTypeEnum.adUnsignedTinyInt:
                                         recordset.Fields[field.Name].Value = reader.ReadByte();
