@@ -49,8 +49,7 @@ namespace Belnedex.ExBook.AS
                     {
                         objBooks = objApp.GetType().InvokeMember("Workbooks", System.Reflection.BindingFlags.GetProperty, null, objApp, null);
                         Object[] bookArgs = new object[1] {excelBookPath };
-                        Object[] bookArgs2 = bookArgs;
-                        objBook = objBooks.GetType().InvokeMember("Open", System.Reflection.BindingFlags.InvokeMethod, null, objBooks, bookArgs2);
+                        objBook = objBooks.GetType().InvokeMember("Open", System.Reflection.BindingFlags.InvokeMethod, null, objBooks, bookArgs);
                         objSheets = objBook.GetType().InvokeMember("WorkSheets", System.Reflection.BindingFlags.GetProperty, null, objBook, null);
                         if (sheetnames == null || sheetnames.Count == 0)
                         {
@@ -186,8 +185,7 @@ namespace Belnedex.ExBook.AS
                         Object[] argsFormat = new object[] { xlTypePDF, pdfFileName, xlQualitViality, includeDocumentProperty, openPDfFF };
                         objBooks = objApp.GetType().InvokeMember("Workbooks", System.Reflection.BindingFlags.GetProperty, null, objApp, null);
                         Object[] bookArgs = new object[1] { excelBookPath };
-                        Object[] bookArgs2 = bookArgs;
-                        objBook = objBooks.GetType().InvokeMember("Open", System.Reflection.BindingFlags.InvokeMethod, null, objBooks, bookArgs2);
+                        objBook = objBooks.GetType().InvokeMember("Open", System.Reflection.BindingFlags.InvokeMethod, null, objBooks, bookArgs);
                         // A null or empty list exports the whole workbook as one PDF file.
                         if (sheetnames == null || sheetnames.Count == 0)
                         {
