@@ -214,9 +214,9 @@ namespace Belnedex.ExBook.AS
                                 objSheet.GetType().InvokeMember("Select", System.Reflection.BindingFlags.InvokeMethod, null, objSheet, sheetArgsSelect);
                             }
                             //Activate不需要参数
-                            string sheetIndex2 = sheetnames[0]; ;
-                            Object[] sheetArgs2 = new object[1] { sheetIndex2 };
-                            objSheet = objSheets.GetType().InvokeMember("Item", System.Reflection.BindingFlags.GetProperty, null, objSheets, sheetArgs2);
+                            string firstSheetName = sheetnames[0];
+                            Object[] firstSheetArgs = new object[1] { firstSheetName };
+                            objSheet = objSheets.GetType().InvokeMember("Item", System.Reflection.BindingFlags.GetProperty, null, objSheets, firstSheetArgs);
                             // With several sheets grouped, exporting from the active sheet writes
                             // the whole selected group into one PDF. Activating a member of the
                             // group makes sure that sheet is the one the export runs from.
