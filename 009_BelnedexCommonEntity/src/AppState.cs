@@ -93,9 +93,9 @@ namespace Belnedex.CommonEntity
             if (appType == AppTypes.All)
             {
                 // すべて
-                foreach (var why in Enum.GetValues(typeof(AppTypes)))
+                foreach (var eachType in Enum.GetValues(typeof(AppTypes)))
                 {
-                    this.SetValueSub((AppState.AppTypes)why, value);
+                    this.SetValueSub((AppState.AppTypes)eachType, value);
                 }
             }
             else
