@@ -69,10 +69,10 @@ namespace AlriDex.Common
                 return false;
             }
             // The comparison uses reference equality on Key.
-            HistoryContainer tmpNobj = (HistoryContainer)obj;
-            if (this.Key != tmpNobj.Key || this.Value != null && !this.Value.Equals(tmpNobj.Value) || this.Value == null)
+            HistoryContainer other = (HistoryContainer)obj;
+            if (this.Key != other.Key || this.Value != null && !this.Value.Equals(other.Value) || this.Value == null)
             {
-                return this.Value == tmpNobj.Value;
+                return this.Value == other.Value;
             }
             return true;
         }
