@@ -10,14 +10,14 @@ using static Belnedex.CommonEntity.Building;
 namespace Brarerex.Tests.AppData
 {
     /// <summary>
-    /// The master data shipped with the program (020_BelnedexBrarerex/AlmConstantData.json), read
+    /// The master data shipped with the program (BrarerexAL/AlmConstantData.json), read
     /// the way DocumentManager reads it (EntityBase.DeserializeJsonFile&lt;AlmMaster&gt;).
     /// </summary>
     public class MasterDataTests
     {
         private static AlmMaster load([CallerFilePath] string here = "")
         {
-            string path = Path.Combine(Path.GetDirectoryName(here), "..", "..", "020_BelnedexBrarerex", "AlmConstantData.json");
+            string path = Path.Combine(Path.GetDirectoryName(here), "..", "..", "BrarerexAL", "AlmConstantData.json");
             return EntityBase.DeserializeJsonFile<AlmMaster>(path);
         }
 

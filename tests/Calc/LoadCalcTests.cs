@@ -30,7 +30,7 @@ namespace Brarerex.Tests.Calc
 
         internal static string MasterPath([CallerFilePath] string here = "")
         {
-            return Path.Combine(Path.GetDirectoryName(here), "..", "..", "020_BelnedexBrarerex", "AlmConstantData.json");
+            return Path.Combine(Path.GetDirectoryName(here), "..", "..", "BrarerexAL", "AlmConstantData.json");
         }
 
         private static StructureInfo structure(AlmMaster m, int id) => m.Structures.Single(x => x.ID == id);

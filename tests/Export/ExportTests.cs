@@ -39,7 +39,7 @@ namespace Brarerex.Tests.Export
 
         private static string masterPath([CallerFilePath] string here = "")
         {
-            return Path.Combine(Path.GetDirectoryName(here), "..", "..", "020_BelnedexBrarerex", "AlmConstantData.json");
+            return Path.Combine(Path.GetDirectoryName(here), "..", "..", "BrarerexAL", "AlmConstantData.json");
         }
 
         /// <summary>

@@ -35,7 +35,7 @@ namespace Brarerex.Tests.History
 
         private static AlmMaster master([CallerFilePath] string here = "")
         {
-            return EntityBase.DeserializeJsonFile<AlmMaster>(Path.Combine(Path.GetDirectoryName(here), "..", "..", "020_BelnedexBrarerex", "AlmConstantData.json"));
+            return EntityBase.DeserializeJsonFile<AlmMaster>(Path.Combine(Path.GetDirectoryName(here), "..", "..", "BrarerexAL", "AlmConstantData.json"));
         }
 
         /// <summary>CreatePageHistory: each registered path of the page data as JSON.</summary>

@@ -50,7 +50,7 @@ namespace Brarerex.Tests.Report
 
         private static string masterPath([CallerFilePath] string here = "")
         {
-            return Path.Combine(Path.GetDirectoryName(here), "..", "..", "020_BelnedexBrarerex", "AlmConstantData.json");
+            return Path.Combine(Path.GetDirectoryName(here), "..", "..", "BrarerexAL", "AlmConstantData.json");
         }
 
         /// <summary>

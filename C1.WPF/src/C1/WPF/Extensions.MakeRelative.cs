@@ -1,4 +1,4 @@
-// Left out of the build (see 001_C1's project and the README): the four MakeRelative overloads of
+// Left out of the build (see C1.WPF's project and the README): the four MakeRelative overloads of
 // Extensions need RelativePopupPlacer, which no file holds, and nothing calls them.
 using System;
 using System.Collections.Generic;
