@@ -1,5 +1,5 @@
 // Stand-in for the ADODB COM library (Microsoft ActiveX Data Objects, "ADODB"), which no package
-// registry serves and which needs Windows COM. Only the members 015 calls are here. A recordset
+// registry serves and which needs Windows COM. Only the members the converter calls are here. A recordset
 // opens only on a live connection, which comes from the Jet OLE DB engine; that engine is not here
 // (ADOX.Catalog.Create fails), so Open refuses as ADO does on a closed connection. The
 // DataTypeEnum values are ADO's published ones.

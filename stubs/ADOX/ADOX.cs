@@ -1,8 +1,8 @@
 // Stand-in for the ADOX COM library (Microsoft ADO Ext. for DDL and Security, "Interop.ADOX"),
-// which no package registry serves and which needs Windows COM. Only the members 015 calls are
+// which no package registry serves and which needs Windows COM. Only the members the converter calls are
 // here. Tables, indexes and columns are held in memory; creating a catalog needs the Jet OLE DB
 // engine, which this stand-in does not have, so Catalog.Create fails the way ADO does on a machine
-// without that provider. The DataTypeEnum values are ADO's published ones (015 casts them to
+// without that provider. The DataTypeEnum values are ADO's published ones (the converter casts them to
 // ADODB.DataTypeEnum).
 using System.Collections;
 using System.Collections.Generic;

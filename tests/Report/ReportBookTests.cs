@@ -10,9 +10,9 @@ using Xunit;
 namespace Brarerex.Tests.Report
 {
     /// <summary>
-    /// The Excel report through part 010 (ReportBook, ExBook, ExSheet, ReportSheetBase) on the
+    /// The Excel report through Belnedex.ExBook.AS (ReportBook, ExBook, ExSheet, ReportSheetBase) on the
     /// shipped template "Alm PrintBook.xlsx" and the Aspose.Cells stand-in. The program's own sheet
-    /// classes and ReportManager (013) do not compile on their own, so the sheets here fill the
+    /// classes and ReportManager (Belnedex.Brarerex.AcLoad7) do not compile on their own, so the sheets here fill the
     /// template the way ReportSheetCover and ReportSheetMaterialList do, and Fill removes the sheets
     /// that got no pages and sets margins and headers the way ReportManager.createFile does.
     /// </summary>

@@ -22,7 +22,7 @@ namespace Brarerex.Tests.Report
 {
     /// <summary>
     /// The Excel report of a calculated document, written by the program's report sheet classes
-    /// (013 Model/Logic/IO/Print) on the shipped template through part 010 and the Aspose.Cells
+    /// (Belnedex.Brarerex.AcLoad7 Model/Logic/IO/Print) on the shipped template through Belnedex.ExBook.AS and the Aspose.Cells
     /// stand-in, and read back with ClosedXML.
     /// ReportManager.TryOutputExcelFileItems runs its work behind a WPF progress window, and each of
     /// its file-writing methods (outputExcelFile, createFile, updateSheets) holds a WPF MessageBox
