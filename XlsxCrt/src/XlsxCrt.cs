@@ -459,8 +459,13 @@ namespace XlsxCrt
                 }
                 this.m_pFile = pFile;
             }
-            FileOpen(this.m_pFile, pszFileName, 4, 0xC0000000);
+            int opened = FileOpen(this.m_pFile, pszFileName, 4, 0xC0000000);
             FreeMemory(pszFileName);
+            if (opened == 0)
+            {
+                this.m_nErrorNo = xlErrorNo.errDontOpen;
+                return false;
+            }
             return true;
         }
 
