@@ -361,15 +361,15 @@ namespace C1.WPF.Extended
 
             if (isFrom)
             {
-                a1.To = new Rect(0, 0, element.ActualWidth, element.ActualHeight);
-                a1.From = new Rect(0, 0, element.ActualWidth, 0);
+                a1.From = new Rect(0, 0, element.ActualWidth, element.ActualHeight);
+                a1.To = new Rect(0, 0, element.ActualWidth, 0);
                 anim.From = 0;
                 anim.To = 50;
             }
             else
             {
-                a1.From = new Rect(0, 0, element.ActualWidth, element.ActualHeight);
-                a1.To = new Rect(0, 0, element.ActualWidth, 0);
+                a1.To = new Rect(0, 0, element.ActualWidth, element.ActualHeight);
+                a1.From = new Rect(0, 0, element.ActualWidth, 0);
                 anim.To = 0;
                 anim.From = 50;
             }
