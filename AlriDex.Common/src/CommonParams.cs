@@ -167,8 +167,8 @@ namespace AlriDex.Common
         /// <summary>
         /// エラー
         /// </summary>
-        public static readonly string ファイル_オープンエラー = "ファイル '{0}' は開けませんでした。" + CommonParams.CRLF2 + ファイル_エラー原因 + CRLF +  "{1}";
         public static readonly string ファイル_エラー原因 = "■エラー原因";
+        public static readonly string ファイル_オープンエラー = "ファイル '{0}' は開けませんでした。" + CommonParams.CRLF2 + ファイル_エラー原因 + CRLF +  "{1}";
         /// <summary>
         /// Fixed text with no placeholders, shown as it is when processing stops because the file
         /// is already open.
