@@ -57,10 +57,9 @@ internal static class AggregateCalculator
                 sum += number;
                 if (needSquares)
                     sumSquares += number * number;
+                // Only numeric cells are counted, so blank or text cells don't lower the average.
+                count++;
             }
-            // Count includes every included cell, even null or non-numeric ones, so the average
-            // divides by all of them.
-            count++;
         }
 
         decimal average = count == 0 ? 0 : sum / count;
