@@ -170,13 +170,13 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Behavior
 		private bool isCheckText(TextBox textBox, string addText, ref string newText)
 		{
 			logger.LogDebug(AlriDex.Common.ReflectionUtility.GetCurrentMethodName(1));
+			string textBefore = textBox.Text.Substring(0, textBox.SelectionStart);
+			string textAfter = textBox.Text.Substring(textBox.SelectionStart + textBox.SelectionLength);
+			newText = textBefore + addText + textAfter;
 			if (textBox.MaxLength == 0)
 			{
 				return true;
 			}
-			string textBefore = textBox.Text.Substring(0, textBox.SelectionStart);
-			string textAfter = textBox.Text.Substring(textBox.SelectionStart + textBox.SelectionLength);
-			newText = textBefore + addText + textAfter;
 			if (Constant.SjisEnc.GetByteCount(newText) > textBox.MaxLength)
 			{
 				// With a limit of 10 bytes, 8 bytes already used and "あい" typed (2 bytes each),
