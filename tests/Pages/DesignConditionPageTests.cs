@@ -113,6 +113,10 @@ namespace Brarerex.Tests.Pages
             // the ETD grid holds whole degrees (EtdDc)
             decimal? etd = m.Etds.Single(x => x.DistrictID == osaka.EtdDistrictID && x.RoomTemp == ETDRoomTempType.室温26 && x.WallType == ETDWallType.Ⅲ && x.Direction == DirectionTypes.S).Value(2);
             Assert.Equal(PresentationUtility.ValidateDecimal(etd, 0, 99, 0), doc.GetETDValue(SeasonType.夏期, ETDWallType.Ⅲ, DirectionTypes.S, 2));
+
+            // a cleared winter cell of the hourly grid clears the district's winter value, as an hourly cell does
+            dd.OutdoorConditionDc.OutdoorConditionByTimeDcItemsSource.Single(x => x.Row == OutdoorConditionByTimeDc.RowType.乾球温度).SeasonWintear = null;
+            Assert.Null(document(bm.PageData).OutdoorCondition.WinterDBMaxOfDay);
         }
     }
 }

@@ -274,12 +274,12 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.DistrictData
           value = PresentationUtility.ValidateDecimal(value, -99.9M, 99.9M, 1);
         }
 
-        // Unlike the hourly setters, this assigns and notifies on every set, even when the value
-        // is unchanged. Null is kept here but not copied, so clearing this cell leaves the
-        // previous value in the shared winter field.
-        seasonWintear = value;
-        if (seasonWintear != null)
+        // Unlike the hourly setters, this notifies on every set, even when the value is
+        // unchanged. As there, a changed value, null included, is copied to the shared winter
+        // field.
+        if (seasonWintear != value)
         {
+          seasonWintear = value;
           SetOutdoorConditionBindData(CalcTimeType.冬期);
         }
         NotifyPropertyChanged(nameof(SeasonWintear));
@@ -321,9 +321,9 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.DistrictData
           value = PresentationUtility.ValidateDecimal(value, -99.9M, 99.9M, 1);
         }
 
-        seasonWintearNight = value;
-        if (seasonWintearNight != null)
+        if (seasonWintearNight != value)
         {
+          seasonWintearNight = value;
           // Index 1 selects the Night field of the shared item.
           SetOutdoorConditionBindData(CalcTimeType.冬期, 1);
         }
