@@ -53,9 +53,6 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
         public CheckBulkChangeWindow(HeightChangeType changeType, IEnumerable<int> roomIds)
         {
             InitializeComponent();
-            // The window binds to itself, and the texts are get-only, so they must be set inside
-            // the constructor before the user sees them.
-            this.DataContext = this;
 
             // キャッシュ済みの部屋データから対象室を取得
             var allRooms = BM.PageData.RoomRegist.Room.RoomItemSource.ToList();
@@ -93,6 +90,9 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.RoomRegist
                     this.SupplementMessage = "※天井高の変更にあわせて構造体(内壁、地中壁)の高さを変更したくない場合は、\r\n[ホーム]メニュー[階高・天井高変更時に構造体高さもあわせて変更]のチェックを外してください。";
                     break;
             }
+            // The window binds to itself, and the texts and rooms are get-only with no change
+            // notice, so the data context is set only after all of them are.
+            this.DataContext = this;
         }
 
         /// <summary>
