@@ -29,6 +29,9 @@ namespace Brarerex.Tests.Model
                     Direction = DirectionTypes.S, StructureType = ComponentTypes.外壁, Width = i, Height = 2.5m,
                 });
             }
+            var roomLoad = new RoomLoad(1, 20m);
+            roomLoad.LoadTotal.DraftLoadRoomStructure.Add(new DraftLoadRoomStructure { RoomStructureID = 7, StructureID = 3 });
+            doc.RoomLoads.Add(roomLoad);
 
             string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".issal7");
             try
@@ -39,6 +42,12 @@ namespace Brarerex.Tests.Model
                     var names = zip.Entries.Select(e => e.FullName.Replace('\\', '/')).ToList();
                     Assert.Contains("EntityData.json", names);
                     Assert.Equal(2, names.Count(n => n.StartsWith("RoomStructures/")));
+                    // the results are written too, each room's draft loads by structure with them
+                    using (var reader = new StreamReader(zip.Entries.Single(e => e.FullName.Replace('\\', '/') == "RoomLoads/RoomLoad001.json").Open()))
+                    {
+                        var saved = Belnedex.CommonEntity.EntityBase.DeserializeJsonString<System.Collections.Generic.List<RoomLoad>>(reader.ReadToEnd());
+                        Assert.Equal(7, Assert.Single(Assert.Single(saved).LoadTotal.DraftLoadRoomStructure).RoomStructureID);
+                    }
                 }
                 // The document in memory is put back as it was after the save.
                 Assert.Equal(2001, doc.RoomStructures.Count);

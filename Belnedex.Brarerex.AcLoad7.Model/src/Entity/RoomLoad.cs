@@ -147,6 +147,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Entity
         /// <summary>
         /// 外気導入負荷
         /// </summary>
+        [DataMember]
         public List<DraftLoadRoomStructure> DraftLoadRoomStructure { get; set; }
 
         /// <summary>
@@ -233,9 +234,7 @@ namespace Belnedex.Brarerex.AcLoad7.Model.Entity
             return null;
         }
         /// <summary>
-        /// Parameterless constructor that leaves all lists and totals null. DraftLoadRoomStructure
-        /// has no DataMember, so it is not written by the serializer and stays null after
-        /// deserialization.
+        /// Parameterless constructor that leaves all lists and totals null.
         /// </summary>
         public RoomLoadTotalValue()
         {
