@@ -30,7 +30,7 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.GlassStructure
         #region 定数
         /// <summary>
         /// Each value is a column index, so the order must match the four Column elements in the
-        /// XAML. Columns run one per calculation time: PD, TH, TP, AD.
+        /// XAML. Columns run one per calculation time: 9, 12, 14 and 16 o'clock.
         /// </summary>
         private enum colItem // グリッドの列の並び順
         {
