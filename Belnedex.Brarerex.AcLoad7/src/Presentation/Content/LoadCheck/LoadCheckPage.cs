@@ -38,8 +38,8 @@ namespace Belnedex.Brarerex.AcLoad7.Presentation.Content.LoadCheck
         public LoadCheckPage(AppWindowManager appWindowManager = null)
             : base(appWindowManager)
         {
-            // Outside the designer this constructor neither builds the XAML content nor calls
-            // Init; both run here only when design mode is reported.
+            // The base constructor builds the XAML content and calls Init. In design mode both
+            // run here once more.
             if (DesignerProperties.GetIsInDesignMode(this))
             {
                 this.InitializeComponent();
