@@ -1036,11 +1036,10 @@ namespace C1.WPF.Chart
         }
 
         /// <summary>
-        /// The slice position fills the base CenterX and CenterY, and the pie center goes into
-        /// Radius and InnerRadius, because the arguments are passed to the base constructor in that
-        /// order.
+        /// The pie center and radii fill the base members of those names, and the slice's two
+        /// values fill Angle and Sweep.
         /// </summary>
-        internal RenderPieDataLabelEventArgs(IRenderEngine engine, string text, float sliceX, float sliceY, int index, float centerX, float centerY, float radius, float innerRadius) : base(engine, sliceX, sliceY, index, centerX, centerY, radius, innerRadius)
+        internal RenderPieDataLabelEventArgs(IRenderEngine engine, string text, float sliceX, float sliceY, int index, float centerX, float centerY, float radius, float innerRadius) : base(engine, centerX, centerY, index, radius, innerRadius, sliceX, sliceY)
         {
             Text = text;
         }
