@@ -201,6 +201,7 @@ namespace Belnedex.ExBook.AS
         public void Close()
         {
             _xlbook.Dispose();
+            _bookName = "";
             foreach (ExSheet s in _sheets)
             {
                 s.Dispose();
@@ -213,8 +214,8 @@ namespace Belnedex.ExBook.AS
         /// <returns></returns>
         public bool IsBookOpened()
         {
-            // Only a successful Open sets the name, so a new instance holding an empty workbook
-            // reports false.
+            // Only a successful Open sets the name and Close clears it, so a new instance holding
+            // an empty workbook, or a closed one, reports false.
             return (_bookName.Length > 0);
         }
 
